@@ -1,0 +1,15 @@
+using UnityEngine;
+
+
+
+
+/// <summary>
+/// Serializable so Unity can store and show it in the inspector.
+/// </summary>
+[System.Serializable]
+public class ColorWarResult 
+{
+    public int Rank;
+
+
+}

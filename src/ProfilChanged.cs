@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// Both hooks are empty, so this component does nothing at runtime.
+/// </summary>
+public class ProfilChanged : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using UnityEngine;
+using Common;
+
+public class TWGooglePlayGamesLeaderboard : ISocialFeaturProvider {
+    private const String LeaderBoardId = "LEADERBOARD_ID_PLACEHOLDER";
+
+    public void SendScore() {
+        GPGManager.PostScoreToLeaderBoard(GameTools.Player.Elo, LeaderBoardId, ScoreSended);
+    }
+
+    private static void ScoreSended(bool success) {
+    }
+}
