@@ -1,0 +1,171 @@
+// Stand-in for UnityEngine (engine): Bounds, an axis-aligned box (center and extents).
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    public struct Bounds : IEquatable<Bounds>
+    {
+        private Vector3 m_center;
+        private Vector3 m_extents;
+
+        public Bounds(Vector3 center, Vector3 size)
+        {
+            m_center = center;
+            m_extents = size * 0.5f;
+        }
+
+        public Vector3 center
+        {
+            get { return m_center; }
+            set { m_center = value; }
+        }
+
+        public Vector3 size
+        {
+            get { return m_extents * 2f; }
+            set { m_extents = value * 0.5f; }
+        }
+
+        public Vector3 extents
+        {
+            get { return m_extents; }
+            set { m_extents = value; }
+        }
+
+        public Vector3 min
+        {
+            get { return m_center - m_extents; }
+            set { SetMinMax(value, max); }
+        }
+
+        public Vector3 max
+        {
+            get { return m_center + m_extents; }
+            set { SetMinMax(min, value); }
+        }
+
+        public void SetMinMax(Vector3 min, Vector3 max)
+        {
+            m_extents = (max - min) * 0.5f;
+            m_center = min + m_extents;
+        }
+
+        public void Encapsulate(Vector3 point)
+        {
+            SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
+        }
+
+        public void Encapsulate(Bounds bounds)
+        {
+            Encapsulate(bounds.center - bounds.extents);
+            Encapsulate(bounds.center + bounds.extents);
+        }
+
+        public void Expand(float amount)
+        {
+            amount *= 0.5f;
+            m_extents += new Vector3(amount, amount, amount);
+        }
+
+        public void Expand(Vector3 amount)
+        {
+            m_extents += amount * 0.5f;
+        }
+
+        public bool Contains(Vector3 point)
+        {
+            Vector3 lo = min;
+            Vector3 hi = max;
+            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
+        }
+
+        public bool Intersects(Bounds bounds)
+        {
+            Vector3 lo = min, hi = max, olo = bounds.min, ohi = bounds.max;
+            return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
+        }
+
+        public Vector3 ClosestPoint(Vector3 point)
+        {
+            return Vector3.Min(Vector3.Max(point, min), max);
+        }
+
+        public float SqrDistance(Vector3 point)
+        {
+            return (ClosestPoint(point) - point).sqrMagnitude;
+        }
+
+        public bool IntersectRay(Ray ray)
+        {
+            float distance;
+            return IntersectRay(ray, out distance);
+        }
+
+        /// <summary>Slab test; distance is 0 when the ray starts inside.</summary>
+        public bool IntersectRay(Ray ray, out float distance)
+        {
+            Vector3 lo = min;
+            Vector3 hi = max;
+            Vector3 o = ray.origin;
+            Vector3 d = ray.direction;
+            float tmin = 0f;
+            float tmax = float.PositiveInfinity;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Mathf.Abs(d[i]) < 1E-12f)
+                {
+                    if (o[i] < lo[i] || o[i] > hi[i])
+                    {
+                        distance = 0f;
+                        return false;
+                    }
+                }
+                else
+                {
+                    float inv = 1f / d[i];
+                    float t1 = (lo[i] - o[i]) * inv;
+                    float t2 = (hi[i] - o[i]) * inv;
+                    if (t1 > t2)
+                    {
+                        float tmp = t1;
+                        t1 = t2;
+                        t2 = tmp;
+                    }
+                    if (t1 > tmin) tmin = t1;
+                    if (t2 < tmax) tmax = t2;
+                    if (tmin > tmax)
+                    {
+                        distance = 0f;
+                        return false;
+                    }
+                }
+            }
+            distance = tmin;
+            return true;
+        }
+
+        public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.center == rhs.center && lhs.extents == rhs.extents; }
+        public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
+
+        public override bool Equals(object other)
+        {
+            return other is Bounds && Equals((Bounds)other);
+        }
+
+        public bool Equals(Bounds other)
+        {
+            return m_center.Equals(other.m_center) && m_extents.Equals(other.m_extents);
+        }
+
+        public override int GetHashCode()
+        {
+            return m_center.GetHashCode() ^ (m_extents.GetHashCode() << 2);
+        }
+
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "Center: {0}, Extents: {1}", m_center, m_extents);
+        }
+    }
+}

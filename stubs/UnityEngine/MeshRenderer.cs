@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine (engine): MeshRenderer, the renderer of a MeshFilter's mesh (nothing is drawn).
+namespace UnityEngine
+{
+    public class MeshRenderer : Renderer
+    {
+    }
+}

@@ -1,0 +1,21 @@
+// Stand-in for UnityEngine (engine): RaycastHit, what Physics.Raycast reports about a hit.
+namespace UnityEngine
+{
+    public struct RaycastHit
+    {
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Collider collider { get; internal set; }
+
+        public Transform transform
+        {
+            get { return collider != null ? collider.transform : null; }
+        }
+
+        public Rigidbody rigidbody
+        {
+            get { return collider != null ? collider.attachedRigidbody : null; }
+        }
+    }
+}
