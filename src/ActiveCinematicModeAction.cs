@@ -1,5 +1,4 @@
 using UnityEngine;
-using NodeCanvas;
 using SimpleJSON;
 
 [System.Serializable]

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using SimpleJSON;
-using NodeCanvas;
 
 [System.Serializable]
 [CategorizeClass("Micro/Gameplay")]

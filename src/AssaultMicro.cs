@@ -2,11 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using MemoryIO;
-using GemsCommon;
-using Network;
-using ProtoData;
-using GameDataEditor;
 using System.Xml.Serialization;
 
 /// <summary>

@@ -1,5 +1,3 @@
-using AF_is.Enums;
-using DG.Tweening;
 using UnityEngine;
 
 /// <summary>

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Lantania.Sound;
-using LocalizationSupport;
 using Random = UnityEngine.Random;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using GameEventSystem;
 
 public class CanonBullet : Projectile
 {

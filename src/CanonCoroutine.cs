@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Lantania.Sound;
 
 /// <summary>
 /// Timing helpers that restart the marker's "Timer" animation after a delay.

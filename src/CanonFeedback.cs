@@ -1,7 +1,4 @@
-using Lantania.Sound;
 using UnityEngine;
-using Lantania.Core;
-using ExtendedCSharp;
 using Vectrosity;
 
 using Debug = UnityEngine.Debug;

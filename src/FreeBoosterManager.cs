@@ -2,7 +2,6 @@ using System.Collections;
 using SimpleJSON;
 using UnityEngine;
 using System;
-using UnityEngine.UI;
 using Logger = UnityEngine.Logger;
 
 public class FreeBoosterManager : MonoBehaviour {

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using SimpleJSON;
 using UnityEngine;
-using UnityExtension;
 
 /// <summary>
 /// 	Behaviour of the Level creation scene including :

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using DbObjects;
 using UnityEngine;
 using System.Collections;
-using GameObjects;
 using System;
 using SimpleJSON;
 using Logger = UnityEngine.Logger;

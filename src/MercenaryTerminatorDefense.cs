@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using cte.core.extensions;
 
 /// <summary>
 /// Builds the unit for the current mercenary. Only CircleDefense is supported; any other type

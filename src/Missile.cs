@@ -1,9 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Scripts.Loader;
-using DG.Tweening;
-using HedgehogTeam.EasyTouch;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

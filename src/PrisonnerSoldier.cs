@@ -1,4 +1,3 @@
-using Util;
 using UnityEngine;
 
 /// <summary>

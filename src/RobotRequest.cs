@@ -2,12 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using GameObjects;
 using SimpleJSON;
-using Solarmax;
 using UnityEngine;
-using UnitTests;
-using TcpClientImplementation;
 
 /// <summary>
 /// Starts a revenge attack against the player in a battle report.

@@ -3,7 +3,6 @@ using SimpleJSON;
 using System.Collections;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using TcpClientImplementation;
 using UnityEngine;
 
 /// <summary>

@@ -3,8 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UI;
-using Serialization;
-using MissionItemRequirements;
 
 /*!
  * @brief Represent a branch in shop 

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using GameToolsNamespace;
-using GameToolsNamespace.MacroPlayerStates;
 
 public class ShowDifficultySelector : MonoBehaviour
 {

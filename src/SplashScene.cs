@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using FuncCSharp;
 using System;
 using SimpleJSON;
 

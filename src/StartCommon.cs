@@ -1,5 +1,4 @@
 using UnityEngine;
-using TcpClientImplementation;
 public class StartCommon : MonoBehaviour
 {
 	public static StartCommon Instance;

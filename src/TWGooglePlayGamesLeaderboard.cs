@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Common;
 
 public class TWGooglePlayGamesLeaderboard : ISocialFeaturProvider {
     private const String LeaderBoardId = "LEADERBOARD_ID_PLACEHOLDER";

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;

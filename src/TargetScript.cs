@@ -1,5 +1,4 @@
 using UnityEngine;
-using BezierSplines;
 
 /// <summary>
 /// Script to manage target instance

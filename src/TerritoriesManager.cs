@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using FuncCSharp;
 using UnityEngine;
 public class TerritoriesManager : MonoBehaviour
 {

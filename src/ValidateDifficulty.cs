@@ -1,10 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
-using DbObjects;
-using GameObjects;
 using UnityEngine;
 using SimpleJSON;
-using TcpClientImplementation;
 
 /// <summary>
 /// Confirm button of the difficulty selector: closes the selector, rebuilds the map area with the

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Security.Cryptography.X509Certificates;
 using BestHTTP;
-using ConnectionPool;
 using HttpServiceJSONCall;
 using SimpleJSON;
 using UnityEngine;
