@@ -242,7 +242,7 @@ public class BossChallengeButton : MonoBehaviour
 
         shop.name = "OpenShopCurrencyPack";
 
-        shop.GetComponent<OpenShopCurencyPage>().Initialise(0, 0);
+        shop.GetComponent<OpenShopCurencyPage>().Initialise(0, 0, null);
         shop.GetComponent<OpenShopCurencyPage>().RefuseAction = DestroyShopPopup;
         shop.GetComponent<OpenShopCurencyPage>().ValidateAction = OnShopCall;
     }

@@ -1216,7 +1216,7 @@ public class BossGeneric : Unit
 			localPos = m_bossMonoBehavior.Cannons[0].transform.localPosition;
 			TweenPosition.Begin(m_bossMonoBehavior.Cannons[0].gameObject, 0.15f, localPos + lOffset * 8f);
 			yield return new WaitForSeconds(0.2f);
-			yield return m_bossMonoBehavior.StartCoroutine(m_bossMonoBehavior.Cannons[0].UpgradeCannon(isTopCanon: true));
+			yield return m_bossMonoBehavior.StartCoroutine(m_bossMonoBehavior.Cannons[0].UpgradeCannon(isInGame: true));
 			yield return new WaitForSeconds(0.2f);
 			TweenPosition.Begin(m_bossMonoBehavior.Cannons[0].gameObject, 0.15f, localPos);
 			yield return new WaitForSeconds(0.12f);
@@ -1241,7 +1241,7 @@ public class BossGeneric : Unit
 			localPos = m_bossMonoBehavior.Cannons[1].transform.localPosition;
 			TweenPosition.Begin(m_bossMonoBehavior.Cannons[1].gameObject, 0.3f, localPos + lOffset * 8f);
 			yield return new WaitForSeconds(0.6f);
-			yield return m_bossMonoBehavior.StartCoroutine(m_bossMonoBehavior.Cannons[1].UpgradeCannon(isTopCanon: true));
+			yield return m_bossMonoBehavior.StartCoroutine(m_bossMonoBehavior.Cannons[1].UpgradeCannon(isInGame: true));
 			yield return new WaitForSeconds(0.2f);
 			TweenPosition.Begin(m_bossMonoBehavior.Cannons[1].gameObject, 0.15f, localPos);
 			yield return new WaitForSeconds(0.12f);
@@ -1258,7 +1258,7 @@ public class BossGeneric : Unit
 			localPos = m_bossMonoBehavior.LongCannon.transform.localPosition;
 			TweenPosition.Begin(m_bossMonoBehavior.LongCannon.gameObject, 0.3f, localPos + lOffset * 4f);
 			yield return new WaitForSeconds(0.6f);
-			yield return m_bossMonoBehavior.StartCoroutine(m_bossMonoBehavior.LongCannon.UpgradeCannon(isTopCanon: true));
+			yield return m_bossMonoBehavior.StartCoroutine(m_bossMonoBehavior.LongCannon.UpgradeCannon(isInGame: true));
 			yield return new WaitForSeconds(0.2f);
 			TweenPosition.Begin(m_bossMonoBehavior.LongCannon.gameObject, 0.15f, localPos);
 			yield return new WaitForSeconds(0.12f);

@@ -17,6 +17,9 @@ public class BossMonoBehavior : UnitMonoBehaviour
         UpgradeA,
         UpgradeB,
         UpgradeC,
+        None = Basic,
+        BaseCannon = Basic,
+        BossCannonWeapon = Basic,
     }
 
     public int ShootAreaDamage;

@@ -499,8 +499,7 @@ public class BossWorkShopRoot : MonoBehaviour
 
         var bossBehaviour = m_bossGameObject.GetComponent<BossGenericMonoBehavior>();
 
-        // A None upgrade plays no animation. Basic and any other value pass true or false to the
-        // same call.
+        // A None (Basic) upgrade plays no animation. Any other value plays the upgrade.
         if(BossData.Cannon0.Upgrade != BossPartCannonType.None)
         {
             bossBehaviour.PlayUpgradeCannon0(BossData.Cannon0.Upgrade == BossPartCannonType.Basic);

@@ -62,7 +62,7 @@ class Bunker : Unit
         //spawn managment
 
         float distanceSquaredMin = float.MaxValue;
-        List<Squad> squads = SoldiersManager.Instance.GetSquads(Team.Hero);
+        List<Squad> squads = SoldiersManager.Instance.GetSquads(Squad.Player);
         foreach (Squad currentSquad in squads)
         {
             foreach (Unit currentUnit in currentSquad.Units)
@@ -151,7 +151,7 @@ class Bunker : Unit
     {
         // The squad spawned at the bunker follows the player. SpawnedSquadSetHistoryInfos reads
         // SpawnAction.LastCreatedSquad, so it must run right after Update.
-        var spawnAction = new SpawnAction(Team.Hero, this.GameObject.transform.position, m_bunker.SpawnFormationName, -1, null);
+        var spawnAction = new SpawnAction(Squad.Player, this.GameObject.transform.position, m_bunker.SpawnFormationName, -1, null);
         spawnAction.Script = "SquadFollowPlayer";
 
         spawnAction.Update();

@@ -132,9 +132,9 @@ public class CannonBombard : BossCannonMonoBehavior {
         // squad 0. Random.Range with ints excludes the upper bound, so the index stays below
         // s.Count.
         if (Random.Range(0, 100) < 20) {
-            Squad s = SoldiersManager.Instance.GetSquad((uint)0);
+            Squad s = SoldiersManager.Instance.GetSquad(0);
             int randindex = Random.Range(0, s.Count);
-            targetPosition = SoldiersManager.Instance.GetSquad((uint)0).Units[randindex].Destination;
+            targetPosition = SoldiersManager.Instance.GetSquad(0).Units[randindex].Destination;
         }
 
         return CreateTarget(targetPosition);
@@ -220,9 +220,9 @@ public class CannonBombard : BossCannonMonoBehavior {
             // This path aims at soldiers about two shots in five, twice as often as the standard
             // volley.
             if (Random.Range(0, 100) < 40) {
-                Squad s = SoldiersManager.Instance.GetSquad((uint)0);
+                Squad s = SoldiersManager.Instance.GetSquad(0);
                 int randindex = Random.Range(0, s.Count);
-                targetPosition = SoldiersManager.Instance.GetSquad((uint)0).Units[randindex].Destination;
+                targetPosition = SoldiersManager.Instance.GetSquad(0).Units[randindex].Destination;
             }
 
             GameObject targetObject = CreateTarget(targetPosition);

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using BossPartCannonType = BossMonoBehavior.BossPartCannonType;
 
 /// <summary>
 /// Boss cannon that spawns a set of aiming lasers per attack and ends the attack once any laser

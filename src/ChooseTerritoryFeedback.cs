@@ -452,7 +452,7 @@ public class ChooseTerritoryFeedback
         CreationCameraUpdater.DisableCamera = false;
         Object.Destroy(s_labelTerritory);
         MacroLevelCommon.Instance.SaveLevel();
-        NetworkWrapper.Instance.UpdatePlayerXP(GameTools.Player.Level, GameTools.Player.Xp);
+        NetworkWrapper.Instance.UpdatePlayerXP(GameTools.Player.Level, GameTools.Player.Xp, null);
 
         LevelCreation.Instance.WaitingAreaExtension = false;
         // The achievement counter is updated with the territory count after the new area has been

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Constants;
 using SimpleJSON;
 using UnityEngine.SocialPlatforms;
 

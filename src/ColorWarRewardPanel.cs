@@ -159,7 +159,7 @@ public class ColorWarRewardPanel : MonoBehaviour
     {
         m_openShopObject = GameObject.Instantiate(Resources.Load("Shop/OpenShopCurrencyPack")) as GameObject;
         m_openShopObject.name = "OpenShopCurrencyPack";
-        m_openShopObject.GetComponent<OpenShopCurencyPage>().Initialise(0, 0);
+        m_openShopObject.GetComponent<OpenShopCurencyPage>().Initialise(0, 0, null);
         m_openShopObject.GetComponent<OpenShopCurencyPage>().RefuseAction = DestroyShopPopup;
         m_openShopObject.GetComponent<OpenShopCurencyPage>().ValidateAction = OnShopCall;
     }

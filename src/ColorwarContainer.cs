@@ -1075,7 +1075,7 @@ public class ColorwarContainer : MonoBehaviour
 				GenericTool.TweenScaleBump2(BonusRoll, BonusRoll.transform.localScale, 0.3f, default(Vector3), 1.22f);
 
 				// Le pop du bonus
-				if (!s_bonusSeen && global::ColorWarState.CurrentBonus.BonusType != global::ColorWarState.ColorWarBonus.NONE)
+				if (!s_bonusSeen && global::ColorWarState.CurrentBonus.BonusType != global::ColorWarState.ColorWarBonus.None)
 				{
 					s_bonusSeen = true;
 					BonusRoll.GetComponent<ColorWarBonusRoll>().OnClick();

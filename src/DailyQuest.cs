@@ -61,7 +61,7 @@ public class DailyQuest
 
     public void StoreQuest()
     {
-        NetworkWrapper.Instance.UpdateDailyQuest(ID, CurrentValue, (int)State);
+        NetworkWrapper.Instance.UpdateDailyQuest(ID, CurrentValue, (int)State, null);
     }
 
     public void OnCollectReward()

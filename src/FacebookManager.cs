@@ -35,6 +35,10 @@ internal static class FacebookManager {
         get { return s_friendIds; }
     }
 
+    public static string MyPictureURL {
+        get { return "https://graph.facebook.com/" + FB.UserId + "/picture"; }
+    }
+
     #endregion
 
     #region Methods

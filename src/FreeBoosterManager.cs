@@ -175,7 +175,7 @@ public class FreeBoosterManager : MonoBehaviour {
         go.transform.localPosition = Vector3.zero;
         go.transform.localScale = Vector3.zero;
 
-        boosterArea.CreateBoosterFromRewardHander(jsonNode);
+        boosterArea.CreateBoosterFromRewardHander(jsonNode, -1);
 
         yield return new WaitForSeconds(.1f);
 

@@ -25,7 +25,7 @@ public class GenericPopup : MonoBehaviour
     System.Action           m_buttonLaterClicked;
     System.Action           m_closeDefaultAction;
 
-    public static IEnumerator CreatePopup(string title, string content, PopupType popupType, System.Action buttonYesClicked, System.Action buttonNoClicked, System.Action buttonLaterAction, float modalAlpha, string[] parameters = null, System.Action closeDefaultAction = null)
+    public static IEnumerator CreatePopup(string title, string content, PopupType popupType, System.Action buttonYesClicked = null, System.Action buttonNoClicked = null, System.Action buttonLaterAction = null, float modalAlpha = 0.5f, string[] parameters = null, System.Action closeDefaultAction = null)
     {
         var             resourceRequest = Resources.LoadAsync("GenericPopup");
 

@@ -90,7 +90,7 @@ public static class GenericTool {
     /// Reparenting under NGUI can change localScale, so the scale is read before the parent is set
     /// and put back afterwards.
     /// </summary>
-    public static void SetParentNGUI(GameObject child, GameObject parent)
+    public static void SetParentNGUI(this GameObject child, GameObject parent)
     {
         Vector3 localScale = child.transform.localScale;
         child.transform.parent = parent.transform;
@@ -100,7 +100,7 @@ public static class GenericTool {
     /// Signed angle in degrees from v1 to v2 about the normal n, in the range -180 to 180; the sign
     /// follows the direction of the cross product along n.
     /// </summary>
-    public static float AngleSigned(Vector3 v1, Vector3 v2, Vector3 n)
+    public static float AngleSigned(this Vector3 v1, Vector3 v2, Vector3 n)
     {
         return Mathf.Atan2(
             Vector3.Dot(n, Vector3.Cross(v1, v2)),

@@ -486,7 +486,7 @@ public class LevelAttackReplay : MonoBehaviour
 
 	IEnumerator PlayAction(GameAction action)
 	{
-		if(action.ActionType == GameAction.GameActionType.LoseSoldiers)
+		if(action.ActionType == GameAction.GameActionType.LoseSoldier)
 		{
 			yield return StartCoroutine(LoseSoldierAction(action));
 		}
@@ -804,10 +804,10 @@ public class LevelAttackReplay : MonoBehaviour
 	{
 		bool attackRunning = false;
 		
-		// A LoseSoldiers action just before means the boss is already visible, so the reveal and
+		// A LoseSoldier action just before means the boss is already visible, so the reveal and
 		// wind-up are skipped.
 		GameAction t = m_currentHistory.GetAction(m_currentActionIndex-1);
-		if(t!=null && t.ActionType == GameAction.GameActionType.LoseSoldiers)
+		if(t!=null && t.ActionType == GameAction.GameActionType.LoseSoldier)
 		{
 			attackRunning = true;
 		}
@@ -870,7 +870,7 @@ public class LevelAttackReplay : MonoBehaviour
 		t = m_currentHistory.GetAction(m_currentActionIndex+1);
 		if(t!=null)
 		{
-			if(t.ActionType == GameAction.GameActionType.LoseSoldiers || t.ActionType == GameAction.GameActionType.AttackerVictory)
+			if(t.ActionType == GameAction.GameActionType.LoseSoldier || t.ActionType == GameAction.GameActionType.AttackerVictory)
 			{
 				attackRunning = true;
 			}
@@ -903,9 +903,9 @@ public class LevelAttackReplay : MonoBehaviour
 		Vector3 startPosition = itemOnMap.transform.localPosition;
 		Vector3 startPosSoldier = m_soldier.transform.localPosition;
 		
-		// Mobile items too close to the soldier move 70 units back first so the charge can be
+		// Terrain items too close to the soldier move 70 units back first so the charge can be
 		// seen.
-		if (itemOnMapTileItem.ItemInfos.Type == SalesGroups.ItemType.Mobile && GenericTool.GetDistanceWithoutZ(m_soldier.transform.localPosition, itemOnMap.transform.localPosition) < 70 )
+		if (itemOnMapTileItem.ItemInfos.Type == ItemInfos.ItemType.Terrain && GenericTool.GetDistanceWithoutZ(m_soldier.transform.localPosition, itemOnMap.transform.localPosition) < 70 )
 		{
 			TweenPosition.Begin(itemOnMap, m_playBackSpeed * 0.2f, m_soldier.transform.localPosition + new Vector3(70, 0) + offsetPosition);
 			yield return new WaitForSeconds(m_playBackSpeed * 0.2f);
@@ -923,7 +923,7 @@ public class LevelAttackReplay : MonoBehaviour
 		TweenScale.Begin(itemOnMap, m_playBackSpeed * 0.1f, itemOnMap.transform.localScale.normalized * 1.732f);
 		yield return new WaitForSeconds(m_playBackSpeed * 0.05f);
 		
-		if (itemOnMapTileItem.ItemInfos.Type == SalesGroups.ItemType.Mobile)
+		if (itemOnMapTileItem.ItemInfos.Type == ItemInfos.ItemType.Terrain)
 		{
 			TweenPosition.Begin(itemOnMap, m_playBackSpeed * 0.3f, m_soldier.transform.localPosition + offsetPosition);
 			yield return new WaitForSeconds(m_playBackSpeed * 0.28f);
@@ -1022,7 +1022,7 @@ public class LevelAttackReplay : MonoBehaviour
 	IEnumerator LoseSoldierAction(GameAction action)
 	{
 
-		// While the boss fight is on, every LoseSoldiers action is shown as boss fire.
+		// While the boss fight is on, every LoseSoldier action is shown as boss fire.
 		if(m_isFightingBoss)
 		{
 			yield return StartCoroutine(LoseSoldierFromBoss(action));

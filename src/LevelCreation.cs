@@ -23,7 +23,8 @@ public class LevelCreation : MonoBehaviour
         ChooseDifficulty,
         ValidateTerritory,
         Tutorial,
-        Animation
+        Animation,
+        ChooseCharacter
     }
 
     public enum ToCreationMap
@@ -1577,7 +1578,7 @@ public class LevelCreation : MonoBehaviour
         PillagingPieceMacro.LockCollecting = false;
     }
 
-    public IEnumerator PlayFeedbacks(List<string> destructions, bool firstTime = false)
+    public IEnumerator PlayFeedbacks(List<string> destructions = null, bool firstTime = false)
     {
         State = LevelCreationState.Animation;
 
@@ -1909,7 +1910,7 @@ public class LevelCreation : MonoBehaviour
         if (updateServer)
         {
             GameTools.Player.Xp += xp - xpAlreadyOnServer;
-            NetworkWrapper.Instance.UpdatePlayerXP(GameTools.Player.Level, GameTools.Player.Xp);
+            NetworkWrapper.Instance.UpdatePlayerXP(GameTools.Player.Level, GameTools.Player.Xp, null);
         }
         else
         {
@@ -2309,7 +2310,7 @@ public class LevelCreation : MonoBehaviour
                 yield return StartCoroutine(ChooseTerritoryFeedback.ChooseArea());
             }
 
-            NetworkWrapper.Instance.UpdatePlayerXP(GameTools.Player.Level, GameTools.Player.Xp);
+            NetworkWrapper.Instance.UpdatePlayerXP(GameTools.Player.Level, GameTools.Player.Xp, null);
             bool twoTerritories = (GameTools.Player.Level == 9 && (GameTools.Player.TutorialStep == 16 || GameTools.Player.TutorialStep == 15)) || (GameTools.Player.Level == 19 && GameTools.Player.TutorialStep == 17);
             if (!twoTerritories)
             {

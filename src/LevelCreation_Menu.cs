@@ -205,7 +205,7 @@ public class LevelCreation_Menu : MonoBehaviour
         itemSelectorObject.transform.localScale = Vector3.one;
     }
 
-    public void UpdateInventoryCount(Inventory inventory, Dictionary<ItemInfos, int> newItems)
+    public void UpdateInventoryCount(Inventory inventory, Dictionary<ItemInfos, int> newItems = null)
     {
         int currentItem = 0;
 

@@ -7,7 +7,7 @@ using UnityEngine;
 public class MercenaryGatlingLiteInfos : MercenaryBehaviorInfos
 {
 	public int Life = 400;
-	public float DamagePerShot = 200;
+	public int DamagePerShot = 200;
 	public float RangePerShot = 10;
 	public float SleepAfterShoot = 3;
 	public float RangeModifierSpecialWeapon = 2.0f;

@@ -264,7 +264,7 @@ public class MercenaryUFOZ : Mercenary {
 
             this.Animations.Add(new UnitAnimationExpulse(Constants.TibAnimExpulseName, 0.20f, 0.60f, 10.0f));
             yield return new UnityEngine.WaitForSeconds(0.16f);
-            DailyQuestSingleton.Instance.PushDailyQuest(DailyQuestSingleton.DailyQuestType.M3024, 1);
+            DailyQuestSingleton.Instance.PushDailyQuest(DailyQuestSingleton.DestroyTrap, 1);
             AudioController.Play("Fight_Merc_AntiDalle_Shoot_Rnd");
             this.LookDirection.Normalize();
             UnityEngine.GameObject shootBullet = GameObjectExtension.Instantiate("Soldiers/BulletAntiDalle", this.Position + (this.LookDirection * 2.0f) + new UnityEngine.Vector3(0, this.m_currentY, 0), UnityEngine.Quaternion.identity);

@@ -18,7 +18,7 @@ class OnMapSoldierCircularUnit : Unit
     {
         int indexTeamEnemy = TeamInformations.Instance.GetEnemyIndex("Trackers");
 
-        Squad squad = SoldiersManager.Instance.CreateASquadOf(Resources.Load("OnMapSoldierCircular" + itemUpgrade), indexTeamEnemy, Vector3.zero);
+        Squad squad = SoldiersManager.Instance.CreateASquadOf(Resources.Load("OnMapSoldierCircular" + itemUpgrade), indexTeamEnemy, Vector3.zero, null);
         // The marker never fires, so shooting is turned off for its squad.
         squad.DisableShoot = true;
         squad.FirstUnit.InitializePosition(position);

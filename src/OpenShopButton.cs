@@ -24,10 +24,10 @@ public class OpenShopButton : MonoBehaviour
 
     public void OnOpenShop()
     {
-        // Opening is blocked when offline, when a submenu is open, or outside the Play state.
+        // Opening is blocked when offline, when a submenu is open, or outside the Normal state.
         if (OfflineVersion.IsOffline) return;
         if (LevelCreationSubMenus.MenuActivated) return;
-        if(LevelCreation.Instance.State!=LevelCreation.GameState.Play) return;
+        if(LevelCreation.Instance.State!=LevelCreation.LevelCreationState.Normal) return;
         ShopInfo infos = GameObject.Find("ShopInfos").GetComponent<ShopInfo>();
 
         LevelCreationSubMenus.MenuActivated = true;
@@ -105,7 +105,7 @@ public class OpenShopButton : MonoBehaviour
 
         Booster booster = new Booster() { Category = item.CategoryToUpgrade.CategoryName, Count = 1, Upgrade = upgrade };
 
-        List<ShopPageUI>.Enumerator enumerator = root.PageList.GetEnumerator();
+        List<ShopPageUI>.Enumerator enumerator = root.ShopPages.GetEnumerator();
         while (enumerator.MoveNext())
         {
             ShopPageUI page = enumerator.Current as ShopPageUI;
@@ -132,7 +132,7 @@ public class OpenShopButton : MonoBehaviour
             }
         }
         yield return new WaitForSeconds(delay);
-        general.GetComponent<UITweener>().Play(true);
-        general.GetComponent<UITweener>().Sample(1f, true);
+        general.Item.GetComponent<UITweener>().Play(true);
+        general.Item.GetComponent<UITweener>().Sample(1f, true);
     }
 }

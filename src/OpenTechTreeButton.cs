@@ -37,9 +37,9 @@ public class OpenTechTreeButton : MonoBehaviour {
         if (LevelCreationSubMenus.MenuActivated)
             return;
 
-        // The tree opens only in the INEDITOR state. MenuActivated is set at once so repeated
+        // The tree opens only in the Normal state. MenuActivated is set at once so repeated
         // clicks during the delay are ignored.
-        if (LevelCreation.Instance.State == LevelCreation.CreationState.INEDITOR) {
+        if (LevelCreation.Instance.State == LevelCreation.LevelCreationState.Normal) {
             LevelCreation.Instance.SkipPlayerRewardCollection();
             LevelCreationSubMenus.MenuActivated = true;
             TutoMacroManager.WaitPlayerInput = false;

@@ -628,7 +628,7 @@ public class ScoringLevel : MonoBehaviour
 			{
 				return true;
 			}
-			if (Historique.Actions[i].ActionType == GameAction.GameActionType.Destruction)
+			if (Historique.Actions[i].ActionType == GameAction.GameActionType.LoseSoldier)
 			{
 				return false;
 			}

@@ -139,7 +139,7 @@ public class ShellFieldBehavior : MonoBehaviour
         AnimationCurve path = helico.BombTrajectoryY;
         float areaMax = helico.DamagingAreaRadius;
 
-        UnitEventsManager.Instance.CallEvent("CommonAmortisseur", gameObject, "Visual");
+        UnitEventsManager.Instance.CallEvent("CommonAmortisseur", gameObject, "Visual", null);
 
         float time = 0.01f;
         // The fall is split into 0.01 s steps; for a 0.5 s fall, fTo grows by 0.02 per step and

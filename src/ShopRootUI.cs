@@ -319,6 +319,13 @@ public class ShopRootUI : MonoBehaviour
 [System.Serializable]
 public class ShopPageUI
 {
+	public enum ShopPage
+	{
+		None,
+		Booster
+	}
+
 	public GameObject Item;
 	public int PageDepth;
+	public ShopPage PageType;
 }

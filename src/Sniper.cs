@@ -55,7 +55,7 @@ public class Sniper : Unit
 			// DetectRange is indexed per laser, so it must hold at least LaserCount entries.
 			for(int i=0; i<m_sniper.LaserCount; i++)
 			{
-				GameObject laserdObj = Instantiate(Resources.Load("SniperLaser"), Position, Quaternion.identity) as GameObject;
+				GameObject laserdObj = Object.Instantiate(Resources.Load("SniperLaser"), Position, Quaternion.identity) as GameObject;
 				laserdObj.transform.localPosition = Vector3.zero;
 				SniperLaser laser = laserdObj.GetComponent<SniperLaser>();
 				laser.ShootFrequency = m_sniper.ShootFrequency;

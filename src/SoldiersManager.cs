@@ -847,7 +847,7 @@ public class SoldiersManager : MonoBehaviour
             squad.ClearPresenceGrid();
 
             squad.MoveTimer = 0.0f;
-            m_movement.MoveGroupCurrentFormation(squad, destination,radius:unitRandomPositionRadius);
+            m_movement.MoveGroupCurrentFormation(squad, destination,unitRandomPositionRadius);
             squad.LastDestination = destination;
             return true;
         }

@@ -19,7 +19,7 @@ public class SpawnAllyAction : BehaviorNode
     protected override NodeState UpdateInternal()
     {
         // Always spawns on team 0 at the start point in a quad formation.
-        SoldiersManager.Instance.CreateASquadOf(null, 0, m_spawnPosition, FormationsManager.QuadFormation(m_quantity));
+        SoldiersManager.Instance.CreateASquadOf(null, 0, m_spawnPosition, FormationsManager.QuadFormation(m_quantity, 2f));
         return NodeState.Success;
     }
 

@@ -9,6 +9,7 @@ public class Squad : IScriptOwner
     /// Roughly one frame at 60 frames per second, expressed in seconds.
     /// </summary>
     public const float ONE_FRAME_FREQUENCY = 0.016f;
+    public const int Player = 0;
 
     private bool m_focusable = true;
 

@@ -88,7 +88,7 @@ public class Success : System.IComparable<Success>
     }
     public int GetSoftReward(int step)
     {
-        if (SoftCurrencyReward.Count > step) return SoftCurrencyReward[step];
+        if (SoftCurrencyReward.Count > step) return (int)SoftCurrencyReward[step];
         return 0;
     }
     public int GetVarStep()

@@ -16,7 +16,7 @@ public class TankExplosion : MonoBehaviour
         if (CameraShake)
         {
             BehaviorTree bt = new BehaviorTree(null, 0.016f);
-            Action action;
+            BehaviorNode action;
             // The shake runs as a one-action behavior tree ticked by the AI manager, so it keeps
             // going after this object is destroyed.
             action = new CameraShake(0.3f, 2.0f);

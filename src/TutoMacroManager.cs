@@ -7,6 +7,15 @@ public class TutoMacroManager : MonoBehaviour
 {
     public static bool WaitPlayerInput = false;
 
+    /// <summary>
+    /// Quest is the achievements step (UpdateStep9); OpenMenus follows it.
+    /// </summary>
+    public static class TutoStep
+    {
+        public const int Quest = 9;
+        public const int OpenMenus = 10;
+    }
+
 	public TutoMacroTextDrawer TutoTextDrawer
 	{
 		get
