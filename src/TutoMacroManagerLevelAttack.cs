@@ -12,6 +12,14 @@ public class TutoMacroManagerLevelAttack : MonoBehaviour
     private string m_tutoMacroPanelName = "TutoMacroText";
 
     public static bool IsInTutorial = false;
+
+    /// <summary>
+    /// Tutorial steps of the attack scene; the mercenary (soldier) selection is the step of UpdateStep16.
+    /// </summary>
+    public enum LevelAttackTutorialStep
+    {
+        SOLDIER_SELECTION = 16
+    }
     public GameObject AttackButton;
     public GameObject MercGrid;
     public WindowMercenary mercWindow;
