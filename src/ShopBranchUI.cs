@@ -40,6 +40,29 @@ public class ShopBranchUI : MonoBehaviour
 	//public
 	public bool TextureLoaded;								///<true if textures as been well loaded
 
+	/// <summary>
+	/// This branch in the booster page's category tree: LowerLevel lists, in their order, the upgrade categories of
+	/// the branch whose index is this branch's place in its grid.
+	/// </summary>
+	public ShopCategoryLevel CategoryBranch
+	{
+		get
+		{
+			int branch = NGUITools.FindInParents<ShopGridManager>(gameObject).BranchsUI.IndexOf(this);
+			ShopCategoryLevel categories = new ShopCategoryLevel();
+			foreach (CommonLoader.SpecialItem item in Enum.GetValues(typeof(CommonLoader.SpecialItem)))
+			{
+				CommonLoader.UpgradeCategoryInfo info = CommonLoader.GetUpgradeCategory(item);
+				if (info.CategoryName != string.Empty && info.Branch == branch)
+				{
+					categories.Subs.Add(info);
+				}
+			}
+			categories.Subs.Sort((a, b) => a.Index.CompareTo(b.Index));
+			return new ShopCategoryLevel { LowerLevel = categories };
+		}
+	}
+
 	//functions
 	public void Start()
 	{

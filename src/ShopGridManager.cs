@@ -17,10 +17,26 @@ public class ShopGridManager : MonoBehaviour
     public bool BoostersReady;
     public bool CanLoadTextures = false;
 
+    /// <summary>
+    /// Booster page selection: the branch (its index in BranchsUI), the upgrade chosen for each of its categories, and
+    /// the scroll bar over those categories.
+    /// </summary>
+    public int SelectedCategory;
+    public int[] SelectedArray = new int[0];
+    public UIScrollBar Scrollbar;
+
     private bool m_initialised = false;
 
     private int m_categoryID;
     private List<ShopBranchUI> m_shopBranches = new List<ShopBranchUI>();
+
+    /// <summary>
+    /// The grid's branches in grid order; on the booster page, branch i holds the upgrade categories of branch i.
+    /// </summary>
+    public List<ShopBranchUI> BranchsUI
+    {
+        get { return m_shopBranches; }
+    }
 
     /// <summary>
     /// The first frame builds the grid once; every later frame re-checks ownership so branches
@@ -481,5 +497,49 @@ public class ShopGridManager : MonoBehaviour
         }
 
         return null;
+    }
+
+    /// <summary>
+    /// Clears the selection: every category of the selected branch back to upgrade 0.
+    /// </summary>
+    public void ClearProperties()
+    {
+        SelectedArray = new int[BranchsUI[SelectedCategory].CategoryBranch.LowerLevel.Subs.Count];
+    }
+
+    /// <summary>
+    /// Every branch reads its booster again into its title, description, price and sale state.
+    /// </summary>
+    public void RefreshBranchsDatas()
+    {
+        foreach (ShopBranchUI branch in m_shopBranches)
+        {
+            branch.PrepareBranch();
+        }
+    }
+
+    /// <summary>
+    /// The shop title names the selected branch.
+    /// </summary>
+    public void RefreshTarget()
+    {
+        ShopRoot.TitleLabel.text = BranchsUI[SelectedCategory].GetTitle();
+    }
+
+    /// <summary>
+    /// The scroll bar shows only when the selected branch has more than one category to scroll through.
+    /// </summary>
+    public void RefreshCategories()
+    {
+        Scrollbar.gameObject.SetActive(BranchsUI[SelectedCategory].CategoryBranch.LowerLevel.Subs.Count > 1);
+    }
+
+    /// <summary>
+    /// The selected branch's description lists its categories, one a line, each with the upgrade chosen for it.
+    /// </summary>
+    public void RefreshFieldsUI()
+    {
+        List<CommonLoader.UpgradeCategoryInfo> categories = BranchsUI[SelectedCategory].CategoryBranch.LowerLevel.Subs;
+        BranchsUI[SelectedCategory].DescriptionLabel.text = string.Join("\n", categories.Select(c => c.CategoryName + " " + SelectedArray[c.Index]));
     }
 }

@@ -32,6 +32,14 @@ public class ShopRootUI : MonoBehaviour
 	private string m_apiKey;
 	private string m_baseTitle;
 
+	/// <summary>
+	/// The general page: the first of ShopPages.
+	/// </summary>
+	public ShopPageUI MainPage
+	{
+		get { return ShopPages[0]; }
+	}
+
 	private void Start()
 	{
 		// Captured once so going back can restore the title after SetSpecificPage replaced it with

@@ -4,6 +4,7 @@ using UnityEngine;
 public class UIScrollBar : MonoBehaviour
 {
     float m_alpha = 1f;
+    public float scrollValue;
 
     /// <summary>
     /// Alpha of the bar, given to every widget under it.
