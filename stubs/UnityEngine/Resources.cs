@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine (engine core): Resources - TextAssets from the repository's resources/ folder by path
-// (without extension); any other asset is a blank placeholder of the asked type, named after the path.
+// (without extension), prefabs from resources/<path>.prefab (PrefabFile); any other asset is a blank placeholder
+// of the asked type, named after the path.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -80,6 +81,15 @@ namespace UnityEngine
         static Object Create(string path, Type type)
         {
             string assetName = path.Substring(path.LastIndexOf('/') + 1);
+            if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            {
+                string prefab = FindFile(path + ".prefab");
+                if (prefab != null)
+                {
+                    GameObject root = PrefabFile.Build(assetName, prefab);
+                    return typeof(Component).IsAssignableFrom(type) ? root.GetComponent(type) : root;
+                }
+            }
             if (type.IsAssignableFrom(typeof(TextAsset)))
             {
                 string file = FindFile(path);
@@ -144,7 +154,7 @@ namespace UnityEngine
             foreach (string f in Directory.GetFiles(dir))
             {
                 string fileName = Path.GetFileName(f);
-                if (fileName.EndsWith(".meta", StringComparison.OrdinalIgnoreCase))
+                if (fileName.EndsWith(".meta", StringComparison.OrdinalIgnoreCase) || (fileName.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase) && !name.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase)))
                 {
                     continue;
                 }
