@@ -1,4 +1,4 @@
-// Stand-in for Best HTTP (HTTP client library): HTTPRequest, one HTTP call sent over System.Net.Http.HttpClient; its callback runs on the engine's main loop.
+// Stand-in for Best HTTP (HTTP client library): HTTPRequest, one HTTP call sent over System.Net.Http.HttpClient; its callback runs on the engine's main loop; GAME_SERVER redirects it (UnityEngine.ServerRedirect).
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -175,7 +175,7 @@ namespace BestHTTP
 
         HttpRequestMessage BuildMessage()
         {
-            HttpRequestMessage message = new HttpRequestMessage(MethodType == HTTPMethods.Post ? HttpMethod.Post : HttpMethod.Get, Uri);
+            HttpRequestMessage message = new HttpRequestMessage(MethodType == HTTPMethods.Post ? HttpMethod.Post : HttpMethod.Get, ServerRedirect.Apply(Uri));
             if (RawData != null)
             {
                 if (RawData.Length > 0 || MethodType == HTTPMethods.Post)

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine (engine): WWW, a download (GET, or POST with a body) over System.Net.Http.HttpClient, or a file:// read;
-// the answer lands on the engine's main loop, and `yield return www` waits in a coroutine until it is in.
+// the answer lands on the engine's main loop, and `yield return www` waits in a coroutine until it is in. GAME_SERVER redirects it (ServerRedirect).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -123,7 +123,7 @@ namespace UnityEngine
                     }
                     else
                     {
-                        using (HttpRequestMessage message = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, target))
+                        using (HttpRequestMessage message = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, ServerRedirect.Apply(new Uri(target))))
                         {
                             if (postData != null)
                             {

@@ -1,0 +1,497 @@
+// Stand-in for the game's server: the players, their sessions and the stored games, in memory, and the Player/*,
+// Game/*, Ladder/* and Debug/* calls. A player is kept under the names the client reads (NetworkPlayer); the
+// opponents of players.json are loaded at start.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServerStandIn
+{
+    public class Players
+    {
+        const int Colours = 6;
+        static readonly int[] s_leagueElo = { 800, 1200, 2000 };
+
+        readonly List<JsonObject> m_players = new List<JsonObject>();
+        readonly List<JsonObject> m_games = new List<JsonObject>();
+        int m_nextId = 1;
+        int m_nextSession = 1;
+
+        public Players(string file)
+        {
+            foreach (JsonNode player in JsonNode.Parse(File.ReadAllText(file)).AsArray())
+                Add(NewPlayer(player["name"].GetValue<string>(), player["color"].GetValue<int>(), "en"), (JsonObject)player);
+        }
+
+        public void Register(Dictionary<string, Func<JsonObject, Reply>> calls)
+        {
+            calls["Player/Create"] = Create;
+            calls["Player/FinalizeAccount"] = FinalizeAccount;
+            calls["Player/Connect"] = Connect;
+            calls["Player/SetPushToken"] = Connect;
+            calls["Player/Pull"] = Pull;
+            calls["Player/Get"] = q => Find(Text(q, "player_to_get")) is JsonObject p ? Reply.Ok(new JsonObject { ["player"] = Public(p) }) : Reply.Status(404);
+            calls["Player/GetRandoms"] = GetRandoms;
+            calls["Player/Update"] = q => Change(q, p => Merge(p, Parse(q["fields"]).AsObject()));
+            calls["Player/SetData"] = q => Change(q, p => Obj(p, "data")[Text(q, "key")] = q["value"]?.DeepClone());
+            calls["Player/SetSkin"] = q => Change(q, p => p["clothing"] = Int(q, "skin_id"));
+            calls["Player/GetGiftCode"] = q => Change(q, p => { });
+            calls["Player/TryToWinKey"] = q => Change(q, p => { });
+            calls["Player/StartAttack"] = StartAttack;
+            calls["Player/GetCard"] = q => Change(q, p => { });
+            calls["Player/GetCardBoss"] = q => Change(q, p => { });
+            calls["Player/CollectCard"] = q => Change(q, p => Obj(p, "collection")[Text(q, "item_id") + "_" + Int(q, "card_id")] = 1);
+            calls["Player/UnlockItem"] = q => Change(q, p => Obj(p, "hidden_collection")[Text(q, "item_id")] = q["upgrade"] == null ? "0" : Text(q, "upgrade"));
+            calls["Player/GetPieces"] = q => Change(q, p => p["pillaging_pieces"] = Pieces(p, Int(q, "territory_id"), Int(q, "circle_index"), false));
+            calls["Player/PillagePieces"] = PillagePieces;
+            calls["Player/UseKey"] = q => Change(q, p => Obj(p, "data")["Keys"] = Math.Max(0, Int(Obj(p, "data"), "Keys") - 1));
+            calls["Player/ModifyAchievement"] = ModifyAchievement;
+            calls["Player/UpdateDailyQuest"] = q => Change(q, p => Obj(p, "current_daily_quests")[Text(q, "id")] = new JsonObject { ["variable_count"] = Int(q, "variable_count"), ["state_id"] = Int(q, "state") });
+            calls["Player/Activateboost"] = ActivateBoost;
+            calls["Player/UpdateBoss"] = q => Change(q, p => p["boss"] = Parse(q["definition"]));
+            calls["Player/ActivateBoss"] = q => Change(q, p => p["boss_state"] = 1);
+            calls["Player/TryBossOfTheDay"] = q => Change(q, p => p["boss_of_the_day"] = new JsonObject { ["state"] = Int(q, "victory") == 1 ? 2 : 1, ["remaining_time"] = SecondsToMidnight() });
+            calls["Player/BeatBoss"] = q => Change(q, p => { });
+            calls["Player/InviteFriends"] = q => Change(q, p => { });
+            calls["Player/RegisterExternal"] = q => Change(q, p => { p["external_type"] = Text(q, "external_type"); p["external_id"] = Text(q, "external_id"); });
+            calls["Player/SendEvent"] = q => Reply.Ok(new JsonObject());
+            calls["Player/SendEvents"] = q => Reply.Ok(new JsonObject());
+            calls["Player/GetFacebookLinkedAccount"] = q => Reply.Status(422);
+            calls["Player/GetGPGLinkedAccount"] = q => Reply.Status(422);
+            calls["Debug/Delete"] = q => { m_players.Remove(Find(Text(q, "name"))); return Reply.Ok(new JsonObject()); };
+            calls["Debug/GetHash"] = q => Find(Text(q, "name")) is JsonObject p ? Reply.Ok(new JsonObject { ["value"] = Text(p, "security_hash") }) : Reply.Status(404);
+            calls["Game/Store"] = Store;
+            calls["Game/GetStats"] = q => Reply.Ok(new JsonObject { ["stats"] = Stats(m_games) });
+            calls["Game/GetColorWarState"] = q => Reply.Ok(ColorWar());
+            calls["Game/TakeAward"] = q => Reply.Ok(new JsonObject { ["stats"] = Stats(m_games) });
+            calls["Ladder/GetTopsByLeague"] = q => Reply.Ok(new JsonObject { ["list"] = Ladder(Ranked().Where(p => League(p) == Int(q, "league")).Take(Math.Max(1, Int(q, "limit")))) });
+            calls["Ladder/GetRanks"] = q => Reply.Ok(new JsonObject { ["ranks"] = Ladder(Ranked().Where(p => League(p) == Int(q, "league")).Take(Math.Max(1, Int(q, "division")))) });
+            calls["Ladder/GetFriendsRanking"] = GetFriendsRanking;
+        }
+
+        /// <summary>The player of the name and hash (or of the id and hash when no name is sent); null when none matches.</summary>
+        public JsonObject Authenticate(JsonObject q)
+        {
+            string name = Text(q, "name");
+            JsonObject player = string.IsNullOrEmpty(name) ? m_players.FirstOrDefault(p => Int(p, "id") == Int(q, "id")) : Find(name);
+            return player != null && Text(player, "security_hash") == Text(q, "hash") ? player : null;
+        }
+
+        public JsonObject Find(string name)
+        {
+            return string.IsNullOrEmpty(name) ? null : m_players.FirstOrDefault(p => string.Equals(Text(p, "name"), name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public JsonObject FindById(int id)
+        {
+            return m_players.FirstOrDefault(p => Int(p, "id") == id);
+        }
+
+        #region accounts
+
+        JsonObject NewPlayer(string name, int color, string lang)
+        {
+            return new JsonObject
+            {
+                ["id"] = m_nextId++, ["name"] = name, ["security_hash"] = Guid.NewGuid().ToString("N"), ["lang"] = lang,
+                ["level"] = 1, ["xp"] = 0, ["money"] = 0, ["hard_currency"] = 0, ["elo"] = 500, ["color"] = color,
+                ["tutorial_step"] = 0, ["current_title"] = 0, ["war_fighter"] = 0, ["invite_remaining"] = 0, ["invite_friends_price"] = 0,
+                ["clothing"] = 0, ["free_booster_remaining_time"] = 0, ["game_version"] = "", ["data"] = new JsonObject(),
+                ["map_unlocked"] = "", ["current_grade_medals"] = "", ["mercenaries"] = "", ["pillaging_pieces"] = "",
+                ["unviewed"] = new JsonArray(), ["revenge_done"] = new JsonArray(), ["current_boost"] = new JsonArray(),
+                ["create_date"] = Date(DateTime.Now),
+            };
+        }
+
+        void Add(JsonObject player, JsonObject values = null)
+        {
+            if (values != null)
+                Merge(player, values);
+            m_players.Add(player);
+        }
+
+        /// <summary>Pre-create (only a language): a player with no name yet. Account (a name): refused when the name is taken or badly formed.</summary>
+        Reply Create(JsonObject q)
+        {
+            string name = Text(q, "name");
+            if (q["name"] == null)
+            {
+                JsonObject fresh = NewPlayer("", 0, Text(q, "lang"));
+                Add(fresh);
+                // The colours with the fewest players get a gold boost, one entry per colour.
+                JsonArray rise = new JsonArray();
+                foreach (int colour in Enumerable.Range(0, Colours).OrderBy(c => Named().Count(p => Int(p, "color") == c)).Take(2))
+                    rise.Add(new JsonObject { ["color"] = colour, ["gold"] = 100 });
+                return Reply.Ok(new JsonObject { ["id"] = Int(fresh, "id"), ["security_hash"] = Text(fresh, "security_hash"), ["color_to_rise"] = rise });
+            }
+            Reply refused = CheckName(name);
+            if (refused != null)
+                return refused;
+            JsonObject player = NewPlayer(name, Int(q, "color"), Text(q, "lang"));
+            Add(player);
+            return Reply.Ok(new JsonObject { ["id"] = Int(player, "id"), ["security_hash"] = Text(player, "security_hash") });
+        }
+
+        Reply FinalizeAccount(JsonObject q)
+        {
+            JsonObject player = Authenticate(q);
+            if (player == null)
+                return Reply.Status(403);
+            string name = Text(q, "final_name");
+            Reply refused = Text(player, "name") == name ? null : CheckName(name);
+            if (refused != null)
+                return refused;
+            player["name"] = name;
+            player["color"] = Int(q, "final_color");
+            return Reply.Ok(new JsonObject { ["id"] = Int(player, "id"), ["security_hash"] = Text(player, "security_hash") });
+        }
+
+        /// <summary>The rules of CreateNewProfilButton.IsNameValid (2 to 13 characters, no dot, no space), and a name is used once.</summary>
+        Reply CheckName(string name)
+        {
+            if (Find(name) != null)
+                return Reply.Ok(new JsonObject { ["status"] = 1, ["reason"] = "LOGINUSED" });
+            if (name.Length < 2 || name.Length > 13 || name.Contains('.') || name.Contains(' '))
+                return Reply.Ok(new JsonObject { ["status"] = 1, ["reason"] = "LOGINBADFORMAT" });
+            return null;
+        }
+
+        Reply Connect(JsonObject q)
+        {
+            JsonObject player = Authenticate(q);
+            if (player == null)
+                return Reply.Status(403);
+            player["session_id"] = m_nextSession++;
+            player["push_token"] = Text(q, "push_token");
+            return Reply.Ok(new JsonObject { ["shop_version"] = 1, ["session_id"] = Int(player, "session_id"), ["last_news"] = new JsonArray() });
+        }
+
+        /// <summary>The whole stored player, its ranks and the server time; the games it has not seen are sent once.</summary>
+        Reply Pull(JsonObject q)
+        {
+            JsonObject player = Authenticate(q);
+            if (player == null)
+                return Reply.Status(403);
+            JsonObject answer = Public(player);
+            answer["time_server"] = new JsonObject { ["date"] = Date(DateTime.Now) };
+            player["unviewed"] = new JsonArray();
+            return Reply.Ok(answer);
+        }
+
+        /// <summary>A copy of the player without its hash, with its ranks (global and in its league) from the Elo of all players.</summary>
+        JsonObject Public(JsonObject player)
+        {
+            JsonObject copy = player.DeepClone().AsObject();
+            copy.Remove("security_hash");
+            List<JsonObject> ranked = Ranked().ToList();
+            copy["rank"] = new JsonObject
+            {
+                ["league"] = ranked.Where(p => League(p) == League(player)).ToList().IndexOf(player) + 1,
+                ["global"] = ranked.IndexOf(player) + 1,
+            };
+            return copy;
+        }
+
+        /// <summary>One stored player of each other colour (the asker and unnamed players left out), nearest in Elo.</summary>
+        Reply GetRandoms(JsonObject q)
+        {
+            JsonObject asker = Authenticate(q);
+            if (asker == null)
+                return Reply.Status(403);
+            JsonArray list = new JsonArray();
+            for (int colour = 0; colour < Colours; colour++)
+            {
+                if (colour == Int(q, "color"))
+                    continue;
+                JsonObject opponent = Named().Where(p => p != asker && Int(p, "color") == colour).OrderBy(p => Math.Abs(Int(p, "elo") - Int(asker, "elo"))).FirstOrDefault();
+                if (opponent != null)
+                    list.Add(Public(opponent));
+            }
+            return Reply.Ok(new JsonObject { ["list"] = list });
+        }
+
+        /// <summary>Runs the change on the player of the name and hash, then answers status 0; a wrong hash is refused (403).</summary>
+        Reply Change(JsonObject q, Action<JsonObject> change)
+        {
+            JsonObject player = Authenticate(q);
+            if (player == null)
+                return Reply.Status(403);
+            change(player);
+            return Reply.Ok(new JsonObject());
+        }
+
+        #endregion
+
+        #region progress
+
+        Reply StartAttack(JsonObject q)
+        {
+            JsonObject player = Authenticate(q);
+            if (player == null)
+                return Reply.Status(403);
+            JsonObject defender = FindById(Int(q, "defender"));
+            player["attack"] = new JsonObject { ["defender"] = Int(q, "defender"), ["area_id"] = Int(q, "area_id"), ["elo_lost_if_leave"] = Int(q, "elo_lost_if_leave") };
+            return Reply.Ok(new JsonObject { ["defender_cheater"] = 0, ["defender_exists"] = defender != null ? 1 : 0 });
+        }
+
+        Reply PillagePieces(JsonObject q)
+        {
+            JsonObject defender = FindById(Int(q, "defender"));
+            return Change(q, p =>
+            {
+                if (defender != null)
+                    defender["pillaging_pieces"] = Pieces(defender, Int(q, "territory_id"), Int(q, "circle_index"), true);
+            });
+        }
+
+        /// <summary>
+        /// pillaging_pieces holds groups "territory circle time" : the player gets a piece back (GetPieces) or the
+        /// defender has one taken (PillagePieces) on that territory's circle.
+        /// </summary>
+        static string Pieces(JsonObject player, int territory, int circle, bool taken)
+        {
+            List<string> words = Text(player, "pillaging_pieces").Split(' ', StringSplitOptions.RemoveEmptyEntries).ToList();
+            for (int i = 0; i + 2 < words.Count; i += 3)
+            {
+                if (words[i] == territory.ToString() && words[i + 1] == circle.ToString())
+                {
+                    words.RemoveRange(i, 3);
+                    break;
+                }
+            }
+            if (taken)
+                words.AddRange(new[] { territory.ToString(), circle.ToString(), DateTimeOffset.Now.ToUnixTimeSeconds().ToString() });
+            return string.Join(" ", words);
+        }
+
+        Reply ModifyAchievement(JsonObject q)
+        {
+            JsonObject player = Authenticate(q);
+            if (player == null)
+                return Reply.Status(403);
+            JsonObject success = Obj(player, "success");
+            foreach (JsonNode entry in q.Where(kv => kv.Value is JsonArray).SelectMany(kv => kv.Value.AsArray()))
+            {
+                foreach (KeyValuePair<string, JsonNode> step in Parse(entry).AsObject())
+                    success[step.Key] = step.Value?.DeepClone();
+            }
+            return Reply.Ok(new JsonObject { ["amount"] = 0, ["cards"] = new JsonArray() });
+        }
+
+        /// <summary>A potion (100 XP, 101 gold, 102 chance) runs for an hour; the free pack (900) comes back in a day.</summary>
+        Reply ActivateBoost(JsonObject q)
+        {
+            JsonObject player = Authenticate(q);
+            if (player == null)
+                return Reply.Status(403);
+            int id = Int(q, "sItemId");
+            if (id == 900)
+            {
+                player["free_booster_remaining_time"] = 24 * 3600;
+            }
+            else
+            {
+                JsonArray boosts = player["current_boost"].AsArray();
+                foreach (JsonNode old in boosts.Where(b => Int(b.AsObject(), "id") == id).ToList())
+                    boosts.Remove(old);
+                boosts.Add(new JsonObject { ["id"] = id, ["remaining_time"] = 3600 });
+            }
+            return Reply.Ok(new JsonObject { ["drop"] = new JsonArray() });
+        }
+
+        #endregion
+
+        #region games and ladders
+
+        /// <summary>Applies the Elo offsets and hands the game to the defender's unviewed list.</summary>
+        Reply Store(JsonObject q)
+        {
+            JsonObject attacker = FindById(Int(q, "attacker"));
+            JsonObject defender = FindById(Int(q, "defender"));
+            if (attacker == null || Text(attacker, "security_hash") != Text(q, "hash"))
+                return Reply.Status(403);
+            JsonObject game = new JsonObject
+            {
+                ["id"] = m_games.Count + 1, ["attacker"] = Int(q, "attacker"), ["attacker_name"] = Text(attacker, "name"),
+                ["attacker_color"] = Int(attacker, "color"), ["defender"] = Int(q, "defender"),
+                ["defender_color"] = defender == null ? -1 : Int(defender, "color"),
+                ["informations"] = Parse(q["informations"]), ["stats"] = Parse(q["stats"]), ["destructions"] = Text(q, "destructions"),
+                ["victory_attacker"] = Int(q, "victory_attacker"), ["game_elo_offset_attacker"] = Int(q, "elo_offset_attacker"),
+                ["game_elo_offset_defender"] = Int(q, "elo_offset_defender"), ["date"] = Date(DateTime.Now), ["version"] = Text(q, "game_version"),
+            };
+            m_games.Add(game);
+            attacker["elo"] = Int(attacker, "elo") + Int(q, "elo_offset_attacker");
+            if (defender != null)
+            {
+                defender["elo"] = Int(defender, "elo") + Int(q, "elo_offset_defender");
+                defender["unviewed"].AsArray().Add(game.DeepClone());
+            }
+            return Reply.Ok(new JsonObject());
+        }
+
+        /// <summary>Counts of the stored games: fights, the colours by attacks and by defences, and the most frequent duel.</summary>
+        static JsonObject Stats(IEnumerable<JsonObject> games)
+        {
+            List<JsonObject> list = games.ToList();
+            JsonObject stats = new JsonObject
+            {
+                ["fights"] = list.Count,
+                ["fights_att"] = ByCount(list.Select(g => Int(g, "attacker_color"))),
+                ["fights_def"] = ByCount(list.Where(g => Int(g, "defender_color") >= 0).Select(g => Int(g, "defender_color"))),
+                ["dangerous_units"] = new JsonObject(),
+                ["mercenary"] = new JsonObject(),
+            };
+            var duel = list.Where(g => Int(g, "defender_color") >= 0).GroupBy(g => Math.Min(Int(g, "attacker_color"), Int(g, "defender_color")) + "_" + Math.Max(Int(g, "attacker_color"), Int(g, "defender_color"))).OrderByDescending(d => d.Count()).FirstOrDefault();
+            if (duel != null)
+                stats["duels"] = duel.Key;
+            return stats;
+        }
+
+        /// <summary>An object whose keys are the colours (all six), the busiest first, each with its count.</summary>
+        static JsonObject ByCount(IEnumerable<int> colours)
+        {
+            List<int> all = colours.ToList();
+            JsonObject counts = new JsonObject();
+            foreach (int colour in Enumerable.Range(0, Colours).OrderByDescending(c => all.Count(x => x == c)))
+                counts[colour.ToString()] = all.Count(x => x == colour);
+            return counts;
+        }
+
+        /// <summary>
+        /// The season of this week, from the games stored since Monday: after each game a state holds, per colour, one
+        /// piece per victory (the beaten colour) and the points (victories); the season ends next Monday.
+        /// </summary>
+        JsonObject ColorWar()
+        {
+            DateTime monday = DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7));
+            List<JsonObject> season = m_games.Where(g => DateTime.Parse(Text(g, "date"), CultureInfo.InvariantCulture) >= monday).ToList();
+            JsonArray states = new JsonArray();
+            List<int>[] pieces = Enumerable.Range(0, Colours).Select(c => new List<int>()).ToArray();
+            foreach (JsonObject game in season)
+            {
+                if (Int(game, "victory_attacker") == 1)
+                    pieces[Int(game, "attacker_color")].Add(Math.Max(0, Int(game, "defender_color")));
+                states.Add(new JsonObject
+                {
+                    ["pieces"] = new JsonArray(pieces.Select(p => (JsonNode)new JsonArray(p.Select(x => (JsonNode)x).ToArray())).ToArray()),
+                    ["points"] = new JsonArray(pieces.Select(p => (JsonNode)p.Count).ToArray()),
+                    ["date"] = Text(game, "date"),
+                });
+            }
+            JsonObject ladders = new JsonObject
+            {
+                ["attackers"] = Colour(ByCount(season.Select(g => Int(g, "attacker_color")))),
+                ["defenders"] = Colour(ByCount(season.Where(g => Int(g, "victory_attacker") == 0 && Int(g, "defender_color") >= 0).Select(g => Int(g, "defender_color")))),
+                ["scorers"] = Colour(ByCount(season.Where(g => Int(g, "victory_attacker") == 1).Select(g => Int(g, "attacker_color")))),
+                ["generals"] = Colour(ByCount(Named().Select(p => Int(p, "color")))),
+            };
+            JsonObject current = new JsonObject { ["stats"] = Stats(season), ["ladders"] = ladders, ["state"] = states, ["endtime"] = Date(monday.AddDays(7)) };
+            return new JsonObject { ["last"] = new JsonObject(), ["current"] = current };
+        }
+
+        static JsonArray Colour(JsonObject byCount)
+        {
+            return new JsonArray(byCount.Select(kv => (JsonNode)new JsonObject { ["player_color"] = int.Parse(kv.Key) }).ToArray());
+        }
+
+        Reply GetFriendsRanking(JsonObject q)
+        {
+            JsonObject player = Authenticate(q);
+            if (player == null)
+                return Reply.Status(403);
+            HashSet<string> ids = new HashSet<string>(Parse(q["external_ids"]).AsArray().Select(f => Text(f.AsObject(), "id")));
+            return Reply.Ok(new JsonObject { ["ranks"] = Ladder(Ranked().Where(p => p == player || ids.Contains(Text(p, "external_id")))) });
+        }
+
+        IEnumerable<JsonObject> Named()
+        {
+            return m_players.Where(p => !string.IsNullOrEmpty(Text(p, "name")));
+        }
+
+        IEnumerable<JsonObject> Ranked()
+        {
+            return Named().OrderByDescending(p => Int(p, "elo")).ThenBy(p => Int(p, "id"));
+        }
+
+        /// <summary>The leagues of NetworkPlayer.LeagueFromElo: 0 below 800, 1 below 1200, 2 below 2000, then 3.</summary>
+        static int League(JsonObject player)
+        {
+            return s_leagueElo.Count(elo => Int(player, "elo") >= elo);
+        }
+
+        JsonArray Ladder(IEnumerable<JsonObject> players)
+        {
+            List<JsonObject> ranked = Ranked().ToList();
+            JsonArray list = new JsonArray();
+            foreach (JsonObject p in players)
+            {
+                list.Add(new JsonObject
+                {
+                    ["player_id"] = Int(p, "id"), ["player_name"] = Text(p, "name"), ["name"] = Text(p, "name"), ["player_level"] = Int(p, "level"),
+                    ["player_xp"] = Int(p, "xp"), ["player_elo"] = Int(p, "elo"), ["elo"] = Int(p, "elo"), ["player_color"] = Int(p, "color"),
+                    ["player_league"] = League(p), ["player_rank"] = ranked.Where(o => League(o) == League(p)).ToList().IndexOf(p) + 1,
+                    ["player_global_rank"] = ranked.IndexOf(p) + 1,
+                });
+            }
+            return list;
+        }
+
+        #endregion
+
+        #region values
+
+        /// <summary>Copies each value over the player's (an object given as JSON text is stored as the object).</summary>
+        static void Merge(JsonObject player, JsonObject values)
+        {
+            foreach (KeyValuePair<string, JsonNode> field in values.ToList())
+                player[field.Key] = field.Value is JsonValue && (Text(values, field.Key).StartsWith("{") || Text(values, field.Key).StartsWith("[")) ? Parse(field.Value) : field.Value?.DeepClone();
+        }
+
+        /// <summary>A node, or the JSON a text node holds.</summary>
+        static JsonNode Parse(JsonNode node)
+        {
+            if (node is JsonValue && node.GetValueKind() == System.Text.Json.JsonValueKind.String)
+            {
+                string text = node.GetValue<string>();
+                return text.StartsWith("{") || text.StartsWith("[") ? JsonNode.Parse(text) : node.DeepClone();
+            }
+            return node?.DeepClone() ?? new JsonObject();
+        }
+
+        public static JsonObject Obj(JsonObject parent, string key)
+        {
+            if (!(parent[key] is JsonObject))
+                parent[key] = new JsonObject();
+            return parent[key].AsObject();
+        }
+
+        public static string Text(JsonObject o, string key)
+        {
+            JsonNode node = o[key];
+            if (node == null)
+                return "";
+            return node.GetValueKind() == System.Text.Json.JsonValueKind.String ? node.GetValue<string>() : node.ToJsonString();
+        }
+
+        public static int Int(JsonObject o, string key)
+        {
+            int value;
+            return int.TryParse(Text(o, key), NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : 0;
+        }
+
+        static string Date(DateTime time)
+        {
+            return time.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
+        }
+
+        static int SecondsToMidnight()
+        {
+            return (int)(DateTime.Today.AddDays(1) - DateTime.Now).TotalSeconds;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,160 @@
+// Stand-in for the game's server: the store. API keys bound to players (Player/CreateApiKey), the catalogue of
+// catalogue.json (Shop/CategoriesList, ArticlesListBy*), purchases (Shop/Buy) paid from the player's gold (SFT) or
+// prisms (PRI) and refused (602) when the player can't pay; a real-money article (FAK) only creates an order, which
+// is paid only when billing's receipt comes back (Shop/MobileValidateOrder).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServerStandIn
+{
+    public class Shop
+    {
+        readonly Players m_players;
+        readonly JsonArray m_categories;
+        readonly List<JsonObject> m_articles;
+        readonly Dictionary<string, JsonObject> m_keys = new Dictionary<string, JsonObject>();
+        readonly List<JsonObject> m_orders = new List<JsonObject>();
+
+        public Shop(string file, Players players)
+        {
+            m_players = players;
+            JsonNode catalogue = JsonNode.Parse(File.ReadAllText(file));
+            m_categories = catalogue["categories"].AsArray();
+            m_articles = catalogue["articles"].AsArray().Select(a => a.AsObject()).ToList();
+        }
+
+        public void Register(Dictionary<string, Func<JsonObject, Reply>> calls)
+        {
+            calls["Player/CreateApiKey"] = CreateApiKey;
+            calls["Shop/CategoriesList"] = q => Keyed(q, p => new Reply { Body = m_categories.DeepClone() });
+            calls["Shop/ArticlesListByCategory"] = q => Keyed(q, p => List(a => Players.Int(a, "category_id") == Players.Int(q, "category_id")));
+            calls["Shop/ArticlesListByCategoryKey"] = q => Keyed(q, p => List(a => Players.Text(a, "category_key") == Players.Text(q, "key")));
+            calls["Shop/ArticlesListByIds"] = q => Keyed(q, p => List(a => Ids(q).Contains(Players.Int(a, "id"))));
+            calls["Shop/Buy"] = q => Keyed(q, p => Buy(p, q));
+            calls["Shop/MobileValidateOrder"] = q => Validate(q);
+            calls["Player/GetOrderRewards"] = GetOrderRewards;
+        }
+
+        Reply CreateApiKey(JsonObject q)
+        {
+            JsonObject player = m_players.Authenticate(q);
+            if (player == null)
+                return Reply.Status(403);
+            string key = Guid.NewGuid().ToString("N");
+            m_keys[key] = player;
+            return Reply.Ok(new JsonObject { ["key"] = key, ["currency"] = Players.Text(q, "currency") });
+        }
+
+        /// <summary>Runs the call for the player of the API key (header APIKEY or field APIKEY); an unknown key is refused (401).</summary>
+        Reply Keyed(JsonObject q, Func<JsonObject, Reply> call)
+        {
+            JsonObject player;
+            return m_keys.TryGetValue(Players.Text(q, "APIKEY"), out player) ? call(player) : Reply.Status(401);
+        }
+
+        Reply List(Func<JsonObject, bool> filter)
+        {
+            return new Reply { Body = new JsonArray(m_articles.Where(filter).Select(a => a.DeepClone()).ToArray()) };
+        }
+
+        static HashSet<int> Ids(JsonObject q)
+        {
+            JsonNode ids = q["ids"];
+            IEnumerable<JsonNode> all = ids is JsonArray ? ids.AsArray() : new[] { ids };
+            return new HashSet<int>(all.Where(i => i != null).Select(i => int.Parse(i.GetValue<string>())));
+        }
+
+        /// <summary>
+        /// Charges the articles to the player's gold (SFT) or prisms (PRI) and gives their contents (drop); refused (602
+        /// PAIDFAILED) when one is unknown or the player can't pay. Real-money articles (FAK) create an unpaid order.
+        /// </summary>
+        Reply Buy(JsonObject player, JsonObject q)
+        {
+            List<(JsonObject article, int quantity)> lines = new List<(JsonObject, int)>();
+            foreach (JsonNode line in JsonNode.Parse(Players.Text(q, "data")).AsArray())
+            {
+                JsonObject article = m_articles.FirstOrDefault(a => Players.Int(a, "id") == Players.Int(line.AsObject(), "id"));
+                if (article == null)
+                    return Reply.Status(602, new JsonObject { ["reason"] = "PAIDFAILED" });
+                lines.Add((article, Math.Max(1, Players.Int(line.AsObject(), "quantity"))));
+            }
+            int gold = lines.Where(l => Players.Text(l.article, "currency") == "SFT").Sum(l => Players.Int(l.article, "price") * l.quantity);
+            int prisms = lines.Where(l => Players.Text(l.article, "currency") == "PRI").Sum(l => Players.Int(l.article, "price") * l.quantity);
+            if (gold > Players.Int(player, "money") || prisms > Players.Int(player, "hard_currency"))
+                return Reply.Status(602, new JsonObject { ["reason"] = "PAIDFAILED" });
+
+            if (lines.Any(l => Players.Text(l.article, "currency") == "FAK"))
+            {
+                JsonObject order = new JsonObject { ["order_id"] = m_orders.Count + 1, ["player"] = Players.Int(player, "id"), ["paid"] = false, ["lines"] = new JsonArray(lines.Select(l => (JsonNode)new JsonObject { ["id"] = Players.Int(l.article, "id"), ["quantity"] = l.quantity }).ToArray()) };
+                m_orders.Add(order);
+                return Reply.Ok(new JsonObject { ["order_id"] = Players.Int(order, "order_id") });
+            }
+            player["money"] = Players.Int(player, "money") - gold;
+            player["hard_currency"] = Players.Int(player, "hard_currency") - prisms;
+            return Reply.Ok(new JsonObject { ["drop"] = Give(player, lines) });
+        }
+
+        /// <summary>Billing's receipt for an order: the order is paid and its articles given.</summary>
+        Reply Validate(JsonObject q)
+        {
+            JsonObject order = m_orders.FirstOrDefault(o => Players.Int(o, "order_id") == Players.Int(q, "order_id"));
+            if (order == null || string.IsNullOrEmpty(Players.Text(q, "receipt")))
+                return Reply.Status(602, new JsonObject { ["reason"] = "PAIDFAILED" });
+            if (!order["paid"].GetValue<bool>())
+            {
+                JsonObject player = m_players.FindById(Players.Int(order, "player"));
+                order["drop"] = Give(player, order["lines"].AsArray().Select(l => (m_articles.First(a => Players.Int(a, "id") == Players.Int(l.AsObject(), "id")), Players.Int(l.AsObject(), "quantity"))).ToList());
+                order["paid"] = true;
+            }
+            return Reply.Ok(new JsonObject { ["order_id"] = Players.Int(order, "order_id") });
+        }
+
+        Reply GetOrderRewards(JsonObject q)
+        {
+            JsonObject player = m_players.Authenticate(q);
+            JsonObject order = m_orders.FirstOrDefault(o => Players.Int(o, "order_id") == Players.Int(q, "order_id"));
+            if (player == null || order == null || Players.Int(order, "player") != Players.Int(player, "id") || !order["paid"].GetValue<bool>())
+                return Reply.Status(403);
+            return Reply.Ok(new JsonObject { ["drop"] = order["drop"].DeepClone() });
+        }
+
+        /// <summary>Adds the contents of the articles (prisms, gold, keys, XP) to the player; the drop lists them as the client reads it.</summary>
+        static JsonArray Give(JsonObject player, List<(JsonObject article, int quantity)> lines)
+        {
+            JsonArray drop = new JsonArray();
+            foreach ((JsonObject article, int quantity) in lines)
+            {
+                foreach (JsonNode reference in article["references"].AsArray())
+                {
+                    string type = Players.Text(reference.AsObject(), "type");
+                    string key = reference["reference_nothing"]?["data"]?["key"]?.GetValue<string>();
+                    int amount = Players.Int(reference.AsObject(), "quantity") * quantity;
+                    if (type == "PRISM" || key == "Prisms")
+                    {
+                        player["hard_currency"] = Players.Int(player, "hard_currency") + amount;
+                        drop.Add(new JsonObject { ["HC"] = amount });
+                    }
+                    else if (key == "Or" || key == "Soft currency")
+                    {
+                        player["money"] = Players.Int(player, "money") + amount;
+                        drop.Add(new JsonObject { ["SC"] = amount });
+                    }
+                    else if (type == "TACTILWARSKEY")
+                    {
+                        JsonObject data = Players.Obj(player, "data");
+                        data["Keys"] = Players.Int(data, "Keys") + amount;
+                        drop.Add(new JsonObject { ["KEYS"] = amount });
+                    }
+                    else if (type == "TACTILWARSXP")
+                    {
+                        player["xp"] = Players.Int(player, "xp") + amount * 200;
+                    }
+                }
+            }
+            return drop;
+        }
+    }
+}
