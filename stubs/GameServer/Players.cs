@@ -232,9 +232,8 @@ namespace GameServerStandIn
             JsonObject player = Authenticate(q);
             if (player == null)
                 return Reply.Status(403);
-            JsonObject defender = FindById(Int(q, "defender"));
             player["attack"] = new JsonObject { ["defender"] = Int(q, "defender"), ["area_id"] = Int(q, "area_id"), ["elo_lost_if_leave"] = Int(q, "elo_lost_if_leave") };
-            return Reply.Ok(new JsonObject { ["defender_cheater"] = 0, ["defender_exists"] = defender != null ? 1 : 0 });
+            return Reply.Ok(new JsonObject { ["defender_cheater"] = 0 });
         }
 
         Reply PillagePieces(JsonObject q)

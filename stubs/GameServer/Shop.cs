@@ -45,7 +45,7 @@ namespace GameServerStandIn
                 return Reply.Status(403);
             string key = Guid.NewGuid().ToString("N");
             m_keys[key] = player;
-            return Reply.Ok(new JsonObject { ["key"] = key, ["currency"] = Players.Text(q, "currency") });
+            return Reply.Ok(new JsonObject { ["key"] = key });
         }
 
         /// <summary>Runs the call for the player of the API key (header APIKEY or field APIKEY); an unknown key is refused (401).</summary>
