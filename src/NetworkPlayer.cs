@@ -257,6 +257,12 @@ public class NetworkPlayer
         {
             BossOfTheDayState = ReadInt(bossOfTheDay, "state", 0);
             BossOfTheDayRemainingTime = DateTime.Now.AddSeconds(ReadInt(bossOfTheDay, "remaining_time", 0));
+            JSONNode bossOfTheDayBoss = ParseEmbedded(bossOfTheDay["boss"]);
+            if (bossOfTheDayBoss != null)
+            {
+                BossGeneric.BossChallengeData = new BossSaveData();
+                BossGeneric.BossChallengeData.Load(bossOfTheDayBoss);
+            }
         }
 
         m_boosterFreeTime = ReadInt(node, "free_booster_remaining_time", 0);
