@@ -126,14 +126,6 @@ public class ScoringLevel : MonoBehaviour
         }
 			
         FinaliseAwake();
-
-        ScoringLevel.XPToAdd = 555;
-        ScoringLevel.MedalToAdd = 0;
-
-		this.m_xpToAdd = 333;
-		this.m_medals = 0;
-        this.m_xp = 666;
-        this.m_medals = 0;
     }
     public void FinaliseAwake()
     {        
