@@ -98,9 +98,8 @@ public class TranslationBase : MonoBehaviour
 		}
 		else 
 		{
-			// Recursion ends only if the shop language code or EN resolves; a shop code that never
-			// matches loops until the stack overflows.
-			return GetEncyclopedia( GameTools.GetLangExtensionShop () );
+			// The shop language code is tried once; when it has no encyclopedia either, EN is.
+			return GetEncyclopedia( string.Compare(lang, GameTools.GetLangExtensionShop (), true) == 0 ? "EN" : GameTools.GetLangExtensionShop () );
 		}
 	}
 
