@@ -134,8 +134,9 @@ internal static class FacebookManager {
             GetFriends();
         }
         else{
-            // A failed or cancelled login falls back to reading cloud data through the iOS native
-            // listener, if one is present.
+            // A failed or cancelled login is reported too, then falls back to reading cloud data
+            // through the iOS native listener, if one is present.
+            OnLoginComplete();
             GetCloudData();
         }
     }
