@@ -62,6 +62,7 @@ internal static class FacebookManager {
     public static void Logout() {
         FB.Logout();
         s_friendIds.Clear();
+        OnLogOut();
     }
 
     public static void GetFriends() {
