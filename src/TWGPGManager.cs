@@ -13,7 +13,8 @@ public class TWGPGManager : MonoBehaviour
 
     void OnDestroy()
     {
-        Instance = null;
+        if(Instance == this)
+            Instance = null;
     }
 
     void Awake() 

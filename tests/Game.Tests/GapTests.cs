@@ -23,4 +23,32 @@ public class GapTests : EngineTest
 
         Assert.Equal("EN", TranslationBase.Instance.current.Langage);
     }
+
+    /// <summary>
+    /// A copy of the Play Games object that comes with a later scene destroys itself; the first one
+    /// stays the instance, so a third copy destroys itself too and registers no second provider.
+    /// </summary>
+    [Fact]
+    public void DuplicatePlayGamesManagerLeavesTheFirstAsInstance()
+    {
+        SocialManager social = new GameObject("SocialManager").AddComponent<SocialManager>();
+        TWGPGManager first = CreatePlayGamesManager(social);
+        CreatePlayGamesManager(social);
+        EngineLoop.Run(1);
+        TWGPGManager third = CreatePlayGamesManager(social);
+        EngineLoop.Run(1);
+
+        Assert.Same(first, TWGPGManager.Instance);
+        Assert.True(third == null);
+    }
+
+    private static TWGPGManager CreatePlayGamesManager(SocialManager social)
+    {
+        GameObject go = new GameObject("TWGPGManager");
+        go.SetActive(false);
+        TWGPGManager manager = go.AddComponent<TWGPGManager>();
+        manager.SocialRoot = social;
+        go.SetActive(true);
+        return manager;
+    }
 }
