@@ -403,7 +403,7 @@ public class LevelCreationSubMenus
         m_rankingController.CallAwake();
         // The league ranking is requested after the panel is active, so its reply fills plates
         // that are already initialised.
-        LevelCreation.Instance.AskLeagueRanking(0);
+        NetworkWrapper.Instance.StartCoroutine(LevelCreation.Instance.AskLeagueRanking(0));
         yield return new WaitForSeconds(0.3f);
     }
 
