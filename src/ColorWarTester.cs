@@ -442,6 +442,10 @@ public class ColorWarTester : MonoBehaviour
 		ManagerCopy.Refresh();
 	}
 	void SaveManager(){
+		for (int i = 0; i < Manager.m_tiles.Count; i++)
+		{
+			ManagerSave.m_tiles[i].m_color = Manager.m_tiles[i].m_color;
+		}
 	}
 	 public void Back()
 	{

@@ -42,6 +42,49 @@ public class GapTests : EngineTest
         Assert.True(third == null);
     }
 
+    /// <summary>
+    /// The Colour War tester: a tick of a simulated match (colour 0 beats colour 1 once) changes the
+    /// grid, and Back puts the grid back as it was before that tick.
+    /// </summary>
+    [Fact]
+    public void ColorWarTesterBackRestoresTheGridBeforeTheTick()
+    {
+        ColorWarTester tester = new GameObject("ColorWarTester").AddComponent<ColorWarTester>();
+        tester.Manager = CreateHexGrid("Grid");
+        tester.ManagerSave = CreateHexGrid("GridSave");
+        tester.ColorOrigin = new List<Vector2> { new Vector2(2, 0), new Vector2(0, 2), new Vector2(-2, 2), new Vector2(-2, 0), new Vector2(0, -2), new Vector2(2, -2) };
+        tester.FillingPercent = 100;
+        tester.LoopsCount = 50;
+        new GameObject("winPop").AddComponent<UIPopupList>().value = "0";
+        new GameObject("LoosePop").AddComponent<UIPopupList>().value = "1";
+        new GameObject("MatchPop").AddComponent<UIPopupList>().value = "1";
+        EngineLoop.RunSeconds(1f);
+        List<Color> before = tester.Manager.m_tiles.ConvertAll(t => t.m_color);
+
+        tester.SimulateMatch();
+        tester.Tick();
+        EngineLoop.RunSeconds(3f);
+        Assert.NotEqual(before, tester.Manager.m_tiles.ConvertAll(t => t.m_color));
+        tester.Back();
+
+        Assert.Equal(before, tester.Manager.m_tiles.ConvertAll(t => t.m_color));
+    }
+
+    private static TilesManager CreateHexGrid(string name)
+    {
+        TilesManager grid = new GameObject(name).AddComponent<TilesManager>();
+        for (int q = -2; q <= 2; q++)
+        {
+            for (int r = Mathf.Max(-2, -q - 2); r <= Mathf.Min(2, -q + 2); r++)
+            {
+                TileParameter tile = new GameObject("Tile").AddComponent<TileParameter>();
+                tile.m_Position = new Vector2(q, r);
+                grid.m_tiles.Add(tile);
+            }
+        }
+        return grid;
+    }
+
     private static TWGPGManager CreatePlayGamesManager(SocialManager social)
     {
         GameObject go = new GameObject("TWGPGManager");
