@@ -1605,15 +1605,6 @@ public class LevelCreation : MonoBehaviour
             MacroLevelCommon.Instance.SaveLevel(true, m_destructionAnimation.DestructionInfos);
         }
         
-        if (m_destructionAnimation.DestructionInfos != null)
-        {
-            for (int i = m_destructionAnimation.DestructionInfos.Count - 1; i >= 0; i--)
-            {
-                DestructionInfo infos = m_destructionAnimation.DestructionInfos[i];
-                StartCoroutine(m_destructionAnimation.DestroyedFeedback(infos));
-            }
-        }
-
         if (!StockDestructionAnimation.PlayingAlertMusic)
         {
             if (m_defenderScore.PiecesStolen)

@@ -81,9 +81,10 @@ public class MacroLevelCommon : MonoBehaviour
             }
             for (int i = 0; i < description.Items.Count; i++)
             {
-                if (description.Items[i] != 0)
+                if (description.Items[i] != 0 && AddItemToTile(area, description.Items[i], i) != null)
                 {
-                    AddItemToTile(area, description.Items[i], i);
+                    // A loaded item is in use, as one dropped from the picker is.
+                    MacroItemInfos.Instance.GetItemFromIndex(description.Items[i]).CurrentCount += 1;
                 }
             }
         }

@@ -1,0 +1,273 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.Json.Nodes;
+using SimpleJSON;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The hub (territory map, defence map editor, while-away feedback), territory unlock, the attack's
+/// map phase and the replays of attacks suffered.
+/// </summary>
+public class HubJobTests : EngineTest, IDisposable
+{
+    private GameServerStandIn.GameServer m_server;
+    private string m_previousServer;
+
+    public HubJobTests()
+    {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        m_server = new GameServerStandIn.GameServer();
+        m_server.Start(port);
+        m_previousServer = Environment.GetEnvironmentVariable("GAME_SERVER");
+        Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + port);
+    }
+
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable("GAME_SERVER", m_previousServer);
+        m_server.Stop();
+        GameTools.Player = null;
+        ScoringLevel.XPToAdd = 0;
+    }
+
+    /// <summary>
+    /// Job 06: the hub loads the player's stored map and, as while-away feedback, takes the defences
+    /// that an attack destroyed out of the stock and puts back those the stock still covers.
+    /// </summary>
+    [Fact]
+    public void HubReplacesTheDefencesDestroyedWhileAwayAsFarAsTheStockCovers()
+    {
+        JsonObject bob = Account("Bob", 3);
+        bob["tutorial_step"] = 50;
+        bob["map_informations"] = JsonNode.Parse("{\"1\":{\"difficulty\":1,\"items\":[{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":1},{\"id\":0},{\"id\":1},{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":0}]}}");
+        bob["items"] = JsonNode.Parse("{\"id0\":{\"count\":0},\"id1\":{\"count\":3}}");
+        bob["unviewed"] = JsonNode.Parse("[" + Attack("Green", 2, "0 2 3 5") + "]");
+
+        LevelCreation hub = Hub();
+        RunUntil(() => hub.AnimationEnded, 30);
+        RunUntil(() => m_server.Players.Find("Bob")["items"]["id1"]["count"].GetValue<int>() == 1, 5);
+
+        Assert.Equal(LevelCreation.LevelCreationState.Normal, hub.State);
+        AreaBehavior area = MacroLevelCommon.Instance.Areas[0];
+        Assert.Equal(1, area.AreaId);
+        // Three turrets, two destroyed: the first is replaced, the second no longer covered by the stock.
+        Assert.Single(area.GetTileMacro(3).GetItems());
+        Assert.Empty(area.GetTileMacro(5).GetItems());
+        ItemInfos turret = MacroItemInfos.Instance.GetItemFromIndex(1);
+        Assert.Equal(1, hub.Inventory.GetItemTotalCount(turret));
+        Assert.Equal(1, turret.CurrentCount);
+        Assert.Equal(0, m_server.Players.Find("Bob")["map_informations"]["1"]["items"][5]["id"].GetValue<int>());
+        Assert.Equal(1, m_server.Players.Find("Bob")["map_informations"]["1"]["items"][3]["id"].GetValue<int>());
+        // The attack is in the war diary.
+        Assert.Equal("Green", hub.DebriefItemsParent.GetComponentInChildren<DebriefItem>().LabelPseudo.text);
+    }
+
+    /// <summary>
+    /// An attack suffered, as Game/Store keeps it in the defender's unviewed games (the attacker won).
+    /// </summary>
+    private static string Attack(string attacker, int attackerID, string destructions)
+    {
+        return "{\"informations\":{\"name\":\"" + attacker + "\",\"id\":" + attackerID + ",\"color\":1,\"win\":\"true\",\"defender_score\":\"D\",\"attacker_step\":0,\"map_attacked\":0,\"history\":\"0@#\"},\"destructions\":\"" + destructions + "\",\"game_elo_offset_defender\":\"-10\",\"date\":\"2026-12-13T10:00:00\",\"version\":\"1.0.0\"}";
+    }
+
+    /// <summary>
+    /// An account made through the game's own call, as the creation screen makes it (name and hash
+    /// kept in PlayerPrefs); returns the player as the server stores it.
+    /// </summary>
+    private JsonObject Account(string name, int color)
+    {
+        bool created = false;
+        NetworkWrapper.Instance.OldCreateAccount(name, color, (state, node) =>
+        {
+            PlayerPrefs.SetString("Login", name);
+            PlayerPrefs.SetString("Hash", node["security_hash"]);
+            created = true;
+        });
+        RunUntil(() => created, 10);
+        return m_server.Players.Find(name);
+    }
+
+    /// <summary>Runs frames, paced to the wall clock for the server's answers, until done (at most the given game seconds).</summary>
+    private static void RunUntil(Func<bool> done, float seconds)
+    {
+        float end = Time.time + seconds;
+        while (!done() && Time.time < end)
+        {
+            EngineLoop.Step();
+            System.Threading.Thread.Sleep(1);
+        }
+    }
+
+    /// <summary>
+    /// The MacroCommon scene: the map, its territories (areas 1-9, each a place-holder "Level" + id
+    /// with its WildArea) and the item catalogue.
+    /// </summary>
+    private static void MacroCommon()
+    {
+        GameObject common = new GameObject("MacroCommon");
+        common.AddComponent<MacroLevelCommon>();
+        MacroItemInfos items = common.AddComponent<MacroItemInfos>();
+        items.Items = new List<ItemInfos>
+        {
+            new ItemInfos { Index = 0, DisplayName = "Soldiers", TextureName = "Item_Soldiers", MicroItem = CommonLoader.SpecialItem.Soldiers, Type = ItemInfos.ItemType.Soldier, Cost = 5 },
+            new ItemInfos { Index = 1, DisplayName = "Turret", TextureName = "Item_Turret", MicroItem = CommonLoader.SpecialItem.Turret, Type = ItemInfos.ItemType.Other, Cost = 10 },
+        };
+        TerritoriesManager territories = common.AddComponent<TerritoriesManager>();
+        territories.TerritoryChoices = new List<TerritoryChoice>();
+        for (int id = 1; id < 10; id++)
+        {
+            TerritoryChoice choice = new TerritoryChoice { AreaID = id, Territories = new List<TerritoryInfos>() };
+            for (int difficulty = 1; difficulty <= 4; difficulty++)
+            {
+                choice.Territories.Add(new TerritoryInfos { MapName = "Level_Easy_0", Difficulty = difficulty, MoneyCost = 100 * id });
+            }
+            territories.TerritoryChoices.Add(choice);
+            GameObject place = Child(common, "Level" + id);
+            place.AddComponent<WildArea>().AreaId = id;
+            Child(place, "Center");
+        }
+    }
+
+    /// <summary>
+    /// The hub scene (CreationMap) with the scenes it loads (MacroCommon, TechTree), as they wire it.
+    /// </summary>
+    private static LevelCreation Hub()
+    {
+        MacroCommon();
+        PlayerProgression progression = new GameObject("PlayerProgression").AddComponent<PlayerProgression>();
+        progression.LevelInfos = new List<LevelInfos> { new LevelInfos { Level = 1, Xp = 0 }, new LevelInfos { Level = 2, Xp = 150, Bonus = LevelInfos.BonusInfo.Territory } };
+        GameObject uiRoot = new GameObject("Root_Gameplay");
+        uiRoot.AddComponent<UIRoot>();
+        new GameObject("Root_Front").AddComponent<UIRoot>();
+        GameObject cameraUI = Child(uiRoot, "CameraUI");
+        cameraUI.AddComponent<Camera>();
+        Child(cameraUI, "AnchorCenter");
+        GameObject mainCamera = new GameObject("MainCamera") { tag = "MainCamera" };
+        mainCamera.AddComponent<Camera>();
+        Child(uiRoot, "LabelPseudo").AddComponent<UILabel>();
+        foreach (string name in new[] { "League", "Star_0", "Star_1", "Star_2" })
+        {
+            Child(uiRoot, name).AddComponent<UISprite>();
+        }
+        Child(uiRoot, "DragItemPanel").AddComponent<UIDraggablePanel>();
+        Child(uiRoot, "StockStart");
+        Child(uiRoot, "ExtendZonePosition");
+        Child(uiRoot, "StockEnd");
+
+        GameObject techTree = new GameObject("TechTree");
+        techTree.SetActive(false);
+        TechTreeSpace.TechTree tree = techTree.AddComponent<TechTreeSpace.TechTree>();
+        tree.Nodes = new List<TechTreeRootNode>();
+        tree.Root = Child(techTree, "Root").AddComponent<TechTreeRoot>();
+        techTree.SetActive(true);
+        GameObject treeRoot = new GameObject("TreeRoot");
+        treeRoot.SetActive(false);
+        TechTreeSceneRoot treeScene = treeRoot.AddComponent<TechTreeSceneRoot>();
+        MenuDisableOtherTask treeMenu = treeRoot.AddComponent<MenuDisableOtherTask>();
+        treeMenu.Root = Child(treeRoot, "Root");
+        treeScene.LevelLabel = Child(treeMenu.Root, "Level").AddComponent<UILabel>();
+        treeScene.MoneyLabel = Child(treeMenu.Root, "Money").AddComponent<UILabel>();
+        treeScene.CloseButton = Child(Child(treeMenu.Root, "Top"), "Close").AddComponent<UIButton>();
+        GameObject drag = Child(treeMenu.Root, "Drag");
+        treeScene.DragPanel = drag.AddComponent<UIDraggablePanel>();
+        drag.AddComponent<UIPanel>();
+        treeMenu.TechGrid = Child(drag, "Grid");
+        Child(uiRoot, "FakeTexture").AddComponent<UITexture>();
+        treeRoot.SetActive(true);
+        Child(uiRoot, "ButtonTechtree").AddComponent<OpenTechTreeButton>().GameObjectName = "TreeRoot";
+
+        GameObject root = new GameObject("CreationMapRoot");
+        root.AddComponent<SceneManager>();
+        GameObject code = Child(root, "Code");
+        code.SetActive(false);
+        LevelCreation hub = code.AddComponent<LevelCreation>();
+        code.AddComponent<CreationCameraUpdater>();
+        new GameObject("MacroTexturesModifier").AddComponent<TexturesModifier>();
+        if (SuccesManager.Instance == null)
+        {
+            GameObject succes = new GameObject("SuccesManager");
+            succes.SetActive(false);
+            succes.AddComponent<SuccesManager>().CSVFiles = new List<TextAsset>();
+            succes.SetActive(true);
+        }
+        hub.UICameraObject = cameraUI;
+        hub.OptionMenuPrefab = Panel<OptionMenu>("Options");
+        hub.WorkshopPrefab = Panel<BossWorkShopRoot>("Workshop");
+        hub.PaintingPanelPrefab = Panel<UIPanel>("Painting");
+        hub.DebugShopInfo = Child(root, "DebugShopInfo").AddComponent<ShopInfo>();
+        hub.DebugShopInfo.gameObject.SetActive(false);
+        hub.PanelSucces = Child(uiRoot, "PanelSucces").AddComponent<UIPanel>();
+        hub.PanelSucces.gameObject.AddComponent<SuccesManagerUI>();
+        hub.PanelSucces.gameObject.AddComponent<SuccesGridManager>();
+        Child(Child(hub.PanelSucces.gameObject, "chgt"), "PanelDiary").AddComponent<UIGrid>();
+        hub.PanelRanking = Child(uiRoot, "PanelRanking").AddComponent<UIPanel>();
+        hub.PanelRanking.gameObject.SetActive(false);
+        RankingPanelController ranking = hub.PanelRanking.gameObject.AddComponent<RankingPanelController>();
+        ranking.Grid = Child(hub.PanelRanking.gameObject, "Grid").AddComponent<UIGrid>();
+        ranking.RankingEntryPrefab = Panel<RankingUIEntryContainer>("Entry");
+        ranking.LoadingParent = Child(hub.PanelRanking.gameObject, "Loading");
+        ranking.OutOfListPersoContainer = Child(hub.PanelRanking.gameObject, "OutOfList");
+        ranking.ListPanel = Child(hub.PanelRanking.gameObject, "List").AddComponent<UIPanel>();
+        ranking.PlateLeague = new List<PlateButton>();
+        hub.PanelWarDiary = Child(uiRoot, "PanelWarDiary").AddComponent<UIPanel>();
+        hub.PanelDailyQuest = Child(uiRoot, "PanelDailyQuest").AddComponent<UIPanel>();
+        hub.CollectionPanel = Child(uiRoot, "CollectionPanel").AddComponent<UIPanel>();
+        hub.MyCollection = hub.CollectionPanel.gameObject.AddComponent<CollectionManagerUI>();
+        hub.MyCollection.CSVFile = new TextAsset("ID");
+        hub.MyCollection.BoardsGrid = Child(hub.CollectionPanel.gameObject, "Boards");
+        hub.MyCollection.BoardsGrid.AddComponent<GridCollection>();
+        hub.MyCollection.BoardsGrid.AddComponent<UIGrid>();
+        hub.DebriefItemsParent = Child(uiRoot, "DebriefItems");
+        hub.MoneyLabel = Child(uiRoot, "Money").AddComponent<UILabel>();
+        hub.KeyLabel = Child(uiRoot, "Keys").AddComponent<UILabel>();
+        hub.HardCurrencyLabel = Child(uiRoot, "Hard").AddComponent<UILabel>();
+        hub.ELOLabel = Child(uiRoot, "Elo").AddComponent<UILabel>();
+        hub.LabelLevel = Child(uiRoot, "LabelLevel").AddComponent<UILabel>();
+        hub.LabelTitle = Child(uiRoot, "LabelTitle").AddComponent<UILabel>();
+        hub.ProgressBarXP = Child(uiRoot, "ProgressBarXP").AddComponent<UISlider>();
+        Child(hub.ProgressBarXP.gameObject, "LabelLevel").AddComponent<UILabel>();
+        Child(uiRoot, "SpawnMoney");
+        Child(cameraUI, "AnchorLeft");
+        hub.BackgroundGrey = Child(uiRoot, "BackgroundGrey").AddComponent<UISprite>();
+
+        GameObject menu = Child(uiRoot, "Menu");
+        menu.SetActive(false);
+        hub.Menu = menu.AddComponent<LevelCreation_Menu>();
+        hub.Menu.UIRoot = uiRoot;
+        hub.Menu.ButtonToColorList = new List<UIButton>();
+        hub.Menu.ChooseItemGrid = Child(menu, "Grid");
+        hub.Menu.ChooseItemGrid.AddComponent<UIGrid>();
+        hub.Menu.ItemSelector = Resources.Load<GameObject>("Macro3/ItemSelector");
+        hub.PanelRanking.gameObject.SetActive(true);
+        code.SetActive(true);
+        return hub;
+    }
+
+    /// <summary>
+    /// A panel prefab of the scene (inactive template) holding the given component.
+    /// </summary>
+    private static GameObject Panel<T>(string name) where T : Component
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        go.AddComponent<UIPanel>();
+        if (typeof(T) != typeof(UIPanel))
+        {
+            go.AddComponent<T>();
+        }
+        return go;
+    }
+
+    private static GameObject Child(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.parent = parent.transform;
+        return go;
+    }
+}
