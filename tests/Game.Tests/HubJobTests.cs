@@ -69,6 +69,55 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
+    /// Job 07: in the difficulty picker of an area, a locked difficulty is refused while the money
+    /// does not cover it, then bought (money taken, difficulty owned on the server) and validated:
+    /// the area is rebuilt at that difficulty and the map saved.
+    /// </summary>
+    [Fact]
+    public void DifficultyIsRefusedWithoutTheMoneyThenBoughtAndTheAreaRebuiltAtIt()
+    {
+        JsonObject bob = Account("Bob", 3);
+        bob["tutorial_step"] = 50;
+        bob["money"] = 150;
+        bob["territories"] = "{\"1\":\"1\"}";
+        bob["map_informations"] = JsonNode.Parse("{\"1\":{\"difficulty\":1,\"items\":[]}}");
+        LevelCreation hub = Hub();
+        RunUntil(() => hub.AnimationEnded, 30);
+        // The tech tree node that allows difficulty changes (the picker is built with the area's buttons).
+        GlobalsVariables.EnableDifficultyChange = true;
+        hub.CheckTileArea(MacroLevelCommon.Instance.Areas[0], true);
+        EngineLoop.Run(2);
+
+        GameObject picker = MacroLevelCommon.Instance.Areas[0].DifficultySelector;
+        picker.transform.Find("Opener").SendMessage("OnClick");
+        EngineLoop.RunSeconds(1);
+        Assert.Equal(LevelCreation.LevelCreationState.ChooseDifficulty, hub.State);
+        picker.transform.Find("Star2").SendMessage("OnClick");
+        EngineLoop.RunSeconds(1);
+        GameObject price = picker.transform.Find("TerritoryPrice").gameObject;
+        Assert.Equal("200", price.transform.Find("text").GetComponent<UILabel>().text);
+
+        price.SendMessage("OnClick");
+        Assert.True(price.collider.enabled);
+        Assert.Equal(150, (int)GameTools.Player.Money);
+        Assert.False(GameTools.Player.OwnTerritoryDifficulty(1, 2));
+
+        // A reward comes in; the second tap buys the difficulty.
+        hub.ModifyPlayerMoney(100);
+        price.SendMessage("OnClick");
+        RunUntil(() => m_server.Players.Find("Bob")["money"].GetValue<int>() == 50, 5);
+        Assert.True(GameTools.Player.OwnTerritoryDifficulty(1, 2));
+        RunUntil(() => m_server.Players.Find("Bob")["territories"].ToString().Contains("2"), 5);
+
+        picker.transform.Find("Validate").SendMessage("OnClick");
+        RunUntil(() => hub.State == LevelCreation.LevelCreationState.Normal, 5);
+        EngineLoop.RunSeconds(1);
+        Assert.Equal(2, MacroLevelCommon.Instance.Areas[0].SubId);
+        RunUntil(() => m_server.Players.Find("Bob")["map_informations"]["1"]["difficulty"].GetValue<int>() == 2, 5);
+        Assert.Equal(2, m_server.Players.Find("Bob")["map_informations"]["1"]["difficulty"].GetValue<int>());
+    }
+
+    /// <summary>
     /// An attack suffered, as Game/Store keeps it in the defender's unviewed games (the attacker won).
     /// </summary>
     private static string Attack(string attacker, int attackerID, string destructions)
@@ -125,7 +174,7 @@ public class HubJobTests : EngineTest, IDisposable
             TerritoryChoice choice = new TerritoryChoice { AreaID = id, Territories = new List<TerritoryInfos>() };
             for (int difficulty = 1; difficulty <= 4; difficulty++)
             {
-                choice.Territories.Add(new TerritoryInfos { MapName = "Level_Easy_0", Difficulty = difficulty, MoneyCost = 100 * id });
+                choice.Territories.Add(new TerritoryInfos { MapName = "Level_Easy_0", Difficulty = difficulty, MoneyCost = difficulty == 2 ? 200 : 0, StrongMoneyCost = difficulty == 3 ? 5 : difficulty == 4 ? 25 : 0 });
             }
             territories.TerritoryChoices.Add(choice);
             GameObject place = Child(common, "Level" + id);
@@ -158,6 +207,8 @@ public class HubJobTests : EngineTest, IDisposable
         Child(uiRoot, "DragItemPanel").AddComponent<UIDraggablePanel>();
         Child(uiRoot, "StockStart");
         Child(uiRoot, "ExtendZonePosition");
+        Child(Child(uiRoot, "FrontUI"), "AnchorTopRight");
+        Child(uiRoot, "ButtonAttack");
         Child(uiRoot, "StockEnd");
 
         GameObject techTree = new GameObject("TechTree");
