@@ -69,6 +69,37 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
+    /// Job 07: a level reached with a territory bonus makes the hub wait for a territory; a tap on
+    /// a free territory's lock builds it at its lowest difficulty and, once confirmed, the map is
+    /// saved with it.
+    /// </summary>
+    [Fact]
+    public void LevelUpWithATerritoryBonusClaimsTheTappedTerritory()
+    {
+        JsonObject bob = Account("Bob", 3);
+        bob["tutorial_step"] = 50;
+        bob["xp"] = 140;
+        bob["map_informations"] = JsonNode.Parse("{\"1\":{\"difficulty\":1,\"items\":[]}}");
+        // The battle just won left its XP to add.
+        ScoringLevel.XPToAdd = 20;
+        LevelCreation hub = Hub();
+        RunUntil(() => hub.WaitingAreaExtension && !hub.AnimationPlaying, 30);
+        Assert.Equal(LevelCreation.LevelCreationState.ChooseTerritory, hub.State);
+        Assert.Equal(2, GameTools.Player.Level);
+
+        GameObject.Find("Level4").transform.Find("LockTerritory").SendMessage("OnClick");
+        EngineLoop.RunSeconds(2);
+        Assert.Equal(LevelCreation.LevelCreationState.ValidateTerritory, hub.State);
+        GameObject.Find("ButtonValidate(Clone)").SendMessage("OnClick");
+        RunUntil(() => hub.AnimationEnded, 30);
+
+        Assert.Equal(new[] { 1, 4 }, MacroLevelCommon.Instance.Areas.ConvertAll(a => a.AreaId));
+        RunUntil(() => m_server.Players.Find("Bob")["map_informations"]["4"] != null, 5);
+        Assert.Equal(1, m_server.Players.Find("Bob")["map_informations"]["4"]["difficulty"].GetValue<int>());
+        Assert.Equal(2, m_server.Players.Find("Bob")["level"].GetValue<int>());
+    }
+
+    /// <summary>
     /// Job 07: in the difficulty picker of an area, a locked difficulty is refused while the money
     /// does not cover it, then bought (money taken, difficulty owned on the server) and validated:
     /// the area is rebuilt at that difficulty and the map saved.
