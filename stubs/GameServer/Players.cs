@@ -33,7 +33,7 @@ namespace GameServerStandIn
             calls["Player/Connect"] = Connect;
             calls["Player/SetPushToken"] = Connect;
             calls["Player/Pull"] = Pull;
-            calls["Player/Get"] = q => Find(Text(q, "player_to_get")) is JsonObject p ? Reply.Ok(new JsonObject { ["player"] = Public(p) }) : Reply.Status(404);
+            calls["Player/Get"] = q => Find(Text(q, "player_to_get")) is JsonObject p ? Reply.Ok(Public(p)) : Reply.Status(404);
             calls["Player/GetRandoms"] = GetRandoms;
             calls["Player/Update"] = q => Change(q, p => Merge(p, Parse(q["fields"]).AsObject()));
             calls["Player/SetData"] = q => Change(q, p => Obj(p, "data")[Text(q, "key")] = q["value"]?.DeepClone());

@@ -10,6 +10,7 @@ namespace UnityEngine
     internal static class Coroutines
     {
         static readonly List<Coroutine> s_running = new List<Coroutine>();
+        static long s_yields;
 
         internal static void Clear()
         {
@@ -82,6 +83,7 @@ namespace UnityEngine
                 }
                 c.m_waitOn = y;
                 c.m_yieldFrame = Time.frameCount;
+                c.m_yieldOrder = ++s_yields;
                 c.m_yieldedAtEndOfFrame = EngineLoop.CurrentPhase == EngineLoop.Phase.EndOfFrame;
                 WaitForSeconds w = y as WaitForSeconds;
                 if (w != null)
@@ -172,7 +174,13 @@ namespace UnityEngine
 
         internal static void Process(EngineLoop.Phase phase)
         {
-            foreach (Coroutine c in s_running.ToArray())
+            Coroutine[] running = s_running.ToArray();
+            if (phase == EngineLoop.Phase.EndOfFrame)
+            {
+                // as in Unity, the end of the frame resumes coroutines in the order they yielded
+                Array.Sort(running, (a, b) => a.m_yieldOrder.CompareTo(b.m_yieldOrder));
+            }
+            foreach (Coroutine c in running)
             {
                 if (c.m_done)
                 {

@@ -41,6 +41,7 @@ namespace UnityEngine
         internal bool m_done;
         internal object m_waitOn;
         internal int m_yieldFrame;
+        internal long m_yieldOrder;
         internal bool m_yieldedAtEndOfFrame;
         internal float m_resumeTime;
     }

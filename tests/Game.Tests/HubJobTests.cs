@@ -34,6 +34,7 @@ public class HubJobTests : EngineTest, IDisposable
         m_server.Stop();
         GameTools.Player = null;
         ScoringLevel.XPToAdd = 0;
+        LevelAttack.PlayerToAttack = null;
     }
 
     /// <summary>
@@ -146,6 +147,136 @@ public class HubJobTests : EngineTest, IDisposable
         Assert.Equal(2, MacroLevelCommon.Instance.Areas[0].SubId);
         RunUntil(() => m_server.Players.Find("Bob")["map_informations"]["1"]["difficulty"].GetValue<int>() == 2, 5);
         Assert.Equal(2, m_server.Players.Find("Bob")["map_informations"]["1"]["difficulty"].GetValue<int>());
+    }
+
+    /// <summary>
+    /// Job 09: the attack scene shows the defender's map, picks the area to attack and drops the
+    /// paratrooper; the attack button (pressed, not on release) hands the area's defences, tile by
+    /// tile, to the battle and asks for its scene.
+    /// </summary>
+    [Fact]
+    public void AttackButtonHandsTheAttackedAreasDefencesToTheBattle()
+    {
+        JsonObject bob = Account("Bob", 3);
+        bob["tutorial_step"] = 14;
+        m_server.Players.Find("Green")["map_informations"] = JsonNode.Parse("{\"1\":{\"difficulty\":2,\"items\":[{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":1},{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":0}]}}");
+        LevelAttack attack = AttackScene("Green");
+        RunUntil(() => attack.Started, 10);
+        EngineLoop.RunSeconds(10);
+        Assert.Equal(new List<int> { 1 }, LevelAttack.AttackedMapIDs);
+
+        GameObject button = GameObject.Find("ButtonAttack");
+        button.SendMessage("OnPress", false);
+        Assert.False(attack.Attacking);
+        button.SendMessage("OnPress", true);
+        RunUntil(() => Application.loadedLevelName == "VersusScene", 10);
+
+        Assert.Equal("VersusScene", Application.loadedLevelName);
+        Assert.Equal(1, CommonLoader.TerritoryID);
+        Assert.Equal("Turret", CommonLoader.ItemInfos[3].DisplayName);
+        Assert.Null(CommonLoader.ItemInfos[5]);
+        Assert.Equal("Level_Easy_0", VersusScene.SceneToLoad);
+        Assert.Equal(1, VersusScene.VersusToLoad);
+    }
+
+    /// <summary>
+    /// The attack scene (LevelAttack) with the MacroCommon scene it loads, as they wire it, against
+    /// the stored player of that name, as the opponent choice leaves it.
+    /// </summary>
+    private LevelAttack AttackScene(string defender)
+    {
+        NetworkPlayer opponent = null;
+        NetworkWrapper.Instance.GetPlayer(defender, (state, node) => opponent = new NetworkPlayer(node));
+        NetworkWrapper.Instance.PullPlayer(GameTools.GetPlayerPseudo(), GameTools.GetPlayerHash(), (state, node) => GameTools.Player = new NetworkPlayer(GameTools.GetPlayerPseudo(), node));
+        RunUntil(() => opponent != null && GameTools.Player != null, 10);
+        LevelAttack.PlayerToAttack = opponent;
+        LevelAttack.StartNewAttack();
+
+        MacroCommon();
+        PlayerProgression progression = new GameObject("PlayerProgression").AddComponent<PlayerProgression>();
+        progression.LevelInfos = new List<LevelInfos> { new LevelInfos { Level = 1, Xp = 0 }, new LevelInfos { Level = 2, Xp = 150 } };
+        if (SuccesManager.Instance == null)
+        {
+            GameObject succes = new GameObject("SuccesManager");
+            succes.SetActive(false);
+            succes.AddComponent<SuccesManager>().CSVFiles = new List<TextAsset>();
+            succes.SetActive(true);
+        }
+        GameObject uiRoot = new GameObject("Root_Gameplay");
+        uiRoot.AddComponent<UIRoot>();
+        GameObject front = new GameObject("Root_Front");
+        front.AddComponent<UIRoot>();
+        new GameObject("MainCamera") { tag = "MainCamera" }.AddComponent<Camera>();
+        Child(uiRoot, "CameraUI").AddComponent<Camera>();
+        Child(uiRoot, "UIContent");
+        Child(uiRoot, "GameBoard");
+        Child(uiRoot, "Masses");
+        foreach (string name in new[] { "LabelPseudo_left", "LabelOpponent" })
+        {
+            Child(front, name).AddComponent<UILabel>();
+        }
+        foreach (string name in new[] { "LeagueAttack", "LeagueDef", "StarAtt_0", "StarAtt_1", "StarAtt_2", "StarDef_0", "StarDef_1", "StarDef_2" })
+        {
+            Child(front, name).AddComponent<UISprite>();
+        }
+        GameObject button = Child(front, "ButtonAttack");
+        button.AddComponent<BoxCollider>();
+        button.AddComponent<UIButton>();
+        button.AddComponent<AssaultMicro>();
+
+        GameObject scene = new GameObject("LevelAttack");
+        scene.SetActive(false);
+        scene.AddComponent<CreationCameraUpdater>();
+        LevelAttack attack = scene.AddComponent<LevelAttack>();
+        attack.MercenaryContainer = Child(front, "Mercenaries");
+        attack.ReplayParent = Child(front, "Replay");
+        GameObject window = Child(front, "WindowMercenary");
+        window.AddComponent<UIPanel>();
+        attack.MercenaryRoot = window.AddComponent<WindowMercenary>();
+        attack.MercenaryRoot.MercsWindow = Child(window, "Window");
+        attack.MercenaryGrid = Child(Child(Child(attack.MercenaryContainer, "Panel"), "Clip"), "Grid");
+        attack.MercenaryGrid.AddComponent<UIGrid>();
+        attack.PlayerFameRoot = Fame(front, "PlayerFame");
+        attack.OpponentFameRoot = Fame(front, "OpponentFame");
+        attack.LeftPlayerPanel = Panel(front, "Left");
+        attack.RightPlayerPanel = Panel(front, "Right");
+        attack.LeftPlayerELOLabel = Child(front, "LeftElo").AddComponent<UILabel>();
+        attack.RightPlayerELOLabel = Child(front, "RightElo").AddComponent<UILabel>();
+        attack.BossSlot = Child(uiRoot, "BossSlot");
+        attack.TopPanel = Child(front, "TopPanel");
+        attack.TopPanelView = Child(front, "TopPanelView");
+        attack.BonusCWButton = Child(front, "BonusCW");
+        scene.SetActive(true);
+        return attack;
+    }
+
+    /// <summary>
+    /// The medals and title of a player in the attack scene.
+    /// </summary>
+    private static MacroMedalRoot Fame(GameObject parent, string name)
+    {
+        GameObject go = Child(parent, name);
+        go.SetActive(false);
+        MacroMedalRoot fame = go.AddComponent<MacroMedalRoot>();
+        fame.Medals = new List<UISprite> { Child(fame.gameObject, "Medal").AddComponent<UISprite>() };
+        fame.TitleLabel = Child(fame.gameObject, "Title").AddComponent<UILabel>();
+        fame.TitleSprite = Child(fame.gameObject, "TitleSprite").AddComponent<UISprite>();
+        fame.GoldSprites = Child(fame.gameObject, "Gold");
+        fame.PlatiniumSprites = Child(fame.gameObject, "Platinium");
+        go.SetActive(true);
+        return fame;
+    }
+
+    /// <summary>
+    /// A player panel of the attack scene: XP bar, level and money.
+    /// </summary>
+    private static GameObject Panel(GameObject parent, string name)
+    {
+        GameObject panel = Child(parent, name);
+        panel.AddComponent<UISlider>();
+        Child(panel, "lvlTxt").AddComponent<UILabel>();
+        Child(Child(panel, "WeakMoney"), "WeakMoneyLabel").AddComponent<UILabel>();
+        return panel;
     }
 
     /// <summary>
