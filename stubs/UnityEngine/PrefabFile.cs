@@ -5,7 +5,8 @@
 // missing parents are made). A field (or settable property) takes a number, bool, enum name, text ("quoted" when
 // it holds spaces), x,y[,z[,w]] for vectors and colours, x,y,w,h for a Rect, or, for an object reference, the
 // path of an object of this prefab ("." is the root; the component of the field's type on it) or else a resource
-// path (Resources.Load). Array and List elements are separated by ';' ("[]" is empty). '#' starts a comment line.
+// path (Resources.Load), or for a plain object "{field=value ...}". Array and List elements are separated by ';'
+// ("[]" is empty). '#' starts a comment line.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -207,6 +208,22 @@ namespace UnityEngine
                     return c;
                 }
                 return Resources.Load(value, type);
+            }
+            if (value.StartsWith("{") && value.EndsWith("}") && type.IsClass)
+            {
+                // A plain object (a class of values, e.g. an atlas sprite): {field=value field=value}.
+                object plain = Activator.CreateInstance(type);
+                foreach (string pair in value.Substring(1, value.Length - 2).Split(' ', StringSplitOptions.RemoveEmptyEntries))
+                {
+                    int eq = pair.IndexOf('=');
+                    FieldInfo f = eq < 0 ? null : type.GetField(pair.Substring(0, eq), Flags);
+                    if (f == null)
+                    {
+                        throw new FormatException(where + ": " + type.Name + " has no field " + pair);
+                    }
+                    f.SetValue(plain, Convert(root, objects, f.FieldType, pair.Substring(eq + 1), where));
+                }
+                return plain;
             }
             throw new FormatException(where + ": no value of type " + type.Name + " can be written");
         }

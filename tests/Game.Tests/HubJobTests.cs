@@ -13,6 +13,11 @@ using Xunit;
 /// </summary>
 public class HubJobTests : EngineTest, IDisposable
 {
+    /// <summary>
+    /// A map of one area (id 1, difficulty 1) with a turret on tile 3 and on tile 5.
+    /// </summary>
+    private const string Map = "{\"1\":{\"difficulty\":1,\"items\":[{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":1},{\"id\":0},{\"id\":1},{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":0}]}}";
+
     private GameServerStandIn.GameServer m_server;
     private string m_previousServer;
 
@@ -35,6 +40,9 @@ public class HubJobTests : EngineTest, IDisposable
         GameTools.Player = null;
         ScoringLevel.XPToAdd = 0;
         LevelAttack.PlayerToAttack = null;
+        LevelAttack.ReplayMode = false;
+        ScoringLevel.IsRevenge = false;
+        ButtonRevenge.LockRevengeStarted = false;
     }
 
     /// <summary>
@@ -46,7 +54,7 @@ public class HubJobTests : EngineTest, IDisposable
     {
         JsonObject bob = Account("Bob", 3);
         bob["tutorial_step"] = 50;
-        bob["map_informations"] = JsonNode.Parse("{\"1\":{\"difficulty\":1,\"items\":[{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":1},{\"id\":0},{\"id\":1},{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":0}]}}");
+        bob["map_informations"] = JsonNode.Parse(Map);
         bob["items"] = JsonNode.Parse("{\"id0\":{\"count\":0},\"id1\":{\"count\":3}}");
         bob["unviewed"] = JsonNode.Parse("[" + Attack("Green", 2, "0 2 3 5") + "]");
 
@@ -180,17 +188,86 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
+    /// Job 12: the war diary's replay button opens the stored attack in the attack scene, which
+    /// plays it on the map as it was attacked, to the defender's victory; a revenge tap meanwhile is
+    /// refused.
+    /// </summary>
+    [Fact]
+    public void ReplayButtonPlaysTheStoredAttackOnTheMapAsItWasAttacked()
+    {
+        DebriefItem row = WarDiaryRow(false, "1@12 0 0.9@#");
+        row.transform.Find("ButtonShowReplay").GetComponent<ButtonShowReplay>().ShowReplay();
+        row.RevengeButton.GetComponent<ButtonRevenge>().ClickRevenge();
+        EngineLoop.RunSeconds(2);
+        Assert.True(LevelAttack.ReplayMode);
+        Assert.Equal("Green", LevelAttackReplay.PlayerAttacker);
+        Assert.Null(LevelAttack.PlayerToAttack);
+
+        // The Loading scene, added for the load, holds the loading screen.
+        new GameObject("LoadingScreen").AddComponent<LoadingScreen>().Root = new GameObject("LoadingRoot");
+        RunUntil(() => Application.loadedLevelName == "LevelAttack", 10);
+        LevelAttack attack = AttackScene(null);
+        RunUntil(() => attack.VictorySprite.activeSelf, 30);
+
+        Assert.True(attack.VictorySprite.activeSelf);
+        Assert.False(attack.GameOverSprite.activeSelf);
+        AreaBehavior area = MacroLevelCommon.Instance.Areas[0];
+        Assert.Equal(1, area.AreaId);
+        Assert.Equal("Turret", area.GetTileMacro(3).GetItem().ItemInfos.DisplayName);
+    }
+
+    /// <summary>
+    /// Job 12: the war diary's revenge button fetches the attacker and starts an attack on him,
+    /// after which no second revenge on him is offered.
+    /// </summary>
+    [Fact]
+    public void RevengeButtonStartsAnAttackOnTheAttacker()
+    {
+        DebriefItem row = WarDiaryRow(true, "0@#");
+        Assert.True(row.RevengeButton.activeSelf);
+        row.RevengeButton.GetComponent<ButtonRevenge>().ClickRevenge();
+        RunUntil(() => LevelAttack.PlayerToAttack != null, 10);
+        EngineLoop.RunSeconds(1);
+
+        Assert.Equal("Green", LevelAttack.PlayerToAttack.Name);
+        Assert.Equal(1, LevelAttack.PlayerToAttack.ColorID);
+        Assert.True(ScoringLevel.IsRevenge);
+        Assert.False(LevelAttack.ReplayMode);
+        Assert.False(GameTools.Player.RevengeAvailable(2));
+    }
+
+    /// <summary>
+    /// The hub of a player whom Green attacked while he was away, and the row of that attack in the
+    /// war diary.
+    /// </summary>
+    private DebriefItem WarDiaryRow(bool attackerWon, string history)
+    {
+        JsonObject bob = Account("Bob", 3);
+        bob["tutorial_step"] = 50;
+        bob["map_informations"] = JsonNode.Parse(Map);
+        bob["items"] = JsonNode.Parse("{\"id0\":{\"count\":0},\"id1\":{\"count\":3}}");
+        bob["unviewed"] = JsonNode.Parse("[" + Attack("Green", 2, "No_Destruction", attackerWon, history) + "]");
+        LevelCreation hub = Hub();
+        RunUntil(() => hub.AnimationEnded, 30);
+        hub.ShowWarDiary();
+        return hub.DebriefItemsParent.GetComponentInChildren<DebriefItem>();
+    }
+
+    /// <summary>
     /// The attack scene (LevelAttack) with the MacroCommon scene it loads, as they wire it, against
     /// the stored player of that name, as the opponent choice leaves it.
     /// </summary>
     private LevelAttack AttackScene(string defender)
     {
-        NetworkPlayer opponent = null;
-        NetworkWrapper.Instance.GetPlayer(defender, (state, node) => opponent = new NetworkPlayer(node));
-        NetworkWrapper.Instance.PullPlayer(GameTools.GetPlayerPseudo(), GameTools.GetPlayerHash(), (state, node) => GameTools.Player = new NetworkPlayer(GameTools.GetPlayerPseudo(), node));
-        RunUntil(() => opponent != null && GameTools.Player != null, 10);
-        LevelAttack.PlayerToAttack = opponent;
-        LevelAttack.StartNewAttack();
+        if (defender != null)
+        {
+            NetworkPlayer opponent = null;
+            NetworkWrapper.Instance.GetPlayer(defender, (state, node) => opponent = new NetworkPlayer(node));
+            NetworkWrapper.Instance.PullPlayer(GameTools.GetPlayerPseudo(), GameTools.GetPlayerHash(), (state, node) => GameTools.Player = new NetworkPlayer(GameTools.GetPlayerPseudo(), node));
+            RunUntil(() => opponent != null && GameTools.Player != null, 10);
+            LevelAttack.PlayerToAttack = opponent;
+            LevelAttack.StartNewAttack();
+        }
 
         MacroCommon();
         PlayerProgression progression = new GameObject("PlayerProgression").AddComponent<PlayerProgression>();
@@ -246,6 +323,14 @@ public class HubJobTests : EngineTest, IDisposable
         attack.TopPanel = Child(front, "TopPanel");
         attack.TopPanelView = Child(front, "TopPanelView");
         attack.BonusCWButton = Child(front, "BonusCW");
+        attack.VictorySprite = Child(front, "Victory");
+        attack.VictorySprite.SetActive(false);
+        attack.GameOverSprite = Child(front, "GameOver");
+        attack.GameOverSprite.SetActive(false);
+        foreach (string name in new[] { "AnchorTop", "AnchorTopLeft", "AnchorTopRight" })
+        {
+            Child(front, name);
+        }
         scene.SetActive(true);
         return attack;
     }
@@ -282,9 +367,9 @@ public class HubJobTests : EngineTest, IDisposable
     /// <summary>
     /// An attack suffered, as Game/Store keeps it in the defender's unviewed games (the attacker won).
     /// </summary>
-    private static string Attack(string attacker, int attackerID, string destructions)
+    private static string Attack(string attacker, int attackerID, string destructions, bool attackerWon = true, string history = "0@#")
     {
-        return "{\"informations\":{\"name\":\"" + attacker + "\",\"id\":" + attackerID + ",\"color\":1,\"win\":\"true\",\"defender_score\":\"D\",\"attacker_step\":0,\"map_attacked\":0,\"history\":\"0@#\"},\"destructions\":\"" + destructions + "\",\"game_elo_offset_defender\":\"-10\",\"date\":\"2026-12-13T10:00:00\",\"version\":\"1.0.0\"}";
+        return "{\"informations\":{\"name\":\"" + attacker + "\",\"id\":" + attackerID + ",\"color\":1,\"win\":\"" + (attackerWon ? "true" : "false") + "\",\"defender_score\":\"D\",\"attacker_step\":0,\"maps\":" + Map + ",\"map_attacked\":0,\"history\":\"" + history + "\"},\"destructions\":\"" + destructions + "\",\"game_elo_offset_defender\":\"-10\",\"date\":\"2026-12-13T10:00:00\",\"version\":\"1.0.0\"}";
     }
 
     /// <summary>
