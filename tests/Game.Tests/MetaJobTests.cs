@@ -53,6 +53,53 @@ public class MetaJobTests : EngineTest
         }
     }
 
+    /// <summary>
+    /// Job 22, offline: wins stored by three accounts go to the scores file; the hub preloads the
+    /// leagues, the ranking panel opens on the player's league and lists them in score order, the
+    /// player's own row among them.
+    /// </summary>
+    [Fact]
+    public void RankingListsTheStoredPlayersInScoreOrder()
+    {
+        OfflineVersion.IsOffline = true;
+        try
+        {
+            CommonLoader.Instance.DifficultyIndex = 1;
+            ScoringLevel.MapScoringData = new ScoringMicroData();
+            foreach ((string name, int points) in new[] { ("Ann", 1500), ("Bea", 1800), ("Bob", 900) })
+            {
+                NetworkWrapper.Instance.OldCreateAccount(name, 1, (state, node) => { });
+                ScoringLevel.MapScoringData.TotalPoints = points;
+                NetworkWrapper.Instance.StoreGame(new GameStoreDatas(true, 939, 944, new JSONClass(), string.Empty, 0, 0, new JSONClass()));
+            }
+            NetworkWrapper.Instance.PullPlayer("Bob", OfflineVersion.Hash, (state, node) => GameTools.Player = new NetworkPlayer("Bob", node));
+            Hub();
+            RankingPanelController ranking = Ranking();
+            LevelCreation.Instance.PanelRanking = ranking.GetComponent<UIPanel>();
+            EngineLoop.Run(1);
+
+            LevelCreation.Instance.PreloadLeagueRanking();
+            ranking.CallAwake();
+            EngineLoop.Run(90);
+
+            string[] names = new string[4];
+            for (int i = 0; i < 4; i++)
+            {
+                Transform entry = ranking.Grid.transform.Find("Entry_00" + (i + 1));
+                names[i] = entry.gameObject.activeSelf ? entry.GetComponent<RankingUIEntryContainer>().NameLabel.text : null;
+            }
+            Assert.Equal(new[] { "Bea", "Ann", "Bob", null }, names);
+            Assert.Equal("1800", ranking.Grid.transform.Find("Entry_001").GetComponent<RankingUIEntryContainer>().EloLabel.text);
+            Assert.False(ranking.OutOfListPersoContainer.activeSelf);
+        }
+        finally
+        {
+            ScoringLevel.MapScoringData = null;
+            GameTools.Player = null;
+            OfflineVersion.IsOffline = false;
+        }
+    }
+
     private static void OfflinePlayer()
     {
         NetworkWrapper.Instance.OldCreateAccount("Bob", 2, (state, node) => { });
@@ -81,5 +128,72 @@ public class MetaJobTests : EngineTest
         hub.Inventory = new Inventory();
         LevelCreation.Instance = hub;
         return hub;
+    }
+    /// <summary>The hub's ranking panel ("RankingTweenPanel"), its grid, league plates and entry row, as the scene wires them.</summary>
+    private static RankingPanelController Ranking()
+    {
+        GameObject go = new GameObject("RankingTweenPanel");
+        go.SetActive(false);
+        go.AddComponent<UIPanel>();
+        RankingPanelController ranking = go.AddComponent<RankingPanelController>();
+        ranking.ListPanel = Child(go, "List").AddComponent<UIPanel>();
+        ranking.ListPanel.gameObject.AddComponent<UIDraggablePanel>();
+        ranking.Grid = Child(ranking.ListPanel.gameObject, "Grid").AddComponent<UIGrid>();
+        ranking.LoadingParent = Child(go, "Loading");
+        ranking.CloseButton = Child(go, "Close").AddComponent<UIButton>();
+        ranking.OutOfListPersoContainer = Child(go, "OutOfList");
+        RankingEntryRow(ranking.OutOfListPersoContainer);
+        ranking.RankingEntryPrefab = RankingEntryRow(null);
+        ranking.PlateLeague = new List<PlateButton>();
+        for (int i = 0; i < 5; i++)
+        {
+            GameObject plate = Child(go, "Plate" + i);
+            plate.AddComponent<UISprite>();
+            Child(plate, "outline_BG");
+            PlateButton button = plate.AddComponent<PlateButton>();
+            button.LeagueID = i;
+            ranking.PlateLeague.Add(button);
+        }
+        foreach (PlateButton plate in ranking.PlateLeague)
+        {
+            plate.Plate1 = ranking.PlateLeague[0];
+            plate.Plate2 = ranking.PlateLeague[1];
+            plate.Plate3 = ranking.PlateLeague[2];
+            plate.Plate4 = ranking.PlateLeague[3];
+            plate.Plate5 = ranking.PlateLeague[4];
+        }
+        go.SetActive(true);
+        return ranking;
+    }
+
+    private static GameObject RankingEntryRow(GameObject parent)
+    {
+        GameObject row = parent == null ? new GameObject("RankingEntry") : Child(parent, "RankingEntry");
+        RankingUIEntryContainer entry = row.AddComponent<RankingUIEntryContainer>();
+        entry.NameLabel = Child(row, "Name").AddComponent<UILabel>();
+        entry.EloLabel = Child(Child(row, "EloRoot"), "Elo").AddComponent<UILabel>();
+        entry.RankLabel = Child(row, "Rank").AddComponent<UILabel>();
+        entry.TitleSprite = Child(row, "Title").AddComponent<UISprite>();
+        entry.SpriteToColor = Child(row, "Color").AddComponent<UISprite>();
+        entry.SelfOutline = Child(row, "SelfOutline");
+        entry.SelfOutline.AddComponent<UISprite>();
+        entry.Background = Child(row, "Background").AddComponent<UISprite>();
+        entry.UpIndicator = Child(row, "Up");
+        Child(entry.UpIndicator, "Label").AddComponent<UILabel>();
+        entry.DownIndicator = Child(row, "Down");
+        Child(entry.DownIndicator, "Label").AddComponent<UILabel>();
+        entry.EqualIndicator = Child(row, "Equal");
+        entry.Medals = new List<UISprite>();
+        entry.GoldName = Child(row, "GoldName");
+        entry.PlatiniumName = Child(row, "PlatiniumName");
+        entry.Zoom = Child(row, "Zoom");
+        return row;
+    }
+
+    private static GameObject Child(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.parent = parent.transform;
+        return go;
     }
 }
