@@ -100,6 +100,124 @@ public class MetaJobTests : EngineTest
         }
     }
 
+    /// <summary>
+    /// Job 15: the tech tree opened from the hub; a node above the player's level is refused, a node
+    /// of the player's level is bought: unlocked, its price taken, and the tree and money stored.
+    /// </summary>
+    [Fact]
+    public void TechNodeIsBoughtAndStoredAndANodeAboveThePlayersLevelRefused()
+    {
+        using (Online server = new Online())
+        {
+            server.Player("Builder", 3, p => { p["money"] = 500; p["tutorial_step"] = 50; });
+            LevelCreation hub = Hub();
+            hub.MoneyLabel = new GameObject("MoneyLabel").AddComponent<UILabel>();
+            EnableNode mines = TechNode("Mines", 1, 300, null);
+            EnableNode minesUp = TechNode("MinesUp", 5, 100, mines);
+            GameObject treeGo = new GameObject("TechTree");
+            treeGo.SetActive(false);
+            TechTreeSpace.TechTree tree = treeGo.AddComponent<TechTreeSpace.TechTree>();
+            tree.Root = Child(treeGo, "Root").AddComponent<TechTreeRoot>();
+            tree.Root.OverrideLevelForColor = new List<int>();
+            tree.Nodes = new List<TechTreeRootNode> { new TechTreeRootNode { SaveID = "Mines", Node = mines } };
+            treeGo.SetActive(true);
+            tree.ReadTechTree(GameTools.Player.TechTree);
+            GameObject treeRoot = new GameObject("TreeRoot");
+            TechTreeSceneRoot screen = treeRoot.AddComponent<TechTreeSceneRoot>();
+            screen.LevelLabel = Child(treeRoot, "Level").AddComponent<UILabel>();
+            screen.MoneyLabel = Child(treeRoot, "Money").AddComponent<UILabel>();
+            GameObject branches = Child(treeRoot, "Branches");
+            branches.SetActive(false);
+            TechTreeBranch branch = TechBranch(branches, mines);
+            branches.AddComponent<TechTreeBranchContainer>();
+            branches.SetActive(true);
+            OpenTechTreeButton opener = new GameObject("ButtonTechTree").AddComponent<OpenTechTreeButton>();
+            opener.GameObjectName = "TreeRoot";
+            opener.Precache();
+            EngineLoop.Run(2);
+
+            branch.OnNodeSelected(minesUp.GraphicNode);
+            branch.OnNodeBuy();
+            Assert.False(minesUp.Unlocked);
+            Assert.Equal(500, (int)GameTools.Player.Money);
+
+            branch.OnNodeSelected(mines.GraphicNode);
+            branch.OnNodeBuy();
+            Assert.True(mines.Unlocked);
+            Assert.Equal(200, (int)GameTools.Player.Money);
+            Assert.Equal("200", screen.MoneyLabel.text);
+            server.RunUntil(() => server.Stored("Builder")["techtree"] != null && (int)server.Stored("Builder")["money"] == 200);
+            Assert.Contains("\"count\":1", server.Stored("Builder")["techtree"].ToJsonString().Replace("\\", ""));
+        }
+    }
+
+    private static EnableNode TechNode(string name, int level, int cost, TechTreeNode parent)
+    {
+        EnableNode node = new GameObject(name).AddComponent<EnableNode>();
+        node.RequestLevel = level;
+        node.RequestCost = cost;
+        node.OverrideLevelForColor = new List<int>();
+        node.IconSprites = new List<SpriteIconPart>();
+        node.IconLabel = new List<LabelIconPart>();
+        node.Parent = parent;
+        if (parent != null)
+        {
+            parent.Son = node;
+        }
+        return node;
+    }
+
+    /// <summary>A branch of the tree screen, with its node panel, description panel and node rows, as the scene wires them.</summary>
+    private static TechTreeBranch TechBranch(GameObject treeRoot, TechTreeNode first)
+    {
+        GameObject go = Child(treeRoot, "Branch0");
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<UIPlayTween>();
+        go.AddComponent<UIDragPanelContents>().draggablePanel = treeRoot.AddComponent<UIDraggablePanel>();
+        Child(Child(Child(go, "TweenGOPosition"), "NodeDesc"), "Close");
+        TechTreeBranch branch = go.AddComponent<TechTreeBranch>();
+        branch.BranchNodeRoot = first;
+        branch.Visual = Child(go, "Visual");
+        Child(branch.Visual, "GreyBG").AddComponent<UISprite>();
+        branch.BranchPanel = Child(go, "BranchPanel");
+        branch.BranchPanel.AddComponent<UIPanel>();
+        branch.BranchPanel.AddComponent<UIDraggablePanel>();
+        Child(branch.BranchPanel, "Grid").AddComponent<UIGrid>();
+        branch.ScrollBar = Child(go, "ScrollBar");
+        branch.DragPanel = treeRoot;
+        branch.BranchTitle = Child(go, "Title").transform;
+        branch.NodeDescriptionPanel = Child(go, "NodeDescription");
+        TechTreeNodeDescriptor descriptor = branch.NodeDescriptionPanel.AddComponent<TechTreeNodeDescriptor>();
+        descriptor.DescLabel = Child(branch.NodeDescriptionPanel, "Desc").AddComponent<UILabel>();
+        descriptor.DescTile = Child(branch.NodeDescriptionPanel, "Title").AddComponent<UILabel>();
+        descriptor.GiftCount = Child(branch.NodeDescriptionPanel, "GiftCount").AddComponent<UILabel>();
+        descriptor.GiftSprite = Child(branch.NodeDescriptionPanel, "Gift");
+        descriptor.NoGiftSprite = Child(branch.NodeDescriptionPanel, "NoGift");
+        Child(descriptor.NoGiftSprite, "Button").AddComponent<UISprite>();
+        branch.BranchNodeSeuilPrefab = new GameObject("Seuil");
+        branch.BranchNodeSeuilPrefab.AddComponent<MultipleUIDragPanelContents>();
+        GameObject row = branch.BranchNodePrefab = new GameObject("Node");
+        row.AddComponent<BoxCollider>();
+        row.AddComponent<UIPlayTween>();
+        row.AddComponent<MultipleUIDragPanelContents>();
+        TechTreeGraphicNode graphic = row.AddComponent<TechTreeGraphicNode>();
+        graphic.LevelLabel = Child(row, "Level").AddComponent<UILabel>();
+        graphic.MedalLabel = Child(row, "Medal").AddComponent<UILabel>();
+        graphic.HexaSelector = Child(row, "HexaSelector");
+        graphic.HexaSelectorColor = graphic.HexaSelector.AddComponent<UISprite>();
+        graphic.NewPastille = Child(row, "NewPastille");
+        graphic.Exlam = graphic.NewPastille.AddComponent<UISprite>();
+        Child(row, "Lock").AddComponent<UISprite>();
+        Child(row, "Logo").AddComponent<TweenScale>();
+        GameObject bg = Child(Child(row, "Bg"), "Sprite");
+        bg.AddComponent<UISprite>();
+        bg.AddComponent<TweenColor>();
+        GameObject hexa = Child(row, "HexaSprite");
+        hexa.AddComponent<UISprite>();
+        hexa.AddComponent<TweenScale>();
+        return branch;
+    }
+
     private static void OfflinePlayer()
     {
         NetworkWrapper.Instance.OldCreateAccount("Bob", 2, (state, node) => { });
