@@ -218,6 +218,96 @@ public class MetaJobTests : EngineTest
         return branch;
     }
 
+    /// <summary>
+    /// Job 20: the day's quests come with the pulled player; a tech purchase pushed as quest progress
+    /// completes one and stores it, the panel's reward tap pays it and a key, and a quest already
+    /// collected takes no more progress.
+    /// </summary>
+    [Fact]
+    public void DailyQuestCompletedByProgressPaysItsRewardOnceCollected()
+    {
+        using (Online server = new Online())
+        {
+            Translations("M1043", "M1020");
+            SuccesManager succes = Succes();
+            new GameObject("DailyQuestItemPastille").AddComponent<NewPastilleBehavior>();
+            LevelCreation hub = Hub();
+            hub.KeyLabel = new GameObject("KeyLabel").AddComponent<UILabel>();
+            server.Player("Quester", 0, p => p["daily_quests"] = System.Text.Json.Nodes.JsonNode.Parse(
+                "{\"M1043\":{\"quantity\":1,\"reward_type\":\"SC\",\"reward_quantity\":50},\"M1020\":{\"quantity\":2,\"reward_type\":\"XP\",\"reward_quantity\":30}}"));
+            succes.ReadDescription();
+            List<DailyQuest> quests = GameTools.Player.DailyQuestManager.DailyQuests;
+            Assert.Equal(new[] { "M1043", "M1020", "QUEST_UNAVAILABLE" }, quests.ConvertAll(q => q.ID));
+
+            DailyQuestSingleton.Instance.PushDailyQuest(DailyQuestSingleton.UnlockTechtree, 1);
+            DailyQuestSingleton.Instance.PushDailyQuest("M1020", 1);
+            Assert.Equal(SuccesState.Unlocked, quests[0].State);
+            Assert.Equal(SuccesState.Locked, quests[1].State);
+            server.RunUntil(() => server.Stored("Quester")["current_daily_quests"]?["M1043"]?["variable_count"]?.GetValue<int>() == 1);
+
+            DailyQuestContainer container = QuestContainer(quests[0]);
+            int medals = ScoringLevel.MedalToAdd;
+            container.GetReward();
+            Assert.Equal(medals + 50, ScoringLevel.MedalToAdd);
+            Assert.Equal(SuccesState.Completed, quests[0].State);
+            Assert.Equal("1", hub.KeyLabel.text);
+            server.RunUntil(() => server.Stored("Quester")["current_daily_quests"]["M1043"]["state_id"].GetValue<int>() == 2);
+
+            DailyQuestSingleton.Instance.PushDailyQuest(DailyQuestSingleton.UnlockTechtree, 1);
+            Assert.Equal(1, quests[0].CurrentValue);
+        }
+    }
+
+    /// <summary>The language prefab ("LocalisationPrefab"), holding the texts of the given keys in English.</summary>
+    private static void Translations(params string[] keys)
+    {
+        GameObject go = new GameObject("Localisation");
+        go.SetActive(false);
+        go.tag = "LocalisationPrefab";
+        TranslationBase translations = go.AddComponent<TranslationBase>();
+        Encyclopedia english = new Encyclopedia("EN");
+        english.Pages.Add(new EncyclopediaPages("Quests"));
+        foreach (string key in keys)
+        {
+            english.Pages[0].Add(new Definition { Key = key, Trad = key + " text" });
+        }
+        translations.Encyclopedias = new List<Encyclopedia> { english };
+        go.SetActive(true);
+    }
+
+    /// <summary>One quest row of the daily quest panel, as the scene wires it.</summary>
+    private static DailyQuestContainer QuestContainer(DailyQuest quest)
+    {
+        GameObject go = new GameObject("QuestContainer1");
+        go.SetActive(false);
+        DailyQuestContainer container = go.AddComponent<DailyQuestContainer>();
+        container.Title = Child(go, "Title").AddComponent<UILabel>();
+        container.RewardButton = Child(go, "Reward").AddComponent<UIButton>();
+        container.RewardRect = Child(go, "RewardRect");
+        container.RewardCountLabel = Child(go, "RewardCount").AddComponent<UILabel>();
+        container.FinishObj = Child(go, "Finish");
+        Child(container.FinishObj, "Label").AddComponent<UILabel>();
+        container.XSprite = Child(go, "X");
+        container.XPRewardObj = Child(go, "XP");
+        container.XPRewardObj.AddComponent<UILabel>();
+        container.SCRewardObj = Child(go, "SC");
+        container.SCRewardObj.AddComponent<UISprite>();
+        container.HCRewardObj = Child(go, "HC");
+        container.HCRewardObj.AddComponent<UISprite>();
+        container.KeyLabel = Child(go, "KeyLabel");
+        container.KeyLabel.AddComponent<UILabel>();
+        container.KeySprite = Child(go, "KeySprite");
+        container.KeySprite.AddComponent<UISprite>();
+        container.KeyX = Child(go, "KeyX");
+        container.KeyX.AddComponent<UISprite>();
+        container.ProgressBar = Child(go, "Progress").AddComponent<UISlider>();
+        container.ProgressLabel = Child(go, "ProgressLabel").AddComponent<UILabel>();
+        go.SetActive(true);
+        container.DailyQuest = quest;
+        container.Initialise();
+        return container;
+    }
+
     private static void OfflinePlayer()
     {
         NetworkWrapper.Instance.OldCreateAccount("Bob", 2, (state, node) => { });
