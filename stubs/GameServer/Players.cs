@@ -43,7 +43,7 @@ namespace GameServerStandIn
             calls["Player/StartAttack"] = StartAttack;
             calls["Player/GetCard"] = q => Change(q, p => { });
             calls["Player/GetCardBoss"] = q => Change(q, p => { });
-            calls["Player/CollectCard"] = q => Change(q, p => Obj(p, "collection")[Text(q, "item_id") + "_" + Int(q, "card_id")] = 1);
+            calls["Player/CollectCard"] = q => Change(q, p => AddCard(p, Text(q, "item_id"), Int(q, "card_id"), true));
             calls["Player/UnlockItem"] = q => Change(q, p => Obj(p, "hidden_collection")[Text(q, "item_id")] = q["upgrade"] == null ? "0" : Text(q, "upgrade"));
             calls["Player/GetPieces"] = q => Change(q, p => p["pillaging_pieces"] = Pieces(p, Int(q, "territory_id"), Int(q, "circle_index"), false));
             calls["Player/PillagePieces"] = PillagePieces;
@@ -458,6 +458,21 @@ namespace GameServerStandIn
                 return text.StartsWith("{") || text.StartsWith("[") ? JsonNode.Parse(text) : node.DeepClone();
             }
             return node?.DeepClone() ?? new JsonObject();
+        }
+
+        /// <summary>A card in the collection as the client reads it: {item: {unlocked: [{id}], not_collected: [{id}], upgrade: []}}; a new card is not collected until the player collects it.</summary>
+        public static void AddCard(JsonObject player, string itemId, int cardId, bool collected)
+        {
+            JsonObject item = Obj(Obj(player, "collection"), itemId);
+            foreach (string list in new[] { "unlocked", "not_collected", "upgrade" })
+                if (!(item[list] is JsonArray))
+                    item[list] = new JsonArray();
+            JsonArray notCollected = item["not_collected"].AsArray();
+            notCollected.Where(c => Int(c.AsObject(), "id") == cardId).ToList().ForEach(c => notCollected.Remove(c));
+            if (!collected)
+                notCollected.Add(new JsonObject { ["id"] = cardId });
+            if (!item["unlocked"].AsArray().Any(c => Int(c.AsObject(), "id") == cardId))
+                item["unlocked"].AsArray().Add(new JsonObject { ["id"] = cardId });
         }
 
         public static JsonObject Obj(JsonObject parent, string key)

@@ -15,6 +15,7 @@ namespace GameServerStandIn
         readonly Players m_players;
         readonly JsonArray m_categories;
         readonly List<JsonObject> m_articles;
+        readonly List<JsonObject> m_cards;
         readonly Dictionary<string, JsonObject> m_keys = new Dictionary<string, JsonObject>();
         readonly List<JsonObject> m_orders = new List<JsonObject>();
 
@@ -24,6 +25,7 @@ namespace GameServerStandIn
             JsonNode catalogue = JsonNode.Parse(File.ReadAllText(file));
             m_categories = catalogue["categories"].AsArray();
             m_articles = catalogue["articles"].AsArray().Select(a => a.AsObject()).ToList();
+            m_cards = catalogue["cards"].AsArray().Select(c => c.AsObject()).ToList();
         }
 
         public void Register(Dictionary<string, Func<JsonObject, Reply>> calls)
@@ -121,8 +123,8 @@ namespace GameServerStandIn
             return Reply.Ok(new JsonObject { ["drop"] = order["drop"].DeepClone() });
         }
 
-        /// <summary>Adds the contents of the articles (prisms, gold, keys, XP) to the player; the drop lists them as the client reads it.</summary>
-        static JsonArray Give(JsonObject player, List<(JsonObject article, int quantity)> lines)
+        /// <summary>Adds the contents of the articles (prisms, gold, keys, XP, cards) to the player; the drop lists them as the client reads it.</summary>
+        JsonArray Give(JsonObject player, List<(JsonObject article, int quantity)> lines)
         {
             JsonArray drop = new JsonArray();
             foreach ((JsonObject article, int quantity) in lines)
@@ -148,6 +150,11 @@ namespace GameServerStandIn
                         data["Keys"] = Players.Int(data, "Keys") + amount;
                         drop.Add(new JsonObject { ["KEYS"] = amount });
                     }
+                    else if (key == "Carte_argent" || key == "Carte_or" || key == "Carte_platine")
+                    {
+                        for (int i = 0; i < amount; i++)
+                            drop.Add(GiveCard(player, key));
+                    }
                     else if (type == "TACTILWARSXP")
                     {
                         player["xp"] = Players.Int(player, "xp") + amount * 200;
@@ -155,6 +162,16 @@ namespace GameServerStandIn
                 }
             }
             return drop;
+        }
+
+        /// <summary>The first card of the rarity that the player lacks (else the first of the rarity), added to the collection as not collected.</summary>
+        JsonObject GiveCard(JsonObject player, string rarity)
+        {
+            List<JsonObject> cards = m_cards.Where(c => Players.Text(c, "rarity") == rarity).ToList();
+            JsonObject owned = Players.Obj(player, "collection");
+            JsonObject card = cards.FirstOrDefault(c => !(owned[Players.Text(c, "item_id")]?["unlocked"] is JsonArray unlocked && unlocked.Any(u => Players.Int(u.AsObject(), "id") == Players.Int(c, "card_id")))) ?? cards[0];
+            Players.AddCard(player, Players.Text(card, "item_id"), Players.Int(card, "card_id"), false);
+            return new JsonObject { ["item_id"] = Players.Text(card, "item_id"), ["card_id"] = Players.Int(card, "card_id"), ["prisms_given"] = 0, ["gold_given"] = 0 };
         }
     }
 }

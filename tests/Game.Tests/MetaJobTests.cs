@@ -308,6 +308,116 @@ public class MetaJobTests : EngineTest
         return container;
     }
 
+    /// <summary>
+    /// Job 16: the collection read from the shipped CSV; a silver card pack bought in the shop opens
+    /// in the booster area and its cards enter the collection, stored as new until collected; the
+    /// free pack is claimed and its countdown starts again.
+    /// </summary>
+    [Fact]
+    public void BoughtPackCardsEnterTheCollectionAndTheFreePackRestartsItsCountdown()
+    {
+        using (Online server = new Online())
+        {
+            SuccesManager succes = Succes();
+            Hub().KeyLabel = new GameObject("KeyLabel").AddComponent<UILabel>();
+            server.Player("Collector", 4, p => p["money"] = 1000);
+            succes.ReadDescription();
+            CollectionManagerUI collection = Collection();
+            collection.Initialise(GameTools.Player.CollectionRawData);
+            BoosterArea area = Boosters();
+            new GameObject("ShopInfos").AddComponent<ShopInfo>();
+            server.RunUntil(() => ShopInfo.Instance.IsReady);
+
+            Assert.Equal("received", PurchaseTests.Purchase(server, ShopInfo.Instance.GetBoosterByArticleID(103)));
+            server.RunUntil(() => area.IsActive);
+            area.GetComponentInChildren<MacroBooster>().OnClic();
+            server.RunUntil(() => !area.IsActive);
+
+            string[] cards = { "02_0", "02_1", "13_0" };
+            Assert.All(cards, card => Assert.True(GameTools.Player.Collection.GetPartState(card)));
+            Assert.False(GameTools.Player.Collection.GetPartState("13_1"));
+            Assert.True(CollectionManager.GetCollectionItem(2).Parts[0].JustUnlocked);
+            Assert.Equal("[{\"id\":0},{\"id\":1}]", server.Stored("Collector")["collection"]["02"]["not_collected"].ToJsonString());
+            GameTools.Player.Collection.CollectPart("02", 0);
+            server.RunUntil(() => server.Stored("Collector")["collection"]["02"]["not_collected"].AsArray().Count == 1);
+
+            FreeBoosterManager free = FreePack();
+            free.SetAvailable();
+            free.Click();
+            server.RunUntil(() => free.LabelTime.text.StartsWith("07h59"));
+            Assert.Equal(24 * 3600, (int)server.Stored("Collector")["free_booster_remaining_time"]);
+        }
+    }
+
+    /// <summary>The collection screen: its grid and the board rows the scene wires.</summary>
+    private static CollectionManagerUI Collection()
+    {
+        GameObject go = new GameObject("Collection");
+        go.SetActive(false);
+        CollectionManagerUI collection = go.AddComponent<CollectionManagerUI>();
+        collection.CSVFile = Resources.Load("Collection/Collection") as TextAsset;
+        collection.BoardsGrid = Child(go, "Grid");
+        collection.BoardsGrid.AddComponent<UIGrid>();
+        collection.BoardsGrid.AddComponent<GridCollection>();
+        GameObject board = collection.BoardPrefab = new GameObject("Board");
+        board.SetActive(false);
+        CollectionBoard row = board.AddComponent<CollectionBoard>();
+        Child(Child(board, "CollectionIllu"), "Texture").AddComponent<UITexture>();
+        row.CollectionCache = Child(board, "Cache");
+        row.TitleLabel = Child(board, "Title").AddComponent<UILabel>();
+        row.CollectButton = Child(board, "Collect");
+        row.CollectButton.AddComponent<BuyCardButton>().BuySprites = Child(row.CollectButton, "BuySprites");
+        row.ActivationButton = Child(board, "Activation");
+        row.LabelTimer = Child(board, "Timer").AddComponent<UILabel>();
+        row.LabelTimer.gameObject.SetActive(false);
+        board.SetActive(true);
+        collection.lockprefab = new GameObject("Lock");
+        Child(collection.lockprefab, "BG").AddComponent<UISprite>();
+        go.SetActive(true);
+        return collection;
+    }
+
+    /// <summary>The hub's booster area ("BoosterMacroManager") and the pack it opens.</summary>
+    private static BoosterArea Boosters()
+    {
+        GameObject go = new GameObject("BoosterArea");
+        go.tag = "BoosterMacroManager";
+        BoosterArea area = go.AddComponent<BoosterArea>();
+        area.Grey = Child(go, "Grey");
+        area.Grey.AddComponent<UITexture>();
+        area.CollectionButton = Child(go, "CollectionButton");
+        area.CollectionButton.AddComponent<UISprite>();
+        area.CenterAnchor = Child(go, "Center");
+        area.BottomLeftAnchor = Child(go, "BottomLeft");
+        area.DoubleLabel = Child(go, "Double");
+        area.DoubleLabel.AddComponent<UILabel>();
+        area.DoubleLabel.AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
+        GameObject pack = area.MacroBoosterPrefab = new GameObject("MacroBooster");
+        pack.SetActive(false);
+        pack.AddComponent<UIButton>();
+        pack.AddComponent<BoxCollider>();
+        pack.AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
+        MacroBooster booster = pack.AddComponent<MacroBooster>();
+        booster.Visual = Child(pack, "Visual").AddComponent<UITexture>();
+        GameObject reward = new GameObject("Reward");
+        booster.MacroBoosterRewardPrefab = reward.AddComponent<MapCreationBoosterReward>();
+        booster.MacroBoosterRewardPrefab.Visual = Child(reward, "Visual").AddComponent<UISprite>();
+        booster.MacroBoosterRewardPrefab.DoubleLabel = Child(reward, "Double").AddComponent<UILabel>();
+        pack.SetActive(true);
+        return area;
+    }
+
+    /// <summary>The hub's free pack button.</summary>
+    private static FreeBoosterManager FreePack()
+    {
+        GameObject go = new GameObject("FreeBooster");
+        FreeBoosterManager free = go.AddComponent<FreeBoosterManager>();
+        free.TextureBoosters = new[] { Child(go, "Texture").AddComponent<UISprite>() };
+        free.LabelTime = Child(Child(go, "Time"), "Label").AddComponent<UILabel>();
+        free.CircleInline = Child(go, "Circle");
+        return free;
+    }
+
     private static void OfflinePlayer()
     {
         NetworkWrapper.Instance.OldCreateAccount("Bob", 2, (state, node) => { });

@@ -65,7 +65,7 @@ public class PurchaseTests : EngineTest
     }
 
     /// <summary>Buys through the purchase controller, as a shop tile's tap does, and waits for its end.</summary>
-    private static string Purchase(Online server, Booster booster)
+    internal static string Purchase(Online server, Booster booster)
     {
         string result = null;
         ShopPruchaseController controller = ShopPruchaseController.Instance;
