@@ -418,6 +418,93 @@ public class MetaJobTests : EngineTest
         return free;
     }
 
+    /// <summary>
+    /// Job 19: the Colour War screen reads the season from the server after a won attack: the
+    /// winner's colour leads the scores with its crown, its path takes the conquered hexagon, and
+    /// the season's countdown runs.
+    /// </summary>
+    [Fact]
+    public void ColourWarSeasonShowsTheWinningColourAheadWithItsConqueredHexagon()
+    {
+        using (Online server = new Online())
+        {
+            Succes();
+            server.Player("Warrior", 2, p => { p["data"] = new System.Text.Json.Nodes.JsonObject { ["TutoGDC"] = 1 }; p["tutorial_step"] = 50; });
+            int blue = (int)server.Stored("Blue")["id"];
+            bool stored = false;
+            NetworkWrapper.Instance.StoreGame(new GameStoreDatas(true, GameTools.Player.ID, blue, new JSONClass(), string.Empty, 10, -10, new JSONClass()), (state, node) => stored = true);
+            server.RunUntil(() => stored);
+            GameObject panelButton = new GameObject("ColorWarPanelButton");
+            panelButton.SetActive(false);
+            panelButton.AddComponent<ColorWarPanelButton>().Grey = Child(panelButton, "Grey");
+            panelButton.GetComponent<ColorWarPanelButton>().InfoPanel = Child(panelButton, "Info");
+            panelButton.SetActive(true);
+            ColorwarContainer season = ColourWar();
+            server.RunUntil(() => season.TimeEnd != default(System.DateTime));
+            EngineLoop.Run(5);
+
+            Assert.Same(season.Scores[0], System.Array.Find(season.Scores, s => s.ColorIndex == 2));
+            Assert.Equal("1", season.Scores[0].LabelScore.text);
+            Assert.True(season.Scores[0].BigCrown.activeSelf);
+            Assert.Equal("0", season.Scores[1].LabelScore.text);
+            Assert.Equal(1, season.ColorWarPathRoots[2].HexaProgression[0].SubHexaActivated);
+            Assert.True(season.ColorWarPathRoots[2].HexaProgression[0].Hexagons[0].gameObject.activeSelf);
+            Assert.Equal(0, season.ColorWarPathRoots[0].HexaProgression[0].SubHexaActivated);
+            Assert.Matches(@"^\d+:\d\d:\d\d:\d\d$", season.LabelDateColorWar.text);
+        }
+    }
+
+    /// <summary>The Colour War screen: score boxes and the six colours' paths, as the scene wires them.</summary>
+    private static ColorwarContainer ColourWar()
+    {
+        GameObject go = new GameObject("ColorWar");
+        go.SetActive(false);
+        ColorwarContainer season = go.AddComponent<ColorwarContainer>();
+        season.Couronne = Child(go, "Couronne");
+        season.InfoPanel = Child(go, "Info");
+        season.HomeRoot = Child(go, "Home");
+        season.ScorePanel = Child(go, "Scores");
+        season.LabelDateColorWar = Child(Child(go, "Date").AddComponent<UILabel>().gameObject, "Label").AddComponent<UILabel>();
+        season.LabelDateNextTurn = Child(go, "NextTurn").AddComponent<UILabel>();
+        season.ColorWarButton = new List<ColorWarButton>();
+        season.ColorWarPathRoots = new ColorWarPathRoot[6];
+        season.Scores = new ColorScoreUI[6];
+        for (int colour = 0; colour < 6; colour++)
+        {
+            GameObject score = Child(season.ScorePanel, "Score" + colour);
+            ColorScoreUI ui = season.Scores[colour] = score.AddComponent<ColorScoreUI>();
+            ui.BGColor = score.AddComponent<UISprite>();
+            ui.LabelScore = Child(score, "Label").AddComponent<UILabel>();
+            ui.LittleCrown = Child(score, "LittleCrown");
+            ui.BigCrown = Child(score, "BigCrown");
+            ui.GiftSprite = Child(score, "Gift").AddComponent<UISprite>();
+            GameObject path = Child(go, "Path" + colour);
+            ColorWarPathRoot root = season.ColorWarPathRoots[colour] = path.AddComponent<ColorWarPathRoot>();
+            root.ColorIndex = colour;
+            root.OpponnentPastille = Child(path, "Opponent");
+            root.OpponentLink = Child(path, "Link").AddComponent<UISprite>();
+            root.SpriteOutline = Child(path, "Outline");
+            root.HexaProgression = new List<ColorWarHexaProgression>();
+            for (int big = 0; big < 4; big++)
+            {
+                GameObject hexa = Child(path, "Hexa" + big);
+                hexa.AddComponent<UISprite>();
+                ColorWarHexaProgression progression = hexa.AddComponent<ColorWarHexaProgression>();
+                progression.Hexagons = new UISprite[3];
+                progression.hexaSpot = new List<Transform>();
+                for (int sub = 0; sub < 3; sub++)
+                {
+                    progression.Hexagons[sub] = Child(hexa, "Sub" + sub).AddComponent<UISprite>();
+                    progression.Hexagons[sub].gameObject.SetActive(false);
+                    progression.hexaSpot.Add(Child(hexa, "Spot" + sub).transform);
+                }
+                root.HexaProgression.Add(progression);
+            }
+        }
+        go.SetActive(true);
+        return season;
+    }
+
     private static void OfflinePlayer()
     {
         NetworkWrapper.Instance.OldCreateAccount("Bob", 2, (state, node) => { });
