@@ -505,6 +505,55 @@ public class MetaJobTests : EngineTest
         return season;
     }
 
+    /// <summary>
+    /// Job 25, the map's tips: past the tutorial, the tips manager loads its text panel; a tip not
+    /// yet seen is shown page by page as the player validates, its pastille removed and the seen
+    /// flag stored; asked again, it is not shown.
+    /// </summary>
+    [Fact]
+    public void TipIsShownPageByPageOnceAndStoredAsSeen()
+    {
+        using (Online server = new Online())
+        {
+            LevelCreation hub = Hub();
+            server.Player("Reader", 5, p => { p["tutorial_step"] = 50; p["data"] = new System.Text.Json.Nodes.JsonObject { ["ToolTipsId"] = 4 + 1 }; });
+            Collection().Initialise(GameTools.Player.CollectionRawData);
+            GameObject map = new GameObject("MacroLevelCommon");
+            GameObject area = Child(map, "Area0");
+            area.SetActive(false);
+            map.AddComponent<MacroLevelCommon>().Areas.Add(area.AddComponent<AreaBehavior>());
+            GameObject handRoot = new GameObject("HandRootMacro");
+            Child(Child(handRoot, "Hand"), "Sprite").AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
+            handRoot.transform.Find("Hand").gameObject.AddComponent<TutorialHandManager>().PointPrisonnerEnable = false;
+            GameObject container = Child(Child(Child(Child(handRoot, "Camera"), "Panel"), "bottom"), "container");
+            container.AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
+            container.AddComponent<UIPlayTween>();
+            UILabel text = Child(Child(container, "BG"), "TutoTxt").AddComponent<UILabel>();
+            GameObject validate = Child(container, "TutoValidButton");
+            validate.AddComponent<BoxCollider>();
+            PauseButtonValider valider = validate.AddComponent<PauseButtonValider>();
+            GameObject pastille = new GameObject("LeaguePastilleRoot");
+            new GameObject("TutoMacro").AddComponent<TutoMacroManager>().MissionsButton = new GameObject("MissionsButton");
+            EngineLoop.Run(90);
+
+            hub.DrawTips("LeaguePastilleRoot", 2, 0f, "Tuto_54", "Tuto_55");
+            EngineLoop.Run(2);
+            Assert.Equal("Tuto_54", text.OriginalText);
+            Assert.True(pastille == null);
+            server.RunUntil(() => (int)server.Stored("Reader")["data"]["ToolTipsId"] == 1);
+            EngineLoop.Run(90);
+            valider.OnClick();
+            Assert.Equal("Tuto_55", text.OriginalText);
+            EngineLoop.Run(90);
+            valider.OnClick();
+            Assert.False(validate.GetComponent<BoxCollider>().enabled);
+
+            hub.DrawTips("LeaguePastilleRoot", 2, 0f, "Tuto_54");
+            EngineLoop.Run(2);
+            Assert.False(validate.GetComponent<BoxCollider>().enabled);
+        }
+    }
+
     private static void OfflinePlayer()
     {
         NetworkWrapper.Instance.OldCreateAccount("Bob", 2, (state, node) => { });
