@@ -5,7 +5,8 @@
 // missing parents are made). A field (or settable property) takes a number, bool, enum name, text ("quoted" when
 // it holds spaces), x,y[,z[,w]] for vectors and colours, x,y,w,h for a Rect, or, for an object reference, the
 // path of an object of this prefab ("." is the root; the component of the field's type on it) or else a resource
-// path (Resources.Load). Array and List elements are separated by ';' ("[]" is empty). '#' starts a comment line.
+// path (Resources.Load). Array and List elements are separated by ';' ("[]" is empty). A [Serializable] class value
+// is {field=value,field=value}. '#' starts a comment line.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -207,6 +208,29 @@ namespace UnityEngine
                     return c;
                 }
                 return Resources.Load(value, type);
+            }
+            if (type.IsClass && type.IsSerializable && value.StartsWith("{") && value.EndsWith("}"))
+            {
+                // A serialized class: {field=value,field=value}; its lists and arrays not written start empty, as Unity's.
+                object instance = Activator.CreateInstance(type);
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
+                {
+                    if (f.GetValue(instance) == null && (f.FieldType.IsArray || typeof(IList).IsAssignableFrom(f.FieldType)))
+                    {
+                        f.SetValue(instance, Convert(root, objects, f.FieldType, "[]", where));
+                    }
+                }
+                foreach (string part in value.Substring(1, value.Length - 2).Split(',', StringSplitOptions.RemoveEmptyEntries))
+                {
+                    int eq = part.IndexOf('=');
+                    FieldInfo f = eq < 0 ? null : type.GetField(part.Substring(0, eq).Trim(), BindingFlags.Instance | BindingFlags.Public);
+                    if (f == null)
+                    {
+                        throw new FormatException(where + ": " + type.Name + " has no field " + part);
+                    }
+                    f.SetValue(instance, Convert(root, objects, f.FieldType, part.Substring(eq + 1).Trim(), where));
+                }
+                return instance;
             }
             throw new FormatException(where + ": no value of type " + type.Name + " can be written");
         }

@@ -554,6 +554,36 @@ public class MetaJobTests : EngineTest
         }
     }
 
+    /// <summary>
+    /// Job 17, the workshop's data: the default boss layout saved as the workshop saves it is
+    /// stored on the server and pulled back with each part's prefab found through the shipped
+    /// module catalogue, which is loaded once and stamps each list's module type.
+    /// </summary>
+    [Fact]
+    public void SavedBossLayoutComesBackWithItsPartsFromTheModuleCatalogue()
+    {
+        using (Online server = new Online())
+        {
+            Succes();
+            server.Player("Builder", 1);
+            BossSaveData.DefaultData.Save();
+            server.RunUntil(() => server.Stored("Builder")["boss"] != null);
+
+            NetworkPlayer player = null;
+            NetworkWrapper.Instance.PullPlayer("Builder", GameTools.GetPlayerHash(), (state, node) => player = new NetworkPlayer("Builder", node));
+            server.RunUntil(() => player != null);
+            BossSaveData boss = player.SaveBossData;
+            Assert.Equal("BossGeneric/Legs/CaterpillarTracks", boss.Legs.PrefabPath);
+            Assert.Equal("BossGeneric/LongCannon/MineLauncher", boss.Cannon0.PrefabPath);
+            Assert.Equal("BossGeneric/LongCannon/LightCannon", boss.Cannon1.PrefabPath);
+
+            BossModuleInfo catalogue = BossModuleInfo.GetModuleInfo();
+            Assert.Same(catalogue, BossModuleInfo.GetModuleInfo());
+            Assert.Equal(ModuleType.SHORT, catalogue.GetModule(821).ModuleType);
+            Assert.Equal(ModuleType.BACK_DECO, catalogue.GetModule(860).ModuleType);
+        }
+    }
+
     private static void OfflinePlayer()
     {
         NetworkWrapper.Instance.OldCreateAccount("Bob", 2, (state, node) => { });
