@@ -62,6 +62,8 @@ public class TranslationBase : MonoBehaviour
 
 	public void NotifyLabelLangageChanged()
 	{
+		// The labels take their texts from the language file named after the encyclopedia.
+		Localization.instance.currentLanguage = current.Langage;
 	}
 
 	public void ChangeLangage(string extention)

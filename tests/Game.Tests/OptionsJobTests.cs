@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Job 24: the options menu (sound, music) and the language choice.
+/// </summary>
+public class OptionsJobTests : EngineTest
+{
+    [Fact]
+    public void ChoosingFrenchTranslatesTheLabelsAndIsKeptForTheNextLaunch()
+    {
+        TranslationBase translations = MakeTranslations();
+        UILabel label = new GameObject("Tip").AddComponent<UILabel>();
+        label.text = "Tip_14";
+        Assert.Equal("EN Tip_14", label.text);
+
+        LangageManager french = new GameObject("FR").AddComponent<LangageManager>();
+        french.extention = "FR";
+        french.ChangeLangage();
+
+        Assert.Equal("FR Tip_14", label.text);
+        Assert.Equal("Tip FR", translations.GetTranslationFor("Login_6"));
+        Assert.Equal("FR", PlayerPrefs.GetString("Lang"));
+
+        // The next launch starts in the saved language.
+        EngineLoop.Reset();
+        PlayerPrefs.SetString("Lang", "FR");
+        Assert.Equal("Tip FR", MakeTranslations().GetTranslationFor("Login_6"));
+        Assert.Equal("FR", Localization.instance.currentLanguage);
+    }
+
+    [Fact]
+    public void OptionTogglesTurnSoundAndMusicOffAndSaveThem()
+    {
+        GameObject menu = new GameObject("Options");
+        menu.SetActive(false);
+        OptionMenu options = menu.AddComponent<OptionMenu>();
+        options.SoundFXObject = Toggle("SoundFX", "FXVolume");
+        options.MusicObject = Toggle("Music", "MusicVolume");
+        menu.SetActive(true);
+        EngineLoop.Run(1);
+
+        options.OnMusicValueChanged();
+        options.OnSoundFXValueChanged();
+        EngineLoop.RunSeconds(0.3f);
+
+        Assert.Equal(0f, PlayerPrefs.GetFloat("MusicVolume", 1f));
+        Assert.Equal(0f, PlayerPrefs.GetFloat("FXVolume", 1f));
+        Assert.Equal(0f, AudioController.MusicsVolume);
+        Assert.False(options.MusicObject.transform.Find("On").gameObject.activeSelf);
+    }
+
+    /// <summary>The scene's translation object (tagged LocalisationPrefab) with its English and French encyclopedias.</summary>
+    private static TranslationBase MakeTranslations()
+    {
+        GameObject go = new GameObject("Localisation");
+        go.SetActive(false);
+        go.tag = "LocalisationPrefab";
+        TranslationBase translations = go.AddComponent<TranslationBase>();
+        translations.Encyclopedias = new List<Encyclopedia> { Encyclopedia("EN"), Encyclopedia("FR") };
+        go.SetActive(true);
+        return translations;
+    }
+
+    private static Encyclopedia Encyclopedia(string lang)
+    {
+        Encyclopedia encyclopedia = new Encyclopedia(lang);
+        EncyclopediaPages page = new EncyclopediaPages("Login");
+        page.Add(new Definition { Key = "Login_6", Trad = "Tip " + lang });
+        encyclopedia.Pages.Add(page);
+        return encyclopedia;
+    }
+
+    private static GameObject Toggle(string name, string volumeKey)
+    {
+        GameObject go = new GameObject(name);
+        GameObject button = new GameObject("Button");
+        button.transform.parent = go.transform;
+        button.SetActive(false);
+        ToogleButtonVisual visual = button.AddComponent<ToogleButtonVisual>();
+        visual.VolumeKey = volumeKey;
+        visual.OnVisual = new GameObject("On");
+        visual.OnVisual.transform.parent = go.transform;
+        button.SetActive(true);
+        return go;
+    }
+}
