@@ -1,0 +1,85 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Jobs 04, 05 and 23: account creation screen, profile delete and logout, sign-in services.
+/// </summary>
+public class AccountJobTests : EngineTest
+{
+    [Fact]
+    public void CreationScreenWaitsForAColourAndRefusesShortOrDottedNames()
+    {
+        GameTools.PlayerColor = ColorTool.NeutralColor;
+        LoginSceneController controller = BuildLoginScene();
+        CreateNewProfilButton button = controller.NewProfilButton;
+        new GameObject("TexturesModifier").AddComponent<TexturesModifier>();
+        GameObject red = controller.SelectorGrid.transform.GetChild(0).gameObject;
+        EngineLoop.RunSeconds(1.2f);
+
+        // No colour yet: the pointer goes round the colours and the name field stays hidden.
+        Assert.False(controller.JoinButton.activeSelf);
+        Assert.NotEqual(controller.SelectorGrid.transform, controller.Pointer.transform.parent);
+
+        red.SendMessage("OnClick");
+        EngineLoop.Run(1);
+        Assert.True(controller.NameTextField.activeSelf);
+        Assert.Equal(0, ColorSelector.SelectedColorIndex);
+
+        Type(controller, "A");
+        Assert.Equal("Login_2", controller.LabelError.text);
+        Assert.False(button.GetComponent<UIButton>().isEnabled);
+        Type(controller, "Al.ce");
+        Assert.Equal("Login_8", controller.LabelError.text);
+        Assert.False(button.GetComponent<UIButton>().isEnabled);
+        Type(controller, "Alice");
+        Assert.Equal(string.Empty, controller.LabelError.text);
+        Assert.True(button.GetComponent<UIButton>().isEnabled);
+    }
+
+    private static void Type(LoginSceneController controller, string name)
+    {
+        controller.LoginInput.text = name;
+        GameObject.Find("newLabelPseudo").GetComponent<UILabel>().text = name;
+        controller.SendMessage("OnTextChanged", "");
+        EngineLoop.Run(1);
+    }
+
+    /// <summary>
+    /// The account creation scene: LoginSceneController with its panels, the colour grid (one ColorSelector per
+    /// colour), the name label and the CreateNewProfilButton.
+    /// </summary>
+    internal static LoginSceneController BuildLoginScene()
+    {
+        GameObject screen = new GameObject("LoginScene");
+        screen.SetActive(false);
+        LoginSceneController controller = screen.AddComponent<LoginSceneController>();
+        controller.NameTextField = new GameObject("NameTextField");
+        controller.JoinButton = new GameObject("JoinButton");
+        controller.LoginPanel = new GameObject("LoginPanel");
+        controller.SelectorGrid = new GameObject("SelectorGrid").AddComponent<UIGrid>();
+        for (int i = 0; i < 6; i++)
+        {
+            GameObject color = new GameObject("Color" + i);
+            color.transform.parent = controller.SelectorGrid.transform;
+            color.AddComponent<ColorSelector>().ColorIndex = i;
+        }
+        controller.Pointer = new GameObject("Pointer");
+        controller.LabelError = new GameObject("LabelError").AddComponent<UILabel>();
+        controller.LoginInput = new GameObject("LoginInput").AddComponent<UIInput>();
+        UILabel pseudo = new GameObject("newLabelPseudo").AddComponent<UILabel>();
+        pseudo.LocalisationAvailable = false;
+        GameObject join = new GameObject("CreateButton");
+        join.transform.parent = controller.JoinButton.transform;
+        join.AddComponent<BoxCollider>();
+        join.AddComponent<UIButton>();
+        CreateNewProfilButton button = join.AddComponent<CreateNewProfilButton>();
+        button.Listener = screen;
+        button.VideoParent = new GameObject("Video");
+        button.VideoParent.SetActive(false);
+        button.CreateAcountParent = new GameObject("CreateAccount");
+        button.SpriteColor = new GameObject("SpriteColor").AddComponent<UITexture>();
+        controller.NewProfilButton = button;
+        screen.SetActive(true);
+        return controller;
+    }
+}
