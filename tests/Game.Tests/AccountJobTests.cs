@@ -36,6 +36,25 @@ public class AccountJobTests : EngineTest
         Assert.True(button.GetComponent<UIButton>().isEnabled);
     }
 
+    [Fact]
+    public void LogoutForgetsTheAccountAndRestartsFromTheSplash()
+    {
+        GameObject successes = new GameObject("SuccesManager");
+        successes.SetActive(false);
+        successes.AddComponent<SuccesManager>().CSVFiles = new System.Collections.Generic.List<TextAsset>();
+        successes.SetActive(true);
+        PlayerPrefs.SetString("Login", "Bob");
+        PlayerPrefs.SetString("Hash", "h1");
+        Application.LoadLevel("CreationMap");
+
+        new GameObject("Logout").AddComponent<LogoutButton>().OnClick();
+        EngineLoop.Run(1);
+
+        Assert.Equal("Splash", Application.loadedLevelName);
+        Assert.Equal(string.Empty, GameTools.GetPlayerPseudo());
+        Assert.Equal(string.Empty, GameTools.GetPlayerHash());
+    }
+
     private static void Type(LoginSceneController controller, string name)
     {
         controller.LoginInput.text = name;
