@@ -20,6 +20,9 @@ namespace GameServerStandIn
         int m_nextId = 1;
         int m_nextSession = 1;
 
+        /// <summary>The news sent with every connection (last_news: title, content).</summary>
+        public readonly JsonArray News = new JsonArray();
+
         public Players(string file)
         {
             foreach (JsonNode player in JsonNode.Parse(File.ReadAllText(file)).AsArray())
@@ -166,7 +169,7 @@ namespace GameServerStandIn
                 return Reply.Status(403);
             player["session_id"] = m_nextSession++;
             player["push_token"] = Text(q, "push_token");
-            return Reply.Ok(new JsonObject { ["shop_version"] = 1, ["session_id"] = Int(player, "session_id"), ["last_news"] = new JsonArray() });
+            return Reply.Ok(new JsonObject { ["shop_version"] = 1, ["session_id"] = Int(player, "session_id"), ["last_news"] = News.DeepClone() });
         }
 
         /// <summary>The whole stored player, its ranks and the server time; the games it has not seen are sent once.</summary>

@@ -1,3 +1,4 @@
+using System.Text.Json.Nodes;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
@@ -33,6 +34,37 @@ public class AdsNewsJobTests : EngineTest
         finally
         {
             GameTools.Player = null;
+        }
+    }
+
+    [Fact]
+    public void NewsOfTheConnectionAreShownOneAfterTheOtherAndThePushTokenIsRegistered()
+    {
+        using (Online online = new Online())
+        {
+            online.Server.Players.News.Add(new JsonObject { ["title"] = "News1", ["content"] = "Text1" });
+            online.Server.Players.News.Add(new JsonObject { ["title"] = "News2", ["content"] = "Text2" });
+            PlayerPrefs.SetString("push_token", "token-1");
+            online.Player("Bob", 1);
+            online.RunUntil(() => NetworkWrapper.Instance.Connected);
+            Assert.Equal("token-1", (string)online.Stored("Bob")["push_token"]);
+
+            // What LevelCreation does once the hub is shown.
+            NetworkWrapper.Instance.StartCoroutine(NewsPopup.CreatePopup());
+            online.RunUntil(() => Object.FindObjectOfType(typeof(GenericPopup)) != null);
+            GenericPopup first = (GenericPopup)Object.FindObjectOfType(typeof(GenericPopup));
+            Assert.Equal("News1", first.Title.text);
+            Assert.True(first.ParentOK.activeSelf);
+            first.ClickYesOK();
+            EngineLoop.Run(1);
+            online.RunUntil(() => Object.FindObjectOfType(typeof(GenericPopup)) != null);
+            GenericPopup second = (GenericPopup)Object.FindObjectOfType(typeof(GenericPopup));
+            Assert.Equal("Text2", second.ClassicContent.text);
+            second.ClickYesOK();
+            EngineLoop.RunSeconds(1f);
+
+            Assert.Null(Object.FindObjectOfType(typeof(GenericPopup)));
+            Assert.False(NewsPopup.NewsAvailable());
         }
     }
 }
