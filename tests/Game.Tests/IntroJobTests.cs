@@ -31,6 +31,36 @@ public class IntroJobTests : EngineTest
         Assert.True(intro.ToolTips.activeSelf);
     }
 
+    [Fact]
+    public void FirstRunFromTheSplashPreCreatesThePlayerShowsTheDemoAttackAndGoesToTheVideo()
+    {
+        using (Online online = new Online())
+        {
+            GameObject uiRoot = new GameObject("UIRoot");
+            GameObject splash = new GameObject("Splash");
+            splash.SetActive(false);
+            SplashScene scene = splash.AddComponent<SplashScene>();
+            scene.UIRoot = uiRoot;
+            scene.SplashCamera = new GameObject("SplashCamera").AddComponent<Camera>();
+            scene.Scene16_9 = "IntroAnim";
+            splash.SetActive(true);
+
+            // The title scene's objects, once it is loaded.
+            online.RunUntil(() => Application.loadedLevelName == "IntroAnim");
+            SceneIntro intro = BuildIntroScene();
+            online.RunUntil(() => splash == null && GameTools.GetPlayerID() != 0);
+
+            Assert.True(intro.Preload);
+            Assert.Equal("Captain-Pink", LevelAttack.PlayerToAttack.Name);
+            Assert.Equal(ColorTool.GetColorFromIndex(3), GameTools.EnemyColor);
+            Assert.NotNull(online.Server.Players.FindById(GameTools.GetPlayerID()));
+
+            EngineLoop.RunSeconds(2f);
+            intro.StartClicked();
+            online.RunUntil(() => Application.loadedLevelName == "Video");
+        }
+    }
+
     /// <summary>
     /// The title scene ("IntroAnim") as it holds its objects: IntroAnimRoot with a Code child holding SceneIntro.
     /// </summary>

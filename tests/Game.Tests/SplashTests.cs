@@ -38,4 +38,28 @@ public class SplashTests : EngineTest
             OfflineVersion.IsOffline = false;
         }
     }
+
+    [Fact]
+    public void SplashInMaintenanceShowsTheServersDescriptionAndLoadsNoScene()
+    {
+        using (Online online = new Online())
+        {
+            online.Server.Maintenance = "Back at noon";
+            GameObject uiRoot = new GameObject("UIRoot");
+            GameObject splash = new GameObject("Splash");
+            splash.SetActive(false);
+            SplashScene scene = splash.AddComponent<SplashScene>();
+            scene.UIRoot = uiRoot;
+            scene.SplashCamera = new GameObject("SplashCamera").AddComponent<Camera>();
+            scene.Scene16_9 = "IntroAnim";
+            splash.SetActive(true);
+
+            online.RunUntil(() => Object.FindObjectOfType(typeof(ServerMaintenance)) != null);
+            EngineLoop.RunSeconds(1f);
+
+            ServerMaintenance notice = (ServerMaintenance)Object.FindObjectOfType(typeof(ServerMaintenance));
+            Assert.Equal("Back at noon", notice.Label.text);
+            Assert.Equal(string.Empty, Application.loadedLevelName);
+        }
+    }
 }
