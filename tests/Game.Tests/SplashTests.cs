@@ -1,5 +1,9 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class SplashTests : EngineTest
 {
@@ -60,6 +64,64 @@ public class SplashTests : EngineTest
             ServerMaintenance notice = (ServerMaintenance)Object.FindObjectOfType(typeof(ServerMaintenance));
             Assert.Equal("Back at noon", notice.Label.text);
             Assert.Equal(string.Empty, Application.loadedLevelName);
+        }
+    }
+
+    [Fact]
+    public void InactivityWatchdogHidesTheGameAndSendsBackToTheSplashOnceTheCountdownIsOver()
+    {
+        using (Online online = new Online())
+        {
+            online.Player("Bob", 1);
+            GameObject camera = new GameObject("MainCamera");
+            camera.tag = "MainCamera";
+            camera.AddComponent<Camera>();
+            EngineLoop.RunSeconds(260f);
+            Assert.Null(DisconnectionInactivity.Instance);
+
+            EngineLoop.RunSeconds(15f);
+            Assert.NotNull(DisconnectionInactivity.Instance);
+            Assert.False(camera.activeSelf);
+            Assert.InRange(int.Parse(DisconnectionInactivity.Instance.Counter.text), 20, 29);
+
+            // A tap within the countdown gives the game back.
+            Input.SetMouseButton(0, true);
+            DisconnectionInactivity.Instance.TryWakeUp();
+            EngineLoop.Run(1);
+            Input.SetMouseButton(0, false);
+            EngineLoop.RunSeconds(200f);
+            Assert.Null(DisconnectionInactivity.Instance);
+            Assert.True(camera.activeSelf);
+
+            // Left alone past the countdown, a tap restarts the game from the splash.
+            EngineLoop.RunSeconds(110f);
+            DisconnectionInactivity.Instance.TryWakeUp();
+            EngineLoop.Run(1);
+            Assert.Equal("Splash", Application.loadedLevelName);
+            Assert.False(NetworkWrapper.InstanceExists);
+        }
+    }
+
+    [Fact]
+    public void LostServerBringsTheConnectionTroublesNoticeUntilACallGoesThroughAgain()
+    {
+        using (Online online = new Online())
+        {
+            online.Player("Bob", 1);
+            string server = Environment.GetEnvironmentVariable("GAME_SERVER");
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port);
+            probe.Stop();
+
+            NetworkWrapper.Instance.SetPlayerData("Bob", GameTools.GetPlayerHash(), "Keys", 3);
+            online.RunUntil(() => ConnectionTroubles.Instance != null);
+            Assert.True(ConnectionTroubles.Instance.PictureConnection.gameObject.activeSelf);
+
+            Environment.SetEnvironmentVariable("GAME_SERVER", server);
+            NetworkWrapper.Instance.SetPlayerData("Bob", GameTools.GetPlayerHash(), "Keys", 4);
+            online.RunUntil(() => ConnectionTroubles.Instance == null);
+            Assert.Equal(4, (int)online.Stored("Bob")["data"]["Keys"]);
         }
     }
 }
