@@ -55,6 +55,23 @@ public class AccountJobTests : EngineTest
         Assert.Equal(string.Empty, GameTools.GetPlayerHash());
     }
 
+    [Fact]
+    public void DeletedProfileIsGoneFromTheServerAndTheGameRestartsFromTheSplash()
+    {
+        using (Online online = new Online())
+        {
+            online.Player("Bob", 2);
+            PlayerPrefs.SetFloat("MusicVolume", 0f);
+
+            new GameObject("Delete").AddComponent<DeleteProfilButton>().SendMessage("OnClick");
+            online.RunUntil(() => Application.loadedLevelName == "Splash");
+
+            Assert.Null(online.Stored("Bob"));
+            Assert.Equal(string.Empty, GameTools.GetPlayerPseudo());
+            Assert.False(PlayerPrefs.HasKey("MusicVolume"));
+        }
+    }
+
     private static void Type(LoginSceneController controller, string name)
     {
         controller.LoginInput.text = name;
