@@ -81,9 +81,10 @@ public static class FB
 
     private static void Answer(FacebookDelegate callback, FBResult result)
     {
+        // The SDK answers from its own dialog or request, never inside the call: here, in the next frame.
         if (callback != null)
         {
-            callback(result);
+            EngineLoop.Post(() => callback(result));
         }
     }
 }

@@ -72,6 +72,41 @@ public class AccountJobTests : EngineTest
         }
     }
 
+    [Fact]
+    public void RefusedSignInsGiveTheLoginButtonBackAndTurnOffPlayGamesAutoLogin()
+    {
+        GameObject panel = new GameObject("FacebookPanel");
+        GameObject login = new GameObject("Login");
+        login.transform.parent = panel.transform;
+        login.AddComponent<BoxCollider>();
+        UIButton loginButton = login.AddComponent<UIButton>();
+        login.AddComponent<UILabel>().LocalisationAvailable = false;
+        FacebookLoginButton facebook = panel.AddComponent<FacebookLoginButton>();
+        facebook.LoginButton = login;
+        EngineLoop.Run(1);
+        Assert.Equal("Login", login.GetComponent<UILabel>().text);
+
+        facebook.OnClickNotified();
+        EngineLoop.Run(1);
+        Assert.False(FB.IsLoggedIn);
+        Assert.True(loginButton.isEnabled);
+        Assert.Equal("Login", login.GetComponent<UILabel>().text);
+
+        // The splash tries Play Games once; the refusal turns the automatic login off for the next launches.
+        SocialManager social = new GameObject("SocialManager").AddComponent<SocialManager>();
+        GameObject gameCenter = new GameObject("GameCenter");
+        gameCenter.SetActive(false);
+        gameCenter.AddComponent<TWGameCenterManager>().SocialRoot = social;
+        gameCenter.SetActive(true);
+        using (new Online())
+        {
+            new GameObject("Splash").AddComponent<SplashScene>().UIRoot = new GameObject("UIRoot");
+        }
+        Assert.False(GPGManager.Authenticated);
+        Assert.Equal(1, PlayerPrefs.GetInt(GPGManager.GPGAutoLoginUnactivated));
+        Assert.Null(social.GetFriendList());
+    }
+
     private static void Type(LoginSceneController controller, string name)
     {
         controller.LoginInput.text = name;
