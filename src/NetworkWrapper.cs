@@ -799,7 +799,8 @@ public class NetworkWrapper : MonoBehaviour
 		                                                                                , HttpServiceJSONCall.ConnectionStateStatus.Success
 		                                                                                , HttpServiceJSONCall.ConnectionStateErrorType.None);
         SimpleJSON.JSONNode jsonMaintenanceStatus = null;
-        jsonMaintenanceStatus = JSON.Parse(www.text);
+        // An unreachable status file (no text) reads as an empty status: the handler gets an error.
+        jsonMaintenanceStatus = JSON.Parse(www.text) ?? new JSONClass();
         var resultNode = jsonMaintenanceStatus["status"];
         if(resultNode == null)
         {

@@ -10,12 +10,14 @@ public class SplashTests : EngineTest
     /// <summary>
     /// The first scene as the start builds it: SplashScene's Awake picks the offline wrapper, keeps the
     /// splash through scene loads, and its Animation coroutine begins the fade-in while it waits for the
-    /// server status.
+    /// server status; with no status server reachable it goes on to the title screen.
     /// </summary>
     [Fact]
-    public void OfflineSplashUsesTheOfflineWrapperAndSurvivesASceneLoad()
+    public void OfflineSplashUsesTheOfflineWrapperSurvivesASceneLoadAndGoesOnWithoutAServer()
     {
         OfflineVersion.IsOffline = true;
+        string previous = Environment.GetEnvironmentVariable("GAME_SERVER");
+        Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + FreePort());
         try
         {
             GameObject uiRoot = new GameObject("UIRoot");
@@ -24,6 +26,7 @@ public class SplashTests : EngineTest
             SplashScene scene = splash.AddComponent<SplashScene>();
             scene.UIRoot = uiRoot;
             scene.SplashCamera = new GameObject("SplashCamera").AddComponent<Camera>();
+            scene.Scene16_9 = "IntroAnim";
             splash.SetActive(true);
 
             Assert.IsType<NetworkWrapperOffline>(NetworkWrapper.Instance);
@@ -36,11 +39,40 @@ public class SplashTests : EngineTest
 
             Assert.True(splash != null && uiRoot != null);
             Assert.True(CameraFade.Instance != null);
+
+            RunUntil(() => Application.loadedLevelName == "IntroAnim");
+            SceneIntro intro = IntroJobTests.BuildIntroScene();
+            RunUntil(() => splash == null);
+            Assert.True(intro.Preload);
+            Assert.True(uiRoot == null);
         }
         finally
         {
+            Environment.SetEnvironmentVariable("GAME_SERVER", previous);
             OfflineVersion.IsOffline = false;
         }
+    }
+
+    /// <summary>A loopback port where nothing listens.</summary>
+    private static int FreePort()
+    {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
+    }
+
+    /// <summary>Runs frames, paced to the wall clock, until done (10 s at most).</summary>
+    private static void RunUntil(Func<bool> done)
+    {
+        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!done() && clock.Elapsed.TotalSeconds < 10)
+        {
+            EngineLoop.Step();
+            System.Threading.Thread.Sleep(5);
+        }
+        Assert.True(done());
     }
 
     [Fact]
@@ -109,10 +141,7 @@ public class SplashTests : EngineTest
         {
             online.Player("Bob", 1);
             string server = Environment.GetEnvironmentVariable("GAME_SERVER");
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port);
-            probe.Stop();
+            Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + FreePort());
 
             NetworkWrapper.Instance.SetPlayerData("Bob", GameTools.GetPlayerHash(), "Keys", 3);
             online.RunUntil(() => ConnectionTroubles.Instance != null);
