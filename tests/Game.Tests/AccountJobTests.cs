@@ -36,6 +36,37 @@ public class AccountJobTests : EngineTest
         Assert.True(button.GetComponent<UIButton>().isEnabled);
     }
 
+    /// <summary>
+    /// The first run's path: the player pre-created by the title screen finalizes the account with its name and
+    /// colour, and, with no ad to watch, goes on through the loading screen to the hub.
+    /// </summary>
+    [Fact]
+    public void PreCreatedPlayerFinalizesItsAccountAndGoesToTheHubWithoutAnAd()
+    {
+        using (Online online = new Online())
+        {
+            NetworkWrapper.Instance.PreCreatePlayer();
+            online.RunUntil(() => GameTools.GetPlayerID() != 0);
+            LoginSceneController controller = BuildLoginScene();
+            CreateNewProfilButton button = controller.NewProfilButton;
+            EngineLoop.Run(1);
+            controller.SelectorGrid.transform.GetChild(4).gameObject.SendMessage("OnClick");
+            Type(controller, "Carol");
+
+            button.OnClickButton();
+            online.RunUntil(() => button.VideoParent.activeSelf);
+            Assert.Equal("Carol", GameTools.GetPlayerPseudo());
+            Assert.Equal(4, (int)online.Server.Players.FindById(GameTools.GetPlayerID())["color"]);
+            Assert.Equal("Carol", (string)online.Server.Players.FindById(GameTools.GetPlayerID())["name"]);
+
+            button.WatchVideo();
+            EngineLoop.RunSeconds(1.1f);
+            // The Loading scene, added over this one, holds the loading screen.
+            new GameObject("Loading").AddComponent<LoadingScreen>();
+            online.RunUntil(() => Application.loadedLevelName == "CreationMap");
+        }
+    }
+
     [Fact]
     public void LogoutForgetsTheAccountAndRestartsFromTheSplash()
     {
