@@ -1,0 +1,187 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Jobs 04, 05 and 23: account creation screen, profile delete and logout, sign-in services.
+/// </summary>
+public class AccountJobTests : EngineTest
+{
+    [Fact]
+    public void CreationScreenWaitsForAColourAndRefusesShortOrDottedNames()
+    {
+        GameTools.PlayerColor = ColorTool.NeutralColor;
+        LoginSceneController controller = BuildLoginScene();
+        CreateNewProfilButton button = controller.NewProfilButton;
+        new GameObject("TexturesModifier").AddComponent<TexturesModifier>();
+        GameObject red = controller.SelectorGrid.transform.GetChild(0).gameObject;
+        EngineLoop.RunSeconds(1.2f);
+
+        // No colour yet: the pointer goes round the colours and the name field stays hidden.
+        Assert.False(controller.JoinButton.activeSelf);
+        Assert.NotEqual(controller.SelectorGrid.transform, controller.Pointer.transform.parent);
+
+        red.SendMessage("OnClick");
+        EngineLoop.Run(1);
+        Assert.True(controller.NameTextField.activeSelf);
+        Assert.Equal(0, ColorSelector.SelectedColorIndex);
+
+        Type(controller, "A");
+        Assert.Equal("Login_2", controller.LabelError.text);
+        Assert.False(button.GetComponent<UIButton>().isEnabled);
+        Type(controller, "Al.ce");
+        Assert.Equal("Login_8", controller.LabelError.text);
+        Assert.False(button.GetComponent<UIButton>().isEnabled);
+        Type(controller, "Alice");
+        Assert.Equal(string.Empty, controller.LabelError.text);
+        Assert.True(button.GetComponent<UIButton>().isEnabled);
+    }
+
+    /// <summary>
+    /// The first run's path: the player pre-created by the title screen finalizes the account with its name and
+    /// colour, and, with no ad to watch, goes on through the loading screen to the hub.
+    /// </summary>
+    [Fact]
+    public void PreCreatedPlayerFinalizesItsAccountAndGoesToTheHubWithoutAnAd()
+    {
+        using (Online online = new Online())
+        {
+            NetworkWrapper.Instance.PreCreatePlayer();
+            online.RunUntil(() => GameTools.GetPlayerID() != 0);
+            LoginSceneController controller = BuildLoginScene();
+            CreateNewProfilButton button = controller.NewProfilButton;
+            EngineLoop.Run(1);
+            controller.SelectorGrid.transform.GetChild(4).gameObject.SendMessage("OnClick");
+            Type(controller, "Carol");
+
+            button.OnClickButton();
+            online.RunUntil(() => button.VideoParent.activeSelf);
+            Assert.Equal("Carol", GameTools.GetPlayerPseudo());
+            Assert.Equal(4, (int)online.Server.Players.FindById(GameTools.GetPlayerID())["color"]);
+            Assert.Equal("Carol", (string)online.Server.Players.FindById(GameTools.GetPlayerID())["name"]);
+
+            button.WatchVideo();
+            EngineLoop.RunSeconds(1.1f);
+            // The Loading scene, added over this one, holds the loading screen.
+            new GameObject("Loading").AddComponent<LoadingScreen>();
+            online.RunUntil(() => Application.loadedLevelName == "CreationMap");
+        }
+    }
+
+    [Fact]
+    public void LogoutForgetsTheAccountAndRestartsFromTheSplash()
+    {
+        GameObject successes = new GameObject("SuccesManager");
+        successes.SetActive(false);
+        successes.AddComponent<SuccesManager>().CSVFiles = new System.Collections.Generic.List<TextAsset>();
+        successes.SetActive(true);
+        PlayerPrefs.SetString("Login", "Bob");
+        PlayerPrefs.SetString("Hash", "h1");
+        Application.LoadLevel("CreationMap");
+
+        new GameObject("Logout").AddComponent<LogoutButton>().OnClick();
+        EngineLoop.Run(1);
+
+        Assert.Equal("Splash", Application.loadedLevelName);
+        Assert.Equal(string.Empty, GameTools.GetPlayerPseudo());
+        Assert.Equal(string.Empty, GameTools.GetPlayerHash());
+    }
+
+    [Fact]
+    public void DeletedProfileIsGoneFromTheServerAndTheGameRestartsFromTheSplash()
+    {
+        using (Online online = new Online())
+        {
+            online.Player("Bob", 2);
+            PlayerPrefs.SetFloat("MusicVolume", 0f);
+
+            new GameObject("Delete").AddComponent<DeleteProfilButton>().SendMessage("OnClick");
+            online.RunUntil(() => Application.loadedLevelName == "Splash");
+
+            Assert.Null(online.Stored("Bob"));
+            Assert.Equal(string.Empty, GameTools.GetPlayerPseudo());
+            Assert.False(PlayerPrefs.HasKey("MusicVolume"));
+        }
+    }
+
+    [Fact]
+    public void RefusedSignInsGiveTheLoginButtonBackAndTurnOffPlayGamesAutoLogin()
+    {
+        GameObject panel = new GameObject("FacebookPanel");
+        GameObject login = new GameObject("Login");
+        login.transform.parent = panel.transform;
+        login.AddComponent<BoxCollider>();
+        UIButton loginButton = login.AddComponent<UIButton>();
+        login.AddComponent<UILabel>().LocalisationAvailable = false;
+        FacebookLoginButton facebook = panel.AddComponent<FacebookLoginButton>();
+        facebook.LoginButton = login;
+        EngineLoop.Run(1);
+        Assert.Equal("Login", login.GetComponent<UILabel>().text);
+
+        facebook.OnClickNotified();
+        EngineLoop.Run(1);
+        Assert.False(FB.IsLoggedIn);
+        Assert.True(loginButton.isEnabled);
+        Assert.Equal("Login", login.GetComponent<UILabel>().text);
+
+        // The splash tries Play Games once; the refusal turns the automatic login off for the next launches.
+        SocialManager social = new GameObject("SocialManager").AddComponent<SocialManager>();
+        GameObject gameCenter = new GameObject("GameCenter");
+        gameCenter.SetActive(false);
+        gameCenter.AddComponent<TWGameCenterManager>().SocialRoot = social;
+        gameCenter.SetActive(true);
+        using (new Online())
+        {
+            new GameObject("Splash").AddComponent<SplashScene>().UIRoot = new GameObject("UIRoot");
+        }
+        Assert.False(GPGManager.Authenticated);
+        Assert.Equal(1, PlayerPrefs.GetInt(GPGManager.GPGAutoLoginUnactivated));
+        Assert.Null(social.GetFriendList());
+    }
+
+    private static void Type(LoginSceneController controller, string name)
+    {
+        controller.LoginInput.text = name;
+        GameObject.Find("newLabelPseudo").GetComponent<UILabel>().text = name;
+        controller.SendMessage("OnTextChanged", "");
+        EngineLoop.Run(1);
+    }
+
+    /// <summary>
+    /// The account creation scene: LoginSceneController with its panels, the colour grid (one ColorSelector per
+    /// colour), the name label and the CreateNewProfilButton.
+    /// </summary>
+    internal static LoginSceneController BuildLoginScene()
+    {
+        GameObject screen = new GameObject("LoginScene");
+        screen.SetActive(false);
+        LoginSceneController controller = screen.AddComponent<LoginSceneController>();
+        controller.NameTextField = new GameObject("NameTextField");
+        controller.JoinButton = new GameObject("JoinButton");
+        controller.LoginPanel = new GameObject("LoginPanel");
+        controller.SelectorGrid = new GameObject("SelectorGrid").AddComponent<UIGrid>();
+        for (int i = 0; i < 6; i++)
+        {
+            GameObject color = new GameObject("Color" + i);
+            color.transform.parent = controller.SelectorGrid.transform;
+            color.AddComponent<ColorSelector>().ColorIndex = i;
+        }
+        controller.Pointer = new GameObject("Pointer");
+        controller.LabelError = new GameObject("LabelError").AddComponent<UILabel>();
+        controller.LoginInput = new GameObject("LoginInput").AddComponent<UIInput>();
+        UILabel pseudo = new GameObject("newLabelPseudo").AddComponent<UILabel>();
+        pseudo.LocalisationAvailable = false;
+        GameObject join = new GameObject("CreateButton");
+        join.transform.parent = controller.JoinButton.transform;
+        join.AddComponent<BoxCollider>();
+        join.AddComponent<UIButton>();
+        CreateNewProfilButton button = join.AddComponent<CreateNewProfilButton>();
+        button.Listener = screen;
+        button.VideoParent = new GameObject("Video");
+        button.VideoParent.SetActive(false);
+        button.CreateAcountParent = new GameObject("CreateAccount");
+        button.SpriteColor = new GameObject("SpriteColor").AddComponent<UITexture>();
+        controller.NewProfilButton = button;
+        screen.SetActive(true);
+        return controller;
+    }
+}
