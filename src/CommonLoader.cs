@@ -107,6 +107,44 @@ public class CommonLoader : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Starts the battle: its fireworks (stopped when the scoring opens, won or lost), the player's
+    /// squad, then the defence of each item of the attacked area.
+    /// </summary>
+    private void Start()
+    {
+        m_fireworks = new FireWorksManager();
+        m_fireworks.Initialize();
+        ClassicGameplay.Instance.Initialize();
+        CreateItems();
+        ClassicGameplay.Instance.StartCoroutine(ClassicGameplay.Instance.PostInitialize());
+    }
+
+    /// <summary>
+    /// Creates each item of ItemInfos at its place, the scene object "Tile" + tile index (a canon
+    /// defends the column of that index), tied to its tile.
+    /// </summary>
+    private void CreateItems()
+    {
+        if (ItemInfos == null)
+        {
+            return;
+        }
+        for (int i = 0; i < ItemInfos.Length; i++)
+        {
+            if (ItemInfos[i] == null)
+            {
+                continue;
+            }
+            string place = "Tile" + i;
+            Squad squad = CreateSquadFromSpecialItem(ItemInfos[i].MicroItem, ItemInfos[i].UpgradeIndex, i, 0, place, GameObject.Find(place));
+            if (squad != null)
+            {
+                squad.MacroItemInformations.MacroTileIndex = i;
+            }
+        }
+    }
+
     private void Update()
     {
         if (m_fireworks != null)
@@ -129,15 +167,10 @@ public class CommonLoader : MonoBehaviour
     }
 
     /// <summary>
-    /// Fireworks of a victory, until the scene ends.
+    /// Fireworks of a victory, until the scoring opens.
     /// </summary>
     public void PlayFireworks()
     {
-        if (m_fireworks == null)
-        {
-            m_fireworks = new FireWorksManager();
-            m_fireworks.Initialize();
-        }
         m_fireworks.Play();
     }
 

@@ -37,6 +37,7 @@ public class SoldiersManager : MonoBehaviour
 	private SpriteBatchInfos m_spriteBatchInfos;
 
 	private FeedbacksManager m_feedbacksManager;
+	private ShootManager m_shootManager;
 	private DropConfig m_dropConfig;
 	
 	#endregion
@@ -146,6 +147,7 @@ public class SoldiersManager : MonoBehaviour
 	{
 	    Instance = null;
 	    m_feedbacksManager.Destroy();
+	    m_shootManager.Destroy();
         m_spriteBatchInfos = null;
 
 	    m_crossRedPrefab = null;
@@ -172,6 +174,10 @@ public class SoldiersManager : MonoBehaviour
         
 		m_feedbacksManager = new FeedbacksManager();
 		m_feedbacksManager.Initialize();
+
+		// Shots draw into the "Soldiers" batch created above.
+		m_shootManager = new ShootManager();
+		m_shootManager.Initialize();
 
 		FormationsManager.Initialize ();
 
@@ -254,6 +260,7 @@ public class SoldiersManager : MonoBehaviour
         }
 
         m_feedbacksManager.Update();
+        m_shootManager.Update();
     }
 	
 	/// <summary>

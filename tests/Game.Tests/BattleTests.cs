@@ -101,4 +101,94 @@ public class BattleTests : EngineTest
         Assert.Null(soldier.GetAnimation<UnitAnimationHit>());
         Assert.Equal(0f, soldier.Sprite.color.r);
     }
+
+    /// <summary>
+    /// The battle scene's objects that the code looks up by name or type (the host's part), with a
+    /// place "Tile" + index for each tile; the earlier scenes left the achievements manager.
+    /// </summary>
+    private static void BuildBattleScene(Vector3 start, params Vector3[] tiles)
+    {
+        GameObject successes = new GameObject("SuccesManager");
+        successes.SetActive(false);
+        successes.AddComponent<SuccesManager>().CSVFiles = new List<TextAsset>();
+        successes.SetActive(true);
+
+        new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        new GameObject("TargetCamera");
+        new GameObject("Start").transform.position = start;
+        for (int i = 0; i < tiles.Length; i++)
+        {
+            new GameObject("Tile" + i).transform.position = tiles[i];
+        }
+        new GameObject("PrisonnersParent");
+        new GameObject("WarningsParent");
+        new GameObject("DropConfig").AddComponent<DropConfig>();
+        GameObject hudPanel = new GameObject("HudPanel");
+        hudPanel.AddComponent<UIPanel>();
+        GameObject reserve = new GameObject("Reserve2");
+        reserve.transform.parent = hudPanel.transform;
+        reserve.AddComponent<UISprite>();
+        reserve.AddComponent<TweenScale>().enabled = false;
+        new GameObject("filled").transform.parent = reserve.transform;
+        GameObject reserveManager = new GameObject("reserveManager");
+        reserveManager.transform.parent = hudPanel.transform;
+        reserveManager.AddComponent<ReserveManager>().Reserve = reserve;
+        new GameObject("SpriteManager").AddComponent<SpriteManager>();
+        Soldier.s_textureIndexes = null;
+        new GameObject("PoolManager").AddComponent<PoolManager>();
+        GameObject ui = new GameObject("UI");
+        new GameObject("CameraUI").AddComponent<Camera>().transform.parent = ui.transform;
+        UI hud = ui.AddComponent<UI>();
+        hud.AnchorTopLeft = new GameObject("AnchorTopLeft");
+        hud.AnchorTopRight = new GameObject("AnchorTopRight");
+        hud.Victory = new GameObject("Victory");
+        hud.GameOver = new GameObject("GameOver");
+        GameObject powerUps = new GameObject("PowerUpsManager");
+        powerUps.SetActive(false);
+        powerUps.AddComponent<PowerUpsManager>().PowerUps = new List<PowerUpsManager.PowerUpsInfos>();
+        powerUps.SetActive(true);
+        new GameObject("SoldiersManager").AddComponent<SoldiersManager>();
+        GameObject gameplay = new GameObject("Gameplay");
+        gameplay.SetActive(false);
+        ClassicGameplay classic = gameplay.AddComponent<ClassicGameplay>();
+        classic.ScoringData = gameplay.AddComponent<ScoringDatas>();
+        classic.ScoringData.Steps = new ScoringSteps();
+        classic.MedalsParent = new GameObject("MedalsParent");
+        classic.MedalsParent.transform.parent = hudPanel.transform;
+        gameplay.SetActive(true);
+        new GameObject("CommonLoader").AddComponent<CommonLoader>();
+    }
+
+    [Fact]
+    public void DefencesOfTheAreaFightTheSquadByTheirTreesAndFormationsUntilDefeat()
+    {
+        // A turret on tile 0 and a post of soldiers on tile 2, as the attack map leaves them.
+        CommonLoader.ItemInfos = new ItemInfos[]
+        {
+            new ItemInfos { MicroItem = CommonLoader.SpecialItem.Turret, UpgradeIndex = 0 },
+            null,
+            new ItemInfos { MicroItem = CommonLoader.SpecialItem.Soldiers, UpgradeIndex = 0 }
+        };
+        BuildBattleScene(Vector3.zero, new Vector3(18f, 0f, 0f), Vector3.zero, new Vector3(0f, 0f, 30f));
+
+        EngineLoop.RunSeconds(2f);
+
+        // The turret is made at its tile and tied to it; its tree opened fire on the squad.
+        Squad turret = SoldiersManager.Instance.GetSquad(0, 100);
+        Assert.Equal(new Vector3(18f, 0f, 0f), turret.FirstUnit.Position);
+        Assert.Equal(0, turret.MacroItemInformations.MacroTileIndex);
+        Assert.False(turret.DisableShoot);
+        // The post spotted the squad and let out its trackers in their formation, tied to tile 2.
+        Squad trackers = SoldiersManager.Instance.GetSquadEnemies().Find(s => s.MacroItemInformations.MacroTileIndex == 2);
+        Assert.Equal(3, trackers.Count);
+        Assert.Equal(new Vector3(0f, 0f, 30f), trackers[0].Position);
+
+        EngineLoop.RunSeconds(40f);
+
+        // The squad shot back, lost all its soldiers and the battle ended in defeat.
+        Assert.True(ClassicGameplay.Instance.FireShot > 0);
+        Assert.Equal(9, ClassicGameplay.Instance.SoldiersLost);
+        Assert.Equal(ClassicGameplay.GameState.GameOver, ClassicGameplay.Instance.State);
+        Assert.False(ScoringLevel.Win);
+    }
 }
