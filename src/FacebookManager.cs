@@ -62,6 +62,7 @@ internal static class FacebookManager {
     public static void Logout() {
         FB.Logout();
         s_friendIds.Clear();
+        OnLogOut();
     }
 
     public static void GetFriends() {
@@ -134,8 +135,9 @@ internal static class FacebookManager {
             GetFriends();
         }
         else{
-            // A failed or cancelled login falls back to reading cloud data through the iOS native
-            // listener, if one is present.
+            // A failed or cancelled login is reported too, then falls back to reading cloud data
+            // through the iOS native listener, if one is present.
+            OnLoginComplete();
             GetCloudData();
         }
     }
