@@ -155,11 +155,6 @@ public class CommonLoader : MonoBehaviour
 
     private void OnDestroy()
     {
-        if (m_fireworks != null)
-        {
-            m_fireworks.Stop();
-            m_fireworks = null;
-        }
         if (s_instance == this)
         {
             s_instance = null;

@@ -110,7 +110,7 @@ public class BattleTests : EngineTest
     {
         GameObject successes = new GameObject("SuccesManager");
         successes.SetActive(false);
-        successes.AddComponent<SuccesManager>().CSVFiles = new List<TextAsset>();
+        successes.AddComponent<SuccesManager>().CSVFiles = new List<TextAsset> { Resources.Load("Succes/Succes") as TextAsset };
         successes.SetActive(true);
 
         new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
@@ -134,7 +134,6 @@ public class BattleTests : EngineTest
         reserveManager.transform.parent = hudPanel.transform;
         reserveManager.AddComponent<ReserveManager>().Reserve = reserve;
         new GameObject("SpriteManager").AddComponent<SpriteManager>();
-        Soldier.s_textureIndexes = null;
         new GameObject("PoolManager").AddComponent<PoolManager>();
         GameObject ui = new GameObject("UI");
         new GameObject("CameraUI").AddComponent<Camera>().transform.parent = ui.transform;
@@ -148,6 +147,8 @@ public class BattleTests : EngineTest
         powerUps.AddComponent<PowerUpsManager>().PowerUps = new List<PowerUpsManager.PowerUpsInfos>();
         powerUps.SetActive(true);
         new GameObject("SoldiersManager").AddComponent<SoldiersManager>();
+        // The sprite indexes are cached statically per atlas; the new atlas starts empty.
+        Soldier.s_textureIndexes = null;
         GameObject gameplay = new GameObject("Gameplay");
         gameplay.SetActive(false);
         ClassicGameplay classic = gameplay.AddComponent<ClassicGameplay>();
@@ -190,5 +191,100 @@ public class BattleTests : EngineTest
         Assert.Equal(9, ClassicGameplay.Instance.SoldiersLost);
         Assert.Equal(ClassicGameplay.GameState.GameOver, ClassicGameplay.Instance.State);
         Assert.False(ScoringLevel.Win);
+    }
+
+    /// <summary>
+    /// The scoring scene (loaded over the battle), with the objects and fields ScoringLevel reads.
+    /// </summary>
+    private static ScoringLevel BuildScoringScene()
+    {
+        GameObject Child(GameObject parent, string name)
+        {
+            GameObject child = new GameObject(name);
+            child.transform.parent = parent.transform;
+            return child;
+        }
+        GameObject Button(string name)
+        {
+            GameObject button = new GameObject(name);
+            button.AddComponent<BoxCollider>();
+            return button;
+        }
+        new GameObject("scoring").AddComponent<UIPlayTween>();
+        foreach (string count in new[] { "XPCount", "MedalCount", "EloCount" })
+        {
+            new GameObject(count).AddComponent<UILabel>();
+        }
+        GameObject root = new GameObject("ScoringLevel");
+        root.SetActive(false);
+        ScoringLevel scoring = root.AddComponent<ScoringLevel>();
+        scoring.KeysParent = Child(root, "KeysParent");
+        scoring.LabelKeysCount = Child(root, "LabelKeysCount").AddComponent<UILabel>();
+        scoring.Recommendation = Child(root, "Recommendation").AddComponent<ScoringRecommendation>();
+        scoring.VideoAdButtonParent = Child(root, "VideoAd");
+        scoring.VideoAdButton = Child(scoring.VideoAdButtonParent, "VideoAdButton").AddComponent<UIButton>();
+        scoring.ScoringDatas = Child(root, "ScoringDatas");
+        scoring.ScoringDatas.AddComponent<ScoringDatas>().Steps = new ScoringSteps();
+        scoring.DefeatSprite = Child(root, "Defeat");
+        scoring.WinSprite = Child(root, "Win");
+        scoring.Stamps = new List<GameObject> { Child(root, "S0"), Child(root, "S1"), Child(root, "S2"), Child(root, "S3") };
+        scoring.Chest = Button("Chest");
+        scoring.QuitButton = Button("Quit");
+        scoring.ContinueButton = Button("Continue");
+        scoring.RetryButton = Button("Retry");
+        scoring.RetryLabel = Child(root, "RetryLabel").AddComponent<UILabel>();
+        scoring.AreaGrid = Child(root, "AreaGrid").AddComponent<UIGrid>();
+        scoring.ProgressArea = Child(root, "ProgressArea");
+        Child(scoring.ProgressArea, "Progress").AddComponent<UISprite>();
+        Child(scoring.ProgressArea, "ProgressBG").AddComponent<UISprite>();
+        scoring.Soldier = Child(root, "Soldier");
+        Child(scoring.Soldier, "SoldierRoot").AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
+        root.SetActive(true);
+        return scoring;
+    }
+
+    /// <summary>
+    /// Job 11: a lost attack opens the scoring; a retry the player cannot pay is refused (the
+    /// currency shop is offered, nothing bought); quitting stores the lost game on the server for
+    /// the defender, with the Elo it moves.
+    /// </summary>
+    [Fact]
+    public void LostAttackScoringRefusesAnUnpaidRetryAndStoresTheGameForTheDefender()
+    {
+        using (Online server = new Online())
+        {
+            NetworkPlayer defender = server.Player("Defender", 2);
+            NetworkPlayer attacker = server.Player("Attacker", 1, p => { p["hard_currency"] = 3; p["tutorial_step"] = 20; });
+            new GameObject("ShopInfos").AddComponent<ShopInfo>();
+            server.RunUntil(() => ShopInfo.Instance.IsReady);
+            // What the attack map leaves: the defender, his map, the attacked area and its items.
+            LevelAttack.StartNewAttack();
+            LevelAttack.PlayerToAttack = defender;
+            LevelAttack.OpponentMapDescription = new MapDescription(defender.LevelDescription);
+            LevelAttack.AttackedMapIDs.Add(0);
+            ScoringLevel.SetMaxAreaCount(1);
+            CommonLoader.ItemInfos = new ItemInfos[] { new ItemInfos { MicroItem = CommonLoader.SpecialItem.Turret, UpgradeIndex = 0 } };
+            BuildBattleScene(Vector3.zero, new Vector3(18f, 0f, 0f));
+            // The battle is lost; the scoring scene is loaded over it (its fireworks stopped).
+            server.RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.GameOver && FireWorksManager.Instance == null);
+            ScoringLevel scoring = BuildScoringScene();
+            EngineLoop.RunSeconds(1f);
+            Assert.False(ScoringLevel.Win);
+
+            // 3 prisms do not pay the 5 of the first retry: the currency shop is offered instead.
+            scoring.OnRetry();
+            EngineLoop.RunSeconds(1f);
+            Assert.NotNull(GameObject.Find("OpenShopCurrencyPack"));
+            Assert.NotNull(GameObject.Find("Popup"));
+            Assert.Equal(3, (int)server.Stored("Attacker")["hard_currency"]);
+
+            scoring.OnScoringLevelOK();
+            server.RunUntil(() => server.Stored("Defender")["unviewed"]?.AsArray().Count == 1);
+            System.Text.Json.Nodes.JsonNode game = server.Stored("Defender")["unviewed"][0];
+            Assert.Equal(0, (int)game["victory_attacker"]);
+            Assert.Equal(9, (int)game["stats"]["soldiers_kill"]);
+            Assert.True((int)server.Stored("Attacker")["elo"] < 500);
+            Assert.True((int)server.Stored("Defender")["elo"] > 500);
+        }
     }
 }
