@@ -84,6 +84,7 @@ namespace UnityEngine
             CurrentPhase = Phase.None;
             QuitRequested = false;
             Time.Reset();
+            Physics.Reset();
             Application.Reset();
             PlayerPrefs.Reset();
             Resources.Reset();
@@ -149,6 +150,7 @@ namespace UnityEngine
                     }
                     Time.SetDeltaTime(frameDelta);
                 }
+                Physics.SendTriggerMessages();
 
                 CallEach("Update");
                 Invokes.Process();

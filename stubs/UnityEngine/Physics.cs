@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine (engine): Physics queries (Raycast, RaycastAll, OverlapSphere) tested against the
-// world-space bounds of the enabled colliders on active GameObjects, filtered by layer mask; nothing is simulated.
+// world-space bounds of the enabled colliders on active GameObjects, filtered by layer mask; nothing is simulated
+// but the trigger messages (OnTriggerEnter/OnTriggerExit), sent when such bounds begin or stop meeting.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -106,6 +107,54 @@ namespace UnityEngine
         public static Collider[] OverlapSphere(Vector3 position, float radius)
         {
             return OverlapSphere(position, radius, AllLayers);
+        }
+
+        private static HashSet<(Collider, Collider)> s_touching = new HashSet<(Collider, Collider)>();
+
+        /// <summary>
+        /// The physics step's trigger messages: as in Unity, a pair of colliders of which one is a trigger and one
+        /// has a Rigidbody gets OnTriggerEnter on both objects when their bounds begin to meet, OnTriggerExit when
+        /// they stop (or one is gone).
+        /// </summary>
+        internal static void SendTriggerMessages()
+        {
+            List<Collider> all = Candidates(AllLayers);
+            HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+            for (int i = 0; i < all.Count; i++)
+            {
+                for (int j = i + 1; j < all.Count; j++)
+                {
+                    Collider a = all[i];
+                    Collider b = all[j];
+                    if ((a.isTrigger || b.isTrigger) && (a.attachedRigidbody != null || b.attachedRigidbody != null)
+                        && a.gameObject != b.gameObject && a.bounds.Intersects(b.bounds))
+                    {
+                        touching.Add(s_touching.Contains((b, a)) ? (b, a) : (a, b));
+                    }
+                }
+            }
+            foreach ((Collider a, Collider b) in touching)
+            {
+                if (!s_touching.Contains((a, b)))
+                {
+                    a.gameObject.SendMessage("OnTriggerEnter", b, SendMessageOptions.DontRequireReceiver);
+                    b.gameObject.SendMessage("OnTriggerEnter", a, SendMessageOptions.DontRequireReceiver);
+                }
+            }
+            foreach ((Collider a, Collider b) in s_touching)
+            {
+                if (!touching.Contains((a, b)))
+                {
+                    if (a.gameObject != null) a.gameObject.SendMessage("OnTriggerExit", b, SendMessageOptions.DontRequireReceiver);
+                    if (b.gameObject != null) b.gameObject.SendMessage("OnTriggerExit", a, SendMessageOptions.DontRequireReceiver);
+                }
+            }
+            s_touching = touching;
+        }
+
+        internal static void Reset()
+        {
+            s_touching.Clear();
         }
     }
 }

@@ -287,4 +287,49 @@ public class BattleTests : EngineTest
             Assert.True((int)server.Stored("Defender")["elo"] > 500);
         }
     }
+
+    /// <summary>
+    /// Job 03: the intro video plays and loads the tutorial battle; there the squad walks into the
+    /// start trigger, whose script shows the first text, puts the battle under way and sends the
+    /// first fight, which the squad wins.
+    /// </summary>
+    [Fact]
+    public void IntroVideoLeadsToTheTutorialBattleWhoseScriptsRunItsFirstFight()
+    {
+        new GameObject("VideoManager").AddComponent<VideoManager>();
+        EngineLoop.RunSeconds(3f);
+        Assert.Equal("scene_tuto_micro", Application.loadedLevelName);
+
+        // The tutorial scene: its battle (no attacked area), the tutorial's text, spawn point and
+        // start trigger.
+        CommonLoader.ItemInfos = null;
+        new GameObject("MicroTuto").AddComponent<MicroTuto>();
+        new GameObject("TutoTxt").AddComponent<UILabel>();
+        GameObject spawnPoints = new GameObject("SpawnPoints");
+        GameObject enemySpawn = new GameObject("TutoEnemy");
+        enemySpawn.transform.parent = spawnPoints.transform;
+        enemySpawn.transform.position = new Vector3(0f, 0f, 14f);
+        GameObject trigger = new GameObject("TutoStart") { layer = LayerMask.NameToLayer("Triggerable") };
+        trigger.SetActive(false);
+        BoxCollider zone = trigger.AddComponent<BoxCollider>();
+        zone.isTrigger = true;
+        zone.size = new Vector3(12f, 4f, 12f);
+        trigger.AddComponent<TriggerBehavior>();
+        trigger.AddComponent<ScriptBehavior>().ScriptAsset = ScriptAssetsManager.GetScript("TutoMicroStart_1");
+        trigger.SetActive(true);
+        BuildBattleScene(Vector3.zero);
+        EngineLoop.RunSeconds(1f);
+
+        Assert.Equal(ColorTool.NeutralColor, GameTools.PlayerColor);
+        Assert.NotNull(GameObject.Find("HandRoot"));
+        Assert.Equal("Tuto_1", GameObject.Find("TutoTxt").GetComponent<UILabel>().OriginalText);
+        Assert.Equal(ClassicGameplay.GameState.Playing, ClassicGameplay.Instance.State);
+        List<Squad> enemies = SoldiersManager.Instance.GetSquadEnemies();
+        Assert.Single(enemies);
+        Assert.Equal(3, enemies[0].Count);
+
+        EngineLoop.RunSeconds(20f);
+        Assert.Empty(SoldiersManager.Instance.GetSquadEnemies());
+        Assert.True(SoldiersManager.Instance.GetTeamSoldierCount(0) > 0);
+    }
 }
