@@ -332,4 +332,49 @@ public class BattleTests : EngineTest
         Assert.Empty(SoldiersManager.Instance.GetSquadEnemies());
         Assert.True(SoldiersManager.Instance.GetTeamSoldierCount(0) > 0);
     }
+
+    /// <summary>
+    /// Job 18: the boss of the day, offered on the hub; a tap before the boss tutorial is ignored,
+    /// one after it tells the server a try is made (the boss then waits for a retry) and loads the
+    /// boss level in challenge mode.
+    /// </summary>
+    [Fact]
+    public void BossOfTheDayIsChallengedOnTheServerAndItsLevelLoaded()
+    {
+        using (Online server = new Online())
+        {
+            server.Player("Challenger", 1, p => p["tutorial_step"] = 20);
+            ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
+            GameObject hub = new GameObject("BossChallenge");
+            hub.SetActive(false);
+            hub.AddComponent<BoxCollider>();
+            hub.AddComponent<UIButton>();
+            BossChallengeButton button = hub.AddComponent<BossChallengeButton>();
+            button.PastilleRoot = new GameObject("Pastille");
+            button.DailyBossNormalButton = new GameObject("Normal");
+            button.DailyBossRetryButton = new GameObject("Retry");
+            button.DailyBossWaitButton = new GameObject("Wait");
+            button.DailyBossWaitTime = new GameObject("WaitTime").AddComponent<UILabel>();
+            button.DailyBossRetryPriceLabel = new GameObject("RetryPrice").AddComponent<UILabel>();
+            button.LockObject = new GameObject("Lock");
+            hub.SetActive(true);
+            EngineLoop.RunSeconds(0.5f);
+            Assert.True(button.DailyBossNormalButton.activeSelf);
+            Assert.False(button.DailyBossWaitButton.activeSelf);
+
+            // Before the boss tutorial has begun, the tap does nothing.
+            button.ChallengeBoss();
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(ClassicGameplay.BossModeState.None, ClassicGameplay.BossModeActive);
+
+            GameTools.Player.BossTutoStep = 1;
+            button.ChallengeBoss();
+            server.RunUntil(() => ClassicGameplay.BossModeActive == ClassicGameplay.BossModeState.Challenge);
+            EngineLoop.Run(2);
+            // The Loading scene's screen then loads the boss level.
+            new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
+            server.RunUntil(() => Application.loadedLevelName == "BOSS");
+            server.RunUntil(() => (int)server.Stored("Challenger")["boss_of_the_day"]?["state"] == (int)BossChallengeState.Retry);
+        }
+    }
 }
