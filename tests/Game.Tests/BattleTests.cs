@@ -164,6 +164,7 @@ public class BattleTests : EngineTest
     public void DefencesOfTheAreaFightTheSquadByTheirTreesAndFormationsUntilDefeat()
     {
         // A turret on tile 0 and a post of soldiers on tile 2, as the attack map leaves them.
+        ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
         CommonLoader.ItemInfos = new ItemInfos[]
         {
             new ItemInfos { MicroItem = CommonLoader.SpecialItem.Turret, UpgradeIndex = 0 },
@@ -259,6 +260,7 @@ public class BattleTests : EngineTest
             server.RunUntil(() => ShopInfo.Instance.IsReady);
             // What the attack map leaves: the defender, his map, the attacked area and its items.
             LevelAttack.StartNewAttack();
+            ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
             LevelAttack.PlayerToAttack = defender;
             LevelAttack.OpponentMapDescription = new MapDescription(defender.LevelDescription);
             LevelAttack.AttackedMapIDs.Add(0);
@@ -296,6 +298,7 @@ public class BattleTests : EngineTest
     [Fact]
     public void IntroVideoLeadsToTheTutorialBattleWhoseScriptsRunItsFirstFight()
     {
+        ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
         new GameObject("VideoManager").AddComponent<VideoManager>();
         EngineLoop.RunSeconds(3f);
         Assert.Equal("scene_tuto_micro", Application.loadedLevelName);
