@@ -380,4 +380,65 @@ public class BattleTests : EngineTest
             server.RunUntil(() => (int)server.Stored("Challenger")["boss_of_the_day"]?["state"] == (int)BossChallengeState.Retry);
         }
     }
+
+    /// <summary>
+    /// Job 13: the training button of one of the player's areas launches an attack on his own
+    /// area (a second tap is ignored): its level loads with the area's items by tile and the player
+    /// himself, in the training colour, as the defender; there his own turret fights his squad.
+    /// </summary>
+    [Fact]
+    public void TrainingAttacksOwnAreaWithItsItemsAtTheirTiles()
+    {
+        using (Online server = new Online())
+        {
+            NetworkPlayer player = server.Player("Trainer", 3, p => p["tutorial_step"] = 20);
+            ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
+            GameObject hub = new GameObject("MacroLevelCommon");
+            MacroLevelCommon common = hub.AddComponent<MacroLevelCommon>();
+            hub.AddComponent<TerritoriesManager>().TerritoryChoices = new List<TerritoryChoice>
+            {
+                new TerritoryChoice { AreaID = 4, Territories = new List<TerritoryInfos> { new TerritoryInfos { MapName = "Level_Easy_4", Difficulty = 1 } } }
+            };
+            // The area as the map holds it: a turret on tile 0, nothing on tile 1.
+            GameObject areaObject = new GameObject("Level4");
+            areaObject.SetActive(false);
+            AreaBehavior area = areaObject.AddComponent<AreaBehavior>();
+            area.AreaId = 4;
+            area.SubId = 1;
+            area.Tiles = new List<TileMacro>();
+            area.TrainingStartPoint = new GameObject("TrainingStart");
+            new GameObject("Locks").transform.parent = areaObject.transform;
+            GameObject points = new GameObject("Points");
+            points.transform.parent = areaObject.transform;
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject tile = new GameObject("Tile" + i);
+                tile.transform.parent = points.transform;
+                tile.AddComponent<TileMacro>().Index = i;
+            }
+            GameObject item = new GameObject("Turret");
+            item.transform.parent = points.transform.GetChild(0);
+            item.AddComponent<TileItem>().ItemInfos = new ItemInfos { MicroItem = CommonLoader.SpecialItem.Turret, UpgradeIndex = 0 };
+            areaObject.SetActive(true);
+            common.Areas.Add(area);
+
+            area.CreateTraining();
+            area.TrainingButton.SendMessage("OnClick");
+            NetworkPlayer self = LevelAttack.PlayerToAttack;
+            area.TrainingButton.SendMessage("OnClick");
+            Assert.Same(self, LevelAttack.PlayerToAttack);
+            server.RunUntil(() => Application.loadedLevelName == "Level_Easy_4");
+            Assert.Equal(player.ID, self.ID);
+            Assert.Equal(ColorTool.GetColorForTraining(3), GameTools.EnemyColor);
+            Assert.Equal(4, CommonLoader.TerritoryID);
+            Assert.Equal(CommonLoader.SpecialItem.Turret, CommonLoader.ItemInfos[0].MicroItem);
+            Assert.Null(CommonLoader.ItemInfos[1]);
+
+            BuildBattleScene(Vector3.zero, new Vector3(18f, 0f, 0f), new Vector3(0f, 0f, 40f));
+            EngineLoop.RunSeconds(40f);
+            Squad turret = SoldiersManager.Instance.GetSquad(0, 100);
+            Assert.Equal(0, turret.MacroItemInformations.MacroTileIndex);
+            Assert.Equal(ClassicGameplay.GameState.GameOver, ClassicGameplay.Instance.State);
+        }
+    }
 }
