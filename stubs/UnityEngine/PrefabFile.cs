@@ -5,7 +5,8 @@
 // missing parents are made). A field (or settable property) takes a number, bool, enum name, text ("quoted" when
 // it holds spaces), x,y[,z[,w]] for vectors and colours, x,y,w,h for a Rect, or, for an object reference, the
 // path of an object of this prefab ("." is the root; the component of the field's type on it) or else a resource
-// path (Resources.Load). Array and List elements are separated by ';' ("[]" is empty). '#' starts a comment line.
+// path (Resources.Load), or "{}" for a new plain (serialisable) object with its default values. Array and List
+// elements are separated by ';' ("[]" is empty). '#' starts a comment line.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -207,6 +208,10 @@ namespace UnityEngine
                     return c;
                 }
                 return Resources.Load(value, type);
+            }
+            if (value == "{}" && type.IsClass && type.GetConstructor(Type.EmptyTypes) != null)
+            {
+                return Activator.CreateInstance(type);
             }
             throw new FormatException(where + ": no value of type " + type.Name + " can be written");
         }

@@ -441,4 +441,41 @@ public class BattleTests : EngineTest
             Assert.Equal(ClassicGameplay.GameState.GameOver, ClassicGameplay.Instance.State);
         }
     }
+
+    /// <summary>
+    /// Job 10, mercenaries: the chosen mercenary joins the squad at the start and corks the
+    /// turret in its reach (its AI is reset and it waits, corked).
+    /// </summary>
+    [Fact]
+    public void ChosenMercenaryJoinsTheSquadAndCorksTheTurret()
+    {
+        ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
+        CommonLoader.ItemInfos = new ItemInfos[] { new ItemInfos { MicroItem = CommonLoader.SpecialItem.Turret, UpgradeIndex = 0 } };
+        // The battle scene's mercenaries, the anti-turret one chosen on the attack map.
+        GameObject mercenaries = new GameObject("MercenariesManager");
+        mercenaries.SetActive(false);
+        mercenaries.AddComponent<MercenariesManager>().Mercenaries = new List<MercenariesManager.MercenaryInfos>
+        {
+            new MercenariesManager.MercenaryInfos { Index = 7, Name = "Crok", ScriptType = MercenaryType.AntiTurret, ShootRangePercentToAdd = 1f, ShootRate = 1f }
+        };
+        mercenaries.SetActive(true);
+        MercenariesManager.MercenarySelected = 7;
+        try
+        {
+            BuildBattleScene(Vector3.zero, new Vector3(16f, 0f, 0f));
+            EngineLoop.RunSeconds(0.5f);
+            Squad squad = SoldiersManager.Instance.GetSquad(0, 0);
+            Assert.Equal(9, squad.Count);
+            Assert.Single(squad.Units.FindAll(u => u is MercenaryCrok));
+
+            Turret turret = (Turret)SoldiersManager.Instance.GetSquad(0, 100).FirstUnit;
+            EngineLoop.RunSeconds(4f);
+            Assert.True(turret.MTurret.Cork.activeSelf);
+            Assert.Equal("Disabled", turret.State);
+        }
+        finally
+        {
+            MercenariesManager.MercenarySelected = -1;
+        }
+    }
 }
