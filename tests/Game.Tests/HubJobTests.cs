@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text.Json.Nodes;
 using SimpleJSON;
 using UnityEngine;
@@ -43,6 +44,14 @@ public class HubJobTests : EngineTest, IDisposable
         LevelAttack.ReplayMode = false;
         ScoringLevel.IsRevenge = false;
         ButtonRevenge.LockRevengeStarted = false;
+        // The hub keeps the league rankings it preloaded for its next visit: not for the next test.
+        Clear(typeof(LevelCreation), "m_preloadOnLeagueHandler");
+        Clear(typeof(RankingPanelController), "m_preloadedRanks");
+    }
+
+    private static void Clear(Type type, string cache)
+    {
+        ((System.Collections.IDictionary)type.GetField(cache, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
     }
 
     /// <summary>
@@ -52,6 +61,7 @@ public class HubJobTests : EngineTest, IDisposable
     [Fact]
     public void HubReplacesTheDefencesDestroyedWhileAwayAsFarAsTheStockCovers()
     {
+
         JsonObject bob = Account("Bob", 3);
         bob["tutorial_step"] = 50;
         bob["map_informations"] = JsonNode.Parse(Map);
@@ -389,11 +399,12 @@ public class HubJobTests : EngineTest, IDisposable
         return m_server.Players.Find(name);
     }
 
-    /// <summary>Runs frames, paced to the wall clock for the server's answers, until done (at most the given game seconds).</summary>
+    /// <summary>Runs frames, paced to the wall clock for the server's answers, until done (at most the given seconds of game and wall time).</summary>
     private static void RunUntil(Func<bool> done, float seconds)
     {
         float end = Time.time + seconds;
-        while (!done() && Time.time < end)
+        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!done() && (Time.time < end || clock.Elapsed.TotalSeconds < seconds))
         {
             EngineLoop.Step();
             System.Threading.Thread.Sleep(1);
