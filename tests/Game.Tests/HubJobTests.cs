@@ -70,7 +70,6 @@ public class HubJobTests : EngineTest, IDisposable
 
         LevelCreation hub = Hub();
         RunUntil(() => hub.AnimationEnded, 30);
-        RunUntil(() => m_server.Players.Find("Bob")["items"]["id1"]["count"].GetValue<int>() == 1, 5);
 
         Assert.Equal(LevelCreation.LevelCreationState.Normal, hub.State);
         AreaBehavior area = MacroLevelCommon.Instance.Areas[0];
@@ -81,8 +80,11 @@ public class HubJobTests : EngineTest, IDisposable
         ItemInfos turret = MacroItemInfos.Instance.GetItemFromIndex(1);
         Assert.Equal(1, hub.Inventory.GetItemTotalCount(turret));
         Assert.Equal(1, turret.CurrentCount);
-        Assert.Equal(0, m_server.Players.Find("Bob")["map_informations"]["1"]["items"][5]["id"].GetValue<int>());
-        Assert.Equal(1, m_server.Players.Find("Bob")["map_informations"]["1"]["items"][3]["id"].GetValue<int>());
+        NetworkPlayer stored = Stored();
+        Assert.Equal(1, stored.Inventory["id1"]["count"].AsInt);
+        MapDescription map = new MapDescription(stored.LevelDescription);
+        Assert.Equal(1, map.GetArea(1).Items[3]);
+        Assert.Equal(0, map.GetArea(1).Items[5]);
         // The attack is in the war diary.
         Assert.Equal("Green", hub.DebriefItemsParent.GetComponentInChildren<DebriefItem>().LabelPseudo.text);
     }
@@ -113,9 +115,9 @@ public class HubJobTests : EngineTest, IDisposable
         RunUntil(() => hub.AnimationEnded, 30);
 
         Assert.Equal(new[] { 1, 4 }, MacroLevelCommon.Instance.Areas.ConvertAll(a => a.AreaId));
-        RunUntil(() => m_server.Players.Find("Bob")["map_informations"]["4"] != null, 5);
-        Assert.Equal(1, m_server.Players.Find("Bob")["map_informations"]["4"]["difficulty"].GetValue<int>());
-        Assert.Equal(2, m_server.Players.Find("Bob")["level"].GetValue<int>());
+        NetworkPlayer stored = Stored();
+        Assert.Equal(1, new MapDescription(stored.LevelDescription).GetArea(4).Difficulty);
+        Assert.Equal(2, stored.Level);
     }
 
     /// <summary>
@@ -154,17 +156,19 @@ public class HubJobTests : EngineTest, IDisposable
 
         // A reward comes in; the second tap buys the difficulty.
         hub.ModifyPlayerMoney(100);
+        RunUntil(() => false, 1);
         price.SendMessage("OnClick");
-        RunUntil(() => m_server.Players.Find("Bob")["money"].GetValue<int>() == 50, 5);
+        Assert.Equal(50, (int)GameTools.Player.Money);
         Assert.True(GameTools.Player.OwnTerritoryDifficulty(1, 2));
-        RunUntil(() => m_server.Players.Find("Bob")["territories"].ToString().Contains("2"), 5);
 
         picker.transform.Find("Validate").SendMessage("OnClick");
         RunUntil(() => hub.State == LevelCreation.LevelCreationState.Normal, 5);
         EngineLoop.RunSeconds(1);
         Assert.Equal(2, MacroLevelCommon.Instance.Areas[0].SubId);
-        RunUntil(() => m_server.Players.Find("Bob")["map_informations"]["1"]["difficulty"].GetValue<int>() == 2, 5);
-        Assert.Equal(2, m_server.Players.Find("Bob")["map_informations"]["1"]["difficulty"].GetValue<int>());
+        NetworkPlayer stored = Stored();
+        Assert.Equal(50, (int)stored.Money);
+        Assert.True(stored.OwnTerritoryDifficulty(1, 2));
+        Assert.Equal(2, new MapDescription(stored.LevelDescription).GetArea(1).Difficulty);
     }
 
     /// <summary>
@@ -397,6 +401,19 @@ public class HubJobTests : EngineTest, IDisposable
         });
         RunUntil(() => created, 10);
         return m_server.Players.Find(name);
+    }
+
+    /// <summary>
+    /// The player as the server now stores him, pulled through the game's own call once the calls
+    /// under way are answered.
+    /// </summary>
+    private static NetworkPlayer Stored()
+    {
+        RunUntil(() => false, 1);
+        NetworkPlayer stored = null;
+        NetworkWrapper.Instance.PullPlayer(GameTools.GetPlayerPseudo(), GameTools.GetPlayerHash(), (state, node) => stored = new NetworkPlayer(node));
+        RunUntil(() => stored != null, 10);
+        return stored;
     }
 
     /// <summary>Runs frames, paced to the wall clock for the server's answers, until done (at most the given seconds of game and wall time).</summary>
