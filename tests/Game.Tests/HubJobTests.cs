@@ -268,6 +268,60 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
+    /// Job 08, online: the colour cards show one stored player of each other colour; the player's
+    /// own colour offers none, and a tap on another colour's card starts the attack on its player.
+    /// </summary>
+    [Fact]
+    public void ColourCardTappedStartsTheAttackOnThatColoursPlayer()
+    {
+        Account("Bob", 3);
+        NetworkWrapper.Instance.PullPlayer("Bob", GameTools.GetPlayerHash(), (state, node) => GameTools.Player = new NetworkPlayer("Bob", node));
+        RunUntil(() => GameTools.Player != null, 10);
+        // The ColorWarSelection scene: its loader, the season container and the six colour cards.
+        GameObject root = new GameObject("ColorWarSelectionRoot");
+        SceneManager loader = root.AddComponent<SceneManager>();
+        Child(root, "Camera").AddComponent<UICamera>();
+        GameObject container = Child(root, "ColorWarContainer");
+        container.SetActive(false);
+        ColorwarContainer season = container.AddComponent<ColorwarContainer>();
+        season.Couronne = Child(container, "Couronne");
+        season.HomeRoot = Child(container, "Home");
+        season.ScorePanel = Child(container, "Scores");
+        season.LabelDateColorWar = Child(Child(container, "Date"), "Label").AddComponent<UILabel>();
+        season.LabelDateNextTurn = Child(container, "NextTurn").AddComponent<UILabel>();
+        season.ColorWarPathRoots = new ColorWarPathRoot[0];
+        season.Scores = new ColorScoreUI[0];
+        container.SetActive(true);
+        ColorWarButton[] cards = new ColorWarButton[6];
+        for (int i = 0; i < 6; i++)
+        {
+            cards[i] = ProfileTests.MakeCard(i);
+            cards[i].transform.parent = container.transform;
+            cards[i].SceneLoader = loader;
+            cards[i].ZoomDestination = Child(cards[i].gameObject, "Zoom");
+            cards[i].Pastille.transform.parent = Child(cards[i].gameObject, "Token").transform;
+        }
+        EngineLoop.Run(1);
+
+        ColorWarScene.SearchPlayers();
+        RunUntil(() => cards[1].Player != null, 10);
+        Assert.Null(cards[3].Player);
+        Assert.False(cards[3].collider.enabled);
+        Assert.Equal("Green", cards[1].NameLabel.text);
+        Assert.Equal("Blue", cards[0].NameLabel.text);
+
+        cards[1].OnClick();
+        // The LevelAttack scene, added by the loader, has its root.
+        new GameObject("LevelAttackRoot");
+        RunUntil(() => LevelAttack.PlayerToAttack != null, 10);
+
+        Assert.Equal("Green", LevelAttack.PlayerToAttack.Name);
+        Assert.Equal(ColorTool.GetColorFromIndex(1), GameTools.EnemyColor);
+        Assert.Empty(LevelAttack.AttackedMapIDs);
+        Assert.Single(new MapDescription(LevelAttack.PlayerToAttack.LevelDescription).AreasDescription);
+    }
+
+    /// <summary>
     /// The attack scene (LevelAttack) with the MacroCommon scene it loads, as they wire it, against
     /// the stored player of that name, as the opponent choice leaves it.
     /// </summary>

@@ -120,7 +120,7 @@ public class ProfileTests : EngineTest
     /// <summary>
     /// A colour card of the Colour War screen, as the scene holds it ("Color0" + colour).
     /// </summary>
-    private static ColorWarButton MakeCard(int colorID)
+    internal static ColorWarButton MakeCard(int colorID)
     {
         GameObject go = new GameObject("Color0" + colorID);
         go.SetActive(false);
