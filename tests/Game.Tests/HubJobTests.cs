@@ -32,6 +32,8 @@ public class HubJobTests : EngineTest, IDisposable
         m_server.Start(port);
         m_previousServer = Environment.GetEnvironmentVariable("GAME_SERVER");
         Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + port);
+        // News that an earlier connection queued would hold the hub's feedback behind their popup.
+        ((System.Collections.IList)typeof(NewsPopup).GetField("s_news", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
     }
 
     public void Dispose()
@@ -44,6 +46,8 @@ public class HubJobTests : EngineTest, IDisposable
         LevelAttack.ReplayMode = false;
         ScoringLevel.IsRevenge = false;
         ButtonRevenge.LockRevengeStarted = false;
+        ColorwarContainer.Reset();
+        GlobalsVariables.EnableDifficultyChange = false;
         // The hub keeps the league rankings it preloaded for its next visit: not for the next test.
         Clear(typeof(LevelCreation), "m_preloadOnLeagueHandler");
         Clear(typeof(RankingPanelController), "m_preloadedRanks");
