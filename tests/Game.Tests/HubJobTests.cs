@@ -32,6 +32,8 @@ public class HubJobTests : EngineTest, IDisposable
         m_server.Start(port);
         m_previousServer = Environment.GetEnvironmentVariable("GAME_SERVER");
         Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + port);
+        // Rewards that an earlier battle left for the hub to add belong to that battle.
+        ScoringLevel.XPToAdd = ScoringLevel.MedalToAdd = ScoringLevel.PrismToAdd = LevelCreation.KeysToAdd = 0;
         // News that an earlier connection queued would hold the hub's feedback behind their popup.
         ((System.Collections.IList)typeof(NewsPopup).GetField("s_news", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
     }
@@ -467,22 +469,21 @@ public class HubJobTests : EngineTest, IDisposable
     /// </summary>
     private static NetworkPlayer Stored()
     {
-        RunUntil(() => false, 1);
+        RunUntil(() => false, 3);
         NetworkPlayer stored = null;
         NetworkWrapper.Instance.PullPlayer(GameTools.GetPlayerPseudo(), GameTools.GetPlayerHash(), (state, node) => stored = new NetworkPlayer(node));
         RunUntil(() => stored != null, 10);
         return stored;
     }
 
-    /// <summary>Runs frames, paced to the wall clock for the server's answers, until done (at most the given seconds of game and wall time).</summary>
+    /// <summary>Runs frames, each followed by a short pause for the server's answers, until done (at most the given game seconds).</summary>
     private static void RunUntil(Func<bool> done, float seconds)
     {
         float end = Time.time + seconds;
-        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-        while (!done() && (Time.time < end || clock.Elapsed.TotalSeconds < seconds))
+        while (!done() && Time.time < end)
         {
             EngineLoop.Step();
-            System.Threading.Thread.Sleep(1);
+            System.Threading.Thread.Sleep(2);
         }
     }
 
@@ -617,6 +618,9 @@ public class HubJobTests : EngineTest, IDisposable
         hub.ProgressBarXP = Child(uiRoot, "ProgressBarXP").AddComponent<UISlider>();
         Child(hub.ProgressBarXP.gameObject, "LabelLevel").AddComponent<UILabel>();
         Child(uiRoot, "SpawnMoney");
+        GameObject money = Child(uiRoot, "MoneyWeak");
+        money.AddComponent<TweenPosition>().enabled = false;
+        Child(money, "Light").AddComponent<TweenScale>().enabled = false;
         Child(cameraUI, "AnchorLeft");
         hub.BackgroundGrey = Child(uiRoot, "BackgroundGrey").AddComponent<UISprite>();
 
