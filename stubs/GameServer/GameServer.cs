@@ -93,7 +93,14 @@ namespace GameServerStandIn
                 catch (Exception e)
                 {
                     Console.Error.WriteLine("GameServer: " + context.Request.Url.AbsolutePath + ": " + e.Message);
-                    Write(context, 500, "");
+                    // An answer that failed half-way (the listener closed by Stop) cannot be replaced.
+                    try
+                    {
+                        Write(context, 500, "");
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
             }
         }

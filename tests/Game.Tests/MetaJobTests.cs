@@ -22,7 +22,7 @@ public class MetaJobTests : EngineTest
         {
             OfflinePlayer();
             SuccesManager manager = Succes();
-            LevelCreation hub = Hub();
+            Hub();
             manager.ReadDescription();
             manager.PauseSuccesOnly = false;
             // The read queues one check per achievement, and one is handled per frame.
@@ -110,8 +110,7 @@ public class MetaJobTests : EngineTest
         using (Online server = new Online())
         {
             server.Player("Builder", 3, p => { p["money"] = 500; p["tutorial_step"] = 50; });
-            LevelCreation hub = Hub();
-            hub.MoneyLabel = new GameObject("MoneyLabel").AddComponent<UILabel>();
+            Hub();
             EnableNode mines = TechNode("Mines", 1, 300, null);
             EnableNode minesUp = TechNode("MinesUp", 5, 100, mines);
             GameObject treeGo = new GameObject("TechTree");
@@ -232,7 +231,6 @@ public class MetaJobTests : EngineTest
             SuccesManager succes = Succes();
             new GameObject("DailyQuestItemPastille").AddComponent<NewPastilleBehavior>();
             LevelCreation hub = Hub();
-            hub.KeyLabel = new GameObject("KeyLabel").AddComponent<UILabel>();
             server.Player("Quester", 0, p => p["daily_quests"] = System.Text.Json.Nodes.JsonNode.Parse(
                 "{\"M1043\":{\"quantity\":1,\"reward_type\":\"SC\",\"reward_quantity\":50},\"M1020\":{\"quantity\":2,\"reward_type\":\"XP\",\"reward_quantity\":30}}"));
             succes.ReadDescription();
@@ -319,7 +317,7 @@ public class MetaJobTests : EngineTest
         using (Online server = new Online())
         {
             SuccesManager succes = Succes();
-            Hub().KeyLabel = new GameObject("KeyLabel").AddComponent<UILabel>();
+            Hub();
             server.Player("Collector", 4, p => p["money"] = 1000);
             succes.ReadDescription();
             CollectionManagerUI collection = Collection();
@@ -591,7 +589,7 @@ public class MetaJobTests : EngineTest
     }
 
     /// <summary>The achievements manager as the first scene holds it, with the shipped CSV.</summary>
-    private static SuccesManager Succes()
+    internal static SuccesManager Succes()
     {
         GameObject go = new GameObject("SuccesManager");
         go.SetActive(false);
@@ -602,7 +600,7 @@ public class MetaJobTests : EngineTest
     }
 
     /// <summary>What the hub leaves for the meta panels: its inventory and the item catalogue (no scene Awake).</summary>
-    private static LevelCreation Hub()
+    internal static LevelCreation Hub()
     {
         GameObject items = new GameObject("MacroItemInfos");
         items.AddComponent<MacroItemInfos>().Items = new List<ItemInfos>();
@@ -610,6 +608,9 @@ public class MetaJobTests : EngineTest
         go.SetActive(false);
         LevelCreation hub = go.AddComponent<LevelCreation>();
         hub.Inventory = new Inventory();
+        hub.MoneyLabel = Child(go, "MoneyLabel").AddComponent<UILabel>();
+        hub.KeyLabel = Child(go, "KeyLabel").AddComponent<UILabel>();
+        hub.HardCurrencyLabel = Child(go, "HardCurrencyLabel").AddComponent<UILabel>();
         LevelCreation.Instance = hub;
         return hub;
     }
@@ -674,7 +675,7 @@ public class MetaJobTests : EngineTest
         return row;
     }
 
-    private static GameObject Child(GameObject parent, string name)
+    internal static GameObject Child(GameObject parent, string name)
     {
         GameObject go = new GameObject(name);
         go.transform.parent = parent.transform;
