@@ -101,4 +101,381 @@ public class BattleTests : EngineTest
         Assert.Null(soldier.GetAnimation<UnitAnimationHit>());
         Assert.Equal(0f, soldier.Sprite.color.r);
     }
+
+    /// <summary>
+    /// The battle scene's objects that the code looks up by name or type (the host's part), with a
+    /// place "Tile" + index for each tile; the earlier scenes left the achievements manager.
+    /// </summary>
+    private static void BuildBattleScene(Vector3 start, params Vector3[] tiles)
+    {
+        GameObject successes = new GameObject("SuccesManager");
+        successes.SetActive(false);
+        successes.AddComponent<SuccesManager>().CSVFiles = new List<TextAsset> { Resources.Load("Succes/Succes") as TextAsset };
+        successes.SetActive(true);
+
+        new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        new GameObject("TargetCamera");
+        new GameObject("Start").transform.position = start;
+        for (int i = 0; i < tiles.Length; i++)
+        {
+            new GameObject("Tile" + i).transform.position = tiles[i];
+        }
+        new GameObject("PrisonnersParent");
+        new GameObject("WarningsParent");
+        new GameObject("DropConfig").AddComponent<DropConfig>();
+        GameObject hudPanel = new GameObject("HudPanel");
+        hudPanel.AddComponent<UIPanel>();
+        GameObject reserve = new GameObject("Reserve2");
+        reserve.transform.parent = hudPanel.transform;
+        reserve.AddComponent<UISprite>();
+        reserve.AddComponent<TweenScale>().enabled = false;
+        new GameObject("filled").transform.parent = reserve.transform;
+        GameObject reserveManager = new GameObject("reserveManager");
+        reserveManager.transform.parent = hudPanel.transform;
+        reserveManager.AddComponent<ReserveManager>().Reserve = reserve;
+        new GameObject("SpriteManager").AddComponent<SpriteManager>();
+        new GameObject("PoolManager").AddComponent<PoolManager>();
+        GameObject ui = new GameObject("UI");
+        new GameObject("CameraUI").AddComponent<Camera>().transform.parent = ui.transform;
+        UI hud = ui.AddComponent<UI>();
+        hud.AnchorTopLeft = new GameObject("AnchorTopLeft");
+        hud.AnchorTopRight = new GameObject("AnchorTopRight");
+        hud.Victory = new GameObject("Victory");
+        hud.GameOver = new GameObject("GameOver");
+        GameObject powerUps = new GameObject("PowerUpsManager");
+        powerUps.SetActive(false);
+        powerUps.AddComponent<PowerUpsManager>().PowerUps = new List<PowerUpsManager.PowerUpsInfos>();
+        powerUps.SetActive(true);
+        new GameObject("SoldiersManager").AddComponent<SoldiersManager>();
+        // The sprite indexes are cached statically per atlas; the new atlas starts empty.
+        Soldier.s_textureIndexes = null;
+        GameObject gameplay = new GameObject("Gameplay");
+        gameplay.SetActive(false);
+        ClassicGameplay classic = gameplay.AddComponent<ClassicGameplay>();
+        classic.ScoringData = gameplay.AddComponent<ScoringDatas>();
+        classic.ScoringData.Steps = new ScoringSteps();
+        classic.MedalsParent = new GameObject("MedalsParent");
+        classic.MedalsParent.transform.parent = hudPanel.transform;
+        gameplay.SetActive(true);
+        new GameObject("CommonLoader").AddComponent<CommonLoader>();
+    }
+
+    [Fact]
+    public void DefencesOfTheAreaFightTheSquadByTheirTreesAndFormationsUntilDefeat()
+    {
+        // A turret on tile 0 and a post of soldiers on tile 2, as the attack map leaves them.
+        ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
+        CommonLoader.ItemInfos = new ItemInfos[]
+        {
+            new ItemInfos { MicroItem = CommonLoader.SpecialItem.Turret, UpgradeIndex = 0 },
+            null,
+            new ItemInfos { MicroItem = CommonLoader.SpecialItem.Soldiers, UpgradeIndex = 0 }
+        };
+        BuildBattleScene(Vector3.zero, new Vector3(18f, 0f, 0f), Vector3.zero, new Vector3(0f, 0f, 30f));
+
+        EngineLoop.RunSeconds(2f);
+
+        // The turret is made at its tile and tied to it; its tree opened fire on the squad.
+        Squad turret = SoldiersManager.Instance.GetSquad(0, 100);
+        Assert.Equal(new Vector3(18f, 0f, 0f), turret.FirstUnit.Position);
+        Assert.Equal(0, turret.MacroItemInformations.MacroTileIndex);
+        Assert.False(turret.DisableShoot);
+        // The post spotted the squad and let out its trackers in their formation, tied to tile 2.
+        Squad trackers = SoldiersManager.Instance.GetSquadEnemies().Find(s => s.MacroItemInformations.MacroTileIndex == 2);
+        Assert.Equal(3, trackers.Count);
+        Assert.Equal(new Vector3(0f, 0f, 30f), trackers[0].Position);
+
+        EngineLoop.RunSeconds(40f);
+
+        // The squad shot back, lost all its soldiers and the battle ended in defeat.
+        Assert.True(ClassicGameplay.Instance.FireShot > 0);
+        Assert.Equal(9, ClassicGameplay.Instance.SoldiersLost);
+        Assert.Equal(ClassicGameplay.GameState.GameOver, ClassicGameplay.Instance.State);
+        Assert.False(ScoringLevel.Win);
+    }
+
+    /// <summary>
+    /// The scoring scene (loaded over the battle), with the objects and fields ScoringLevel reads.
+    /// </summary>
+    private static ScoringLevel BuildScoringScene()
+    {
+        GameObject Child(GameObject parent, string name)
+        {
+            GameObject child = new GameObject(name);
+            child.transform.parent = parent.transform;
+            return child;
+        }
+        GameObject Button(string name)
+        {
+            GameObject button = new GameObject(name);
+            button.AddComponent<BoxCollider>();
+            return button;
+        }
+        new GameObject("scoring").AddComponent<UIPlayTween>();
+        foreach (string count in new[] { "XPCount", "MedalCount", "EloCount" })
+        {
+            new GameObject(count).AddComponent<UILabel>();
+        }
+        GameObject root = new GameObject("ScoringLevel");
+        root.SetActive(false);
+        ScoringLevel scoring = root.AddComponent<ScoringLevel>();
+        scoring.KeysParent = Child(root, "KeysParent");
+        scoring.LabelKeysCount = Child(root, "LabelKeysCount").AddComponent<UILabel>();
+        scoring.Recommendation = Child(root, "Recommendation").AddComponent<ScoringRecommendation>();
+        scoring.VideoAdButtonParent = Child(root, "VideoAd");
+        scoring.VideoAdButton = Child(scoring.VideoAdButtonParent, "VideoAdButton").AddComponent<UIButton>();
+        scoring.ScoringDatas = Child(root, "ScoringDatas");
+        scoring.ScoringDatas.AddComponent<ScoringDatas>().Steps = new ScoringSteps();
+        scoring.DefeatSprite = Child(root, "Defeat");
+        scoring.WinSprite = Child(root, "Win");
+        scoring.Stamps = new List<GameObject> { Child(root, "S0"), Child(root, "S1"), Child(root, "S2"), Child(root, "S3") };
+        scoring.Chest = Button("Chest");
+        scoring.QuitButton = Button("Quit");
+        scoring.ContinueButton = Button("Continue");
+        scoring.RetryButton = Button("Retry");
+        scoring.RetryLabel = Child(root, "RetryLabel").AddComponent<UILabel>();
+        scoring.AreaGrid = Child(root, "AreaGrid").AddComponent<UIGrid>();
+        scoring.ProgressArea = Child(root, "ProgressArea");
+        Child(scoring.ProgressArea, "Progress").AddComponent<UISprite>();
+        Child(scoring.ProgressArea, "ProgressBG").AddComponent<UISprite>();
+        scoring.Soldier = Child(root, "Soldier");
+        Child(scoring.Soldier, "SoldierRoot").AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
+        root.SetActive(true);
+        return scoring;
+    }
+
+    /// <summary>
+    /// Job 11: a lost attack opens the scoring; a retry the player cannot pay is refused (the
+    /// currency shop is offered, nothing bought); quitting stores the lost game on the server for
+    /// the defender, with the Elo it moves.
+    /// </summary>
+    [Fact]
+    public void LostAttackScoringRefusesAnUnpaidRetryAndStoresTheGameForTheDefender()
+    {
+        using (Online server = new Online())
+        {
+            NetworkPlayer defender = server.Player("Defender", 2);
+            NetworkPlayer attacker = server.Player("Attacker", 1, p => { p["hard_currency"] = 3; p["tutorial_step"] = 20; });
+            new GameObject("ShopInfos").AddComponent<ShopInfo>();
+            server.RunUntil(() => ShopInfo.Instance.IsReady);
+            // What the attack map leaves: the defender, his map, the attacked area and its items.
+            LevelAttack.StartNewAttack();
+            ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
+            LevelAttack.PlayerToAttack = defender;
+            LevelAttack.OpponentMapDescription = new MapDescription(defender.LevelDescription);
+            LevelAttack.AttackedMapIDs.Add(0);
+            ScoringLevel.SetMaxAreaCount(1);
+            CommonLoader.ItemInfos = new ItemInfos[] { new ItemInfos { MicroItem = CommonLoader.SpecialItem.Turret, UpgradeIndex = 0 } };
+            BuildBattleScene(Vector3.zero, new Vector3(18f, 0f, 0f));
+            // The battle is lost; the scoring scene is loaded over it (its fireworks stopped).
+            server.RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.GameOver && FireWorksManager.Instance == null);
+            ScoringLevel scoring = BuildScoringScene();
+            EngineLoop.RunSeconds(1f);
+            Assert.False(ScoringLevel.Win);
+
+            // 3 prisms do not pay the 5 of the first retry: the currency shop is offered instead.
+            scoring.OnRetry();
+            EngineLoop.RunSeconds(1f);
+            Assert.NotNull(GameObject.Find("OpenShopCurrencyPack"));
+            Assert.NotNull(GameObject.Find("Popup"));
+            Assert.Equal(3, (int)server.Stored("Attacker")["hard_currency"]);
+
+            scoring.OnScoringLevelOK();
+            server.RunUntil(() => server.Stored("Defender")["unviewed"]?.AsArray().Count == 1);
+            System.Text.Json.Nodes.JsonNode game = server.Stored("Defender")["unviewed"][0];
+            Assert.Equal(0, (int)game["victory_attacker"]);
+            Assert.Equal(9, (int)game["stats"]["soldiers_kill"]);
+            Assert.True((int)server.Stored("Attacker")["elo"] < 500);
+            Assert.True((int)server.Stored("Defender")["elo"] > 500);
+        }
+    }
+
+    /// <summary>
+    /// Job 03: the intro video plays and loads the tutorial battle; there the squad walks into the
+    /// start trigger, whose script shows the first text, puts the battle under way and sends the
+    /// first fight, which the squad wins.
+    /// </summary>
+    [Fact]
+    public void IntroVideoLeadsToTheTutorialBattleWhoseScriptsRunItsFirstFight()
+    {
+        ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
+        new GameObject("VideoManager").AddComponent<VideoManager>();
+        EngineLoop.RunSeconds(3f);
+        Assert.Equal("scene_tuto_micro", Application.loadedLevelName);
+
+        // The tutorial scene: its battle (no attacked area), the tutorial's text, spawn point and
+        // start trigger.
+        CommonLoader.ItemInfos = null;
+        new GameObject("MicroTuto").AddComponent<MicroTuto>();
+        new GameObject("TutoTxt").AddComponent<UILabel>();
+        GameObject spawnPoints = new GameObject("SpawnPoints");
+        GameObject enemySpawn = new GameObject("TutoEnemy");
+        enemySpawn.transform.parent = spawnPoints.transform;
+        enemySpawn.transform.position = new Vector3(0f, 0f, 14f);
+        GameObject trigger = new GameObject("TutoStart") { layer = LayerMask.NameToLayer("Triggerable") };
+        trigger.SetActive(false);
+        BoxCollider zone = trigger.AddComponent<BoxCollider>();
+        zone.isTrigger = true;
+        zone.size = new Vector3(12f, 4f, 12f);
+        trigger.AddComponent<TriggerBehavior>();
+        trigger.AddComponent<ScriptBehavior>().ScriptAsset = ScriptAssetsManager.GetScript("TutoMicroStart_1");
+        trigger.SetActive(true);
+        BuildBattleScene(Vector3.zero);
+        EngineLoop.RunSeconds(1f);
+
+        Assert.Equal(ColorTool.NeutralColor, GameTools.PlayerColor);
+        Assert.NotNull(GameObject.Find("HandRoot"));
+        Assert.Equal("Tuto_1", GameObject.Find("TutoTxt").GetComponent<UILabel>().OriginalText);
+        Assert.Equal(ClassicGameplay.GameState.Playing, ClassicGameplay.Instance.State);
+        List<Squad> enemies = SoldiersManager.Instance.GetSquadEnemies();
+        Assert.Single(enemies);
+        Assert.Equal(3, enemies[0].Count);
+
+        EngineLoop.RunSeconds(20f);
+        Assert.Empty(SoldiersManager.Instance.GetSquadEnemies());
+        Assert.True(SoldiersManager.Instance.GetTeamSoldierCount(0) > 0);
+    }
+
+    /// <summary>
+    /// Job 18: the boss of the day, offered on the hub; a tap before the boss tutorial is ignored,
+    /// one after it tells the server a try is made (the boss then waits for a retry) and loads the
+    /// boss level in challenge mode.
+    /// </summary>
+    [Fact]
+    public void BossOfTheDayIsChallengedOnTheServerAndItsLevelLoaded()
+    {
+        using (Online server = new Online())
+        {
+            server.Player("Challenger", 1, p => p["tutorial_step"] = 20);
+            ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
+            GameObject hub = new GameObject("BossChallenge");
+            hub.SetActive(false);
+            hub.AddComponent<BoxCollider>();
+            hub.AddComponent<UIButton>();
+            BossChallengeButton button = hub.AddComponent<BossChallengeButton>();
+            button.PastilleRoot = new GameObject("Pastille");
+            button.DailyBossNormalButton = new GameObject("Normal");
+            button.DailyBossRetryButton = new GameObject("Retry");
+            button.DailyBossWaitButton = new GameObject("Wait");
+            button.DailyBossWaitTime = new GameObject("WaitTime").AddComponent<UILabel>();
+            button.DailyBossRetryPriceLabel = new GameObject("RetryPrice").AddComponent<UILabel>();
+            button.LockObject = new GameObject("Lock");
+            hub.SetActive(true);
+            EngineLoop.RunSeconds(0.5f);
+            Assert.True(button.DailyBossNormalButton.activeSelf);
+            Assert.False(button.DailyBossWaitButton.activeSelf);
+
+            // Before the boss tutorial has begun, the tap does nothing.
+            button.ChallengeBoss();
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal(ClassicGameplay.BossModeState.None, ClassicGameplay.BossModeActive);
+
+            GameTools.Player.BossTutoStep = 1;
+            button.ChallengeBoss();
+            server.RunUntil(() => ClassicGameplay.BossModeActive == ClassicGameplay.BossModeState.Challenge);
+            EngineLoop.Run(2);
+            // The Loading scene's screen then loads the boss level.
+            new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
+            server.RunUntil(() => Application.loadedLevelName == "BOSS");
+            server.RunUntil(() => (int)server.Stored("Challenger")["boss_of_the_day"]?["state"] == (int)BossChallengeState.Retry);
+        }
+    }
+
+    /// <summary>
+    /// Job 13: the training button of one of the player's areas launches an attack on his own
+    /// area (a second tap is ignored): its level loads with the area's items by tile and the player
+    /// himself, in the training colour, as the defender; there his own turret fights his squad.
+    /// </summary>
+    [Fact]
+    public void TrainingAttacksOwnAreaWithItsItemsAtTheirTiles()
+    {
+        using (Online server = new Online())
+        {
+            NetworkPlayer player = server.Player("Trainer", 3, p => p["tutorial_step"] = 20);
+            ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
+            GameObject hub = new GameObject("MacroLevelCommon");
+            MacroLevelCommon common = hub.AddComponent<MacroLevelCommon>();
+            hub.AddComponent<TerritoriesManager>().TerritoryChoices = new List<TerritoryChoice>
+            {
+                new TerritoryChoice { AreaID = 4, Territories = new List<TerritoryInfos> { new TerritoryInfos { MapName = "Level_Easy_4", Difficulty = 1 } } }
+            };
+            // The area as the map holds it: a turret on tile 0, nothing on tile 1.
+            GameObject areaObject = new GameObject("Level4");
+            areaObject.SetActive(false);
+            AreaBehavior area = areaObject.AddComponent<AreaBehavior>();
+            area.AreaId = 4;
+            area.SubId = 1;
+            area.Tiles = new List<TileMacro>();
+            area.TrainingStartPoint = new GameObject("TrainingStart");
+            new GameObject("Locks").transform.parent = areaObject.transform;
+            GameObject points = new GameObject("Points");
+            points.transform.parent = areaObject.transform;
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject tile = new GameObject("Tile" + i);
+                tile.transform.parent = points.transform;
+                tile.AddComponent<TileMacro>().Index = i;
+            }
+            GameObject item = new GameObject("Turret");
+            item.transform.parent = points.transform.GetChild(0);
+            item.AddComponent<TileItem>().ItemInfos = new ItemInfos { MicroItem = CommonLoader.SpecialItem.Turret, UpgradeIndex = 0 };
+            areaObject.SetActive(true);
+            common.Areas.Add(area);
+
+            area.CreateTraining();
+            area.TrainingButton.SendMessage("OnClick");
+            NetworkPlayer self = LevelAttack.PlayerToAttack;
+            area.TrainingButton.SendMessage("OnClick");
+            Assert.Same(self, LevelAttack.PlayerToAttack);
+            server.RunUntil(() => Application.loadedLevelName == "Level_Easy_4");
+            Assert.Equal(player.ID, self.ID);
+            Assert.Equal(ColorTool.GetColorForTraining(3), GameTools.EnemyColor);
+            Assert.Equal(4, CommonLoader.TerritoryID);
+            Assert.Equal(CommonLoader.SpecialItem.Turret, CommonLoader.ItemInfos[0].MicroItem);
+            Assert.Null(CommonLoader.ItemInfos[1]);
+
+            BuildBattleScene(Vector3.zero, new Vector3(18f, 0f, 0f), new Vector3(0f, 0f, 40f));
+            EngineLoop.RunSeconds(40f);
+            Squad turret = SoldiersManager.Instance.GetSquad(0, 100);
+            Assert.Equal(0, turret.MacroItemInformations.MacroTileIndex);
+            Assert.Equal(ClassicGameplay.GameState.GameOver, ClassicGameplay.Instance.State);
+        }
+    }
+
+    /// <summary>
+    /// Job 10, mercenaries: the chosen mercenary joins the squad at the start and corks the
+    /// turret in its reach (its AI is reset and it waits, corked).
+    /// </summary>
+    [Fact]
+    public void ChosenMercenaryJoinsTheSquadAndCorksTheTurret()
+    {
+        ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
+        CommonLoader.ItemInfos = new ItemInfos[] { new ItemInfos { MicroItem = CommonLoader.SpecialItem.Turret, UpgradeIndex = 0 } };
+        // The battle scene's mercenaries, the anti-turret one chosen on the attack map.
+        GameObject mercenaries = new GameObject("MercenariesManager");
+        mercenaries.SetActive(false);
+        mercenaries.AddComponent<MercenariesManager>().Mercenaries = new List<MercenariesManager.MercenaryInfos>
+        {
+            new MercenariesManager.MercenaryInfos { Index = 7, Name = "Crok", ScriptType = MercenaryType.AntiTurret, ShootRangePercentToAdd = 1f, ShootRate = 1f }
+        };
+        mercenaries.SetActive(true);
+        MercenariesManager.MercenarySelected = 7;
+        try
+        {
+            BuildBattleScene(Vector3.zero, new Vector3(16f, 0f, 0f));
+            EngineLoop.RunSeconds(0.5f);
+            Squad squad = SoldiersManager.Instance.GetSquad(0, 0);
+            Assert.Equal(9, squad.Count);
+            Assert.Single(squad.Units.FindAll(u => u is MercenaryCrok));
+
+            Turret turret = (Turret)SoldiersManager.Instance.GetSquad(0, 100).FirstUnit;
+            EngineLoop.RunSeconds(4f);
+            Assert.True(turret.MTurret.Cork.activeSelf);
+            Assert.Equal("Disabled", turret.State);
+        }
+        finally
+        {
+            MercenariesManager.MercenarySelected = -1;
+        }
+    }
 }
