@@ -7,8 +7,23 @@ using Xunit;
 /// The meta-game's jobs: shop, tech tree, collection, boss workshop, Colour War season, daily quests,
 /// successes, ranking and map tutorials.
 /// </summary>
-public class MetaJobTests : EngineTest
+public class MetaJobTests : EngineTest, System.IDisposable
 {
+    /// <summary>The meta screens open from the hub of a new session, before any attack.</summary>
+    public MetaJobTests()
+    {
+        LevelAttack.PlayerToAttack = null;
+    }
+
+    /// <summary>Rewards collected here stay pending for the hub's feedback, which no later test should play.</summary>
+    public void Dispose()
+    {
+        ScoringLevel.XPToAdd = 0;
+        ScoringLevel.MedalToAdd = 0;
+        ScoringLevel.PrismToAdd = 0;
+        LevelCreation.KeysToAdd = 0;
+    }
+
     /// <summary>
     /// Job 21: the achievements read from the shipped CSV; progress pushed on an attack achievement
     /// unlocks it on a later frame, collecting it pays the first step's reward and moves it to the
@@ -78,6 +93,9 @@ public class MetaJobTests : EngineTest
             LevelCreation.Instance.PanelRanking = ranking.GetComponent<UIPanel>();
             EngineLoop.Run(1);
 
+            // A new session: the hub keeps each league's list and curve for the whole session.
+            ClearSessionCache(typeof(LevelCreation), "m_preloadOnLeagueHandler");
+            ClearSessionCache(typeof(RankingPanelController), "m_preloadedRanks");
             LevelCreation.Instance.PreloadLeagueRanking();
             ranking.CallAwake();
             EngineLoop.Run(90);
@@ -673,6 +691,11 @@ public class MetaJobTests : EngineTest
         entry.PlatiniumName = Child(row, "PlatiniumName");
         entry.Zoom = Child(row, "Zoom");
         return row;
+    }
+
+    private static void ClearSessionCache(System.Type type, string field)
+    {
+        ((System.Collections.IDictionary)type.GetField(field, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
     }
 
     internal static GameObject Child(GameObject parent, string name)
