@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Text.Json.Nodes;
 using SimpleJSON;
 using UnityEngine;
@@ -65,6 +66,41 @@ public class AdsNewsJobTests : EngineTest
 
             Assert.Null(Object.FindObjectOfType(typeof(GenericPopup)));
             Assert.False(NewsPopup.NewsAvailable());
+        }
+    }
+
+    [Fact]
+    public void ChestOpensWithAKeyThenOffersTheKeyShopWhenNoneIsLeft()
+    {
+        using (Online online = new Online())
+        {
+            NetworkPlayer player = online.Player("Bob", 1, p => p["data"] = new JsonObject { ["Keys"] = 1 });
+            // A lost training on the player's own area, as the battle leaves it.
+            LevelAttack.StartNewAttack();
+            LevelAttack.PlayerToAttack = player;
+            ScoringLevel.Win = false;
+            ScoringLevel.MapScoringData = new ScoringMicroData();
+            ScoringLevel scoring = BattleTests.BuildScoringScene();
+            // The chest and the recommendation play their sprite animations.
+            scoring.Chest.AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
+            new GameObject("ChestSprite").AddComponent<UISprite>().transform.parent = scoring.Chest.transform;
+            scoring.Recommendation.gameObject.AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
+            EngineLoop.RunSeconds(1f);
+
+            scoring.OpenChest();
+            Assert.Equal(0, player.Keys);
+            Assert.Equal("0", scoring.LabelKeysCount.text);
+            online.RunUntil(() => (int)online.Stored("Bob")["data"]["Keys"] == 0);
+            EngineLoop.RunSeconds(2f);
+            Assert.True(scoring.QuitButton.activeSelf);
+
+            scoring.OpenChest();
+            ShopValidationKey offer = (ShopValidationKey)Object.FindObjectOfType(typeof(ShopValidationKey));
+            Assert.NotNull(offer);
+            offer.OnClickCancel();
+            EngineLoop.Run(1);
+            Assert.Null(Object.FindObjectOfType(typeof(ShopValidationKey)));
+            Assert.False(scoring.Chest.GetComponent<BoxCollider>().enabled);
         }
     }
 }

@@ -197,7 +197,7 @@ public class BattleTests : EngineTest
     /// <summary>
     /// The scoring scene (loaded over the battle), with the objects and fields ScoringLevel reads.
     /// </summary>
-    private static ScoringLevel BuildScoringScene()
+    internal static ScoringLevel BuildScoringScene()
     {
         GameObject Child(GameObject parent, string name)
         {
