@@ -131,7 +131,10 @@ public class AccountJobTests : EngineTest
         gameCenter.SetActive(true);
         using (new Online())
         {
-            new GameObject("Splash").AddComponent<SplashScene>().UIRoot = new GameObject("UIRoot");
+            GameObject splash = new GameObject("Splash");
+            splash.SetActive(false);
+            splash.AddComponent<SplashScene>().UIRoot = new GameObject("UIRoot");
+            splash.SetActive(true);
         }
         Assert.False(GPGManager.Authenticated);
         Assert.Equal(1, PlayerPrefs.GetInt(GPGManager.GPGAutoLoginUnactivated));
