@@ -91,8 +91,8 @@ public class AdsNewsJobTests : EngineTest
             Assert.Equal(0, player.Keys);
             Assert.Equal("0", scoring.LabelKeysCount.text);
             online.RunUntil(() => (int)online.Stored("Bob")["data"]["Keys"] == 0);
-            EngineLoop.RunSeconds(2f);
-            Assert.True(scoring.QuitButton.activeSelf);
+            // The chest's animation ends by giving the quit button back.
+            online.RunUntil(() => scoring.QuitButton.activeSelf);
 
             scoring.OpenChest();
             ShopValidationKey offer = (ShopValidationKey)Object.FindObjectOfType(typeof(ShopValidationKey));

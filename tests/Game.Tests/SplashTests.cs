@@ -108,10 +108,11 @@ public class SplashTests : EngineTest
             GameObject camera = new GameObject("MainCamera");
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
-            EngineLoop.RunSeconds(260f);
+            // The watchdog counts from the first network call (time 0), 270 s without a touch.
+            EngineLoop.RunSeconds(265f - Time.realtimeSinceStartup);
             Assert.Null(DisconnectionInactivity.Instance);
 
-            EngineLoop.RunSeconds(15f);
+            EngineLoop.RunSeconds(10f);
             Assert.NotNull(DisconnectionInactivity.Instance);
             Assert.False(camera.activeSelf);
             Assert.InRange(int.Parse(DisconnectionInactivity.Instance.Counter.text), 20, 29);
