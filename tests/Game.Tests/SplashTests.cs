@@ -108,6 +108,10 @@ public class SplashTests : EngineTest
             GameObject camera = new GameObject("MainCamera");
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
+            GameObject shop = new GameObject("ShopButton");
+            shop.AddComponent<BoxCollider>();
+            int taps = 0;
+            shop.AddComponent<UIButton>().onClick.Add(new EventDelegate(() => taps++));
             // The watchdog counts from the first network call (time 0), 270 s without a touch.
             EngineLoop.RunSeconds(265f - Time.realtimeSinceStartup);
             Assert.Null(DisconnectionInactivity.Instance);
@@ -116,6 +120,9 @@ public class SplashTests : EngineTest
             Assert.NotNull(DisconnectionInactivity.Instance);
             Assert.False(camera.activeSelf);
             Assert.InRange(int.Parse(DisconnectionInactivity.Instance.Counter.text), 20, 29);
+            // While it is up, the game's buttons do not answer.
+            shop.GetComponent<UIButton>().OnPress(true);
+            Assert.Equal(0, taps);
 
             // A tap within the countdown gives the game back.
             Input.SetMouseButton(0, true);
@@ -125,6 +132,8 @@ public class SplashTests : EngineTest
             EngineLoop.RunSeconds(200f);
             Assert.Null(DisconnectionInactivity.Instance);
             Assert.True(camera.activeSelf);
+            shop.GetComponent<UIButton>().OnPress(true);
+            Assert.Equal(1, taps);
 
             // Left alone past the countdown, a tap restarts the game from the splash.
             EngineLoop.RunSeconds(110f);
