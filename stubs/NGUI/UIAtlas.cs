@@ -7,6 +7,7 @@ public class UIAtlas : MonoBehaviour
     /// <summary>
     /// One sprite of the atlas: outer is its full rectangle, inner the part inside its border.
     /// </summary>
+    [System.Serializable]
     public class Sprite
     {
         public string name = "";
