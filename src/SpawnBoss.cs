@@ -134,6 +134,12 @@ public class SpawnBoss : BehaviorNode, IOutableBehavior
             SpawnAction.LastCreatedSquad = m_squadCreated;
             AddOutObject(m_squadCreated);
 
+            // The boss's own script (its AI), as SpawnAction gives one to the squads it spawns.
+            if (!string.IsNullOrEmpty(Script))
+            {
+                m_squadCreated.AddAI(Script);
+            }
+
             // One animation instance is shared by every unit, and each unit's queued animations
             // are cleared first so the fall plays alone.
             m_animation = new SpawnFallAnimation(LandingSmokeScale, FallingHeight, FallingTime);

@@ -339,10 +339,12 @@ public class BattleTests : EngineTest
     /// <summary>
     /// Job 18: the boss of the day, offered on the hub; a tap before the boss tutorial is ignored,
     /// one after it tells the server a try is made (the boss then waits for a retry) and loads the
-    /// boss level in challenge mode.
+    /// boss level in challenge mode. There the squad's way into a trigger brings the boss down
+    /// with its AI; shot to half its life it goes to its second phase, then dies, and the server
+    /// is told it is beaten (closed for the day).
     /// </summary>
     [Fact]
-    public void BossOfTheDayIsChallengedOnTheServerAndItsLevelLoaded()
+    public void BossOfTheDayIsChallengedFoughtInItsLevelAndBeatenOnTheServer()
     {
         using (Online server = new Online())
         {
@@ -378,6 +380,33 @@ public class BattleTests : EngineTest
             new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
             server.RunUntil(() => Application.loadedLevelName == "BOSS");
             server.RunUntil(() => (int)server.Stored("Challenger")["boss_of_the_day"]?["state"] == (int)BossChallengeState.Retry);
+
+            // The boss level: its crates' places and a trigger ahead whose script brings the boss.
+            new GameObject("SpawnPoints");
+            for (int i = 1; i < 12; i++)
+            {
+                new GameObject("Crate" + i).transform.position = new Vector3(-40f, 0f, 4f * i);
+            }
+            GameObject trigger = new GameObject("BossTrigger") { layer = LayerMask.NameToLayer("Triggerable") };
+            trigger.transform.position = new Vector3(0f, 0f, 30f);
+            trigger.SetActive(false);
+            BoxCollider zone = trigger.AddComponent<BoxCollider>();
+            zone.isTrigger = true;
+            zone.size = new Vector3(12f, 4f, 12f);
+            trigger.AddComponent<TriggerBehavior>();
+            trigger.AddComponent<ScriptBehavior>().ScriptAsset = ScriptAssetsManager.GetScript("BossMode");
+            trigger.SetActive(true);
+            CommonLoader.ItemInfos = null;
+            BuildBattleScene(Vector3.zero);
+            EngineLoop.RunSeconds(4f);
+            SoldiersManager.Instance.MoveCurrentSquad(new Vector3(0f, 0f, 30f));
+            EngineLoop.RunSeconds(5f);
+            Squad boss = SoldiersManager.Instance.GetSquad(0, 100);
+            Assert.IsType<BossGeneric>(boss.FirstUnit);
+            SoldiersManager.Instance.MoveCurrentSquad(new Vector3(0f, 0f, 14f));
+            server.RunUntil(() => (int)server.Stored("Challenger")["boss_of_the_day"]["state"] == (int)BossChallengeState.Closed);
+            Assert.True(boss.FirstUnit.IsDead);
+            Assert.Equal(-1, boss.FirstUnit.MinimumLife);
         }
     }
 
