@@ -1,0 +1,70 @@
+using System.Text.Json.Nodes;
+using SimpleJSON;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Job 26: the rate popup, the news popups, ads and keys.
+/// </summary>
+public class AdsNewsJobTests : EngineTest
+{
+    [Fact]
+    public void RatePopupAnsweredLaterAsksAgainOneLevelUpTwoDaysLater()
+    {
+        GameTools.Player = new NetworkPlayer("Bob", JSON.Parse("{\"level\":6,\"time_server\":{\"date\":\"2026-03-30T10:00:00\"}}"));
+        try
+        {
+            PlayerPrefs.SetString("ratePopupLevel", "6");
+            Assert.True(RateUtils.AllowShowRatePopup());
+
+            AndroidRatePopup.ShowRatePopup();
+            EngineLoop.RunSeconds(0.3f);
+            GenericPopup popup = Object.FindObjectOfType(typeof(GenericPopup)) as GenericPopup;
+            Assert.Equal(AndroidRatePopup.TitleKey, popup.Title.text);
+            Assert.True(popup.ParentYesNoLater.activeSelf);
+            Assert.False(popup.ParentOK.activeSelf);
+
+            popup.ClickLater();
+            EngineLoop.Run(1);
+
+            Assert.Equal("7_1", PlayerPrefs.GetString("ratePopupLevel"));
+            Assert.False(RateUtils.AllowShowRatePopup());
+            Assert.Null(Object.FindObjectOfType(typeof(GenericPopup)));
+        }
+        finally
+        {
+            GameTools.Player = null;
+        }
+    }
+
+    [Fact]
+    public void NewsOfTheConnectionAreShownOneAfterTheOtherAndThePushTokenIsRegistered()
+    {
+        using (Online online = new Online())
+        {
+            online.Server.Players.News.Add(new JsonObject { ["title"] = "News1", ["content"] = "Text1" });
+            online.Server.Players.News.Add(new JsonObject { ["title"] = "News2", ["content"] = "Text2" });
+            PlayerPrefs.SetString("push_token", "token-1");
+            online.Player("Bob", 1);
+            online.RunUntil(() => NetworkWrapper.Instance.Connected);
+            Assert.Equal("token-1", (string)online.Stored("Bob")["push_token"]);
+
+            // What LevelCreation does once the hub is shown.
+            NetworkWrapper.Instance.StartCoroutine(NewsPopup.CreatePopup());
+            online.RunUntil(() => Object.FindObjectOfType(typeof(GenericPopup)) != null);
+            GenericPopup first = (GenericPopup)Object.FindObjectOfType(typeof(GenericPopup));
+            Assert.Equal("News1", first.Title.text);
+            Assert.True(first.ParentOK.activeSelf);
+            first.ClickYesOK();
+            EngineLoop.Run(1);
+            online.RunUntil(() => Object.FindObjectOfType(typeof(GenericPopup)) != null);
+            GenericPopup second = (GenericPopup)Object.FindObjectOfType(typeof(GenericPopup));
+            Assert.Equal("Text2", second.ClassicContent.text);
+            second.ClickYesOK();
+            EngineLoop.RunSeconds(1f);
+
+            Assert.Null(Object.FindObjectOfType(typeof(GenericPopup)));
+            Assert.False(NewsPopup.NewsAvailable());
+        }
+    }
+}

@@ -1,0 +1,683 @@
+using System.Collections.Generic;
+using SimpleJSON;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The meta-game's jobs: shop, tech tree, collection, boss workshop, Colour War season, daily quests,
+/// successes, ranking and map tutorials.
+/// </summary>
+public class MetaJobTests : EngineTest
+{
+    /// <summary>
+    /// Job 21: the achievements read from the shipped CSV; progress pushed on an attack achievement
+    /// unlocks it on a later frame, collecting it pays the first step's reward and moves it to the
+    /// next step, whose higher threshold the same progress does not reach.
+    /// </summary>
+    [Fact]
+    public void AchievementUnlocksFromPushedProgressAndPaysItsRewardOnCollect()
+    {
+        OfflineVersion.IsOffline = true;
+        try
+        {
+            OfflinePlayer();
+            SuccesManager manager = Succes();
+            LevelCreation hub = Hub();
+            manager.ReadDescription();
+            manager.PauseSuccesOnly = false;
+            // The read queues one check per achievement, and one is handled per frame.
+            EngineLoop.Run(manager.Successes.Count + 5);
+
+            Success attacks = manager.Successes.Find(s => s.ID == "AA001");
+            Assert.Equal(SuccesState.Locked, attacks.State);
+            manager.AddVarData("AA001", 1);
+            EngineLoop.Run(2);
+            Assert.Equal(SuccesState.Unlocked, attacks.State);
+
+            int medals = ScoringLevel.MedalToAdd;
+            int xp = ScoringLevel.XPToAdd;
+            attacks.OnCollectReward();
+            Assert.Equal(medals + 100, ScoringLevel.MedalToAdd);
+            Assert.Equal(xp + 10, ScoringLevel.XPToAdd);
+            Assert.Equal(1, attacks.CurrentStep);
+
+            manager.AddVarData("AA001", 1);
+            EngineLoop.Run(2);
+            Assert.Equal(SuccesState.Locked, attacks.State);
+            Assert.Equal(2, manager.GetVarData("AA001"));
+        }
+        finally
+        {
+            GameTools.Player = null;
+            OfflineVersion.IsOffline = false;
+        }
+    }
+
+    /// <summary>
+    /// Job 22, offline: wins stored by three accounts go to the scores file; the hub preloads the
+    /// leagues, the ranking panel opens on the player's league and lists them in score order, the
+    /// player's own row among them.
+    /// </summary>
+    [Fact]
+    public void RankingListsTheStoredPlayersInScoreOrder()
+    {
+        OfflineVersion.IsOffline = true;
+        try
+        {
+            CommonLoader.Instance.DifficultyIndex = 1;
+            ScoringLevel.MapScoringData = new ScoringMicroData();
+            foreach ((string name, int points) in new[] { ("Ann", 1500), ("Bea", 1800), ("Bob", 900) })
+            {
+                NetworkWrapper.Instance.OldCreateAccount(name, 1, (state, node) => { });
+                ScoringLevel.MapScoringData.TotalPoints = points;
+                NetworkWrapper.Instance.StoreGame(new GameStoreDatas(true, 939, 944, new JSONClass(), string.Empty, 0, 0, new JSONClass()));
+            }
+            NetworkWrapper.Instance.PullPlayer("Bob", OfflineVersion.Hash, (state, node) => GameTools.Player = new NetworkPlayer("Bob", node));
+            Hub();
+            RankingPanelController ranking = Ranking();
+            LevelCreation.Instance.PanelRanking = ranking.GetComponent<UIPanel>();
+            EngineLoop.Run(1);
+
+            LevelCreation.Instance.PreloadLeagueRanking();
+            ranking.CallAwake();
+            EngineLoop.Run(90);
+
+            string[] names = new string[4];
+            for (int i = 0; i < 4; i++)
+            {
+                Transform entry = ranking.Grid.transform.Find("Entry_00" + (i + 1));
+                names[i] = entry.gameObject.activeSelf ? entry.GetComponent<RankingUIEntryContainer>().NameLabel.text : null;
+            }
+            Assert.Equal(new[] { "Bea", "Ann", "Bob", null }, names);
+            Assert.Equal("1800", ranking.Grid.transform.Find("Entry_001").GetComponent<RankingUIEntryContainer>().EloLabel.text);
+            Assert.False(ranking.OutOfListPersoContainer.activeSelf);
+        }
+        finally
+        {
+            ScoringLevel.MapScoringData = null;
+            GameTools.Player = null;
+            OfflineVersion.IsOffline = false;
+        }
+    }
+
+    /// <summary>
+    /// Job 15: the tech tree opened from the hub; a node above the player's level is refused, a node
+    /// of the player's level is bought: unlocked, its price taken, and the tree and money stored.
+    /// </summary>
+    [Fact]
+    public void TechNodeIsBoughtAndStoredAndANodeAboveThePlayersLevelRefused()
+    {
+        using (Online server = new Online())
+        {
+            server.Player("Builder", 3, p => { p["money"] = 500; p["tutorial_step"] = 50; });
+            LevelCreation hub = Hub();
+            hub.MoneyLabel = new GameObject("MoneyLabel").AddComponent<UILabel>();
+            EnableNode mines = TechNode("Mines", 1, 300, null);
+            EnableNode minesUp = TechNode("MinesUp", 5, 100, mines);
+            GameObject treeGo = new GameObject("TechTree");
+            treeGo.SetActive(false);
+            TechTreeSpace.TechTree tree = treeGo.AddComponent<TechTreeSpace.TechTree>();
+            tree.Root = Child(treeGo, "Root").AddComponent<TechTreeRoot>();
+            tree.Root.OverrideLevelForColor = new List<int>();
+            tree.Nodes = new List<TechTreeRootNode> { new TechTreeRootNode { SaveID = "Mines", Node = mines } };
+            treeGo.SetActive(true);
+            tree.ReadTechTree(GameTools.Player.TechTree);
+            GameObject treeRoot = new GameObject("TreeRoot");
+            TechTreeSceneRoot screen = treeRoot.AddComponent<TechTreeSceneRoot>();
+            screen.LevelLabel = Child(treeRoot, "Level").AddComponent<UILabel>();
+            screen.MoneyLabel = Child(treeRoot, "Money").AddComponent<UILabel>();
+            GameObject branches = Child(treeRoot, "Branches");
+            branches.SetActive(false);
+            TechTreeBranch branch = TechBranch(branches, mines);
+            branches.AddComponent<TechTreeBranchContainer>();
+            branches.SetActive(true);
+            OpenTechTreeButton opener = new GameObject("ButtonTechTree").AddComponent<OpenTechTreeButton>();
+            opener.GameObjectName = "TreeRoot";
+            opener.Precache();
+            EngineLoop.Run(2);
+
+            branch.OnNodeSelected(minesUp.GraphicNode);
+            branch.OnNodeBuy();
+            Assert.False(minesUp.Unlocked);
+            Assert.Equal(500, (int)GameTools.Player.Money);
+
+            branch.OnNodeSelected(mines.GraphicNode);
+            branch.OnNodeBuy();
+            Assert.True(mines.Unlocked);
+            Assert.Equal(200, (int)GameTools.Player.Money);
+            Assert.Equal("200", screen.MoneyLabel.text);
+            server.RunUntil(() => server.Stored("Builder")["techtree"] != null && (int)server.Stored("Builder")["money"] == 200);
+            Assert.Contains("\"count\":1", server.Stored("Builder")["techtree"].ToJsonString().Replace("\\", ""));
+        }
+    }
+
+    private static EnableNode TechNode(string name, int level, int cost, TechTreeNode parent)
+    {
+        EnableNode node = new GameObject(name).AddComponent<EnableNode>();
+        node.RequestLevel = level;
+        node.RequestCost = cost;
+        node.OverrideLevelForColor = new List<int>();
+        node.IconSprites = new List<SpriteIconPart>();
+        node.IconLabel = new List<LabelIconPart>();
+        node.Parent = parent;
+        if (parent != null)
+        {
+            parent.Son = node;
+        }
+        return node;
+    }
+
+    /// <summary>A branch of the tree screen, with its node panel, description panel and node rows, as the scene wires them.</summary>
+    private static TechTreeBranch TechBranch(GameObject treeRoot, TechTreeNode first)
+    {
+        GameObject go = Child(treeRoot, "Branch0");
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<UIPlayTween>();
+        go.AddComponent<UIDragPanelContents>().draggablePanel = treeRoot.AddComponent<UIDraggablePanel>();
+        Child(Child(Child(go, "TweenGOPosition"), "NodeDesc"), "Close");
+        TechTreeBranch branch = go.AddComponent<TechTreeBranch>();
+        branch.BranchNodeRoot = first;
+        branch.Visual = Child(go, "Visual");
+        Child(branch.Visual, "GreyBG").AddComponent<UISprite>();
+        branch.BranchPanel = Child(go, "BranchPanel");
+        branch.BranchPanel.AddComponent<UIPanel>();
+        branch.BranchPanel.AddComponent<UIDraggablePanel>();
+        Child(branch.BranchPanel, "Grid").AddComponent<UIGrid>();
+        branch.ScrollBar = Child(go, "ScrollBar");
+        branch.DragPanel = treeRoot;
+        branch.BranchTitle = Child(go, "Title").transform;
+        branch.NodeDescriptionPanel = Child(go, "NodeDescription");
+        TechTreeNodeDescriptor descriptor = branch.NodeDescriptionPanel.AddComponent<TechTreeNodeDescriptor>();
+        descriptor.DescLabel = Child(branch.NodeDescriptionPanel, "Desc").AddComponent<UILabel>();
+        descriptor.DescTile = Child(branch.NodeDescriptionPanel, "Title").AddComponent<UILabel>();
+        descriptor.GiftCount = Child(branch.NodeDescriptionPanel, "GiftCount").AddComponent<UILabel>();
+        descriptor.GiftSprite = Child(branch.NodeDescriptionPanel, "Gift");
+        descriptor.NoGiftSprite = Child(branch.NodeDescriptionPanel, "NoGift");
+        Child(descriptor.NoGiftSprite, "Button").AddComponent<UISprite>();
+        branch.BranchNodeSeuilPrefab = new GameObject("Seuil");
+        branch.BranchNodeSeuilPrefab.AddComponent<MultipleUIDragPanelContents>();
+        GameObject row = branch.BranchNodePrefab = new GameObject("Node");
+        row.AddComponent<BoxCollider>();
+        row.AddComponent<UIPlayTween>();
+        row.AddComponent<MultipleUIDragPanelContents>();
+        TechTreeGraphicNode graphic = row.AddComponent<TechTreeGraphicNode>();
+        graphic.LevelLabel = Child(row, "Level").AddComponent<UILabel>();
+        graphic.MedalLabel = Child(row, "Medal").AddComponent<UILabel>();
+        graphic.HexaSelector = Child(row, "HexaSelector");
+        graphic.HexaSelectorColor = graphic.HexaSelector.AddComponent<UISprite>();
+        graphic.NewPastille = Child(row, "NewPastille");
+        graphic.Exlam = graphic.NewPastille.AddComponent<UISprite>();
+        Child(row, "Lock").AddComponent<UISprite>();
+        Child(row, "Logo").AddComponent<TweenScale>();
+        GameObject bg = Child(Child(row, "Bg"), "Sprite");
+        bg.AddComponent<UISprite>();
+        bg.AddComponent<TweenColor>();
+        GameObject hexa = Child(row, "HexaSprite");
+        hexa.AddComponent<UISprite>();
+        hexa.AddComponent<TweenScale>();
+        return branch;
+    }
+
+    /// <summary>
+    /// Job 20: the day's quests come with the pulled player; a tech purchase pushed as quest progress
+    /// completes one and stores it, the panel's reward tap pays it and a key, and a quest already
+    /// collected takes no more progress.
+    /// </summary>
+    [Fact]
+    public void DailyQuestCompletedByProgressPaysItsRewardOnceCollected()
+    {
+        using (Online server = new Online())
+        {
+            Translations("M1043", "M1020");
+            SuccesManager succes = Succes();
+            new GameObject("DailyQuestItemPastille").AddComponent<NewPastilleBehavior>();
+            LevelCreation hub = Hub();
+            hub.KeyLabel = new GameObject("KeyLabel").AddComponent<UILabel>();
+            server.Player("Quester", 0, p => p["daily_quests"] = System.Text.Json.Nodes.JsonNode.Parse(
+                "{\"M1043\":{\"quantity\":1,\"reward_type\":\"SC\",\"reward_quantity\":50},\"M1020\":{\"quantity\":2,\"reward_type\":\"XP\",\"reward_quantity\":30}}"));
+            succes.ReadDescription();
+            List<DailyQuest> quests = GameTools.Player.DailyQuestManager.DailyQuests;
+            Assert.Equal(new[] { "M1043", "M1020", "QUEST_UNAVAILABLE" }, quests.ConvertAll(q => q.ID));
+
+            DailyQuestSingleton.Instance.PushDailyQuest(DailyQuestSingleton.UnlockTechtree, 1);
+            DailyQuestSingleton.Instance.PushDailyQuest("M1020", 1);
+            Assert.Equal(SuccesState.Unlocked, quests[0].State);
+            Assert.Equal(SuccesState.Locked, quests[1].State);
+            server.RunUntil(() => server.Stored("Quester")["current_daily_quests"]?["M1043"]?["variable_count"]?.GetValue<int>() == 1);
+
+            DailyQuestContainer container = QuestContainer(quests[0]);
+            int medals = ScoringLevel.MedalToAdd;
+            container.GetReward();
+            Assert.Equal(medals + 50, ScoringLevel.MedalToAdd);
+            Assert.Equal(SuccesState.Completed, quests[0].State);
+            Assert.Equal("1", hub.KeyLabel.text);
+            server.RunUntil(() => server.Stored("Quester")["current_daily_quests"]["M1043"]["state_id"].GetValue<int>() == 2);
+
+            DailyQuestSingleton.Instance.PushDailyQuest(DailyQuestSingleton.UnlockTechtree, 1);
+            Assert.Equal(1, quests[0].CurrentValue);
+        }
+    }
+
+    /// <summary>The language prefab ("LocalisationPrefab"), holding the texts of the given keys in English.</summary>
+    private static void Translations(params string[] keys)
+    {
+        GameObject go = new GameObject("Localisation");
+        go.SetActive(false);
+        go.tag = "LocalisationPrefab";
+        TranslationBase translations = go.AddComponent<TranslationBase>();
+        Encyclopedia english = new Encyclopedia("EN");
+        english.Pages.Add(new EncyclopediaPages("Quests"));
+        foreach (string key in keys)
+        {
+            english.Pages[0].Add(new Definition { Key = key, Trad = key + " text" });
+        }
+        translations.Encyclopedias = new List<Encyclopedia> { english };
+        go.SetActive(true);
+    }
+
+    /// <summary>One quest row of the daily quest panel, as the scene wires it.</summary>
+    private static DailyQuestContainer QuestContainer(DailyQuest quest)
+    {
+        GameObject go = new GameObject("QuestContainer1");
+        go.SetActive(false);
+        DailyQuestContainer container = go.AddComponent<DailyQuestContainer>();
+        container.Title = Child(go, "Title").AddComponent<UILabel>();
+        container.RewardButton = Child(go, "Reward").AddComponent<UIButton>();
+        container.RewardRect = Child(go, "RewardRect");
+        container.RewardCountLabel = Child(go, "RewardCount").AddComponent<UILabel>();
+        container.FinishObj = Child(go, "Finish");
+        Child(container.FinishObj, "Label").AddComponent<UILabel>();
+        container.XSprite = Child(go, "X");
+        container.XPRewardObj = Child(go, "XP");
+        container.XPRewardObj.AddComponent<UILabel>();
+        container.SCRewardObj = Child(go, "SC");
+        container.SCRewardObj.AddComponent<UISprite>();
+        container.HCRewardObj = Child(go, "HC");
+        container.HCRewardObj.AddComponent<UISprite>();
+        container.KeyLabel = Child(go, "KeyLabel");
+        container.KeyLabel.AddComponent<UILabel>();
+        container.KeySprite = Child(go, "KeySprite");
+        container.KeySprite.AddComponent<UISprite>();
+        container.KeyX = Child(go, "KeyX");
+        container.KeyX.AddComponent<UISprite>();
+        container.ProgressBar = Child(go, "Progress").AddComponent<UISlider>();
+        container.ProgressLabel = Child(go, "ProgressLabel").AddComponent<UILabel>();
+        go.SetActive(true);
+        container.DailyQuest = quest;
+        container.Initialise();
+        return container;
+    }
+
+    /// <summary>
+    /// Job 16: the collection read from the shipped CSV; a silver card pack bought in the shop opens
+    /// in the booster area and its cards enter the collection, stored as new until collected; the
+    /// free pack is claimed and its countdown starts again.
+    /// </summary>
+    [Fact]
+    public void BoughtPackCardsEnterTheCollectionAndTheFreePackRestartsItsCountdown()
+    {
+        using (Online server = new Online())
+        {
+            SuccesManager succes = Succes();
+            Hub().KeyLabel = new GameObject("KeyLabel").AddComponent<UILabel>();
+            server.Player("Collector", 4, p => p["money"] = 1000);
+            succes.ReadDescription();
+            CollectionManagerUI collection = Collection();
+            collection.Initialise(GameTools.Player.CollectionRawData);
+            BoosterArea area = Boosters();
+            new GameObject("ShopInfos").AddComponent<ShopInfo>();
+            server.RunUntil(() => ShopInfo.Instance.IsReady);
+
+            Assert.Equal("received", PurchaseTests.Purchase(server, ShopInfo.Instance.GetBoosterByArticleID(103)));
+            server.RunUntil(() => area.IsActive);
+            area.GetComponentInChildren<MacroBooster>().OnClic();
+            server.RunUntil(() => !area.IsActive);
+
+            string[] cards = { "02_0", "02_1", "13_0" };
+            Assert.All(cards, card => Assert.True(GameTools.Player.Collection.GetPartState(card)));
+            Assert.False(GameTools.Player.Collection.GetPartState("13_1"));
+            Assert.True(CollectionManager.GetCollectionItem(2).Parts[0].JustUnlocked);
+            Assert.Equal("[{\"id\":0},{\"id\":1}]", server.Stored("Collector")["collection"]["02"]["not_collected"].ToJsonString());
+            GameTools.Player.Collection.CollectPart("02", 0);
+            server.RunUntil(() => server.Stored("Collector")["collection"]["02"]["not_collected"].AsArray().Count == 1);
+
+            FreeBoosterManager free = FreePack();
+            free.SetAvailable();
+            free.Click();
+            server.RunUntil(() => free.LabelTime.text.StartsWith("07h59"));
+            Assert.Equal(24 * 3600, (int)server.Stored("Collector")["free_booster_remaining_time"]);
+        }
+    }
+
+    /// <summary>The collection screen: its grid and the board rows the scene wires.</summary>
+    private static CollectionManagerUI Collection()
+    {
+        GameObject go = new GameObject("Collection");
+        go.SetActive(false);
+        CollectionManagerUI collection = go.AddComponent<CollectionManagerUI>();
+        collection.CSVFile = Resources.Load("Collection/Collection") as TextAsset;
+        collection.BoardsGrid = Child(go, "Grid");
+        collection.BoardsGrid.AddComponent<UIGrid>();
+        collection.BoardsGrid.AddComponent<GridCollection>();
+        GameObject board = collection.BoardPrefab = new GameObject("Board");
+        board.SetActive(false);
+        CollectionBoard row = board.AddComponent<CollectionBoard>();
+        Child(Child(board, "CollectionIllu"), "Texture").AddComponent<UITexture>();
+        row.CollectionCache = Child(board, "Cache");
+        row.TitleLabel = Child(board, "Title").AddComponent<UILabel>();
+        row.CollectButton = Child(board, "Collect");
+        row.CollectButton.AddComponent<BuyCardButton>().BuySprites = Child(row.CollectButton, "BuySprites");
+        row.ActivationButton = Child(board, "Activation");
+        row.LabelTimer = Child(board, "Timer").AddComponent<UILabel>();
+        row.LabelTimer.gameObject.SetActive(false);
+        board.SetActive(true);
+        collection.lockprefab = new GameObject("Lock");
+        Child(collection.lockprefab, "BG").AddComponent<UISprite>();
+        go.SetActive(true);
+        return collection;
+    }
+
+    /// <summary>The hub's booster area ("BoosterMacroManager") and the pack it opens.</summary>
+    private static BoosterArea Boosters()
+    {
+        GameObject go = new GameObject("BoosterArea");
+        go.tag = "BoosterMacroManager";
+        BoosterArea area = go.AddComponent<BoosterArea>();
+        area.Grey = Child(go, "Grey");
+        area.Grey.AddComponent<UITexture>();
+        area.CollectionButton = Child(go, "CollectionButton");
+        area.CollectionButton.AddComponent<UISprite>();
+        area.CenterAnchor = Child(go, "Center");
+        area.BottomLeftAnchor = Child(go, "BottomLeft");
+        area.DoubleLabel = Child(go, "Double");
+        area.DoubleLabel.AddComponent<UILabel>();
+        area.DoubleLabel.AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
+        GameObject pack = area.MacroBoosterPrefab = new GameObject("MacroBooster");
+        pack.SetActive(false);
+        pack.AddComponent<UIButton>();
+        pack.AddComponent<BoxCollider>();
+        pack.AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
+        MacroBooster booster = pack.AddComponent<MacroBooster>();
+        booster.Visual = Child(pack, "Visual").AddComponent<UITexture>();
+        GameObject reward = new GameObject("Reward");
+        booster.MacroBoosterRewardPrefab = reward.AddComponent<MapCreationBoosterReward>();
+        booster.MacroBoosterRewardPrefab.Visual = Child(reward, "Visual").AddComponent<UISprite>();
+        booster.MacroBoosterRewardPrefab.DoubleLabel = Child(reward, "Double").AddComponent<UILabel>();
+        pack.SetActive(true);
+        return area;
+    }
+
+    /// <summary>The hub's free pack button.</summary>
+    private static FreeBoosterManager FreePack()
+    {
+        GameObject go = new GameObject("FreeBooster");
+        FreeBoosterManager free = go.AddComponent<FreeBoosterManager>();
+        free.TextureBoosters = new[] { Child(go, "Texture").AddComponent<UISprite>() };
+        free.LabelTime = Child(Child(go, "Time"), "Label").AddComponent<UILabel>();
+        free.CircleInline = Child(go, "Circle");
+        return free;
+    }
+
+    /// <summary>
+    /// Job 19: the Colour War screen reads the season from the server after a won attack: the
+    /// winner's colour leads the scores with its crown, its path takes the conquered hexagon, and
+    /// the season's countdown runs.
+    /// </summary>
+    [Fact]
+    public void ColourWarSeasonShowsTheWinningColourAheadWithItsConqueredHexagon()
+    {
+        using (Online server = new Online())
+        {
+            Succes();
+            server.Player("Warrior", 2, p => { p["data"] = new System.Text.Json.Nodes.JsonObject { ["TutoGDC"] = 1 }; p["tutorial_step"] = 50; });
+            int blue = (int)server.Stored("Blue")["id"];
+            bool stored = false;
+            NetworkWrapper.Instance.StoreGame(new GameStoreDatas(true, GameTools.Player.ID, blue, new JSONClass(), string.Empty, 10, -10, new JSONClass()), (state, node) => stored = true);
+            server.RunUntil(() => stored);
+            GameObject panelButton = new GameObject("ColorWarPanelButton");
+            panelButton.SetActive(false);
+            panelButton.AddComponent<ColorWarPanelButton>().Grey = Child(panelButton, "Grey");
+            panelButton.GetComponent<ColorWarPanelButton>().InfoPanel = Child(panelButton, "Info");
+            panelButton.SetActive(true);
+            ColorwarContainer season = ColourWar();
+            server.RunUntil(() => season.TimeEnd != default(System.DateTime));
+            EngineLoop.Run(5);
+
+            Assert.Same(season.Scores[0], System.Array.Find(season.Scores, s => s.ColorIndex == 2));
+            Assert.Equal("1", season.Scores[0].LabelScore.text);
+            Assert.True(season.Scores[0].BigCrown.activeSelf);
+            Assert.Equal("0", season.Scores[1].LabelScore.text);
+            Assert.Equal(1, season.ColorWarPathRoots[2].HexaProgression[0].SubHexaActivated);
+            Assert.True(season.ColorWarPathRoots[2].HexaProgression[0].Hexagons[0].gameObject.activeSelf);
+            Assert.Equal(0, season.ColorWarPathRoots[0].HexaProgression[0].SubHexaActivated);
+            Assert.Matches(@"^\d+:\d\d:\d\d:\d\d$", season.LabelDateColorWar.text);
+        }
+    }
+
+    /// <summary>The Colour War screen: score boxes and the six colours' paths, as the scene wires them.</summary>
+    private static ColorwarContainer ColourWar()
+    {
+        GameObject go = new GameObject("ColorWar");
+        go.SetActive(false);
+        ColorwarContainer season = go.AddComponent<ColorwarContainer>();
+        season.Couronne = Child(go, "Couronne");
+        season.InfoPanel = Child(go, "Info");
+        season.HomeRoot = Child(go, "Home");
+        season.ScorePanel = Child(go, "Scores");
+        season.LabelDateColorWar = Child(Child(go, "Date").AddComponent<UILabel>().gameObject, "Label").AddComponent<UILabel>();
+        season.LabelDateNextTurn = Child(go, "NextTurn").AddComponent<UILabel>();
+        season.ColorWarButton = new List<ColorWarButton>();
+        season.ColorWarPathRoots = new ColorWarPathRoot[6];
+        season.Scores = new ColorScoreUI[6];
+        for (int colour = 0; colour < 6; colour++)
+        {
+            GameObject score = Child(season.ScorePanel, "Score" + colour);
+            ColorScoreUI ui = season.Scores[colour] = score.AddComponent<ColorScoreUI>();
+            ui.BGColor = score.AddComponent<UISprite>();
+            ui.LabelScore = Child(score, "Label").AddComponent<UILabel>();
+            ui.LittleCrown = Child(score, "LittleCrown");
+            ui.BigCrown = Child(score, "BigCrown");
+            ui.GiftSprite = Child(score, "Gift").AddComponent<UISprite>();
+            GameObject path = Child(go, "Path" + colour);
+            ColorWarPathRoot root = season.ColorWarPathRoots[colour] = path.AddComponent<ColorWarPathRoot>();
+            root.ColorIndex = colour;
+            root.OpponnentPastille = Child(path, "Opponent");
+            root.OpponentLink = Child(path, "Link").AddComponent<UISprite>();
+            root.SpriteOutline = Child(path, "Outline");
+            root.HexaProgression = new List<ColorWarHexaProgression>();
+            for (int big = 0; big < 4; big++)
+            {
+                GameObject hexa = Child(path, "Hexa" + big);
+                hexa.AddComponent<UISprite>();
+                ColorWarHexaProgression progression = hexa.AddComponent<ColorWarHexaProgression>();
+                progression.Hexagons = new UISprite[3];
+                progression.hexaSpot = new List<Transform>();
+                for (int sub = 0; sub < 3; sub++)
+                {
+                    progression.Hexagons[sub] = Child(hexa, "Sub" + sub).AddComponent<UISprite>();
+                    progression.Hexagons[sub].gameObject.SetActive(false);
+                    progression.hexaSpot.Add(Child(hexa, "Spot" + sub).transform);
+                }
+                root.HexaProgression.Add(progression);
+            }
+        }
+        go.SetActive(true);
+        return season;
+    }
+
+    /// <summary>
+    /// Job 25, the map's tips: past the tutorial, the tips manager loads its text panel; a tip not
+    /// yet seen is shown page by page as the player validates, its pastille removed and the seen
+    /// flag stored; asked again, it is not shown.
+    /// </summary>
+    [Fact]
+    public void TipIsShownPageByPageOnceAndStoredAsSeen()
+    {
+        using (Online server = new Online())
+        {
+            LevelCreation hub = Hub();
+            server.Player("Reader", 5, p => { p["tutorial_step"] = 50; p["data"] = new System.Text.Json.Nodes.JsonObject { ["ToolTipsId"] = 4 + 1 }; });
+            Collection().Initialise(GameTools.Player.CollectionRawData);
+            GameObject map = new GameObject("MacroLevelCommon");
+            GameObject area = Child(map, "Area0");
+            area.SetActive(false);
+            map.AddComponent<MacroLevelCommon>().Areas.Add(area.AddComponent<AreaBehavior>());
+            GameObject handRoot = new GameObject("HandRootMacro");
+            Child(Child(handRoot, "Hand"), "Sprite").AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
+            handRoot.transform.Find("Hand").gameObject.AddComponent<TutorialHandManager>().PointPrisonnerEnable = false;
+            GameObject container = Child(Child(Child(Child(handRoot, "Camera"), "Panel"), "bottom"), "container");
+            container.AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
+            container.AddComponent<UIPlayTween>();
+            UILabel text = Child(Child(container, "BG"), "TutoTxt").AddComponent<UILabel>();
+            GameObject validate = Child(container, "TutoValidButton");
+            validate.AddComponent<BoxCollider>();
+            PauseButtonValider valider = validate.AddComponent<PauseButtonValider>();
+            GameObject pastille = new GameObject("LeaguePastilleRoot");
+            new GameObject("TutoMacro").AddComponent<TutoMacroManager>().MissionsButton = new GameObject("MissionsButton");
+            EngineLoop.Run(90);
+
+            hub.DrawTips("LeaguePastilleRoot", 2, 0f, "Tuto_54", "Tuto_55");
+            EngineLoop.Run(2);
+            Assert.Equal("Tuto_54", text.OriginalText);
+            Assert.True(pastille == null);
+            server.RunUntil(() => (int)server.Stored("Reader")["data"]["ToolTipsId"] == 1);
+            EngineLoop.Run(90);
+            valider.OnClick();
+            Assert.Equal("Tuto_55", text.OriginalText);
+            EngineLoop.Run(90);
+            valider.OnClick();
+            Assert.False(validate.GetComponent<BoxCollider>().enabled);
+
+            hub.DrawTips("LeaguePastilleRoot", 2, 0f, "Tuto_54");
+            EngineLoop.Run(2);
+            Assert.False(validate.GetComponent<BoxCollider>().enabled);
+        }
+    }
+
+    /// <summary>
+    /// Job 17, the workshop's data: the default boss layout saved as the workshop saves it is
+    /// stored on the server and pulled back with each part's prefab found through the shipped
+    /// module catalogue, which is loaded once and stamps each list's module type.
+    /// </summary>
+    [Fact]
+    public void SavedBossLayoutComesBackWithItsPartsFromTheModuleCatalogue()
+    {
+        using (Online server = new Online())
+        {
+            Succes();
+            server.Player("Builder", 1);
+            BossSaveData.DefaultData.Save();
+            server.RunUntil(() => server.Stored("Builder")["boss"] != null);
+
+            NetworkPlayer player = null;
+            NetworkWrapper.Instance.PullPlayer("Builder", GameTools.GetPlayerHash(), (state, node) => player = new NetworkPlayer("Builder", node));
+            server.RunUntil(() => player != null);
+            BossSaveData boss = player.SaveBossData;
+            Assert.Equal("BossGeneric/Legs/CaterpillarTracks", boss.Legs.PrefabPath);
+            Assert.Equal("BossGeneric/LongCannon/MineLauncher", boss.Cannon0.PrefabPath);
+            Assert.Equal("BossGeneric/LongCannon/LightCannon", boss.Cannon1.PrefabPath);
+
+            BossModuleInfo catalogue = BossModuleInfo.GetModuleInfo();
+            Assert.Same(catalogue, BossModuleInfo.GetModuleInfo());
+            Assert.Equal(ModuleType.SHORT, catalogue.GetModule(821).ModuleType);
+            Assert.Equal(ModuleType.BACK_DECO, catalogue.GetModule(860).ModuleType);
+        }
+    }
+
+    private static void OfflinePlayer()
+    {
+        NetworkWrapper.Instance.OldCreateAccount("Bob", 2, (state, node) => { });
+        NetworkWrapper.Instance.PullPlayer("Bob", OfflineVersion.Hash, (state, node) => GameTools.Player = new NetworkPlayer("Bob", node));
+    }
+
+    /// <summary>The achievements manager as the first scene holds it, with the shipped CSV.</summary>
+    private static SuccesManager Succes()
+    {
+        GameObject go = new GameObject("SuccesManager");
+        go.SetActive(false);
+        SuccesManager manager = go.AddComponent<SuccesManager>();
+        manager.CSVFiles = new List<TextAsset> { Resources.Load("Succes/Succes") as TextAsset };
+        go.SetActive(true);
+        return manager;
+    }
+
+    /// <summary>What the hub leaves for the meta panels: its inventory and the item catalogue (no scene Awake).</summary>
+    private static LevelCreation Hub()
+    {
+        GameObject items = new GameObject("MacroItemInfos");
+        items.AddComponent<MacroItemInfos>().Items = new List<ItemInfos>();
+        GameObject go = new GameObject("LevelCreation");
+        go.SetActive(false);
+        LevelCreation hub = go.AddComponent<LevelCreation>();
+        hub.Inventory = new Inventory();
+        LevelCreation.Instance = hub;
+        return hub;
+    }
+    /// <summary>The hub's ranking panel ("RankingTweenPanel"), its grid, league plates and entry row, as the scene wires them.</summary>
+    private static RankingPanelController Ranking()
+    {
+        GameObject go = new GameObject("RankingTweenPanel");
+        go.SetActive(false);
+        go.AddComponent<UIPanel>();
+        RankingPanelController ranking = go.AddComponent<RankingPanelController>();
+        ranking.ListPanel = Child(go, "List").AddComponent<UIPanel>();
+        ranking.ListPanel.gameObject.AddComponent<UIDraggablePanel>();
+        ranking.Grid = Child(ranking.ListPanel.gameObject, "Grid").AddComponent<UIGrid>();
+        ranking.LoadingParent = Child(go, "Loading");
+        ranking.CloseButton = Child(go, "Close").AddComponent<UIButton>();
+        ranking.OutOfListPersoContainer = Child(go, "OutOfList");
+        RankingEntryRow(ranking.OutOfListPersoContainer);
+        ranking.RankingEntryPrefab = RankingEntryRow(null);
+        ranking.PlateLeague = new List<PlateButton>();
+        for (int i = 0; i < 5; i++)
+        {
+            GameObject plate = Child(go, "Plate" + i);
+            plate.AddComponent<UISprite>();
+            Child(plate, "outline_BG");
+            PlateButton button = plate.AddComponent<PlateButton>();
+            button.LeagueID = i;
+            ranking.PlateLeague.Add(button);
+        }
+        foreach (PlateButton plate in ranking.PlateLeague)
+        {
+            plate.Plate1 = ranking.PlateLeague[0];
+            plate.Plate2 = ranking.PlateLeague[1];
+            plate.Plate3 = ranking.PlateLeague[2];
+            plate.Plate4 = ranking.PlateLeague[3];
+            plate.Plate5 = ranking.PlateLeague[4];
+        }
+        go.SetActive(true);
+        return ranking;
+    }
+
+    private static GameObject RankingEntryRow(GameObject parent)
+    {
+        GameObject row = parent == null ? new GameObject("RankingEntry") : Child(parent, "RankingEntry");
+        RankingUIEntryContainer entry = row.AddComponent<RankingUIEntryContainer>();
+        entry.NameLabel = Child(row, "Name").AddComponent<UILabel>();
+        entry.EloLabel = Child(Child(row, "EloRoot"), "Elo").AddComponent<UILabel>();
+        entry.RankLabel = Child(row, "Rank").AddComponent<UILabel>();
+        entry.TitleSprite = Child(row, "Title").AddComponent<UISprite>();
+        entry.SpriteToColor = Child(row, "Color").AddComponent<UISprite>();
+        entry.SelfOutline = Child(row, "SelfOutline");
+        entry.SelfOutline.AddComponent<UISprite>();
+        entry.Background = Child(row, "Background").AddComponent<UISprite>();
+        entry.UpIndicator = Child(row, "Up");
+        Child(entry.UpIndicator, "Label").AddComponent<UILabel>();
+        entry.DownIndicator = Child(row, "Down");
+        Child(entry.DownIndicator, "Label").AddComponent<UILabel>();
+        entry.EqualIndicator = Child(row, "Equal");
+        entry.Medals = new List<UISprite>();
+        entry.GoldName = Child(row, "GoldName");
+        entry.PlatiniumName = Child(row, "PlatiniumName");
+        entry.Zoom = Child(row, "Zoom");
+        return row;
+    }
+
+    private static GameObject Child(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.parent = parent.transform;
+        return go;
+    }
+}
