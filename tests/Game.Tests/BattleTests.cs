@@ -212,6 +212,7 @@ public class BattleTests : EngineTest
             return button;
         }
         new GameObject("scoring").AddComponent<UIPlayTween>();
+        new GameObject("ProgressFlou");
         foreach (string count in new[] { "XPCount", "MedalCount", "EloCount" })
         {
             new GameObject(count).AddComponent<UILabel>();
@@ -240,7 +241,36 @@ public class BattleTests : EngineTest
         Child(scoring.ProgressArea, "ProgressBG").AddComponent<UISprite>();
         scoring.Soldier = Child(root, "Soldier");
         Child(scoring.Soldier, "SoldierRoot").AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
+        scoring.SoldierDef = Child(root, "SoldierDef");
+        Child(scoring.SoldierDef, "SoldierDefRoot").AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
         root.SetActive(true);
+        return scoring;
+    }
+
+    /// <summary>
+    /// An attack of the stored player Attacker (with the prisms given) on Defender's turret, lost;
+    /// then the scoring scene loaded over the battle.
+    /// </summary>
+    private static ScoringLevel LoseAnAttack(Online server, int prisms)
+    {
+        NetworkPlayer defender = server.Player("Defender", 2);
+        server.Player("Attacker", 1, p => { p["hard_currency"] = prisms; p["tutorial_step"] = 20; });
+        new GameObject("ShopInfos").AddComponent<ShopInfo>();
+        server.RunUntil(() => ShopInfo.Instance.IsReady);
+        // What the attack map leaves: the defender, his map, the attacked area and its items.
+        LevelAttack.StartNewAttack();
+        ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
+        LevelAttack.PlayerToAttack = defender;
+        LevelAttack.OpponentMapDescription = new MapDescription(defender.LevelDescription);
+        LevelAttack.AttackedMapIDs.Add(0);
+        ScoringLevel.SetMaxAreaCount(1);
+        CommonLoader.ItemInfos = new ItemInfos[] { new ItemInfos { MicroItem = CommonLoader.SpecialItem.Turret, UpgradeIndex = 0 } };
+        BuildBattleScene(Vector3.zero, new Vector3(18f, 0f, 0f));
+        // The battle is lost; the scoring scene is loaded over it (its fireworks stopped).
+        server.RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.GameOver && FireWorksManager.Instance == null);
+        ScoringLevel scoring = BuildScoringScene();
+        EngineLoop.RunSeconds(1f);
+        Assert.False(ScoringLevel.Win);
         return scoring;
     }
 
@@ -254,24 +284,7 @@ public class BattleTests : EngineTest
     {
         using (Online server = new Online())
         {
-            NetworkPlayer defender = server.Player("Defender", 2);
-            NetworkPlayer attacker = server.Player("Attacker", 1, p => { p["hard_currency"] = 3; p["tutorial_step"] = 20; });
-            new GameObject("ShopInfos").AddComponent<ShopInfo>();
-            server.RunUntil(() => ShopInfo.Instance.IsReady);
-            // What the attack map leaves: the defender, his map, the attacked area and its items.
-            LevelAttack.StartNewAttack();
-            ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
-            LevelAttack.PlayerToAttack = defender;
-            LevelAttack.OpponentMapDescription = new MapDescription(defender.LevelDescription);
-            LevelAttack.AttackedMapIDs.Add(0);
-            ScoringLevel.SetMaxAreaCount(1);
-            CommonLoader.ItemInfos = new ItemInfos[] { new ItemInfos { MicroItem = CommonLoader.SpecialItem.Turret, UpgradeIndex = 0 } };
-            BuildBattleScene(Vector3.zero, new Vector3(18f, 0f, 0f));
-            // The battle is lost; the scoring scene is loaded over it (its fireworks stopped).
-            server.RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.GameOver && FireWorksManager.Instance == null);
-            ScoringLevel scoring = BuildScoringScene();
-            EngineLoop.RunSeconds(1f);
-            Assert.False(ScoringLevel.Win);
+            ScoringLevel scoring = LoseAnAttack(server, 3);
 
             // 3 prisms do not pay the 5 of the first retry: the currency shop is offered instead.
             scoring.OnRetry();
@@ -287,6 +300,27 @@ public class BattleTests : EngineTest
             Assert.Equal(9, (int)game["stats"]["soldiers_kill"]);
             Assert.True((int)server.Stored("Attacker")["elo"] < 500);
             Assert.True((int)server.Stored("Defender")["elo"] > 500);
+        }
+    }
+
+    /// <summary>
+    /// Job 11: a retry the player can pay is bought on the server, its prisms taken, and the
+    /// attack starts again from the versus screen.
+    /// </summary>
+    [Fact]
+    public void LostAttackRetryIsBoughtOnTheServerAndTheAttackStartsAgain()
+    {
+        using (Online server = new Online())
+        {
+            ScoringLevel scoring = LoseAnAttack(server, 8);
+
+            scoring.OnRetry();
+            server.RunUntil(() => (int)server.Stored("Attacker")["hard_currency"] == 3);
+            server.RunUntil(() => GameTools.Player.HardCurrency == 3);
+            EngineLoop.RunSeconds(1.5f);
+            // The Loading scene's screen then loads the versus screen.
+            new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
+            server.RunUntil(() => Application.loadedLevelName == "VersusScene");
         }
     }
 
