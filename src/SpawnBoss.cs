@@ -102,9 +102,9 @@ public class SpawnBoss : BehaviorNode, IOutableBehavior
                 capturePoint = CapturePoint.CurrentPoint.gameObject;
             }
 
-            // Without a player to attack the boss is built from defaults; otherwise it takes that
-            // player's saved boss data.
-            if (LevelAttack.PlayerToAttack == null)
+            // The boss of the day, and a boss without a player to attack, are built from
+            // BossGeneric.BossData; otherwise the boss is that player's saved boss.
+            if (LevelAttack.PlayerToAttack == null || ClassicGameplay.BossModeActive == ClassicGameplay.BossModeState.Challenge)
             {
                 m_squadCreated = BossGeneric.Create(capturePoint.gameObject);
             }

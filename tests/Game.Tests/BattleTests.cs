@@ -373,16 +373,21 @@ public class BattleTests : EngineTest
     /// <summary>
     /// Job 18: the boss of the day, offered on the hub; a tap before the boss tutorial is ignored,
     /// one after it tells the server a try is made (the boss then waits for a retry) and loads the
-    /// boss level in challenge mode. There the squad's way into a trigger brings the boss down
-    /// with its AI; shot to half its life it goes to its second phase, then dies, and the server
-    /// is told it is beaten (closed for the day).
+    /// boss level in challenge mode. There the squad's way into a trigger brings the boss of the
+    /// day down (built as the server holds it) with its AI; shot to half its life it goes to its
+    /// second phase, then dies, and the server is told it is beaten (closed for the day).
     /// </summary>
     [Fact]
     public void BossOfTheDayIsChallengedFoughtInItsLevelAndBeatenOnTheServer()
     {
         using (Online server = new Online())
         {
-            server.Player("Challenger", 1, p => p["tutorial_step"] = 20);
+            // Today's boss, as the server holds it: a front decoration on its body.
+            server.Player("Challenger", 1, p =>
+            {
+                p["tutorial_step"] = 20;
+                p["boss_of_the_day"] = new System.Text.Json.Nodes.JsonObject { ["state"] = 0, ["boss"] = new System.Text.Json.Nodes.JsonObject { ["FrontDeco"] = new System.Text.Json.Nodes.JsonObject { ["ID"] = 880 } } };
+            });
             ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
             GameObject hub = new GameObject("BossChallenge");
             hub.SetActive(false);
@@ -437,6 +442,7 @@ public class BattleTests : EngineTest
             EngineLoop.RunSeconds(5f);
             Squad boss = SoldiersManager.Instance.GetSquad(0, 100);
             Assert.IsType<BossGeneric>(boss.FirstUnit);
+            Assert.Equal("FrontDeco_01(Clone)", boss.FirstUnit.GameObject.GetComponent<BossGenericMonoBehavior>().FrontDeco.name);
             SoldiersManager.Instance.MoveCurrentSquad(new Vector3(0f, 0f, 14f));
             server.RunUntil(() => (int)server.Stored("Challenger")["boss_of_the_day"]["state"] == (int)BossChallengeState.Closed);
             Assert.True(boss.FirstUnit.IsDead);
