@@ -160,6 +160,12 @@ public class BattleTests : EngineTest
         new GameObject("CommonLoader").AddComponent<CommonLoader>();
     }
 
+    /// <summary>
+    /// Job 10: the battle starts from what the attack map leaves; each item of the attacked area is
+    /// made at its tile and tied to it; the turret shoots by its AI tree, the post lets out its
+    /// trackers in their formation; the squad shoots back and, all its soldiers lost, the battle
+    /// ends in defeat.
+    /// </summary>
     [Fact]
     public void DefencesOfTheAreaFightTheSquadByTheirTreesAndFormationsUntilDefeat()
     {
@@ -184,6 +190,7 @@ public class BattleTests : EngineTest
         Squad trackers = SoldiersManager.Instance.GetSquadEnemies().Find(s => s.MacroItemInformations.MacroTileIndex == 2);
         Assert.Equal(3, trackers.Count);
         Assert.Equal(new Vector3(0f, 0f, 30f), trackers[0].Position);
+        Assert.Equal(Mathf.Sqrt(8f), Vector3.Distance(trackers[0].OriginalOffset, trackers[1].OriginalOffset), 3);
 
         EngineLoop.RunSeconds(40f);
 
