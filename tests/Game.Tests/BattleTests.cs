@@ -160,6 +160,12 @@ public class BattleTests : EngineTest
         new GameObject("CommonLoader").AddComponent<CommonLoader>();
     }
 
+    /// <summary>
+    /// Job 10: the battle starts from what the attack map leaves; each item of the attacked area is
+    /// made at its tile and tied to it; the turret shoots by its AI tree, the post lets out its
+    /// trackers in their formation; the squad shoots back and, all its soldiers lost, the battle
+    /// ends in defeat.
+    /// </summary>
     [Fact]
     public void DefencesOfTheAreaFightTheSquadByTheirTreesAndFormationsUntilDefeat()
     {
@@ -184,6 +190,7 @@ public class BattleTests : EngineTest
         Squad trackers = SoldiersManager.Instance.GetSquadEnemies().Find(s => s.MacroItemInformations.MacroTileIndex == 2);
         Assert.Equal(3, trackers.Count);
         Assert.Equal(new Vector3(0f, 0f, 30f), trackers[0].Position);
+        Assert.Equal(Mathf.Sqrt(8f), Vector3.Distance(trackers[0].OriginalOffset, trackers[1].OriginalOffset), 3);
 
         EngineLoop.RunSeconds(40f);
 
@@ -212,6 +219,7 @@ public class BattleTests : EngineTest
             return button;
         }
         new GameObject("scoring").AddComponent<UIPlayTween>();
+        new GameObject("ProgressFlou");
         foreach (string count in new[] { "XPCount", "MedalCount", "EloCount" })
         {
             new GameObject(count).AddComponent<UILabel>();
@@ -240,7 +248,36 @@ public class BattleTests : EngineTest
         Child(scoring.ProgressArea, "ProgressBG").AddComponent<UISprite>();
         scoring.Soldier = Child(root, "Soldier");
         Child(scoring.Soldier, "SoldierRoot").AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
+        scoring.SoldierDef = Child(root, "SoldierDef");
+        Child(scoring.SoldierDef, "SoldierDefRoot").AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
         root.SetActive(true);
+        return scoring;
+    }
+
+    /// <summary>
+    /// An attack of the stored player Attacker (with the prisms given) on Defender's turret, lost;
+    /// then the scoring scene loaded over the battle.
+    /// </summary>
+    private static ScoringLevel LoseAnAttack(Online server, int prisms)
+    {
+        NetworkPlayer defender = server.Player("Defender", 2);
+        server.Player("Attacker", 1, p => { p["hard_currency"] = prisms; p["tutorial_step"] = 20; });
+        new GameObject("ShopInfos").AddComponent<ShopInfo>();
+        server.RunUntil(() => ShopInfo.Instance.IsReady);
+        // What the attack map leaves: the defender, his map, the attacked area and its items.
+        LevelAttack.StartNewAttack();
+        ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
+        LevelAttack.PlayerToAttack = defender;
+        LevelAttack.OpponentMapDescription = new MapDescription(defender.LevelDescription);
+        LevelAttack.AttackedMapIDs.Add(0);
+        ScoringLevel.SetMaxAreaCount(1);
+        CommonLoader.ItemInfos = new ItemInfos[] { new ItemInfos { MicroItem = CommonLoader.SpecialItem.Turret, UpgradeIndex = 0 } };
+        BuildBattleScene(Vector3.zero, new Vector3(18f, 0f, 0f));
+        // The battle is lost; the scoring scene is loaded over it (its fireworks stopped).
+        server.RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.GameOver && FireWorksManager.Instance == null);
+        ScoringLevel scoring = BuildScoringScene();
+        EngineLoop.RunSeconds(1f);
+        Assert.False(ScoringLevel.Win);
         return scoring;
     }
 
@@ -254,24 +291,7 @@ public class BattleTests : EngineTest
     {
         using (Online server = new Online())
         {
-            NetworkPlayer defender = server.Player("Defender", 2);
-            NetworkPlayer attacker = server.Player("Attacker", 1, p => { p["hard_currency"] = 3; p["tutorial_step"] = 20; });
-            new GameObject("ShopInfos").AddComponent<ShopInfo>();
-            server.RunUntil(() => ShopInfo.Instance.IsReady);
-            // What the attack map leaves: the defender, his map, the attacked area and its items.
-            LevelAttack.StartNewAttack();
-            ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
-            LevelAttack.PlayerToAttack = defender;
-            LevelAttack.OpponentMapDescription = new MapDescription(defender.LevelDescription);
-            LevelAttack.AttackedMapIDs.Add(0);
-            ScoringLevel.SetMaxAreaCount(1);
-            CommonLoader.ItemInfos = new ItemInfos[] { new ItemInfos { MicroItem = CommonLoader.SpecialItem.Turret, UpgradeIndex = 0 } };
-            BuildBattleScene(Vector3.zero, new Vector3(18f, 0f, 0f));
-            // The battle is lost; the scoring scene is loaded over it (its fireworks stopped).
-            server.RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.GameOver && FireWorksManager.Instance == null);
-            ScoringLevel scoring = BuildScoringScene();
-            EngineLoop.RunSeconds(1f);
-            Assert.False(ScoringLevel.Win);
+            ScoringLevel scoring = LoseAnAttack(server, 3);
 
             // 3 prisms do not pay the 5 of the first retry: the currency shop is offered instead.
             scoring.OnRetry();
@@ -287,6 +307,27 @@ public class BattleTests : EngineTest
             Assert.Equal(9, (int)game["stats"]["soldiers_kill"]);
             Assert.True((int)server.Stored("Attacker")["elo"] < 500);
             Assert.True((int)server.Stored("Defender")["elo"] > 500);
+        }
+    }
+
+    /// <summary>
+    /// Job 11: a retry the player can pay is bought on the server, its prisms taken, and the
+    /// attack starts again from the versus screen.
+    /// </summary>
+    [Fact]
+    public void LostAttackRetryIsBoughtOnTheServerAndTheAttackStartsAgain()
+    {
+        using (Online server = new Online())
+        {
+            ScoringLevel scoring = LoseAnAttack(server, 8);
+
+            scoring.OnRetry();
+            server.RunUntil(() => (int)server.Stored("Attacker")["hard_currency"] == 3);
+            server.RunUntil(() => GameTools.Player.HardCurrency == 3);
+            EngineLoop.RunSeconds(1.5f);
+            // The Loading scene's screen then loads the versus screen.
+            new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
+            server.RunUntil(() => Application.loadedLevelName == "VersusScene");
         }
     }
 
@@ -339,14 +380,21 @@ public class BattleTests : EngineTest
     /// <summary>
     /// Job 18: the boss of the day, offered on the hub; a tap before the boss tutorial is ignored,
     /// one after it tells the server a try is made (the boss then waits for a retry) and loads the
-    /// boss level in challenge mode.
+    /// boss level in challenge mode. There the squad's way into a trigger brings the boss of the
+    /// day down (built as the server holds it) with its AI; shot to half its life it goes to its
+    /// second phase, then dies, and the server is told it is beaten (closed for the day).
     /// </summary>
     [Fact]
-    public void BossOfTheDayIsChallengedOnTheServerAndItsLevelLoaded()
+    public void BossOfTheDayIsChallengedFoughtInItsLevelAndBeatenOnTheServer()
     {
         using (Online server = new Online())
         {
-            server.Player("Challenger", 1, p => p["tutorial_step"] = 20);
+            // Today's boss, as the server holds it: a front decoration on its body.
+            server.Player("Challenger", 1, p =>
+            {
+                p["tutorial_step"] = 20;
+                p["boss_of_the_day"] = new System.Text.Json.Nodes.JsonObject { ["state"] = 0, ["boss"] = new System.Text.Json.Nodes.JsonObject { ["FrontDeco"] = new System.Text.Json.Nodes.JsonObject { ["ID"] = 880 } } };
+            });
             ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
             GameObject hub = new GameObject("BossChallenge");
             hub.SetActive(false);
@@ -378,6 +426,34 @@ public class BattleTests : EngineTest
             new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
             server.RunUntil(() => Application.loadedLevelName == "BOSS");
             server.RunUntil(() => (int)server.Stored("Challenger")["boss_of_the_day"]?["state"] == (int)BossChallengeState.Retry);
+
+            // The boss level: its crates' places and a trigger ahead whose script brings the boss.
+            new GameObject("SpawnPoints");
+            for (int i = 1; i < 12; i++)
+            {
+                new GameObject("Crate" + i).transform.position = new Vector3(-40f, 0f, 4f * i);
+            }
+            GameObject trigger = new GameObject("BossTrigger") { layer = LayerMask.NameToLayer("Triggerable") };
+            trigger.transform.position = new Vector3(0f, 0f, 30f);
+            trigger.SetActive(false);
+            BoxCollider zone = trigger.AddComponent<BoxCollider>();
+            zone.isTrigger = true;
+            zone.size = new Vector3(12f, 4f, 12f);
+            trigger.AddComponent<TriggerBehavior>();
+            trigger.AddComponent<ScriptBehavior>().ScriptAsset = ScriptAssetsManager.GetScript("BossMode");
+            trigger.SetActive(true);
+            CommonLoader.ItemInfos = null;
+            BuildBattleScene(Vector3.zero);
+            EngineLoop.RunSeconds(4f);
+            SoldiersManager.Instance.MoveCurrentSquad(new Vector3(0f, 0f, 30f));
+            EngineLoop.RunSeconds(5f);
+            Squad boss = SoldiersManager.Instance.GetSquad(0, 100);
+            Assert.IsType<BossGeneric>(boss.FirstUnit);
+            Assert.Equal("FrontDeco_01(Clone)", boss.FirstUnit.GameObject.GetComponent<BossGenericMonoBehavior>().FrontDeco.name);
+            SoldiersManager.Instance.MoveCurrentSquad(new Vector3(0f, 0f, 14f));
+            server.RunUntil(() => (int)server.Stored("Challenger")["boss_of_the_day"]["state"] == (int)BossChallengeState.Closed);
+            Assert.True(boss.FirstUnit.IsDead);
+            Assert.Equal(-1, boss.FirstUnit.MinimumLife);
         }
     }
 
