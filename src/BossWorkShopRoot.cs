@@ -626,6 +626,7 @@ public class BossWorkShopRoot : MonoBehaviour
         LevelAttack.PlayerToAttack = new NetworkPlayer("TEMP");
         LevelAttack.PlayerToAttack.Level = GameTools.Player.Level;
         LevelAttack.PlayerToAttack.TechTree = GameTools.Player.TechTree;
+        LevelAttack.PlayerToAttack.SaveBossData = GameTools.Player.SaveBossData;
        
         // Adding 1 to 4 (mod 6) always picks a colour index other than the player's own.
         int randomColor = (GameTools.Player.ColorID + UnityEngine.Random.Range(1,5))%6;

@@ -427,23 +427,7 @@ public class BattleTests : EngineTest
             server.RunUntil(() => Application.loadedLevelName == "BOSS");
             server.RunUntil(() => (int)server.Stored("Challenger")["boss_of_the_day"]?["state"] == (int)BossChallengeState.Retry);
 
-            // The boss level: its crates' places and a trigger ahead whose script brings the boss.
-            new GameObject("SpawnPoints");
-            for (int i = 1; i < 12; i++)
-            {
-                new GameObject("Crate" + i).transform.position = new Vector3(-40f, 0f, 4f * i);
-            }
-            GameObject trigger = new GameObject("BossTrigger") { layer = LayerMask.NameToLayer("Triggerable") };
-            trigger.transform.position = new Vector3(0f, 0f, 30f);
-            trigger.SetActive(false);
-            BoxCollider zone = trigger.AddComponent<BoxCollider>();
-            zone.isTrigger = true;
-            zone.size = new Vector3(12f, 4f, 12f);
-            trigger.AddComponent<TriggerBehavior>();
-            trigger.AddComponent<ScriptBehavior>().ScriptAsset = ScriptAssetsManager.GetScript("BossMode");
-            trigger.SetActive(true);
-            CommonLoader.ItemInfos = null;
-            BuildBattleScene(Vector3.zero);
+            BuildBossLevel();
             EngineLoop.RunSeconds(4f);
             SoldiersManager.Instance.MoveCurrentSquad(new Vector3(0f, 0f, 30f));
             EngineLoop.RunSeconds(5f);
@@ -455,6 +439,30 @@ public class BattleTests : EngineTest
             Assert.True(boss.FirstUnit.IsDead);
             Assert.Equal(-1, boss.FirstUnit.MinimumLife);
         }
+    }
+
+    /// <summary>
+    /// The boss level: its crates' places and a trigger ahead (at z 30) whose script brings the boss,
+    /// in the battle scene.
+    /// </summary>
+    internal static void BuildBossLevel()
+    {
+        new GameObject("SpawnPoints");
+        for (int i = 1; i < 12; i++)
+        {
+            new GameObject("Crate" + i).transform.position = new Vector3(-40f, 0f, 4f * i);
+        }
+        GameObject trigger = new GameObject("BossTrigger") { layer = LayerMask.NameToLayer("Triggerable") };
+        trigger.transform.position = new Vector3(0f, 0f, 30f);
+        trigger.SetActive(false);
+        BoxCollider zone = trigger.AddComponent<BoxCollider>();
+        zone.isTrigger = true;
+        zone.size = new Vector3(12f, 4f, 12f);
+        trigger.AddComponent<TriggerBehavior>();
+        trigger.AddComponent<ScriptBehavior>().ScriptAsset = ScriptAssetsManager.GetScript("BossMode");
+        trigger.SetActive(true);
+        CommonLoader.ItemInfos = null;
+        BuildBattleScene(Vector3.zero);
     }
 
     /// <summary>

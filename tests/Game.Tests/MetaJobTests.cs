@@ -386,6 +386,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
         row.ActivationButton = Child(board, "Activation");
         row.LabelTimer = Child(board, "Timer").AddComponent<UILabel>();
         row.LabelTimer.gameObject.SetActive(false);
+        row.MercsValid = Child(board, "MercsValid");
         board.SetActive(true);
         collection.lockprefab = new GameObject("Lock");
         Child(collection.lockprefab, "BG").AddComponent<UISprite>();
@@ -571,33 +572,166 @@ public class MetaJobTests : EngineTest, System.IDisposable
     }
 
     /// <summary>
-    /// Job 17, the workshop's data: the default boss layout saved as the workshop saves it is
-    /// stored on the server and pulled back with each part's prefab found through the shipped
-    /// module catalogue, which is loaded once and stamps each list's module type.
+    /// Job 17: the workshop opens on the player's saved boss, built from its part prefabs; a short
+    /// slot does not offer the cannon of the other one; an owned cannon swapped in is stored on the
+    /// server at once, an unowned decoration is priced and kept out of the saved boss; the boss comes
+    /// back from the server with its parts, and the test fight brings it down in the boss level.
     /// </summary>
     [Fact]
-    public void SavedBossLayoutComesBackWithItsPartsFromTheModuleCatalogue()
+    public void WorkshopSavesOwnedModulesToTheServerAndKeepsUnownedOnesOut()
     {
         using (Online server = new Online())
         {
             Succes();
-            server.Player("Builder", 1);
-            BossSaveData.DefaultData.Save();
-            server.RunUntil(() => server.Stored("Builder")["boss"] != null);
+            server.Player("Builder", 1, p =>
+            {
+                p["boss"] = System.Text.Json.Nodes.JsonNode.Parse("{\"Leg\":{\"ID\":800},\"Long\":{\"ID\":900},\"Cannon0\":{\"ID\":850},\"Cannon1\":{\"ID\":851},\"BackDeco\":{\"ID\":860}}");
+                p["collection"] = System.Text.Json.Nodes.JsonNode.Parse("{\"800\":{\"unlocked\":[{\"id\":0}],\"not_collected\":[]},\"821\":{\"unlocked\":[{\"id\":0}],\"not_collected\":[]},"
+                    + "\"850\":{\"unlocked\":[{\"id\":0}],\"not_collected\":[]},\"851\":{\"unlocked\":[{\"id\":0}],\"not_collected\":[]}}");
+            });
+            Collection().Initialise(GameTools.Player.CollectionRawData);
+            new GameObject("ShopInfos").AddComponent<ShopInfo>();
+            server.RunUntil(() => ShopInfo.Instance.IsReady);
+            BossWorkShopRoot workshop = Workshop();
+            workshop.OnOpenWorkshop();
+            EngineLoop.Run(2);
+            Assert.Equal("5", workshop.ActivatePriceLabel.text);
+            BossGenericMonoBehavior boss = GameObject.FindWithTag("BossRender").GetComponentInChildren<BossGenericMonoBehavior>();
+            Assert.Equal("CaterpillarTracks(Clone)", boss.Legs.name);
+            Assert.Equal("MineLauncher(Clone)", boss.Cannons[0].name);
+            Assert.Equal("LightCannon(Clone)", boss.Cannons[1].name);
+            Assert.Equal("BackDeco_01(Clone)", boss.BackDeco.name);
 
-            NetworkPlayer player = null;
-            NetworkWrapper.Instance.PullPlayer("Builder", GameTools.GetPlayerHash(), (state, node) => player = new NetworkPlayer("Builder", node));
-            server.RunUntil(() => player != null);
-            BossSaveData boss = player.SaveBossData;
-            Assert.Equal("BossGeneric/Legs/CaterpillarTracks", boss.Legs.PrefabPath);
-            Assert.Equal("BossGeneric/LongCannon/MineLauncher", boss.Cannon0.PrefabPath);
-            Assert.Equal("BossGeneric/LongCannon/LightCannon", boss.Cannon1.PrefabPath);
+            workshop.ModuleRoot.ShortModuleLeft.OnClic();
+            Assert.False(workshop.Inventory.GetModule(850, ModuleType.SHORT).activeSelf);
+            workshop.Inventory.GetModule(821, ModuleType.SHORT).GetComponent<ModuleSelector>().OnSingleClick();
+            server.RunUntil(() => (int)server.Stored("Builder")["boss"]["Cannon1"]["ID"] == 821);
+            EngineLoop.RunSeconds(2f);
+            Assert.Equal("HeavyCannon(Clone)", boss.Cannons[1].name);
 
-            BossModuleInfo catalogue = BossModuleInfo.GetModuleInfo();
-            Assert.Same(catalogue, BossModuleInfo.GetModuleInfo());
-            Assert.Equal(ModuleType.SHORT, catalogue.GetModule(821).ModuleType);
-            Assert.Equal(ModuleType.BACK_DECO, catalogue.GetModule(860).ModuleType);
+            workshop.ModuleRoot.FrontModule.OnClic();
+            workshop.Inventory.GetModule(880, ModuleType.FRONT_DECO).GetComponent<ModuleSelector>().OnSingleClick();
+            Assert.True(workshop.EquipeButton.GetComponent<EquipeModuleButton>().PriceRoot.activeInHierarchy);
+            Assert.Equal(880, workshop.CurrentData.FrontDeco.Id);
+            workshop.SaveBoss();
+
+            NetworkPlayer stored = null;
+            NetworkWrapper.Instance.PullPlayer("Builder", GameTools.GetPlayerHash(), (state, node) => stored = new NetworkPlayer("Builder", node));
+            server.RunUntil(() => stored != null);
+            Assert.Equal("BossGeneric/Legs/CaterpillarTracks", stored.SaveBossData.Legs.PrefabPath);
+            Assert.Equal("BossGeneric/LongCannon/MineLauncher", stored.SaveBossData.Cannon0.PrefabPath);
+            Assert.Equal("BossGeneric/Cannon/HeavyCannon", stored.SaveBossData.Cannon1.PrefabPath);
+            Assert.Equal("BossGeneric/Deco_back/BackDeco_01", stored.SaveBossData.BackDeco.PrefabPath);
+            Assert.Equal(0, stored.SaveBossData.FrontDeco.Id);
+            Assert.Equal(821, GameTools.Player.SaveBossData.Cannon1.Id);
+
+            workshop.TestBoss();
+            new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
+            server.RunUntil(() => Application.loadedLevelName == "BOSS");
+            Assert.Equal(ClassicGameplay.BossModeState.Test, ClassicGameplay.BossModeActive);
+
+            BattleTests.BuildBossLevel();
+            EngineLoop.RunSeconds(4f);
+            SoldiersManager.Instance.MoveCurrentSquad(new Vector3(0f, 0f, 30f));
+            EngineLoop.RunSeconds(5f);
+            BossGenericMonoBehavior fought = SoldiersManager.Instance.GetSquad(0, 100).FirstUnit.GameObject.GetComponent<BossGenericMonoBehavior>();
+            Assert.Equal("HeavyCannon(Clone)", fought.Cannons[1].name);
         }
+    }
+
+    /// <summary>
+    /// The workshop panel as the hub's prefab holds it (its slots, inventory with its selector, upgrade
+    /// row and buttons), and the scene's boss render spot, tagged "BossRender".
+    /// </summary>
+    private static BossWorkShopRoot Workshop()
+    {
+        GameObject render = new GameObject("BossRender") { tag = "BossRender" };
+        BossInfoContainer spot = render.AddComponent<BossInfoContainer>();
+        spot.BossRenderSpawn = Child(render, "Spawn");
+        spot.BossRenderSpawn.AddComponent<BossRender>().RenderCamera = Child(render, "Camera").AddComponent<Camera>();
+
+        GameObject go = new GameObject("BossWorkshop");
+        go.SetActive(false);
+        BossWorkShopRoot workshop = go.AddComponent<BossWorkShopRoot>();
+        workshop.BossViewTexture = Child(go, "BossView").AddComponent<UITexture>();
+        workshop.ActivatePriceLabel = Child(go, "ActivatePrice").AddComponent<UILabel>();
+        workshop.ButtonActivate = Child(go, "Activate");
+        workshop.ButtonActivate.AddComponent<UIButton>();
+        workshop.ActivatedButton = Child(go, "Activated");
+        workshop.RightPanelTuto = Child(go, "RightPanelTuto");
+        workshop.PreviewParent = Child(go, "PreviewParent");
+        workshop.EquipeButton = Child(go, "Equip");
+        workshop.EquipeButton.AddComponent<UIButton>();
+        EquipeModuleButton equip = workshop.EquipeButton.AddComponent<EquipeModuleButton>();
+        equip.Workshop = workshop;
+        equip.Preview = Child(workshop.PreviewParent, "Preview").AddComponent<SpriteSwapper>();
+        equip.Preview.Sprites = new List<Texture>();
+        equip.Preview.UITextures = new List<UITexture>();
+        equip.SelectionWindow = Child(workshop.PreviewParent, "Selection").AddComponent<UISprite>();
+        equip.PriceRoot = Child(workshop.EquipeButton, "Price");
+        equip.PriceLabel = Child(equip.PriceRoot, "Label").AddComponent<UILabel>();
+
+        ModuleUpgradeRoot upgrades = Child(go, "Upgrades").AddComponent<ModuleUpgradeRoot>();
+        upgrades.Filter = Child(upgrades.gameObject, "Filter");
+        upgrades.SelectionWindow = Child(upgrades.gameObject, "Selection").AddComponent<UISprite>();
+        upgrades.Upgrade01 = Upgrade(upgrades, equip, BossMonoBehavior.BossPartCannonType.UpgradeA);
+        upgrades.Upgrade02 = Upgrade(upgrades, equip, BossMonoBehavior.BossPartCannonType.UpgradeB);
+        upgrades.Upgrade03 = Upgrade(upgrades, equip, BossMonoBehavior.BossPartCannonType.UpgradeC);
+
+        BossInventory inventory = workshop.Inventory = Child(go, "Inventory").AddComponent<BossInventory>();
+        inventory.Panel = inventory.gameObject.AddComponent<UIPanel>();
+        inventory.DragPanel = Child(inventory.gameObject, "Drag").AddComponent<UIDraggablePanel>();
+        inventory.DragPanel.gameObject.AddComponent<UIPanel>();
+        inventory.InventoryGrid = Child(inventory.DragPanel.gameObject, "Grid").AddComponent<UIGrid>();
+        GameObject selector = inventory.ModuleSelectorPrefab = Child(go, "ModuleSelector");
+        selector.SetActive(false);
+        ModuleSelector module = selector.AddComponent<ModuleSelector>();
+        module.Sprite = Child(selector, "Sprite").AddComponent<UISprite>();
+        module.Outline = Child(selector, "Outline");
+        module.UpgradeRoot = upgrades;
+        module.EquipeButton = equip;
+
+        BossModuleRoot slots = workshop.ModuleRoot = Child(go, "Slots").AddComponent<BossModuleRoot>();
+        slots.UpgradeRoot = upgrades;
+        slots.MoveModule = Slot(slots, ModuleType.MOVE, equip);
+        slots.ShortModuleLeft = Slot(slots, ModuleType.SHORT, equip);
+        slots.ShortModuleRight = Slot(slots, ModuleType.SHORT, equip);
+        slots.ShortModuleLeft.SameTypeSlot = slots.ShortModuleRight;
+        slots.ShortModuleRight.SameTypeSlot = slots.ShortModuleLeft;
+        slots.LongModule = Slot(slots, ModuleType.LONG, equip);
+        slots.FrontModule = Slot(slots, ModuleType.FRONT_DECO, equip);
+        slots.BackModule = Slot(slots, ModuleType.BACK_DECO, equip);
+        go.SetActive(true);
+        return workshop;
+    }
+
+    private static ModuleSlot Slot(BossModuleRoot slots, ModuleType type, EquipeModuleButton equip)
+    {
+        GameObject go = Child(slots.gameObject, type.ToString());
+        go.AddComponent<UIButton>();
+        ModuleSlot slot = go.AddComponent<ModuleSlot>();
+        slot.ModuleType = type;
+        slot.Inventory = equip.Workshop.Inventory;
+        slot.UpgradeRoot = slots.UpgradeRoot.gameObject;
+        slot.Visual = Child(go, "Visual").AddComponent<UISprite>();
+        slot.Outline = Child(go, "Outline");
+        slot.EquipeButton = equip;
+        return slot;
+    }
+
+    private static ModuleUpgradeSelector Upgrade(ModuleUpgradeRoot root, EquipeModuleButton equip, BossMonoBehavior.BossPartCannonType index)
+    {
+        GameObject go = Child(root.gameObject, index.ToString());
+        go.AddComponent<UIButton>();
+        ModuleUpgradeSelector upgrade = go.AddComponent<ModuleUpgradeSelector>();
+        upgrade.UpgradeIndex = index;
+        upgrade.Root = root;
+        upgrade.EquipButton = equip;
+        upgrade.OnButton = Child(go, "On");
+        upgrade.OffButton = Child(go, "Off");
+        upgrade.LockInfoOn = Child(go, "LockOn");
+        upgrade.LockInfoOff = Child(go, "LockOff");
+        return upgrade;
     }
 
     private static void OfflinePlayer()
