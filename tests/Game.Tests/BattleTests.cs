@@ -220,7 +220,7 @@ public class BattleTests : EngineTest
         }
         new GameObject("scoring").AddComponent<UIPlayTween>();
         new GameObject("ProgressFlou");
-        foreach (string count in new[] { "XPCount", "MedalCount", "EloCount" })
+        foreach (string count in new[] { "XPCount", "MedalCount", "EloCount", "EloSign" })
         {
             new GameObject(count).AddComponent<UILabel>();
         }
@@ -246,6 +246,20 @@ public class BattleTests : EngineTest
         scoring.ProgressArea = Child(root, "ProgressArea");
         Child(scoring.ProgressArea, "Progress").AddComponent<UISprite>();
         Child(scoring.ProgressArea, "ProgressBG").AddComponent<UISprite>();
+        scoring.ProgressArea.AddComponent<UIPlayTween>();
+        GameObject notes = Child(Child(scoring.ProgressArea, "AreaDetails"), "NoteContainer");
+        GameObject stamps = Child(Child(root, "DetailIcons"), "AreaButtonDetails");
+        scoring.DetailIcons = stamps.transform.parent;
+        foreach (string rank in new[] { "D", "C", "B", "A", "S" })
+        {
+            Child(notes, "Note" + rank).SetActive(false);
+        }
+        foreach (string stamp in new[] { "SurvivorStamp", "ComboStamp", "MedalStamp", "TimeStamp" })
+        {
+            Child(Child(stamps, stamp), "Note").AddComponent<UILabel>();
+        }
+        scoring.MedalsContainer = Child(root, "MedalsContainer");
+        scoring.MedalsContainer.AddComponent<UIPlayTween>();
         scoring.Soldier = Child(root, "Soldier");
         Child(scoring.Soldier, "SoldierRoot").AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
         scoring.SoldierDef = Child(root, "SoldierDef");
@@ -255,13 +269,13 @@ public class BattleTests : EngineTest
     }
 
     /// <summary>
-    /// An attack of the stored player Attacker (with the prisms given) on Defender's turret, lost;
-    /// then the scoring scene loaded over the battle.
+    /// What the attack map leaves for an attack of the stored player Attacker (his stored values
+    /// set by attacker) on Defender's area 0 of areas to attack, holding item on tile 0.
     /// </summary>
-    private static ScoringLevel LoseAnAttack(Online server, int prisms)
+    private static void StartAnAttack(Online server, System.Action<System.Text.Json.Nodes.JsonObject> attacker, int areas, CommonLoader.SpecialItem item)
     {
         NetworkPlayer defender = server.Player("Defender", 2);
-        server.Player("Attacker", 1, p => { p["hard_currency"] = prisms; p["tutorial_step"] = 20; });
+        server.Player("Attacker", 1, p => { p["tutorial_step"] = 20; attacker(p); });
         new GameObject("ShopInfos").AddComponent<ShopInfo>();
         server.RunUntil(() => ShopInfo.Instance.IsReady);
         // What the attack map leaves: the defender, his map, the attacked area and its items.
@@ -270,8 +284,17 @@ public class BattleTests : EngineTest
         LevelAttack.PlayerToAttack = defender;
         LevelAttack.OpponentMapDescription = new MapDescription(defender.LevelDescription);
         LevelAttack.AttackedMapIDs.Add(0);
-        ScoringLevel.SetMaxAreaCount(1);
-        CommonLoader.ItemInfos = new ItemInfos[] { new ItemInfos { MicroItem = CommonLoader.SpecialItem.Turret, UpgradeIndex = 0 } };
+        ScoringLevel.SetMaxAreaCount(areas);
+        CommonLoader.ItemInfos = new ItemInfos[] { new ItemInfos { MicroItem = item, UpgradeIndex = 0 } };
+    }
+
+    /// <summary>
+    /// An attack of the stored player Attacker (with the prisms given) on Defender's turret, lost;
+    /// then the scoring scene loaded over the battle.
+    /// </summary>
+    private static ScoringLevel LoseAnAttack(Online server, int prisms)
+    {
+        StartAnAttack(server, p => p["hard_currency"] = prisms, 1, CommonLoader.SpecialItem.Turret);
         BuildBattleScene(Vector3.zero, new Vector3(18f, 0f, 0f));
         // The battle is lost; the scoring scene is loaded over it (its fireworks stopped).
         server.RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.GameOver && FireWorksManager.Instance == null);
@@ -328,6 +351,95 @@ public class BattleTests : EngineTest
             // The Loading scene's screen then loads the versus screen.
             new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
             server.RunUntil(() => Application.loadedLevelName == "VersusScene");
+        }
+    }
+
+    /// <summary>
+    /// A level's capture point at position with its defence script, whose squads come from the
+    /// spawn point TutoEnemy at spawn; and the teams' logos that the point shows.
+    /// </summary>
+    private static CapturePoint BuildCapturePoint(Vector3 position, string script, Vector3 spawn)
+    {
+        GameObject teams = new GameObject("TeamInformations");
+        teams.SetActive(false);
+        teams.AddComponent<TeamInformations>().Logos = new Texture[] { new Texture2D(1, 1), new Texture2D(1, 1) };
+        teams.SetActive(true);
+        GameObject enemySpawn = new GameObject("TutoEnemy");
+        enemySpawn.transform.parent = new GameObject("SpawnPoints").transform;
+        enemySpawn.transform.position = spawn;
+        GameObject point = new GameObject("CapturePoint") { layer = LayerMask.NameToLayer("Triggerable") };
+        point.transform.position = position;
+        point.SetActive(false);
+        BoxCollider zone = point.AddComponent<BoxCollider>();
+        zone.isTrigger = true;
+        zone.size = new Vector3(20f, 4f, 20f);
+        new GameObject("Logo").AddComponent<MeshRenderer>().transform.parent = point.transform;
+        CapturePoint capture = point.AddComponent<CapturePoint>();
+        capture.Material = new Material(Shader.Find("Diffuse"));
+        point.AddComponent<ScriptBehavior>().ScriptAsset = ScriptAssetsManager.GetScript(script);
+        point.SetActive(true);
+        return capture;
+    }
+
+    /// <summary>
+    /// Jobs 10 and 11 to victory: the squad beats the post guarding the capture point, takes the
+    /// point and beats the wave of its defence script; the defence ended, a player below level 5
+    /// wins. The won game is stored for the defender; the chest, opened with a key, holds the XP
+    /// and money of the battle's grade, which the continue tap grants on the server before the
+    /// attack goes on to its next area.
+    /// </summary>
+    [Fact]
+    public void WonAttackIsStoredAndContinueGrantsTheRewardsOfItsGradeOnTheServer()
+    {
+        using (Online server = new Online())
+        {
+            StartAnAttack(server, p => p["data"] = new System.Text.Json.Nodes.JsonObject { ["Keys"] = 1 }, 2, CommonLoader.SpecialItem.Soldiers);
+            CapturePoint capture = BuildCapturePoint(new Vector3(0f, 0f, 30f), "Def", new Vector3(0f, 0f, 50f));
+            // The squad beats the post (tile 0, before the point), then takes the point and beats
+            // the wave that the point's script sends.
+            BuildBattleScene(Vector3.zero, new Vector3(0f, 0f, 15f));
+            EngineLoop.RunSeconds(6f);
+            Assert.Empty(SoldiersManager.Instance.GetSquadEnemies());
+
+            SoldiersManager.Instance.MoveCurrentSquad(capture.transform.position);
+            EngineLoop.RunSeconds(15f);
+            Assert.Same(capture, CapturePoint.CurrentPoint);
+            Assert.Empty(SoldiersManager.Instance.GetSquadEnemies());
+            // The level's script ends the defence with the point's EndCapture; the node that does
+            // so is not in the game's code, so the test makes that call.
+            capture.EndCapture();
+            server.RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.Victory && FireWorksManager.Instance == null);
+            Assert.True(ScoringLevel.Win);
+
+            // The scoring scene stores the won game for the defender, with the defences destroyed.
+            ScoringLevel scoring = BuildScoringScene();
+            server.RunUntil(() => server.Stored("Defender")["unviewed"]?.AsArray().Count == 1);
+            System.Text.Json.Nodes.JsonNode game = server.Stored("Defender")["unviewed"][0];
+            Assert.Equal(1, (int)game["victory_attacker"]);
+            Assert.Equal(2, (int)game["stats"]["defense_units_destroyed"]);
+            Assert.True((int)server.Stored("Attacker")["elo"] > 500);
+
+            // The chest and the recommendation play their sprite animations.
+            scoring.Chest.AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
+            new GameObject("ChestSprite").AddComponent<UISprite>().transform.parent = scoring.Chest.transform;
+            scoring.Recommendation.gameObject.AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
+            EngineLoop.RunSeconds(1f);
+            scoring.OpenChest();
+            server.RunUntil(() => scoring.QuitButton.activeSelf);
+            // The grade the battle earned is shown; the chest holds that grade's rewards.
+            int grade = 0;
+            string rank = ScoringLevel.ComputeFinalRank(ScoringLevel.MapScoringData.TotalPoints, ref grade);
+            Assert.True(scoring.ProgressArea.transform.Find("AreaDetails/NoteContainer/Note" + rank).gameObject.activeSelf);
+            ScoringDatas rewards = scoring.ScoringDatas.GetComponent<ScoringDatas>();
+            int xp = GameTools.Player.Xp + Mathf.RoundToInt(rewards.GetXp(grade, 1, LevelAttack.CurrentMapWeight));
+            int money = (int)GameTools.Player.Money + rewards.GetMoney(grade);
+            // The continue tap grants them on the server; the attack goes on to its next area.
+            Assert.True(scoring.ContinueButton.activeSelf);
+            scoring.OnContinue();
+            server.RunUntil(() => (int)server.Stored("Attacker")["xp"] == xp && (int)server.Stored("Attacker")["money"] == money);
+            EngineLoop.RunSeconds(1.5f);
+            new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
+            server.RunUntil(() => Application.loadedLevelName == "LevelAttack");
         }
     }
 
