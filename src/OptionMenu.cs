@@ -92,6 +92,6 @@ public class OptionMenu : MonoBehaviour
 	}
     public void CheatPanell()
     {
-        CheatPanel cp = new CheatPanel();
+        GetComponentInChildren<CheatPanel>().onPressed();
     }
 }

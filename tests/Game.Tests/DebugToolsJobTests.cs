@@ -2,10 +2,39 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 27: the debug tools (log in as a listed player, the scoring simulator, the micro level loader).
+/// Job 27: the debug tools (the option menu's cheat panel, log in as a listed player, the scoring simulator, the micro level loader).
 /// </summary>
 public class DebugToolsJobTests : EngineTest
 {
+    [Fact]
+    public void OptionMenuCheatPanelOpensTheCheatRootOnceAndItsCheatIsStoredOnTheServer()
+    {
+        using (Online server = new Online())
+        {
+            server.Player("Cheater", 1, p => { p["money"] = 5; p["hard_currency"] = 7; });
+            OptionMenu options = new GameObject("Options").AddComponent<OptionMenu>();
+            GameObject button = new GameObject("ButtonCheat");
+            button.transform.parent = options.transform;
+            CheatPanel panel = button.AddComponent<CheatPanel>();
+            panel.CheatRoot = Resources.Load<GameObject>("Debug/CheatRoot");
+            panel.RootParent = new GameObject("AnchorCenter").transform;
+
+            options.CheatPanell();
+            server.RunUntil(() => (int)server.Stored("Cheater")["money"] == 10005 && (int)server.Stored("Cheater")["hard_currency"] == 1007);
+            Assert.Equal(10005, (int)GameTools.Player.Money);
+            Assert.Equal(1007, GameTools.Player.HardCurrency);
+
+            // Closed and opened again: the same root shows, and its cheat is not given twice.
+            GameObject root = panel.RootParent.GetChild(0).gameObject;
+            root.SetActive(false);
+            options.CheatPanell();
+            EngineLoop.Run(5);
+            Assert.True(root.activeSelf);
+            Assert.Equal(1, panel.RootParent.childCount);
+            Assert.Equal(10005, (int)GameTools.Player.Money);
+        }
+    }
+
     [Fact]
     public void HashLoggerLogsInAsTheListedPlayerWhateverTheCase()
     {

@@ -43,11 +43,11 @@ public class GapTests : EngineTest
     }
 
     /// <summary>
-    /// The Colour War tester: a tick of a simulated match (colour 0 beats colour 1 once) changes the
-    /// grid, and Back puts the grid back as it was before that tick.
+    /// The Colour War tester: a tick of a simulated match (colour 0 beats colour 1 once) moves one tile
+    /// from the loser to the winner, and Back puts the grid back as it was before that tick.
     /// </summary>
     [Fact]
-    public void ColorWarTesterBackRestoresTheGridBeforeTheTick()
+    public void ColorWarTesterMatchMovesATileToTheWinnerAndBackRestoresTheGrid()
     {
         ColorWarTester tester = new GameObject("ColorWarTester").AddComponent<ColorWarTester>();
         tester.Manager = CreateHexGrid("Grid");
@@ -65,9 +65,17 @@ public class GapTests : EngineTest
         tester.Tick();
         EngineLoop.RunSeconds(3f);
         Assert.NotEqual(before, tester.Manager.m_tiles.ConvertAll(t => t.m_color));
+        // The match's winner (colour 0) took one tile from its loser (colour 1).
+        Assert.Equal(Count(before, 0) + 1, Count(tester.Manager.m_tiles.ConvertAll(t => t.m_color), 0));
+        Assert.Equal(Count(before, 1) - 1, Count(tester.Manager.m_tiles.ConvertAll(t => t.m_color), 1));
         tester.Back();
 
         Assert.Equal(before, tester.Manager.m_tiles.ConvertAll(t => t.m_color));
+    }
+
+    private static int Count(List<Color> colors, int colorIndex)
+    {
+        return colors.FindAll(c => c == ColorTool.GetColorFromIndex(colorIndex)).Count;
     }
 
     private static TilesManager CreateHexGrid(string name)
