@@ -78,6 +78,40 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
+    /// Job 21: the hub shows the player's league from his Elo and the title he wears, named by the
+    /// collection sheet; the title's board takes it off and puts it back on, stored on the server.
+    /// </summary>
+    [Fact]
+    public void HubShowsTheLeagueOfTheEloAndTheWornTitleWhichTheCollectionSwitches()
+    {
+        JsonObject bob = Account("Bob", 3);
+        bob["tutorial_step"] = 50;
+        bob["elo"] = 900;
+        bob["current_title"] = 600;
+        bob["collection"] = JsonNode.Parse("{\"600\":{\"unlocked\":[{\"id\":0}],\"not_collected\":[],\"upgrade\":[]}}");
+        LevelCreation hub = Hub();
+        RunUntil(() => hub.AnimationEnded, 30);
+        Assert.Equal("Plate_2_silver", GameObject.Find("League").GetComponent<UISprite>().spriteName);
+        Assert.Equal("600T", hub.LabelTitle.text);
+
+        // The hub's collection button, then the Fame tab.
+        hub.ShowCollection();
+        EngineLoop.RunSeconds(2);
+        GridCollection grid = hub.MyCollection.BoardsGrid.GetComponent<GridCollection>();
+        grid.ShowCategory(CollectionCategory.Fame);
+        EngineLoop.RunSeconds(1);
+        CollectionBoard title = grid.Containers.Find(b => b.Item.ID == "600");
+        Assert.True(title.gameObject.activeInHierarchy);
+        CollectionFamePin pin = title.ActivationButton.GetComponent<CollectionFamePin>();
+        pin.OnClick();
+        RunUntil(() => m_server.Players.Find("Bob")["current_title"].GetValue<int>() == 0, 5);
+        Assert.Equal(0, GameTools.Player.CurrentTitle);
+        pin.OnClick();
+        RunUntil(() => m_server.Players.Find("Bob")["current_title"].GetValue<int>() == 600, 5);
+        Assert.Equal(600, GameTools.Player.CurrentTitle);
+    }
+
+    /// <summary>
     /// Job 07: a level reached with a territory bonus makes the hub wait for a territory; a tap on
     /// a free territory's lock builds it at its lowest difficulty and, once confirmed, the map is
     /// saved with it.
@@ -515,12 +549,25 @@ public class HubJobTests : EngineTest, IDisposable
         ranking.PlateLeague = new List<PlateButton>();
         hub.PanelWarDiary = Child(uiRoot, "PanelWarDiary").AddComponent<UIPanel>();
         hub.PanelDailyQuest = Child(uiRoot, "PanelDailyQuest").AddComponent<UIPanel>();
-        hub.CollectionPanel = Child(uiRoot, "CollectionPanel").AddComponent<UIPanel>();
-        hub.MyCollection = hub.CollectionPanel.gameObject.AddComponent<CollectionManagerUI>();
-        hub.MyCollection.CSVFile = new TextAsset("ID");
-        hub.MyCollection.BoardsGrid = Child(hub.CollectionPanel.gameObject, "Boards");
-        hub.MyCollection.BoardsGrid.AddComponent<GridCollection>();
-        hub.MyCollection.BoardsGrid.AddComponent<UIGrid>();
+        // The collection stays up while the fade hides Root_Gameplay.
+        GameObject collectionPanel = Child(GameObject.Find("Root_Front"), "CollectionTweenPanel");
+        collectionPanel.SetActive(false);
+        hub.CollectionPanel = collectionPanel.AddComponent<UIPanel>();
+        collectionPanel.AddComponent<CollectionRoot>().ShopButton = Child(collectionPanel, "ShopButton");
+        collectionPanel.GetComponent<CollectionRoot>().ShopButton.AddComponent<UIPanel>();
+        collectionPanel.GetComponent<CollectionRoot>().HardCurrencyLabel = Child(collectionPanel, "HardCurrency").AddComponent<UILabel>();
+        GameObject collectionList = Child(Child(collectionPanel, "chgt"), "PanelDiary");
+        collectionList.AddComponent<UIPanel>();
+        collectionList.AddComponent<UIDraggablePanel>().verticalScrollBar = Child(collectionList, "ScrollBar").AddComponent<UIScrollBar>();
+        collectionPanel.SetActive(true);
+        hub.MyCollection = MetaJobTests.Collection();
+        hub.MyCollection.transform.parent = collectionList.transform;
+        // The screen capture that the menus fade over: the final camera, and the Colour War root's.
+        new GameObject("FinalCamera") { tag = "FinalCamera" }.AddComponent<Camera>();
+        GameObject colourWarRoot = new GameObject("Root_ColorWar");
+        colourWarRoot.AddComponent<UIRoot>();
+        Child(colourWarRoot, "Camera").AddComponent<Camera>();
+        Child(uiRoot, "MoneyLabelsParent");
         hub.DebriefItemsParent = Child(uiRoot, "DebriefItems");
         hub.MoneyLabel = Child(uiRoot, "Money").AddComponent<UILabel>();
         hub.KeyLabel = Child(uiRoot, "Keys").AddComponent<UILabel>();

@@ -366,7 +366,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
     }
 
     /// <summary>The collection screen: its grid and the board rows the scene wires.</summary>
-    private static CollectionManagerUI Collection()
+    internal static CollectionManagerUI Collection()
     {
         GameObject go = new GameObject("Collection");
         go.SetActive(false);
@@ -374,7 +374,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
         collection.CSVFile = Resources.Load("Collection/Collection") as TextAsset;
         collection.BoardsGrid = Child(go, "Grid");
         collection.BoardsGrid.AddComponent<UIGrid>();
-        collection.BoardsGrid.AddComponent<GridCollection>();
+        collection.BoardsGrid.AddComponent<GridCollection>().buttons = new List<CollectionCategoryButton>();
         GameObject board = collection.BoardPrefab = new GameObject("Board");
         board.SetActive(false);
         CollectionBoard row = board.AddComponent<CollectionBoard>();
@@ -384,6 +384,10 @@ public class MetaJobTests : EngineTest, System.IDisposable
         row.CollectButton = Child(board, "Collect");
         row.CollectButton.AddComponent<BuyCardButton>().BuySprites = Child(row.CollectButton, "BuySprites");
         row.ActivationButton = Child(board, "Activation");
+        CollectionFamePin pin = row.ActivationButton.AddComponent<CollectionFamePin>();
+        pin.ItemParent = row;
+        pin.EquipThumb = Child(row.ActivationButton, "Thumb");
+        pin.ColoredSprite = Child(row.ActivationButton, "Colored").AddComponent<UISprite>();
         row.LabelTimer = Child(board, "Timer").AddComponent<UILabel>();
         row.LabelTimer.gameObject.SetActive(false);
         row.MercsValid = Child(board, "MercsValid");
