@@ -71,7 +71,7 @@ namespace GameServerStandIn
             calls["Game/GetColorWarState"] = q => Reply.Ok(ColorWar());
             calls["Game/TakeAward"] = q => Reply.Ok(new JsonObject { ["stats"] = Stats(m_games) });
             calls["Ladder/GetTopsByLeague"] = q => Reply.Ok(new JsonObject { ["list"] = Ladder(Ranked().Where(p => League(p) == Int(q, "league")).Take(Math.Max(1, Int(q, "limit")))) });
-            calls["Ladder/GetRanks"] = q => Reply.Ok(new JsonObject { ["ranks"] = Ladder(Ranked().Where(p => League(p) == Int(q, "league")).Take(Math.Max(1, Int(q, "division")))) });
+            calls["Ladder/GetRanks"] = q => Reply.Ok(new JsonObject { ["ranks"] = Ranks(Int(q, "league"), Int(q, "division")) });
             calls["Ladder/GetFriendsRanking"] = GetFriendsRanking;
         }
 
@@ -422,6 +422,16 @@ namespace GameServerStandIn
         static int League(JsonObject player)
         {
             return s_leagueElo.Count(elo => Int(player, "elo") >= elo);
+        }
+
+        /// <summary>The league's rank curve: its players' (Elo, rank) points; a league with no player gets one point, rank 1 at
+        /// its lowest Elo, since the client takes the curve's league from its points.</summary>
+        JsonArray Ranks(int league, int points)
+        {
+            JsonArray ranks = Ladder(Ranked().Where(p => League(p) == league).Take(Math.Max(1, points)));
+            if (ranks.Count == 0)
+                ranks.Add(new JsonObject { ["player_elo"] = league == 0 ? 0 : s_leagueElo[Math.Min(league, s_leagueElo.Length) - 1], ["player_rank"] = 1, ["player_league"] = league });
+            return ranks;
         }
 
         JsonArray Ladder(IEnumerable<JsonObject> players)

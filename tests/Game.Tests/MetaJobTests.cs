@@ -119,6 +119,50 @@ public class MetaJobTests : EngineTest, System.IDisposable
     }
 
     /// <summary>
+    /// Job 22, online: the hub preloads each league's top list and rank curve through the Ladder
+    /// calls; the ranking panel opens on the player's league and lists its stored players in Elo
+    /// order, the player's own row among them; the plate of a league with no players shows its
+    /// (empty) list rather than waiting for it.
+    /// </summary>
+    [Fact]
+    public void RankingOnlineListsTheLeaguesStoredPlayersInEloOrder()
+    {
+        using (Online server = new Online())
+        {
+            foreach ((string name, int elo) in new[] { ("Ann", 1000), ("Bea", 1150), ("Cid", 850) })
+            {
+                server.Player(name, 1, p => p["elo"] = elo);
+            }
+            server.Player("Dan", 2, p => p["elo"] = 900);
+            Hub();
+            RankingPanelController ranking = Ranking();
+            LevelCreation.Instance.PanelRanking = ranking.GetComponent<UIPanel>();
+            EngineLoop.Run(1);
+
+            ClearSessionCache(typeof(LevelCreation), "m_preloadOnLeagueHandler");
+            ClearSessionCache(typeof(RankingPanelController), "m_preloadedRanks");
+            LevelCreation.Instance.PreloadLeagueRanking();
+            ranking.CallAwake();
+            server.RunUntil(() => ranking.Grid.transform.Find("Entry_001").GetComponent<RankingUIEntryContainer>().NameLabel.text == "Bea");
+
+            string[] names = new string[5];
+            for (int i = 0; i < 5; i++)
+            {
+                Transform entry = ranking.Grid.transform.Find("Entry_00" + (i + 1));
+                names[i] = entry.gameObject.activeSelf ? entry.GetComponent<RankingUIEntryContainer>().NameLabel.text : null;
+            }
+            Assert.Equal(new[] { "Bea", "Ann", "Dan", "Cid", null }, names);
+            Assert.Equal("900", ranking.Grid.transform.Find("Entry_003").GetComponent<RankingUIEntryContainer>().EloLabel.text);
+
+            // The gold league has no players: its plate still shows its list.
+            EngineLoop.RunSeconds(2);
+            ranking.PlateLeague[2].OnClic();
+            Assert.False(ranking.ListPanel.gameObject.activeSelf);
+            server.RunUntil(() => ranking.ListPanel.gameObject.activeSelf);
+        }
+    }
+
+    /// <summary>
     /// Job 15: the tech tree opened from the hub; a node above the player's level is refused, a node
     /// of the player's level is bought: unlocked, its price taken, and the tree and money stored.
     /// </summary>
