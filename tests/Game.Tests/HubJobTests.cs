@@ -112,6 +112,91 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
+    /// Job 25: back from the boss tutorial's test fight (step 4), the hub plays the tutorial's end:
+    /// the step is stored as done, the workshop opens by itself with its buttons held while the
+    /// hints are read, then the boss skill tips are flagged and the buttons given back.
+    /// </summary>
+    [Fact]
+    public void BossTutorialEndOpensTheWorkshopThenStoresItselfDoneAndFlagsTheBossTips()
+    {
+        JsonObject bob = Account("Bob", 3);
+        bob["tutorial_step"] = 50;
+        bob["data"] = JsonNode.Parse("{\"BossTutoStep\":4}");
+        new GameObject("ShopInfos").AddComponent<ShopInfo>();
+        RunUntil(() => ShopInfo.Instance.IsReady, 10);
+        LevelCreation hub = Hub(BossWorkshop());
+        PauseButtonValider valider = MetaJobTests.HandRoot();
+        UILabel text = GameObject.Find("TutoTxt").GetComponent<UILabel>();
+        new GameObject("TutoMacro").AddComponent<TutoMacroManager>().MissionsButton = new GameObject("MissionsButton");
+        BossTutoButtons();
+        RunUntil(() => GameObject.Find("BossWorkshop(Clone)") != null, 30);
+        BossWorkShopRoot workshop = GameObject.Find("BossWorkshop(Clone)").GetComponent<BossWorkShopRoot>();
+        BossButtonRoot buttons = workshop.ButtonRoot.GetComponent<BossButtonRoot>();
+        RunUntil(() => !workshop.CloseButton.activeSelf, 5);
+        Assert.False(buttons.TestButton.enabled);
+        RunUntil(() => m_server.Players.Find("Bob")["data"]["BossTutoStep"]?.GetValue<int>() == 5, 5);
+        Assert.Equal(5, m_server.Players.Find("Bob")["data"]["BossTutoStep"].GetValue<int>());
+        foreach (string hint in new[] { "Tuto_81_1", "Tuto_82", "Tuto_83" })
+        {
+            RunUntil(() => text.OriginalText == hint, 10);
+            Assert.Equal(hint, text.OriginalText);
+            EngineLoop.Run(90);
+            valider.OnClick();
+        }
+        RunUntil(() => workshop.CloseButton.activeSelf, 10);
+        Assert.True(buttons.TestButton.enabled && buttons.ActiveButton.enabled);
+        Assert.Null(GameTools.Player.SaveBossData);
+        // Each tip is stored by its own request, sent together, so the server may keep either one last.
+        Assert.True(GameTools.Player.ToolTipsNeeded[(int)NetworkPlayer.ToolTips.BossSkillButton]);
+        Assert.True(GameTools.Player.ToolTipsNeeded[(int)NetworkPlayer.ToolTips.BossUltimateButton]);
+    }
+
+    /// <summary>The hub's workshop prefab, with the parts its tutorial reads.</summary>
+    private static GameObject BossWorkshop()
+    {
+        BossWorkShopRoot workshop = MetaJobTests.Workshop();
+        GameObject go = workshop.gameObject;
+        go.SetActive(false);
+        go.AddComponent<UIPanel>();
+        Child(go, "SlidingPart").AddComponent<UIPanel>();
+        workshop.CloseButton = Child(go, "Close");
+        workshop.ButtonRoot = Child(go, "Buttons");
+        BossButtonRoot buttons = workshop.ButtonRoot.AddComponent<BossButtonRoot>();
+        buttons.TestButton = Child(workshop.ButtonRoot, "Test").AddComponent<UIButton>();
+        buttons.ActiveButton = Child(workshop.ButtonRoot, "Active").AddComponent<UIButton>();
+        return go;
+    }
+
+    /// <summary>The hub's boss tutorial with the workshop and daily boss buttons it locks and unlocks.</summary>
+    private static BossTuto BossTutoButtons()
+    {
+        GameObject go = new GameObject("BossTuto");
+        go.SetActive(false);
+        BossTuto tuto = go.AddComponent<BossTuto>();
+        tuto.WorkshopButton = Child(go, "ButtonWorkshop");
+        tuto.WorkshopButton.AddComponent<BoxCollider>();
+        tuto.WorkshopButton.AddComponent<UIButton>();
+        BossWorkshopButton workshop = tuto.WorkshopButton.AddComponent<BossWorkshopButton>();
+        workshop.InventoryPanel = Child(tuto.WorkshopButton, "Inventory").AddComponent<UIPanel>();
+        workshop.ToneSprite = Child(tuto.WorkshopButton, "Tone").AddComponent<UISprite>();
+        workshop.RightArrow = Child(tuto.WorkshopButton, "RightArrow");
+        workshop.Lock = Child(tuto.WorkshopButton, "Lock");
+        tuto.DailyBossButton = Child(go, "ButtonDailyBoss");
+        tuto.DailyBossButton.AddComponent<BoxCollider>();
+        tuto.DailyBossButton.AddComponent<UIButton>();
+        BossChallengeButton challenge = tuto.DailyBossButton.AddComponent<BossChallengeButton>();
+        challenge.PastilleRoot = Child(tuto.DailyBossButton, "Pastille");
+        challenge.DailyBossNormalButton = Child(tuto.DailyBossButton, "Normal");
+        challenge.DailyBossRetryButton = Child(tuto.DailyBossButton, "Retry");
+        challenge.DailyBossWaitButton = Child(tuto.DailyBossButton, "Wait");
+        challenge.DailyBossWaitTime = Child(tuto.DailyBossButton, "WaitTime").AddComponent<UILabel>();
+        challenge.DailyBossRetryPriceLabel = Child(tuto.DailyBossButton, "RetryPrice").AddComponent<UILabel>();
+        challenge.LockObject = Child(tuto.DailyBossButton, "LockObject");
+        go.SetActive(true);
+        return tuto;
+    }
+
+    /// <summary>
     /// Job 07: a level reached with a territory bonus makes the hub wait for a territory; a tap on
     /// a free territory's lock builds it at its lowest difficulty and, once confirmed, the map is
     /// saved with it.
@@ -467,15 +552,17 @@ public class HubJobTests : EngineTest, IDisposable
     /// <summary>
     /// The hub scene (CreationMap) with the scenes it loads (MacroCommon, TechTree), as they wire it.
     /// </summary>
-    private static LevelCreation Hub()
+    private static LevelCreation Hub(GameObject workshopPrefab = null)
     {
         MacroCommon();
         PlayerProgression progression = new GameObject("PlayerProgression").AddComponent<PlayerProgression>();
         progression.LevelInfos = new List<LevelInfos> { new LevelInfos { Level = 1, Xp = 0 }, new LevelInfos { Level = 2, Xp = 150, Bonus = LevelInfos.BonusInfo.Territory } };
         GameObject uiRoot = new GameObject("Root_Gameplay");
         uiRoot.AddComponent<UIRoot>();
-        new GameObject("Root_Front").AddComponent<UIRoot>();
-        GameObject cameraUI = Child(uiRoot, "CameraUI");
+        GameObject front = new GameObject("Root_Front");
+        front.AddComponent<UIRoot>();
+        // The menus' camera and panels stay up while the fade hides Root_Gameplay.
+        GameObject cameraUI = Child(front, "CameraUI");
         cameraUI.AddComponent<Camera>();
         Child(cameraUI, "AnchorCenter");
         GameObject mainCamera = new GameObject("MainCamera") { tag = "MainCamera" };
@@ -530,10 +617,12 @@ public class HubJobTests : EngineTest, IDisposable
         }
         hub.UICameraObject = cameraUI;
         hub.OptionMenuPrefab = Panel<OptionMenu>("Options");
-        hub.WorkshopPrefab = Panel<BossWorkShopRoot>("Workshop");
+        hub.WorkshopPrefab = workshopPrefab ?? Panel<BossWorkShopRoot>("Workshop");
         hub.PaintingPanelPrefab = Panel<UIPanel>("Painting");
-        hub.DebugShopInfo = Child(root, "DebugShopInfo").AddComponent<ShopInfo>();
-        hub.DebugShopInfo.gameObject.SetActive(false);
+        // Out of the root's own children, which the scene manager turns on.
+        GameObject debugShop = Child(code, "DebugShopInfo");
+        debugShop.SetActive(false);
+        hub.DebugShopInfo = debugShop.AddComponent<ShopInfo>();
         hub.PanelSucces = Child(uiRoot, "PanelSucces").AddComponent<UIPanel>();
         hub.PanelSucces.gameObject.AddComponent<SuccesManagerUI>();
         hub.PanelSucces.gameObject.AddComponent<SuccesGridManager>();
@@ -549,8 +638,7 @@ public class HubJobTests : EngineTest, IDisposable
         ranking.PlateLeague = new List<PlateButton>();
         hub.PanelWarDiary = Child(uiRoot, "PanelWarDiary").AddComponent<UIPanel>();
         hub.PanelDailyQuest = Child(uiRoot, "PanelDailyQuest").AddComponent<UIPanel>();
-        // The collection stays up while the fade hides Root_Gameplay.
-        GameObject collectionPanel = Child(GameObject.Find("Root_Front"), "CollectionTweenPanel");
+        GameObject collectionPanel = Child(front, "CollectionTweenPanel");
         collectionPanel.SetActive(false);
         hub.CollectionPanel = collectionPanel.AddComponent<UIPanel>();
         collectionPanel.AddComponent<CollectionRoot>().ShopButton = Child(collectionPanel, "ShopButton");

@@ -587,16 +587,9 @@ public class MetaJobTests : EngineTest, System.IDisposable
             GameObject area = Child(map, "Area0");
             area.SetActive(false);
             map.AddComponent<MacroLevelCommon>().Areas.Add(area.AddComponent<AreaBehavior>());
-            GameObject handRoot = new GameObject("HandRootMacro");
-            Child(Child(handRoot, "Hand"), "Sprite").AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
-            handRoot.transform.Find("Hand").gameObject.AddComponent<TutorialHandManager>().PointPrisonnerEnable = false;
-            GameObject container = Child(Child(Child(Child(handRoot, "Camera"), "Panel"), "bottom"), "container");
-            container.AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
-            container.AddComponent<UIPlayTween>();
-            UILabel text = Child(Child(container, "BG"), "TutoTxt").AddComponent<UILabel>();
-            GameObject validate = Child(container, "TutoValidButton");
-            validate.AddComponent<BoxCollider>();
-            PauseButtonValider valider = validate.AddComponent<PauseButtonValider>();
+            PauseButtonValider valider = HandRoot();
+            UILabel text = GameObject.Find("TutoTxt").GetComponent<UILabel>();
+            GameObject validate = valider.gameObject;
             GameObject pastille = new GameObject("LeaguePastilleRoot");
             new GameObject("TutoMacro").AddComponent<TutoMacroManager>().MissionsButton = new GameObject("MissionsButton");
             EngineLoop.Run(90);
@@ -617,6 +610,21 @@ public class MetaJobTests : EngineTest, System.IDisposable
             EngineLoop.Run(2);
             Assert.False(validate.GetComponent<BoxCollider>().enabled);
         }
+    }
+
+    /// <summary>The map tutorials' additive scene: the hand ("HandRootMacro") and the text panel, whose validate button is returned.</summary>
+    internal static PauseButtonValider HandRoot()
+    {
+        GameObject handRoot = new GameObject("HandRootMacro");
+        Child(Child(handRoot, "Hand"), "Sprite").AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
+        handRoot.transform.Find("Hand").gameObject.AddComponent<TutorialHandManager>().PointPrisonnerEnable = false;
+        GameObject container = Child(Child(Child(Child(handRoot, "Camera"), "Panel"), "bottom"), "container");
+        container.AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
+        container.AddComponent<UIPlayTween>();
+        Child(Child(container, "BG"), "TutoTxt").AddComponent<UILabel>();
+        GameObject validate = Child(container, "TutoValidButton");
+        validate.AddComponent<BoxCollider>();
+        return validate.AddComponent<PauseButtonValider>();
     }
 
     /// <summary>
@@ -691,7 +699,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
     /// The workshop panel as the hub's prefab holds it (its slots, inventory with its selector, upgrade
     /// row and buttons), and the scene's boss render spot, tagged "BossRender".
     /// </summary>
-    private static BossWorkShopRoot Workshop()
+    internal static BossWorkShopRoot Workshop()
     {
         GameObject render = new GameObject("BossRender") { tag = "BossRender" };
         BossInfoContainer spot = render.AddComponent<BossInfoContainer>();
