@@ -43,6 +43,11 @@ public class HubJobTests : EngineTest, IDisposable
         LevelAttack.ReplayMode = false;
         ScoringLevel.IsRevenge = false;
         ButtonRevenge.LockRevengeStarted = false;
+        LevelCreationSubMenus.MenuActivated = false;
+        TutoMacroManager.WaitPlayerInput = false;
+        ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
+        // The boss tutorial's module upgrades, kept by the collection for the session.
+        typeof(CollectionManager).GetField("s_upgrades", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
     }
 
     /// <summary>
@@ -151,6 +156,87 @@ public class HubJobTests : EngineTest, IDisposable
         Assert.True(GameTools.Player.ToolTipsNeeded[(int)NetworkPlayer.ToolTips.BossUltimateButton]);
     }
 
+    /// <summary>
+    /// Job 25: at step 2 of the boss tutorial the hub walks the player through the workshop: the
+    /// workshop button, a cannon fitted, its upgrade and equip buttons, then the test fight; the
+    /// step is stored as 3 before the test, and the boss built along the way with it.
+    /// </summary>
+    [Fact]
+    public void BossTutorialWalksThroughTheWorkshopToTheTestFight()
+    {
+        JsonObject bob = Account("Bob", 3);
+        bob["tutorial_step"] = 50;
+        bob["data"] = JsonNode.Parse("{\"BossTutoStep\":2}");
+        // The cannon the tutorial has the player fit, among his cards.
+        bob["collection"] = JsonNode.Parse("{\"821\":{\"unlocked\":[{\"id\":0}],\"not_collected\":[]}}");
+        new GameObject("ShopInfos").AddComponent<ShopInfo>();
+        RunUntil(() => ShopInfo.Instance.IsReady, 10);
+        LevelCreation hub = Hub(BossWorkshop());
+        PauseButtonValider valider = MetaJobTests.HandRoot();
+        TutoMacroManager tutoManager = new GameObject("TutoMacro").AddComponent<TutoMacroManager>();
+        foreach (string name in new[] { "Option", "Attack", "Succes", "Collec", "Debrief", "Shop", "TechTree", "GridInventory", "Ranking", "Missions", "FreeBooster", "Workshop", "ChallengeButton" })
+        {
+            GameObject button = new GameObject(name + "Button");
+            button.AddComponent<UIButton>();
+            button.AddComponent<BoxCollider>();
+            typeof(TutoMacroManager).GetField(name == "GridInventory" ? name : name + "Button").SetValue(tutoManager, button);
+        }
+        tutoManager.AttackButton.AddComponent<TweenScale>();
+        tutoManager.CollecButton.AddComponent<CollectionButtonEnabler>();
+        BossTutoButtons();
+
+        int hintFrames = 0;
+        BossWorkShopRoot workshop = null;
+        bool tested = false;
+        float end = Time.time + 120;
+        while (!tested && Time.time < end)
+        {
+            EngineLoop.Step();
+            System.Threading.Thread.Sleep(1);
+            if (tutoManager.TutoTextDrawer != null && tutoManager.TutoTextDrawer.IsPaused)
+            {
+                // The player reads each hint, then validates it.
+                if (++hintFrames > 90)
+                {
+                    valider.OnClick();
+                    hintFrames = 0;
+                }
+                continue;
+            }
+            if (!TutoMacroManager.WaitPlayerInput)
+                continue;
+            GameObject opened = GameObject.Find("BossWorkshop(Clone)");
+            if (opened == null)
+            {
+                hub.ShowWorkShop();
+                continue;
+            }
+            workshop = opened.GetComponent<BossWorkShopRoot>();
+            ModuleUpgradeRoot upgrades = workshop.UpgradeRoot.GetComponent<ModuleUpgradeRoot>();
+            BossButtonRoot buttons = workshop.ButtonRoot.GetComponent<BossButtonRoot>();
+            if (buttons.TestButton.enabled && workshop.ButtonRoot.activeSelf && GameTools.Player.BossTutoStep == 3)
+            {
+                workshop.TestBoss();
+                tested = true;
+            }
+            else if (workshop.EquipeButton.activeSelf && workshop.PreviewPanel.activeSelf)
+                workshop.EquipeButton.GetComponent<EquipeModuleButton>().OnClic();
+            else if (upgrades.Upgrade01.GetComponent<UIButton>().enabled)
+                upgrades.Upgrade01.OnClic();
+            else if (hub.State == LevelCreation.LevelCreationState.Normal && workshop.Inventory.gameObject.activeSelf)
+                workshop.Inventory.GetModule(821, ModuleType.SHORT).GetComponent<ModuleSelector>().OnSingleClick();
+        }
+        Assert.True(tested);
+        RunUntil(() => m_server.Players.Find("Bob")["data"]["BossTutoStep"]?.GetValue<int>() == 3, 5);
+        Assert.Equal(3, m_server.Players.Find("Bob")["data"]["BossTutoStep"].GetValue<int>());
+        // The boss built along the way is stored: the fitted cannon on the right with its first upgrade.
+        JsonNode boss = m_server.Players.Find("Bob")["boss"];
+        Assert.Equal(821, boss["Cannon0"]["ID"].GetValue<int>());
+        Assert.Equal((int)BossMonoBehavior.BossPartCannonType.UpgradeA, boss["Cannon0"]["Upgrade"].GetValue<int>());
+        Assert.Equal(800, boss["Leg"]["ID"].GetValue<int>());
+        Assert.Equal(841, boss["Long"]["ID"].GetValue<int>());
+    }
+
     /// <summary>The hub's workshop prefab, with the parts its tutorial reads.</summary>
     private static GameObject BossWorkshop()
     {
@@ -161,6 +247,11 @@ public class HubJobTests : EngineTest, IDisposable
         Child(go, "SlidingPart").AddComponent<UIPanel>();
         workshop.CloseButton = Child(go, "Close");
         workshop.ButtonRoot = Child(go, "Buttons");
+        workshop.RightPanel = Child(go, "RightPanel");
+        workshop.RightPanel.AddComponent<UIPanel>();
+        workshop.PreviewPanel = Child(go, "PreviewPanel");
+        workshop.BossRealViewBG = Child(go, "BossRealViewBG");
+        workshop.UpgradeRoot = workshop.ModuleRoot.UpgradeRoot.gameObject;
         BossButtonRoot buttons = workshop.ButtonRoot.AddComponent<BossButtonRoot>();
         buttons.TestButton = Child(workshop.ButtonRoot, "Test").AddComponent<UIButton>();
         buttons.ActiveButton = Child(workshop.ButtonRoot, "Active").AddComponent<UIButton>();

@@ -616,9 +616,13 @@ public class MetaJobTests : EngineTest, System.IDisposable
     internal static PauseButtonValider HandRoot()
     {
         GameObject handRoot = new GameObject("HandRootMacro");
+        GameObject camera = Child(handRoot, "Camera");
         Child(Child(handRoot, "Hand"), "Sprite").AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
-        handRoot.transform.Find("Hand").gameObject.AddComponent<TutorialHandManager>().PointPrisonnerEnable = false;
-        GameObject container = Child(Child(Child(Child(handRoot, "Camera"), "Panel"), "bottom"), "container");
+        TutorialHandManager hand = handRoot.transform.Find("Hand").gameObject.AddComponent<TutorialHandManager>();
+        hand.PointPrisonnerEnable = false;
+        hand.Root = handRoot.AddComponent<UIRoot>();
+        hand.HandCamera = camera.AddComponent<Camera>();
+        GameObject container = Child(Child(Child(camera, "Panel"), "bottom"), "container");
         container.AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
         container.AddComponent<UIPlayTween>();
         Child(Child(container, "BG"), "TutoTxt").AddComponent<UILabel>();
@@ -741,6 +745,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
         inventory.InventoryGrid = Child(inventory.DragPanel.gameObject, "Grid").AddComponent<UIGrid>();
         GameObject selector = inventory.ModuleSelectorPrefab = Child(go, "ModuleSelector");
         selector.SetActive(false);
+        selector.AddComponent<BoxCollider>();
         ModuleSelector module = selector.AddComponent<ModuleSelector>();
         module.Sprite = Child(selector, "Sprite").AddComponent<UISprite>();
         module.Outline = Child(selector, "Outline");
