@@ -209,7 +209,7 @@ namespace UnityEngine
                 }
                 return Resources.Load(value, type);
             }
-            if (type.IsClass && type.IsSerializable && value.StartsWith("{") && value.EndsWith("}"))
+            if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && value.StartsWith("{") && value.EndsWith("}"))
             {
                 // A serialized class: {field=value,field=value}; its lists and arrays not written start empty, as Unity's.
                 object instance = Activator.CreateInstance(type);
