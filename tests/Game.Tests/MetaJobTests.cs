@@ -119,6 +119,50 @@ public class MetaJobTests : EngineTest, System.IDisposable
     }
 
     /// <summary>
+    /// Job 22, online: the hub preloads each league's top list and rank curve through the Ladder
+    /// calls; the ranking panel opens on the player's league and lists its stored players in Elo
+    /// order, the player's own row among them; the plate of a league with no players shows its
+    /// (empty) list rather than waiting for it.
+    /// </summary>
+    [Fact]
+    public void RankingOnlineListsTheLeaguesStoredPlayersInEloOrder()
+    {
+        using (Online server = new Online())
+        {
+            foreach ((string name, int elo) in new[] { ("Ann", 1000), ("Bea", 1150), ("Cid", 850) })
+            {
+                server.Player(name, 1, p => p["elo"] = elo);
+            }
+            server.Player("Dan", 2, p => p["elo"] = 900);
+            Hub();
+            RankingPanelController ranking = Ranking();
+            LevelCreation.Instance.PanelRanking = ranking.GetComponent<UIPanel>();
+            EngineLoop.Run(1);
+
+            ClearSessionCache(typeof(LevelCreation), "m_preloadOnLeagueHandler");
+            ClearSessionCache(typeof(RankingPanelController), "m_preloadedRanks");
+            LevelCreation.Instance.PreloadLeagueRanking();
+            ranking.CallAwake();
+            server.RunUntil(() => ranking.Grid.transform.Find("Entry_001").GetComponent<RankingUIEntryContainer>().NameLabel.text == "Bea");
+
+            string[] names = new string[5];
+            for (int i = 0; i < 5; i++)
+            {
+                Transform entry = ranking.Grid.transform.Find("Entry_00" + (i + 1));
+                names[i] = entry.gameObject.activeSelf ? entry.GetComponent<RankingUIEntryContainer>().NameLabel.text : null;
+            }
+            Assert.Equal(new[] { "Bea", "Ann", "Dan", "Cid", null }, names);
+            Assert.Equal("900", ranking.Grid.transform.Find("Entry_003").GetComponent<RankingUIEntryContainer>().EloLabel.text);
+
+            // The gold league has no players: its plate still shows its list.
+            EngineLoop.RunSeconds(2);
+            ranking.PlateLeague[2].OnClic();
+            Assert.False(ranking.ListPanel.gameObject.activeSelf);
+            server.RunUntil(() => ranking.ListPanel.gameObject.activeSelf);
+        }
+    }
+
+    /// <summary>
     /// Job 15: the tech tree opened from the hub; a node above the player's level is refused, a node
     /// of the player's level is bought: unlocked, its price taken, and the tree and money stored.
     /// </summary>
@@ -366,7 +410,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
     }
 
     /// <summary>The collection screen: its grid and the board rows the scene wires.</summary>
-    private static CollectionManagerUI Collection()
+    internal static CollectionManagerUI Collection()
     {
         GameObject go = new GameObject("Collection");
         go.SetActive(false);
@@ -374,7 +418,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
         collection.CSVFile = Resources.Load("Collection/Collection") as TextAsset;
         collection.BoardsGrid = Child(go, "Grid");
         collection.BoardsGrid.AddComponent<UIGrid>();
-        collection.BoardsGrid.AddComponent<GridCollection>();
+        collection.BoardsGrid.AddComponent<GridCollection>().buttons = new List<CollectionCategoryButton>();
         GameObject board = collection.BoardPrefab = new GameObject("Board");
         board.SetActive(false);
         CollectionBoard row = board.AddComponent<CollectionBoard>();
@@ -384,6 +428,10 @@ public class MetaJobTests : EngineTest, System.IDisposable
         row.CollectButton = Child(board, "Collect");
         row.CollectButton.AddComponent<BuyCardButton>().BuySprites = Child(row.CollectButton, "BuySprites");
         row.ActivationButton = Child(board, "Activation");
+        CollectionFamePin pin = row.ActivationButton.AddComponent<CollectionFamePin>();
+        pin.ItemParent = row;
+        pin.EquipThumb = Child(row.ActivationButton, "Thumb");
+        pin.ColoredSprite = Child(row.ActivationButton, "Colored").AddComponent<UISprite>();
         row.LabelTimer = Child(board, "Timer").AddComponent<UILabel>();
         row.LabelTimer.gameObject.SetActive(false);
         row.MercsValid = Child(board, "MercsValid");
