@@ -36,14 +36,7 @@ public class IntroJobTests : EngineTest
     {
         using (Online online = new Online())
         {
-            GameObject uiRoot = new GameObject("UIRoot");
-            GameObject splash = new GameObject("Splash");
-            splash.SetActive(false);
-            SplashScene scene = splash.AddComponent<SplashScene>();
-            scene.UIRoot = uiRoot;
-            scene.SplashCamera = new GameObject("SplashCamera").AddComponent<Camera>();
-            scene.Scene16_9 = "IntroAnim";
-            splash.SetActive(true);
+            GameObject splash = SplashTests.BuildSplash().gameObject;
 
             // The title scene's objects, once it is loaded.
             online.RunUntil(() => Application.loadedLevelName == "IntroAnim");

@@ -20,14 +20,9 @@ public class SplashTests : EngineTest
         Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + FreePort());
         try
         {
-            GameObject uiRoot = new GameObject("UIRoot");
-            GameObject splash = new GameObject("Splash");
-            splash.SetActive(false);
-            SplashScene scene = splash.AddComponent<SplashScene>();
-            scene.UIRoot = uiRoot;
-            scene.SplashCamera = new GameObject("SplashCamera").AddComponent<Camera>();
-            scene.Scene16_9 = "IntroAnim";
-            splash.SetActive(true);
+            SplashScene scene = BuildSplash();
+            GameObject splash = scene.gameObject;
+            GameObject uiRoot = scene.UIRoot;
 
             Assert.IsType<NetworkWrapperOffline>(NetworkWrapper.Instance);
             Assert.Null(GameTools.Player);
@@ -81,14 +76,7 @@ public class SplashTests : EngineTest
         using (Online online = new Online())
         {
             online.Server.Maintenance = "Back at noon";
-            GameObject uiRoot = new GameObject("UIRoot");
-            GameObject splash = new GameObject("Splash");
-            splash.SetActive(false);
-            SplashScene scene = splash.AddComponent<SplashScene>();
-            scene.UIRoot = uiRoot;
-            scene.SplashCamera = new GameObject("SplashCamera").AddComponent<Camera>();
-            scene.Scene16_9 = "IntroAnim";
-            splash.SetActive(true);
+            BuildSplash();
 
             online.RunUntil(() => Object.FindObjectOfType(typeof(ServerMaintenance)) != null);
             EngineLoop.RunSeconds(1f);
@@ -162,5 +150,18 @@ public class SplashTests : EngineTest
             online.RunUntil(() => ConnectionTroubles.Instance == null);
             Assert.Equal(4, (int)online.Stored("Bob")["data"]["Keys"]);
         }
+    }
+
+    /// <summary>The Splash scene as the start builds it (start/Program.cs); Awake runs when it is activated.</summary>
+    internal static SplashScene BuildSplash()
+    {
+        GameObject splash = new GameObject("Splash");
+        splash.SetActive(false);
+        SplashScene scene = splash.AddComponent<SplashScene>();
+        scene.UIRoot = new GameObject("UIRoot");
+        scene.SplashCamera = new GameObject("SplashCamera").AddComponent<Camera>();
+        scene.Scene16_9 = "IntroAnim";
+        splash.SetActive(true);
+        return scene;
     }
 }
