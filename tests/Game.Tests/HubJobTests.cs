@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text.Json.Nodes;
 using SimpleJSON;
 using UnityEngine;
@@ -47,7 +48,15 @@ public class HubJobTests : EngineTest, IDisposable
         TutoMacroManager.WaitPlayerInput = false;
         ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
         // The boss tutorial's module upgrades, kept by the collection for the session.
-        typeof(CollectionManager).GetField("s_upgrades", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+        typeof(CollectionManager).GetField("s_upgrades", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        // The hub keeps the league rankings it preloaded for its next visit: not for the next test.
+        Clear(typeof(LevelCreation), "m_preloadOnLeagueHandler");
+        Clear(typeof(RankingPanelController), "m_preloadedRanks");
+    }
+
+    private static void Clear(Type type, string cache)
+    {
+        ((System.Collections.IDictionary)type.GetField(cache, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
     }
 
     /// <summary>
@@ -57,6 +66,7 @@ public class HubJobTests : EngineTest, IDisposable
     [Fact]
     public void HubReplacesTheDefencesDestroyedWhileAwayAsFarAsTheStockCovers()
     {
+
         JsonObject bob = Account("Bob", 3);
         bob["tutorial_step"] = 50;
         bob["map_informations"] = JsonNode.Parse(Map);
@@ -65,7 +75,6 @@ public class HubJobTests : EngineTest, IDisposable
 
         LevelCreation hub = Hub();
         RunUntil(() => hub.AnimationEnded, 30);
-        RunUntil(() => m_server.Players.Find("Bob")["items"]["id1"]["count"].GetValue<int>() == 1, 5);
 
         Assert.Equal(LevelCreation.LevelCreationState.Normal, hub.State);
         AreaBehavior area = MacroLevelCommon.Instance.Areas[0];
@@ -76,8 +85,11 @@ public class HubJobTests : EngineTest, IDisposable
         ItemInfos turret = MacroItemInfos.Instance.GetItemFromIndex(1);
         Assert.Equal(1, hub.Inventory.GetItemTotalCount(turret));
         Assert.Equal(1, turret.CurrentCount);
-        Assert.Equal(0, m_server.Players.Find("Bob")["map_informations"]["1"]["items"][5]["id"].GetValue<int>());
-        Assert.Equal(1, m_server.Players.Find("Bob")["map_informations"]["1"]["items"][3]["id"].GetValue<int>());
+        NetworkPlayer stored = Stored();
+        Assert.Equal(1, stored.Inventory["id1"]["count"].AsInt);
+        MapDescription map = new MapDescription(stored.LevelDescription);
+        Assert.Equal(1, map.GetArea(1).Items[3]);
+        Assert.Equal(0, map.GetArea(1).Items[5]);
         // The attack is in the war diary.
         Assert.Equal("Green", hub.DebriefItemsParent.GetComponentInChildren<DebriefItem>().LabelPseudo.text);
     }
@@ -313,9 +325,9 @@ public class HubJobTests : EngineTest, IDisposable
         RunUntil(() => hub.AnimationEnded, 30);
 
         Assert.Equal(new[] { 1, 4 }, MacroLevelCommon.Instance.Areas.ConvertAll(a => a.AreaId));
-        RunUntil(() => m_server.Players.Find("Bob")["map_informations"]["4"] != null, 5);
-        Assert.Equal(1, m_server.Players.Find("Bob")["map_informations"]["4"]["difficulty"].GetValue<int>());
-        Assert.Equal(2, m_server.Players.Find("Bob")["level"].GetValue<int>());
+        NetworkPlayer stored = Stored();
+        Assert.Equal(1, new MapDescription(stored.LevelDescription).GetArea(4).Difficulty);
+        Assert.Equal(2, stored.Level);
     }
 
     /// <summary>
@@ -354,17 +366,19 @@ public class HubJobTests : EngineTest, IDisposable
 
         // A reward comes in; the second tap buys the difficulty.
         hub.ModifyPlayerMoney(100);
+        RunUntil(() => false, 1);
         price.SendMessage("OnClick");
-        RunUntil(() => m_server.Players.Find("Bob")["money"].GetValue<int>() == 50, 5);
+        Assert.Equal(50, (int)GameTools.Player.Money);
         Assert.True(GameTools.Player.OwnTerritoryDifficulty(1, 2));
-        RunUntil(() => m_server.Players.Find("Bob")["territories"].ToString().Contains("2"), 5);
 
         picker.transform.Find("Validate").SendMessage("OnClick");
         RunUntil(() => hub.State == LevelCreation.LevelCreationState.Normal, 5);
         EngineLoop.RunSeconds(1);
         Assert.Equal(2, MacroLevelCommon.Instance.Areas[0].SubId);
-        RunUntil(() => m_server.Players.Find("Bob")["map_informations"]["1"]["difficulty"].GetValue<int>() == 2, 5);
-        Assert.Equal(2, m_server.Players.Find("Bob")["map_informations"]["1"]["difficulty"].GetValue<int>());
+        NetworkPlayer stored = Stored();
+        Assert.Equal(50, (int)stored.Money);
+        Assert.True(stored.OwnTerritoryDifficulty(1, 2));
+        Assert.Equal(2, new MapDescription(stored.LevelDescription).GetArea(1).Difficulty);
     }
 
     /// <summary>
@@ -461,6 +475,60 @@ public class HubJobTests : EngineTest, IDisposable
         RunUntil(() => hub.AnimationEnded, 30);
         hub.ShowWarDiary();
         return hub.DebriefItemsParent.GetComponentInChildren<DebriefItem>();
+    }
+
+    /// <summary>
+    /// Job 08, online: the colour cards show one stored player of each other colour; the player's
+    /// own colour offers none, and a tap on another colour's card starts the attack on its player.
+    /// </summary>
+    [Fact]
+    public void ColourCardTappedStartsTheAttackOnThatColoursPlayer()
+    {
+        Account("Bob", 3);
+        NetworkWrapper.Instance.PullPlayer("Bob", GameTools.GetPlayerHash(), (state, node) => GameTools.Player = new NetworkPlayer("Bob", node));
+        RunUntil(() => GameTools.Player != null, 10);
+        // The ColorWarSelection scene: its loader, the season container and the six colour cards.
+        GameObject root = new GameObject("ColorWarSelectionRoot");
+        SceneManager loader = root.AddComponent<SceneManager>();
+        Child(root, "Camera").AddComponent<UICamera>();
+        GameObject container = Child(root, "ColorWarContainer");
+        container.SetActive(false);
+        ColorwarContainer season = container.AddComponent<ColorwarContainer>();
+        season.Couronne = Child(container, "Couronne");
+        season.HomeRoot = Child(container, "Home");
+        season.ScorePanel = Child(container, "Scores");
+        season.LabelDateColorWar = Child(Child(container, "Date"), "Label").AddComponent<UILabel>();
+        season.LabelDateNextTurn = Child(container, "NextTurn").AddComponent<UILabel>();
+        season.ColorWarPathRoots = new ColorWarPathRoot[0];
+        season.Scores = new ColorScoreUI[0];
+        container.SetActive(true);
+        ColorWarButton[] cards = new ColorWarButton[6];
+        for (int i = 0; i < 6; i++)
+        {
+            cards[i] = ProfileTests.MakeCard(i);
+            cards[i].transform.parent = container.transform;
+            cards[i].SceneLoader = loader;
+            cards[i].ZoomDestination = Child(cards[i].gameObject, "Zoom");
+            cards[i].Pastille.transform.parent = Child(cards[i].gameObject, "Token").transform;
+        }
+        EngineLoop.Run(1);
+
+        ColorWarScene.SearchPlayers();
+        RunUntil(() => cards[1].Player != null, 10);
+        Assert.Null(cards[3].Player);
+        Assert.False(cards[3].collider.enabled);
+        Assert.Equal("Green", cards[1].NameLabel.text);
+        Assert.Equal("Blue", cards[0].NameLabel.text);
+
+        cards[1].OnClick();
+        // The LevelAttack scene, added by the loader, has its root.
+        new GameObject("LevelAttackRoot");
+        RunUntil(() => LevelAttack.PlayerToAttack != null, 10);
+
+        Assert.Equal("Green", LevelAttack.PlayerToAttack.Name);
+        Assert.Equal(ColorTool.GetColorFromIndex(1), GameTools.EnemyColor);
+        Assert.Empty(LevelAttack.AttackedMapIDs);
+        Assert.Single(new MapDescription(LevelAttack.PlayerToAttack.LevelDescription).AreasDescription);
     }
 
     /// <summary>
@@ -599,11 +667,25 @@ public class HubJobTests : EngineTest, IDisposable
         return m_server.Players.Find(name);
     }
 
-    /// <summary>Runs frames, paced to the wall clock for the server's answers, until done (at most the given game seconds).</summary>
+    /// <summary>
+    /// The player as the server now stores him, pulled through the game's own call once the calls
+    /// under way are answered.
+    /// </summary>
+    private static NetworkPlayer Stored()
+    {
+        RunUntil(() => false, 1);
+        NetworkPlayer stored = null;
+        NetworkWrapper.Instance.PullPlayer(GameTools.GetPlayerPseudo(), GameTools.GetPlayerHash(), (state, node) => stored = new NetworkPlayer(node));
+        RunUntil(() => stored != null, 10);
+        return stored;
+    }
+
+    /// <summary>Runs frames, paced to the wall clock for the server's answers, until done (at most the given seconds of game and wall time).</summary>
     private static void RunUntil(Func<bool> done, float seconds)
     {
         float end = Time.time + seconds;
-        while (!done() && Time.time < end)
+        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!done() && (Time.time < end || clock.Elapsed.TotalSeconds < seconds))
         {
             EngineLoop.Step();
             System.Threading.Thread.Sleep(1);
