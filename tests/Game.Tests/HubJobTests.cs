@@ -50,6 +50,11 @@ public class HubJobTests : EngineTest, IDisposable
         ButtonRevenge.LockRevengeStarted = false;
         ColorwarContainer.Reset();
         GlobalsVariables.EnableDifficultyChange = false;
+        LevelCreationSubMenus.MenuActivated = false;
+        TutoMacroManager.WaitPlayerInput = false;
+        ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
+        // The boss tutorial's module upgrades, kept by the collection for the session.
+        typeof(CollectionManager).GetField("s_upgrades", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         // The hub keeps the league rankings it preloaded for its next visit: not for the next test.
         Clear(typeof(LevelCreation), "m_preloadOnLeagueHandler");
         Clear(typeof(RankingPanelController), "m_preloadedRanks");
@@ -93,6 +98,211 @@ public class HubJobTests : EngineTest, IDisposable
         Assert.Equal(0, map.GetArea(1).Items[5]);
         // The attack is in the war diary.
         Assert.Equal("Green", hub.DebriefItemsParent.GetComponentInChildren<DebriefItem>().LabelPseudo.text);
+    }
+
+    /// <summary>
+    /// Job 21: the hub shows the player's league from his Elo and the title he wears, named by the
+    /// collection sheet; the title's board takes it off and puts it back on, stored on the server.
+    /// </summary>
+    [Fact]
+    public void HubShowsTheLeagueOfTheEloAndTheWornTitleWhichTheCollectionSwitches()
+    {
+        JsonObject bob = Account("Bob", 3);
+        bob["tutorial_step"] = 50;
+        bob["elo"] = 900;
+        bob["current_title"] = 600;
+        bob["collection"] = JsonNode.Parse("{\"600\":{\"unlocked\":[{\"id\":0}],\"not_collected\":[],\"upgrade\":[]}}");
+        LevelCreation hub = Hub();
+        RunUntil(() => hub.AnimationEnded, 30);
+        Assert.Equal("Plate_2_silver", GameObject.Find("League").GetComponent<UISprite>().spriteName);
+        Assert.Equal("600T", hub.LabelTitle.text);
+
+        // The hub's collection button, then the Fame tab.
+        hub.ShowCollection();
+        EngineLoop.RunSeconds(2);
+        GridCollection grid = hub.MyCollection.BoardsGrid.GetComponent<GridCollection>();
+        grid.ShowCategory(CollectionCategory.Fame);
+        EngineLoop.RunSeconds(1);
+        CollectionBoard title = grid.Containers.Find(b => b.Item.ID == "600");
+        Assert.True(title.gameObject.activeInHierarchy);
+        CollectionFamePin pin = title.ActivationButton.GetComponent<CollectionFamePin>();
+        pin.OnClick();
+        RunUntil(() => m_server.Players.Find("Bob")["current_title"].GetValue<int>() == 0, 5);
+        Assert.Equal(0, GameTools.Player.CurrentTitle);
+        pin.OnClick();
+        RunUntil(() => m_server.Players.Find("Bob")["current_title"].GetValue<int>() == 600, 5);
+        Assert.Equal(600, GameTools.Player.CurrentTitle);
+    }
+
+    /// <summary>
+    /// Job 25: back from the boss tutorial's test fight (step 4), the hub plays the tutorial's end:
+    /// the step is stored as done, the workshop opens by itself with its buttons held while the
+    /// hints are read, then the boss skill tips are flagged and the buttons given back.
+    /// </summary>
+    [Fact]
+    public void BossTutorialEndOpensTheWorkshopThenStoresItselfDoneAndFlagsTheBossTips()
+    {
+        JsonObject bob = Account("Bob", 3);
+        bob["tutorial_step"] = 50;
+        bob["data"] = JsonNode.Parse("{\"BossTutoStep\":4}");
+        new GameObject("ShopInfos").AddComponent<ShopInfo>();
+        RunUntil(() => ShopInfo.Instance.IsReady, 10);
+        LevelCreation hub = Hub(BossWorkshop());
+        PauseButtonValider valider = MetaJobTests.HandRoot();
+        UILabel text = GameObject.Find("TutoTxt").GetComponent<UILabel>();
+        new GameObject("TutoMacro").AddComponent<TutoMacroManager>().MissionsButton = new GameObject("MissionsButton");
+        BossTutoButtons();
+        RunUntil(() => GameObject.Find("BossWorkshop(Clone)") != null, 30);
+        BossWorkShopRoot workshop = GameObject.Find("BossWorkshop(Clone)").GetComponent<BossWorkShopRoot>();
+        BossButtonRoot buttons = workshop.ButtonRoot.GetComponent<BossButtonRoot>();
+        RunUntil(() => !workshop.CloseButton.activeSelf, 5);
+        Assert.False(buttons.TestButton.enabled);
+        RunUntil(() => m_server.Players.Find("Bob")["data"]["BossTutoStep"]?.GetValue<int>() == 5, 5);
+        Assert.Equal(5, m_server.Players.Find("Bob")["data"]["BossTutoStep"].GetValue<int>());
+        foreach (string hint in new[] { "Tuto_81_1", "Tuto_82", "Tuto_83" })
+        {
+            RunUntil(() => text.OriginalText == hint, 10);
+            Assert.Equal(hint, text.OriginalText);
+            EngineLoop.Run(90);
+            valider.OnClick();
+        }
+        RunUntil(() => workshop.CloseButton.activeSelf, 10);
+        Assert.True(buttons.TestButton.enabled && buttons.ActiveButton.enabled);
+        Assert.Null(GameTools.Player.SaveBossData);
+        // Each tip is stored by its own request, sent together, so the server may keep either one last.
+        Assert.True(GameTools.Player.ToolTipsNeeded[(int)NetworkPlayer.ToolTips.BossSkillButton]);
+        Assert.True(GameTools.Player.ToolTipsNeeded[(int)NetworkPlayer.ToolTips.BossUltimateButton]);
+    }
+
+    /// <summary>
+    /// Job 25: at step 2 of the boss tutorial the hub walks the player through the workshop: the
+    /// workshop button, a cannon fitted, its upgrade and equip buttons, then the test fight; the
+    /// step is stored as 3 before the test, and the boss built along the way with it.
+    /// </summary>
+    [Fact]
+    public void BossTutorialWalksThroughTheWorkshopToTheTestFight()
+    {
+        JsonObject bob = Account("Bob", 3);
+        bob["tutorial_step"] = 50;
+        bob["data"] = JsonNode.Parse("{\"BossTutoStep\":2}");
+        // The cannon the tutorial has the player fit, among his cards.
+        bob["collection"] = JsonNode.Parse("{\"821\":{\"unlocked\":[{\"id\":0}],\"not_collected\":[]}}");
+        new GameObject("ShopInfos").AddComponent<ShopInfo>();
+        RunUntil(() => ShopInfo.Instance.IsReady, 10);
+        LevelCreation hub = Hub(BossWorkshop());
+        PauseButtonValider valider = MetaJobTests.HandRoot();
+        TutoMacroManager tutoManager = new GameObject("TutoMacro").AddComponent<TutoMacroManager>();
+        foreach (string name in new[] { "Option", "Attack", "Succes", "Collec", "Debrief", "Shop", "TechTree", "GridInventory", "Ranking", "Missions", "FreeBooster", "Workshop", "ChallengeButton" })
+        {
+            GameObject button = new GameObject(name + "Button");
+            button.AddComponent<UIButton>();
+            button.AddComponent<BoxCollider>();
+            typeof(TutoMacroManager).GetField(name == "GridInventory" ? name : name + "Button").SetValue(tutoManager, button);
+        }
+        tutoManager.AttackButton.AddComponent<TweenScale>();
+        tutoManager.CollecButton.AddComponent<CollectionButtonEnabler>();
+        BossTutoButtons();
+
+        int hintFrames = 0;
+        BossWorkShopRoot workshop = null;
+        bool tested = false;
+        float end = Time.time + 120;
+        while (!tested && Time.time < end)
+        {
+            EngineLoop.Step();
+            System.Threading.Thread.Sleep(1);
+            if (tutoManager.TutoTextDrawer != null && tutoManager.TutoTextDrawer.IsPaused)
+            {
+                // The player reads each hint, then validates it.
+                if (++hintFrames > 90)
+                {
+                    valider.OnClick();
+                    hintFrames = 0;
+                }
+                continue;
+            }
+            if (!TutoMacroManager.WaitPlayerInput)
+                continue;
+            GameObject opened = GameObject.Find("BossWorkshop(Clone)");
+            if (opened == null)
+            {
+                hub.ShowWorkShop();
+                continue;
+            }
+            workshop = opened.GetComponent<BossWorkShopRoot>();
+            ModuleUpgradeRoot upgrades = workshop.UpgradeRoot.GetComponent<ModuleUpgradeRoot>();
+            BossButtonRoot buttons = workshop.ButtonRoot.GetComponent<BossButtonRoot>();
+            if (buttons.TestButton.enabled && workshop.ButtonRoot.activeSelf && GameTools.Player.BossTutoStep == 3)
+            {
+                workshop.TestBoss();
+                tested = true;
+            }
+            else if (workshop.EquipeButton.activeSelf && workshop.PreviewPanel.activeSelf)
+                workshop.EquipeButton.GetComponent<EquipeModuleButton>().OnClic();
+            else if (upgrades.Upgrade01.GetComponent<UIButton>().enabled)
+                upgrades.Upgrade01.OnClic();
+            else if (hub.State == LevelCreation.LevelCreationState.Normal && workshop.Inventory.gameObject.activeSelf)
+                workshop.Inventory.GetModule(821, ModuleType.SHORT).GetComponent<ModuleSelector>().OnSingleClick();
+        }
+        Assert.True(tested);
+        RunUntil(() => m_server.Players.Find("Bob")["data"]["BossTutoStep"]?.GetValue<int>() == 3, 5);
+        Assert.Equal(3, m_server.Players.Find("Bob")["data"]["BossTutoStep"].GetValue<int>());
+        // The boss built along the way is stored: the fitted cannon on the right with its first upgrade.
+        JsonNode boss = m_server.Players.Find("Bob")["boss"];
+        Assert.Equal(821, boss["Cannon0"]["ID"].GetValue<int>());
+        Assert.Equal((int)BossMonoBehavior.BossPartCannonType.UpgradeA, boss["Cannon0"]["Upgrade"].GetValue<int>());
+        Assert.Equal(800, boss["Leg"]["ID"].GetValue<int>());
+        Assert.Equal(841, boss["Long"]["ID"].GetValue<int>());
+    }
+
+    /// <summary>The hub's workshop prefab, with the parts its tutorial reads.</summary>
+    private static GameObject BossWorkshop()
+    {
+        BossWorkShopRoot workshop = MetaJobTests.Workshop();
+        GameObject go = workshop.gameObject;
+        go.SetActive(false);
+        go.AddComponent<UIPanel>();
+        Child(go, "SlidingPart").AddComponent<UIPanel>();
+        workshop.CloseButton = Child(go, "Close");
+        workshop.ButtonRoot = Child(go, "Buttons");
+        workshop.RightPanel = Child(go, "RightPanel");
+        workshop.RightPanel.AddComponent<UIPanel>();
+        workshop.PreviewPanel = Child(go, "PreviewPanel");
+        workshop.BossRealViewBG = Child(go, "BossRealViewBG");
+        workshop.UpgradeRoot = workshop.ModuleRoot.UpgradeRoot.gameObject;
+        BossButtonRoot buttons = workshop.ButtonRoot.AddComponent<BossButtonRoot>();
+        buttons.TestButton = Child(workshop.ButtonRoot, "Test").AddComponent<UIButton>();
+        buttons.ActiveButton = Child(workshop.ButtonRoot, "Active").AddComponent<UIButton>();
+        return go;
+    }
+
+    /// <summary>The hub's boss tutorial with the workshop and daily boss buttons it locks and unlocks.</summary>
+    private static BossTuto BossTutoButtons()
+    {
+        GameObject go = new GameObject("BossTuto");
+        go.SetActive(false);
+        BossTuto tuto = go.AddComponent<BossTuto>();
+        tuto.WorkshopButton = Child(go, "ButtonWorkshop");
+        tuto.WorkshopButton.AddComponent<BoxCollider>();
+        tuto.WorkshopButton.AddComponent<UIButton>();
+        BossWorkshopButton workshop = tuto.WorkshopButton.AddComponent<BossWorkshopButton>();
+        workshop.InventoryPanel = Child(tuto.WorkshopButton, "Inventory").AddComponent<UIPanel>();
+        workshop.ToneSprite = Child(tuto.WorkshopButton, "Tone").AddComponent<UISprite>();
+        workshop.RightArrow = Child(tuto.WorkshopButton, "RightArrow");
+        workshop.Lock = Child(tuto.WorkshopButton, "Lock");
+        tuto.DailyBossButton = Child(go, "ButtonDailyBoss");
+        tuto.DailyBossButton.AddComponent<BoxCollider>();
+        tuto.DailyBossButton.AddComponent<UIButton>();
+        BossChallengeButton challenge = tuto.DailyBossButton.AddComponent<BossChallengeButton>();
+        challenge.PastilleRoot = Child(tuto.DailyBossButton, "Pastille");
+        challenge.DailyBossNormalButton = Child(tuto.DailyBossButton, "Normal");
+        challenge.DailyBossRetryButton = Child(tuto.DailyBossButton, "Retry");
+        challenge.DailyBossWaitButton = Child(tuto.DailyBossButton, "Wait");
+        challenge.DailyBossWaitTime = Child(tuto.DailyBossButton, "WaitTime").AddComponent<UILabel>();
+        challenge.DailyBossRetryPriceLabel = Child(tuto.DailyBossButton, "RetryPrice").AddComponent<UILabel>();
+        challenge.LockObject = Child(tuto.DailyBossButton, "LockObject");
+        go.SetActive(true);
+        return tuto;
     }
 
     /// <summary>
@@ -520,15 +730,17 @@ public class HubJobTests : EngineTest, IDisposable
     /// <summary>
     /// The hub scene (CreationMap) with the scenes it loads (MacroCommon, TechTree), as they wire it.
     /// </summary>
-    private static LevelCreation Hub()
+    private static LevelCreation Hub(GameObject workshopPrefab = null)
     {
         MacroCommon();
         PlayerProgression progression = new GameObject("PlayerProgression").AddComponent<PlayerProgression>();
         progression.LevelInfos = new List<LevelInfos> { new LevelInfos { Level = 1, Xp = 0 }, new LevelInfos { Level = 2, Xp = 150, Bonus = LevelInfos.BonusInfo.Territory } };
         GameObject uiRoot = new GameObject("Root_Gameplay");
         uiRoot.AddComponent<UIRoot>();
-        new GameObject("Root_Front").AddComponent<UIRoot>();
-        GameObject cameraUI = Child(uiRoot, "CameraUI");
+        GameObject front = new GameObject("Root_Front");
+        front.AddComponent<UIRoot>();
+        // The menus' camera and panels stay up while the fade hides Root_Gameplay.
+        GameObject cameraUI = Child(front, "CameraUI");
         cameraUI.AddComponent<Camera>();
         Child(cameraUI, "AnchorCenter");
         GameObject mainCamera = new GameObject("MainCamera") { tag = "MainCamera" };
@@ -583,10 +795,12 @@ public class HubJobTests : EngineTest, IDisposable
         }
         hub.UICameraObject = cameraUI;
         hub.OptionMenuPrefab = Panel<OptionMenu>("Options");
-        hub.WorkshopPrefab = Panel<BossWorkShopRoot>("Workshop");
+        hub.WorkshopPrefab = workshopPrefab ?? Panel<BossWorkShopRoot>("Workshop");
         hub.PaintingPanelPrefab = Panel<UIPanel>("Painting");
-        hub.DebugShopInfo = Child(root, "DebugShopInfo").AddComponent<ShopInfo>();
-        hub.DebugShopInfo.gameObject.SetActive(false);
+        // Out of the root's own children, which the scene manager turns on.
+        GameObject debugShop = Child(code, "DebugShopInfo");
+        debugShop.SetActive(false);
+        hub.DebugShopInfo = debugShop.AddComponent<ShopInfo>();
         hub.PanelSucces = Child(uiRoot, "PanelSucces").AddComponent<UIPanel>();
         hub.PanelSucces.gameObject.AddComponent<SuccesManagerUI>();
         hub.PanelSucces.gameObject.AddComponent<SuccesGridManager>();
@@ -602,12 +816,24 @@ public class HubJobTests : EngineTest, IDisposable
         ranking.PlateLeague = new List<PlateButton>();
         hub.PanelWarDiary = Child(uiRoot, "PanelWarDiary").AddComponent<UIPanel>();
         hub.PanelDailyQuest = Child(uiRoot, "PanelDailyQuest").AddComponent<UIPanel>();
-        hub.CollectionPanel = Child(uiRoot, "CollectionPanel").AddComponent<UIPanel>();
-        hub.MyCollection = hub.CollectionPanel.gameObject.AddComponent<CollectionManagerUI>();
-        hub.MyCollection.CSVFile = new TextAsset("ID");
-        hub.MyCollection.BoardsGrid = Child(hub.CollectionPanel.gameObject, "Boards");
-        hub.MyCollection.BoardsGrid.AddComponent<GridCollection>();
-        hub.MyCollection.BoardsGrid.AddComponent<UIGrid>();
+        GameObject collectionPanel = Child(front, "CollectionTweenPanel");
+        collectionPanel.SetActive(false);
+        hub.CollectionPanel = collectionPanel.AddComponent<UIPanel>();
+        collectionPanel.AddComponent<CollectionRoot>().ShopButton = Child(collectionPanel, "ShopButton");
+        collectionPanel.GetComponent<CollectionRoot>().ShopButton.AddComponent<UIPanel>();
+        collectionPanel.GetComponent<CollectionRoot>().HardCurrencyLabel = Child(collectionPanel, "HardCurrency").AddComponent<UILabel>();
+        GameObject collectionList = Child(Child(collectionPanel, "chgt"), "PanelDiary");
+        collectionList.AddComponent<UIPanel>();
+        collectionList.AddComponent<UIDraggablePanel>().verticalScrollBar = Child(collectionList, "ScrollBar").AddComponent<UIScrollBar>();
+        collectionPanel.SetActive(true);
+        hub.MyCollection = MetaJobTests.Collection();
+        hub.MyCollection.transform.parent = collectionList.transform;
+        // The screen capture that the menus fade over: the final camera, and the Colour War root's.
+        new GameObject("FinalCamera") { tag = "FinalCamera" }.AddComponent<Camera>();
+        GameObject colourWarRoot = new GameObject("Root_ColorWar");
+        colourWarRoot.AddComponent<UIRoot>();
+        Child(colourWarRoot, "Camera").AddComponent<Camera>();
+        Child(uiRoot, "MoneyLabelsParent");
         hub.DebriefItemsParent = Child(uiRoot, "DebriefItems");
         hub.MoneyLabel = Child(uiRoot, "Money").AddComponent<UILabel>();
         hub.KeyLabel = Child(uiRoot, "Keys").AddComponent<UILabel>();

@@ -7,8 +7,23 @@ using Xunit;
 /// The meta-game's jobs: shop, tech tree, collection, boss workshop, Colour War season, daily quests,
 /// successes, ranking and map tutorials.
 /// </summary>
-public class MetaJobTests : EngineTest
+public class MetaJobTests : EngineTest, System.IDisposable
 {
+    /// <summary>The meta screens open from the hub of a new session, before any attack.</summary>
+    public MetaJobTests()
+    {
+        LevelAttack.PlayerToAttack = null;
+    }
+
+    /// <summary>Rewards collected here stay pending for the hub's feedback, which no later test should play.</summary>
+    public void Dispose()
+    {
+        ScoringLevel.XPToAdd = 0;
+        ScoringLevel.MedalToAdd = 0;
+        ScoringLevel.PrismToAdd = 0;
+        LevelCreation.KeysToAdd = 0;
+    }
+
     /// <summary>
     /// Job 21: the achievements read from the shipped CSV; progress pushed on an attack achievement
     /// unlocks it on a later frame, collecting it pays the first step's reward and moves it to the
@@ -22,7 +37,7 @@ public class MetaJobTests : EngineTest
         {
             OfflinePlayer();
             SuccesManager manager = Succes();
-            LevelCreation hub = Hub();
+            Hub();
             manager.ReadDescription();
             manager.PauseSuccesOnly = false;
             // The read queues one check per achievement, and one is handled per frame.
@@ -78,6 +93,9 @@ public class MetaJobTests : EngineTest
             LevelCreation.Instance.PanelRanking = ranking.GetComponent<UIPanel>();
             EngineLoop.Run(1);
 
+            // A new session: the hub keeps each league's list and curve for the whole session.
+            ClearSessionCache(typeof(LevelCreation), "m_preloadOnLeagueHandler");
+            ClearSessionCache(typeof(RankingPanelController), "m_preloadedRanks");
             LevelCreation.Instance.PreloadLeagueRanking();
             ranking.CallAwake();
             EngineLoop.Run(90);
@@ -101,6 +119,50 @@ public class MetaJobTests : EngineTest
     }
 
     /// <summary>
+    /// Job 22, online: the hub preloads each league's top list and rank curve through the Ladder
+    /// calls; the ranking panel opens on the player's league and lists its stored players in Elo
+    /// order, the player's own row among them; the plate of a league with no players shows its
+    /// (empty) list rather than waiting for it.
+    /// </summary>
+    [Fact]
+    public void RankingOnlineListsTheLeaguesStoredPlayersInEloOrder()
+    {
+        using (Online server = new Online())
+        {
+            foreach ((string name, int elo) in new[] { ("Ann", 1000), ("Bea", 1150), ("Cid", 850) })
+            {
+                server.Player(name, 1, p => p["elo"] = elo);
+            }
+            server.Player("Dan", 2, p => p["elo"] = 900);
+            Hub();
+            RankingPanelController ranking = Ranking();
+            LevelCreation.Instance.PanelRanking = ranking.GetComponent<UIPanel>();
+            EngineLoop.Run(1);
+
+            ClearSessionCache(typeof(LevelCreation), "m_preloadOnLeagueHandler");
+            ClearSessionCache(typeof(RankingPanelController), "m_preloadedRanks");
+            LevelCreation.Instance.PreloadLeagueRanking();
+            ranking.CallAwake();
+            server.RunUntil(() => ranking.Grid.transform.Find("Entry_001").GetComponent<RankingUIEntryContainer>().NameLabel.text == "Bea");
+
+            string[] names = new string[5];
+            for (int i = 0; i < 5; i++)
+            {
+                Transform entry = ranking.Grid.transform.Find("Entry_00" + (i + 1));
+                names[i] = entry.gameObject.activeSelf ? entry.GetComponent<RankingUIEntryContainer>().NameLabel.text : null;
+            }
+            Assert.Equal(new[] { "Bea", "Ann", "Dan", "Cid", null }, names);
+            Assert.Equal("900", ranking.Grid.transform.Find("Entry_003").GetComponent<RankingUIEntryContainer>().EloLabel.text);
+
+            // The gold league has no players: its plate still shows its list.
+            EngineLoop.RunSeconds(2);
+            ranking.PlateLeague[2].OnClic();
+            Assert.False(ranking.ListPanel.gameObject.activeSelf);
+            server.RunUntil(() => ranking.ListPanel.gameObject.activeSelf);
+        }
+    }
+
+    /// <summary>
     /// Job 15: the tech tree opened from the hub; a node above the player's level is refused, a node
     /// of the player's level is bought: unlocked, its price taken, and the tree and money stored.
     /// </summary>
@@ -110,8 +172,7 @@ public class MetaJobTests : EngineTest
         using (Online server = new Online())
         {
             server.Player("Builder", 3, p => { p["money"] = 500; p["tutorial_step"] = 50; });
-            LevelCreation hub = Hub();
-            hub.MoneyLabel = new GameObject("MoneyLabel").AddComponent<UILabel>();
+            Hub();
             EnableNode mines = TechNode("Mines", 1, 300, null);
             EnableNode minesUp = TechNode("MinesUp", 5, 100, mines);
             GameObject treeGo = new GameObject("TechTree");
@@ -232,7 +293,6 @@ public class MetaJobTests : EngineTest
             SuccesManager succes = Succes();
             new GameObject("DailyQuestItemPastille").AddComponent<NewPastilleBehavior>();
             LevelCreation hub = Hub();
-            hub.KeyLabel = new GameObject("KeyLabel").AddComponent<UILabel>();
             server.Player("Quester", 0, p => p["daily_quests"] = System.Text.Json.Nodes.JsonNode.Parse(
                 "{\"M1043\":{\"quantity\":1,\"reward_type\":\"SC\",\"reward_quantity\":50},\"M1020\":{\"quantity\":2,\"reward_type\":\"XP\",\"reward_quantity\":30}}"));
             succes.ReadDescription();
@@ -319,7 +379,7 @@ public class MetaJobTests : EngineTest
         using (Online server = new Online())
         {
             SuccesManager succes = Succes();
-            Hub().KeyLabel = new GameObject("KeyLabel").AddComponent<UILabel>();
+            Hub();
             server.Player("Collector", 4, p => p["money"] = 1000);
             succes.ReadDescription();
             CollectionManagerUI collection = Collection();
@@ -350,7 +410,7 @@ public class MetaJobTests : EngineTest
     }
 
     /// <summary>The collection screen: its grid and the board rows the scene wires.</summary>
-    private static CollectionManagerUI Collection()
+    internal static CollectionManagerUI Collection()
     {
         GameObject go = new GameObject("Collection");
         go.SetActive(false);
@@ -358,7 +418,7 @@ public class MetaJobTests : EngineTest
         collection.CSVFile = Resources.Load("Collection/Collection") as TextAsset;
         collection.BoardsGrid = Child(go, "Grid");
         collection.BoardsGrid.AddComponent<UIGrid>();
-        collection.BoardsGrid.AddComponent<GridCollection>();
+        collection.BoardsGrid.AddComponent<GridCollection>().buttons = new List<CollectionCategoryButton>();
         GameObject board = collection.BoardPrefab = new GameObject("Board");
         board.SetActive(false);
         CollectionBoard row = board.AddComponent<CollectionBoard>();
@@ -368,8 +428,13 @@ public class MetaJobTests : EngineTest
         row.CollectButton = Child(board, "Collect");
         row.CollectButton.AddComponent<BuyCardButton>().BuySprites = Child(row.CollectButton, "BuySprites");
         row.ActivationButton = Child(board, "Activation");
+        CollectionFamePin pin = row.ActivationButton.AddComponent<CollectionFamePin>();
+        pin.ItemParent = row;
+        pin.EquipThumb = Child(row.ActivationButton, "Thumb");
+        pin.ColoredSprite = Child(row.ActivationButton, "Colored").AddComponent<UISprite>();
         row.LabelTimer = Child(board, "Timer").AddComponent<UILabel>();
         row.LabelTimer.gameObject.SetActive(false);
+        row.MercsValid = Child(board, "MercsValid");
         board.SetActive(true);
         collection.lockprefab = new GameObject("Lock");
         Child(collection.lockprefab, "BG").AddComponent<UISprite>();
@@ -522,16 +587,9 @@ public class MetaJobTests : EngineTest
             GameObject area = Child(map, "Area0");
             area.SetActive(false);
             map.AddComponent<MacroLevelCommon>().Areas.Add(area.AddComponent<AreaBehavior>());
-            GameObject handRoot = new GameObject("HandRootMacro");
-            Child(Child(handRoot, "Hand"), "Sprite").AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
-            handRoot.transform.Find("Hand").gameObject.AddComponent<TutorialHandManager>().PointPrisonnerEnable = false;
-            GameObject container = Child(Child(Child(Child(handRoot, "Camera"), "Panel"), "bottom"), "container");
-            container.AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
-            container.AddComponent<UIPlayTween>();
-            UILabel text = Child(Child(container, "BG"), "TutoTxt").AddComponent<UILabel>();
-            GameObject validate = Child(container, "TutoValidButton");
-            validate.AddComponent<BoxCollider>();
-            PauseButtonValider valider = validate.AddComponent<PauseButtonValider>();
+            PauseButtonValider valider = HandRoot();
+            UILabel text = GameObject.Find("TutoTxt").GetComponent<UILabel>();
+            GameObject validate = valider.gameObject;
             GameObject pastille = new GameObject("LeaguePastilleRoot");
             new GameObject("TutoMacro").AddComponent<TutoMacroManager>().MissionsButton = new GameObject("MissionsButton");
             EngineLoop.Run(90);
@@ -554,34 +612,187 @@ public class MetaJobTests : EngineTest
         }
     }
 
+    /// <summary>The map tutorials' additive scene: the hand ("HandRootMacro") and the text panel, whose validate button is returned.</summary>
+    internal static PauseButtonValider HandRoot()
+    {
+        GameObject handRoot = new GameObject("HandRootMacro");
+        GameObject camera = Child(handRoot, "Camera");
+        Child(Child(handRoot, "Hand"), "Sprite").AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
+        TutorialHandManager hand = handRoot.transform.Find("Hand").gameObject.AddComponent<TutorialHandManager>();
+        hand.PointPrisonnerEnable = false;
+        hand.Root = handRoot.AddComponent<UIRoot>();
+        hand.HandCamera = camera.AddComponent<Camera>();
+        GameObject container = Child(Child(Child(camera, "Panel"), "bottom"), "container");
+        container.AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
+        container.AddComponent<UIPlayTween>();
+        Child(Child(container, "BG"), "TutoTxt").AddComponent<UILabel>();
+        GameObject validate = Child(container, "TutoValidButton");
+        validate.AddComponent<BoxCollider>();
+        return validate.AddComponent<PauseButtonValider>();
+    }
+
     /// <summary>
-    /// Job 17, the workshop's data: the default boss layout saved as the workshop saves it is
-    /// stored on the server and pulled back with each part's prefab found through the shipped
-    /// module catalogue, which is loaded once and stamps each list's module type.
+    /// Job 17: the workshop opens on the player's saved boss, built from its part prefabs; a short
+    /// slot does not offer the cannon of the other one; an owned cannon swapped in is stored on the
+    /// server at once, an unowned decoration is priced and kept out of the saved boss; the boss comes
+    /// back from the server with its parts, and the test fight brings it down in the boss level.
     /// </summary>
     [Fact]
-    public void SavedBossLayoutComesBackWithItsPartsFromTheModuleCatalogue()
+    public void WorkshopSavesOwnedModulesToTheServerAndKeepsUnownedOnesOut()
     {
         using (Online server = new Online())
         {
             Succes();
-            server.Player("Builder", 1);
-            BossSaveData.DefaultData.Save();
-            server.RunUntil(() => server.Stored("Builder")["boss"] != null);
+            server.Player("Builder", 1, p =>
+            {
+                p["boss"] = System.Text.Json.Nodes.JsonNode.Parse("{\"Leg\":{\"ID\":800},\"Long\":{\"ID\":900},\"Cannon0\":{\"ID\":850},\"Cannon1\":{\"ID\":851},\"BackDeco\":{\"ID\":860}}");
+                p["collection"] = System.Text.Json.Nodes.JsonNode.Parse("{\"800\":{\"unlocked\":[{\"id\":0}],\"not_collected\":[]},\"821\":{\"unlocked\":[{\"id\":0}],\"not_collected\":[]},"
+                    + "\"850\":{\"unlocked\":[{\"id\":0}],\"not_collected\":[]},\"851\":{\"unlocked\":[{\"id\":0}],\"not_collected\":[]}}");
+            });
+            Collection().Initialise(GameTools.Player.CollectionRawData);
+            new GameObject("ShopInfos").AddComponent<ShopInfo>();
+            server.RunUntil(() => ShopInfo.Instance.IsReady);
+            BossWorkShopRoot workshop = Workshop();
+            workshop.OnOpenWorkshop();
+            EngineLoop.Run(2);
+            Assert.Equal("5", workshop.ActivatePriceLabel.text);
+            BossGenericMonoBehavior boss = GameObject.FindWithTag("BossRender").GetComponentInChildren<BossGenericMonoBehavior>();
+            Assert.Equal("CaterpillarTracks(Clone)", boss.Legs.name);
+            Assert.Equal("MineLauncher(Clone)", boss.Cannons[0].name);
+            Assert.Equal("LightCannon(Clone)", boss.Cannons[1].name);
+            Assert.Equal("BackDeco_01(Clone)", boss.BackDeco.name);
 
-            NetworkPlayer player = null;
-            NetworkWrapper.Instance.PullPlayer("Builder", GameTools.GetPlayerHash(), (state, node) => player = new NetworkPlayer("Builder", node));
-            server.RunUntil(() => player != null);
-            BossSaveData boss = player.SaveBossData;
-            Assert.Equal("BossGeneric/Legs/CaterpillarTracks", boss.Legs.PrefabPath);
-            Assert.Equal("BossGeneric/LongCannon/MineLauncher", boss.Cannon0.PrefabPath);
-            Assert.Equal("BossGeneric/LongCannon/LightCannon", boss.Cannon1.PrefabPath);
+            workshop.ModuleRoot.ShortModuleLeft.OnClic();
+            Assert.False(workshop.Inventory.GetModule(850, ModuleType.SHORT).activeSelf);
+            workshop.Inventory.GetModule(821, ModuleType.SHORT).GetComponent<ModuleSelector>().OnSingleClick();
+            server.RunUntil(() => (int)server.Stored("Builder")["boss"]["Cannon1"]["ID"] == 821);
+            EngineLoop.RunSeconds(2f);
+            Assert.Equal("HeavyCannon(Clone)", boss.Cannons[1].name);
 
-            BossModuleInfo catalogue = BossModuleInfo.GetModuleInfo();
-            Assert.Same(catalogue, BossModuleInfo.GetModuleInfo());
-            Assert.Equal(ModuleType.SHORT, catalogue.GetModule(821).ModuleType);
-            Assert.Equal(ModuleType.BACK_DECO, catalogue.GetModule(860).ModuleType);
+            workshop.ModuleRoot.FrontModule.OnClic();
+            workshop.Inventory.GetModule(880, ModuleType.FRONT_DECO).GetComponent<ModuleSelector>().OnSingleClick();
+            Assert.True(workshop.EquipeButton.GetComponent<EquipeModuleButton>().PriceRoot.activeInHierarchy);
+            Assert.Equal(880, workshop.CurrentData.FrontDeco.Id);
+            workshop.SaveBoss();
+
+            NetworkPlayer stored = null;
+            NetworkWrapper.Instance.PullPlayer("Builder", GameTools.GetPlayerHash(), (state, node) => stored = new NetworkPlayer("Builder", node));
+            server.RunUntil(() => stored != null);
+            Assert.Equal("BossGeneric/Legs/CaterpillarTracks", stored.SaveBossData.Legs.PrefabPath);
+            Assert.Equal("BossGeneric/LongCannon/MineLauncher", stored.SaveBossData.Cannon0.PrefabPath);
+            Assert.Equal("BossGeneric/Cannon/HeavyCannon", stored.SaveBossData.Cannon1.PrefabPath);
+            Assert.Equal("BossGeneric/Deco_back/BackDeco_01", stored.SaveBossData.BackDeco.PrefabPath);
+            Assert.Equal(0, stored.SaveBossData.FrontDeco.Id);
+            Assert.Equal(821, GameTools.Player.SaveBossData.Cannon1.Id);
+
+            workshop.TestBoss();
+            new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
+            server.RunUntil(() => Application.loadedLevelName == "BOSS");
+            Assert.Equal(ClassicGameplay.BossModeState.Test, ClassicGameplay.BossModeActive);
+
+            BattleTests.BuildBossLevel();
+            EngineLoop.RunSeconds(4f);
+            SoldiersManager.Instance.MoveCurrentSquad(new Vector3(0f, 0f, 30f));
+            EngineLoop.RunSeconds(5f);
+            BossGenericMonoBehavior fought = SoldiersManager.Instance.GetSquad(0, 100).FirstUnit.GameObject.GetComponent<BossGenericMonoBehavior>();
+            Assert.Equal("HeavyCannon(Clone)", fought.Cannons[1].name);
         }
+    }
+
+    /// <summary>
+    /// The workshop panel as the hub's prefab holds it (its slots, inventory with its selector, upgrade
+    /// row and buttons), and the scene's boss render spot, tagged "BossRender".
+    /// </summary>
+    internal static BossWorkShopRoot Workshop()
+    {
+        GameObject render = new GameObject("BossRender") { tag = "BossRender" };
+        BossInfoContainer spot = render.AddComponent<BossInfoContainer>();
+        spot.BossRenderSpawn = Child(render, "Spawn");
+        spot.BossRenderSpawn.AddComponent<BossRender>().RenderCamera = Child(render, "Camera").AddComponent<Camera>();
+
+        GameObject go = new GameObject("BossWorkshop");
+        go.SetActive(false);
+        BossWorkShopRoot workshop = go.AddComponent<BossWorkShopRoot>();
+        workshop.BossViewTexture = Child(go, "BossView").AddComponent<UITexture>();
+        workshop.ActivatePriceLabel = Child(go, "ActivatePrice").AddComponent<UILabel>();
+        workshop.ButtonActivate = Child(go, "Activate");
+        workshop.ButtonActivate.AddComponent<UIButton>();
+        workshop.ActivatedButton = Child(go, "Activated");
+        workshop.RightPanelTuto = Child(go, "RightPanelTuto");
+        workshop.PreviewParent = Child(go, "PreviewParent");
+        workshop.EquipeButton = Child(go, "Equip");
+        workshop.EquipeButton.AddComponent<UIButton>();
+        EquipeModuleButton equip = workshop.EquipeButton.AddComponent<EquipeModuleButton>();
+        equip.Workshop = workshop;
+        equip.Preview = Child(workshop.PreviewParent, "Preview").AddComponent<SpriteSwapper>();
+        equip.Preview.Sprites = new List<Texture>();
+        equip.Preview.UITextures = new List<UITexture>();
+        equip.SelectionWindow = Child(workshop.PreviewParent, "Selection").AddComponent<UISprite>();
+        equip.PriceRoot = Child(workshop.EquipeButton, "Price");
+        equip.PriceLabel = Child(equip.PriceRoot, "Label").AddComponent<UILabel>();
+
+        ModuleUpgradeRoot upgrades = Child(go, "Upgrades").AddComponent<ModuleUpgradeRoot>();
+        upgrades.Filter = Child(upgrades.gameObject, "Filter");
+        upgrades.SelectionWindow = Child(upgrades.gameObject, "Selection").AddComponent<UISprite>();
+        upgrades.Upgrade01 = Upgrade(upgrades, equip, BossMonoBehavior.BossPartCannonType.UpgradeA);
+        upgrades.Upgrade02 = Upgrade(upgrades, equip, BossMonoBehavior.BossPartCannonType.UpgradeB);
+        upgrades.Upgrade03 = Upgrade(upgrades, equip, BossMonoBehavior.BossPartCannonType.UpgradeC);
+
+        BossInventory inventory = workshop.Inventory = Child(go, "Inventory").AddComponent<BossInventory>();
+        inventory.Panel = inventory.gameObject.AddComponent<UIPanel>();
+        inventory.DragPanel = Child(inventory.gameObject, "Drag").AddComponent<UIDraggablePanel>();
+        inventory.DragPanel.gameObject.AddComponent<UIPanel>();
+        inventory.InventoryGrid = Child(inventory.DragPanel.gameObject, "Grid").AddComponent<UIGrid>();
+        GameObject selector = inventory.ModuleSelectorPrefab = Child(go, "ModuleSelector");
+        selector.SetActive(false);
+        selector.AddComponent<BoxCollider>();
+        ModuleSelector module = selector.AddComponent<ModuleSelector>();
+        module.Sprite = Child(selector, "Sprite").AddComponent<UISprite>();
+        module.Outline = Child(selector, "Outline");
+        module.UpgradeRoot = upgrades;
+        module.EquipeButton = equip;
+
+        BossModuleRoot slots = workshop.ModuleRoot = Child(go, "Slots").AddComponent<BossModuleRoot>();
+        slots.UpgradeRoot = upgrades;
+        slots.MoveModule = Slot(slots, ModuleType.MOVE, equip);
+        slots.ShortModuleLeft = Slot(slots, ModuleType.SHORT, equip);
+        slots.ShortModuleRight = Slot(slots, ModuleType.SHORT, equip);
+        slots.ShortModuleLeft.SameTypeSlot = slots.ShortModuleRight;
+        slots.ShortModuleRight.SameTypeSlot = slots.ShortModuleLeft;
+        slots.LongModule = Slot(slots, ModuleType.LONG, equip);
+        slots.FrontModule = Slot(slots, ModuleType.FRONT_DECO, equip);
+        slots.BackModule = Slot(slots, ModuleType.BACK_DECO, equip);
+        go.SetActive(true);
+        return workshop;
+    }
+
+    private static ModuleSlot Slot(BossModuleRoot slots, ModuleType type, EquipeModuleButton equip)
+    {
+        GameObject go = Child(slots.gameObject, type.ToString());
+        go.AddComponent<UIButton>();
+        ModuleSlot slot = go.AddComponent<ModuleSlot>();
+        slot.ModuleType = type;
+        slot.Inventory = equip.Workshop.Inventory;
+        slot.UpgradeRoot = slots.UpgradeRoot.gameObject;
+        slot.Visual = Child(go, "Visual").AddComponent<UISprite>();
+        slot.Outline = Child(go, "Outline");
+        slot.EquipeButton = equip;
+        return slot;
+    }
+
+    private static ModuleUpgradeSelector Upgrade(ModuleUpgradeRoot root, EquipeModuleButton equip, BossMonoBehavior.BossPartCannonType index)
+    {
+        GameObject go = Child(root.gameObject, index.ToString());
+        go.AddComponent<UIButton>();
+        ModuleUpgradeSelector upgrade = go.AddComponent<ModuleUpgradeSelector>();
+        upgrade.UpgradeIndex = index;
+        upgrade.Root = root;
+        upgrade.EquipButton = equip;
+        upgrade.OnButton = Child(go, "On");
+        upgrade.OffButton = Child(go, "Off");
+        upgrade.LockInfoOn = Child(go, "LockOn");
+        upgrade.LockInfoOff = Child(go, "LockOff");
+        return upgrade;
     }
 
     private static void OfflinePlayer()
@@ -591,7 +802,7 @@ public class MetaJobTests : EngineTest
     }
 
     /// <summary>The achievements manager as the first scene holds it, with the shipped CSV.</summary>
-    private static SuccesManager Succes()
+    internal static SuccesManager Succes()
     {
         GameObject go = new GameObject("SuccesManager");
         go.SetActive(false);
@@ -602,7 +813,7 @@ public class MetaJobTests : EngineTest
     }
 
     /// <summary>What the hub leaves for the meta panels: its inventory and the item catalogue (no scene Awake).</summary>
-    private static LevelCreation Hub()
+    internal static LevelCreation Hub()
     {
         GameObject items = new GameObject("MacroItemInfos");
         items.AddComponent<MacroItemInfos>().Items = new List<ItemInfos>();
@@ -610,6 +821,9 @@ public class MetaJobTests : EngineTest
         go.SetActive(false);
         LevelCreation hub = go.AddComponent<LevelCreation>();
         hub.Inventory = new Inventory();
+        hub.MoneyLabel = Child(go, "MoneyLabel").AddComponent<UILabel>();
+        hub.KeyLabel = Child(go, "KeyLabel").AddComponent<UILabel>();
+        hub.HardCurrencyLabel = Child(go, "HardCurrencyLabel").AddComponent<UILabel>();
         LevelCreation.Instance = hub;
         return hub;
     }
@@ -674,7 +888,12 @@ public class MetaJobTests : EngineTest
         return row;
     }
 
-    private static GameObject Child(GameObject parent, string name)
+    private static void ClearSessionCache(System.Type type, string field)
+    {
+        ((System.Collections.IDictionary)type.GetField(field, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
+    }
+
+    internal static GameObject Child(GameObject parent, string name)
     {
         GameObject go = new GameObject(name);
         go.transform.parent = parent.transform;

@@ -20,14 +20,9 @@ public class SplashTests : EngineTest
         Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + FreePort());
         try
         {
-            GameObject uiRoot = new GameObject("UIRoot");
-            GameObject splash = new GameObject("Splash");
-            splash.SetActive(false);
-            SplashScene scene = splash.AddComponent<SplashScene>();
-            scene.UIRoot = uiRoot;
-            scene.SplashCamera = new GameObject("SplashCamera").AddComponent<Camera>();
-            scene.Scene16_9 = "IntroAnim";
-            splash.SetActive(true);
+            SplashScene scene = BuildSplash();
+            GameObject splash = scene.gameObject;
+            GameObject uiRoot = scene.UIRoot;
 
             Assert.IsType<NetworkWrapperOffline>(NetworkWrapper.Instance);
             Assert.Null(GameTools.Player);
@@ -81,14 +76,7 @@ public class SplashTests : EngineTest
         using (Online online = new Online())
         {
             online.Server.Maintenance = "Back at noon";
-            GameObject uiRoot = new GameObject("UIRoot");
-            GameObject splash = new GameObject("Splash");
-            splash.SetActive(false);
-            SplashScene scene = splash.AddComponent<SplashScene>();
-            scene.UIRoot = uiRoot;
-            scene.SplashCamera = new GameObject("SplashCamera").AddComponent<Camera>();
-            scene.Scene16_9 = "IntroAnim";
-            splash.SetActive(true);
+            BuildSplash();
 
             online.RunUntil(() => Object.FindObjectOfType(typeof(ServerMaintenance)) != null);
             EngineLoop.RunSeconds(1f);
@@ -108,13 +96,21 @@ public class SplashTests : EngineTest
             GameObject camera = new GameObject("MainCamera");
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
-            EngineLoop.RunSeconds(260f);
+            GameObject shop = new GameObject("ShopButton");
+            shop.AddComponent<BoxCollider>();
+            int taps = 0;
+            shop.AddComponent<UIButton>().onClick.Add(new EventDelegate(() => taps++));
+            // The watchdog counts from the first network call (time 0), 270 s without a touch.
+            EngineLoop.RunSeconds(265f - Time.realtimeSinceStartup);
             Assert.Null(DisconnectionInactivity.Instance);
 
-            EngineLoop.RunSeconds(15f);
+            EngineLoop.RunSeconds(10f);
             Assert.NotNull(DisconnectionInactivity.Instance);
             Assert.False(camera.activeSelf);
             Assert.InRange(int.Parse(DisconnectionInactivity.Instance.Counter.text), 20, 29);
+            // While it is up, the game's buttons do not answer.
+            shop.GetComponent<UIButton>().OnPress(true);
+            Assert.Equal(0, taps);
 
             // A tap within the countdown gives the game back.
             Input.SetMouseButton(0, true);
@@ -124,6 +120,8 @@ public class SplashTests : EngineTest
             EngineLoop.RunSeconds(200f);
             Assert.Null(DisconnectionInactivity.Instance);
             Assert.True(camera.activeSelf);
+            shop.GetComponent<UIButton>().OnPress(true);
+            Assert.Equal(1, taps);
 
             // Left alone past the countdown, a tap restarts the game from the splash.
             EngineLoop.RunSeconds(110f);
@@ -152,5 +150,18 @@ public class SplashTests : EngineTest
             online.RunUntil(() => ConnectionTroubles.Instance == null);
             Assert.Equal(4, (int)online.Stored("Bob")["data"]["Keys"]);
         }
+    }
+
+    /// <summary>The Splash scene as the start builds it (start/Program.cs); Awake runs when it is activated.</summary>
+    internal static SplashScene BuildSplash()
+    {
+        GameObject splash = new GameObject("Splash");
+        splash.SetActive(false);
+        SplashScene scene = splash.AddComponent<SplashScene>();
+        scene.UIRoot = new GameObject("UIRoot");
+        scene.SplashCamera = new GameObject("SplashCamera").AddComponent<Camera>();
+        scene.Scene16_9 = "IntroAnim";
+        splash.SetActive(true);
+        return scene;
     }
 }
