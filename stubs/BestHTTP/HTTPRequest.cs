@@ -1,4 +1,5 @@
 // Stand-in for Best HTTP (HTTP client library): HTTPRequest, one HTTP call sent over System.Net.Http.HttpClient; its callback runs on the engine's main loop; GAME_SERVER redirects it (UnityEngine.ServerRedirect).
+// Calls go out one after the other in the order they were sent, so that runs are repeatable.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -16,6 +17,8 @@ namespace BestHTTP
         readonly Dictionary<string, string> m_headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         readonly List<KeyValuePair<string, string>> m_fields = new List<KeyValuePair<string, string>>();
         CancellationTokenSource m_abort;
+        static readonly object s_orderLock = new object();
+        static Task s_previous = Task.CompletedTask;
 
         public HTTPRequest(Uri uri, HTTPMethods methodType, OnRequestFinishedDelegate callback)
         {
@@ -86,7 +89,10 @@ namespace BestHTTP
             Response = null;
             m_abort = new CancellationTokenSource();
             CancellationToken abort = m_abort.Token;
-            Task.Run(() => Run(abort));
+            lock (s_orderLock)
+            {
+                s_previous = s_previous.ContinueWith(_ => Run(abort)).Unwrap();
+            }
             return this;
         }
 
