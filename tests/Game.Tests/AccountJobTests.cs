@@ -37,6 +37,39 @@ public class AccountJobTests : EngineTest
     }
 
     /// <summary>
+    /// Account creation online: the creation button creates the account on the server (Player/Create), the
+    /// player is pulled back as LevelCreation.PlayerReceived does, and the same name is refused the second time.
+    /// </summary>
+    [Fact]
+    public void AccountIsCreatedOnTheServerPulledBackAndItsNameRefusedTheSecondTime()
+    {
+        using (Online online = new Online())
+        {
+            GameTools.SetPlayerID(0);
+            LoginSceneController controller = BuildLoginScene();
+            CreateNewProfilButton button = controller.NewProfilButton;
+            EngineLoop.Run(1);
+            controller.SelectorGrid.transform.GetChild(2).gameObject.SendMessage("OnClick");
+            Type(controller, "Alice");
+
+            button.OnClickButton();
+            online.RunUntil(() => button.VideoParent.activeSelf);
+            Assert.Equal("Alice", GameTools.GetPlayerPseudo());
+
+            NetworkPlayer player = null;
+            NetworkWrapper.Instance.PullPlayer(GameTools.GetPlayerPseudo(), GameTools.GetPlayerHash(), (state, node) => player = new NetworkPlayer(GameTools.GetPlayerPseudo(), node));
+            online.RunUntil(() => player != null);
+            Assert.Equal("Alice", player.Name);
+            Assert.Equal(2, player.ColorID);
+            Assert.Equal(500, player.Elo);
+            Assert.True(player.ID > 0);
+
+            button.OnClickButton();
+            online.RunUntil(() => controller.LabelError.text == "Login_3");
+        }
+    }
+
+    /// <summary>
     /// The first run's path: the player pre-created by the title screen finalizes the account with its name and
     /// colour, and, with no ad to watch, goes on through the loading screen to the hub.
     /// </summary>
