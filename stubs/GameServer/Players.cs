@@ -56,7 +56,7 @@ namespace GameServerStandIn
             calls["Player/Activateboost"] = ActivateBoost;
             calls["Player/UpdateBoss"] = q => Change(q, p => p["boss"] = Parse(q["definition"]));
             calls["Player/ActivateBoss"] = q => Change(q, p => p["boss_state"] = 1);
-            calls["Player/TryBossOfTheDay"] = q => Change(q, p => p["boss_of_the_day"] = new JsonObject { ["state"] = Int(q, "victory") == 1 ? 2 : 1, ["remaining_time"] = SecondsToMidnight() });
+            calls["Player/TryBossOfTheDay"] = q => Change(q, p => { JsonObject day = Obj(p, "boss_of_the_day"); day["state"] = Int(q, "victory") == 1 ? 2 : 1; day["remaining_time"] = SecondsToMidnight(); });
             calls["Player/BeatBoss"] = q => Change(q, p => { });
             calls["Player/InviteFriends"] = q => Change(q, p => { });
             calls["Player/RegisterExternal"] = q => Change(q, p => { p["external_type"] = Text(q, "external_type"); p["external_id"] = Text(q, "external_id"); });
