@@ -88,16 +88,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
                 NetworkWrapper.Instance.StoreGame(new GameStoreDatas(true, 939, 944, new JSONClass(), string.Empty, 0, 0, new JSONClass()));
             }
             NetworkWrapper.Instance.PullPlayer("Bob", OfflineVersion.Hash, (state, node) => GameTools.Player = new NetworkPlayer("Bob", node));
-            Hub();
-            RankingPanelController ranking = Ranking();
-            LevelCreation.Instance.PanelRanking = ranking.GetComponent<UIPanel>();
-            EngineLoop.Run(1);
-
-            // A new session: the hub keeps each league's list and curve for the whole session.
-            ClearSessionCache(typeof(LevelCreation), "m_preloadOnLeagueHandler");
-            ClearSessionCache(typeof(RankingPanelController), "m_preloadedRanks");
-            LevelCreation.Instance.PreloadLeagueRanking();
-            ranking.CallAwake();
+            RankingPanelController ranking = OpenRanking();
             EngineLoop.Run(90);
 
             string[] names = new string[4];
@@ -134,15 +125,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
                 server.Player(name, 1, p => p["elo"] = elo);
             }
             server.Player("Dan", 2, p => p["elo"] = 900);
-            Hub();
-            RankingPanelController ranking = Ranking();
-            LevelCreation.Instance.PanelRanking = ranking.GetComponent<UIPanel>();
-            EngineLoop.Run(1);
-
-            ClearSessionCache(typeof(LevelCreation), "m_preloadOnLeagueHandler");
-            ClearSessionCache(typeof(RankingPanelController), "m_preloadedRanks");
-            LevelCreation.Instance.PreloadLeagueRanking();
-            ranking.CallAwake();
+            RankingPanelController ranking = OpenRanking();
             server.RunUntil(() => ranking.Grid.transform.Find("Entry_001").GetComponent<RankingUIEntryContainer>().NameLabel.text == "Bea");
 
             string[] names = new string[5];
@@ -886,6 +869,21 @@ public class MetaJobTests : EngineTest, System.IDisposable
         entry.PlatiniumName = Child(row, "PlatiniumName");
         entry.Zoom = Child(row, "Zoom");
         return row;
+    }
+
+    /// <summary>The hub with its ranking panel, in a new session (the hub keeps each league's list and curve for the
+    /// whole session): the leagues preloaded as the hub does and the panel opened.</summary>
+    private static RankingPanelController OpenRanking()
+    {
+        Hub();
+        RankingPanelController ranking = Ranking();
+        LevelCreation.Instance.PanelRanking = ranking.GetComponent<UIPanel>();
+        EngineLoop.Run(1);
+        ClearSessionCache(typeof(LevelCreation), "m_preloadOnLeagueHandler");
+        ClearSessionCache(typeof(RankingPanelController), "m_preloadedRanks");
+        LevelCreation.Instance.PreloadLeagueRanking();
+        ranking.CallAwake();
+        return ranking;
     }
 
     private static void ClearSessionCache(System.Type type, string field)
