@@ -17,9 +17,9 @@ public class BossMonoBehavior : UnitMonoBehaviour
         UpgradeA,
         UpgradeB,
         UpgradeC,
-        None = Basic,
-        BaseCannon = Basic,
-        BossCannonWeapon = Basic,
+        None,
+        BaseCannon,
+        BossCannonWeapon,
     }
 
     public int ShootAreaDamage;

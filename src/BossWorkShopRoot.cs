@@ -499,7 +499,8 @@ public class BossWorkShopRoot : MonoBehaviour
 
         var bossBehaviour = m_bossGameObject.GetComponent<BossGenericMonoBehavior>();
 
-        // A None (Basic) upgrade plays no animation. Any other value plays the upgrade.
+        // A None upgrade plays no animation. Basic and any other value pass true or false to the
+        // same call.
         if(BossData.Cannon0.Upgrade != BossPartCannonType.None)
         {
             bossBehaviour.PlayUpgradeCannon0(BossData.Cannon0.Upgrade == BossPartCannonType.Basic);
