@@ -47,12 +47,13 @@ namespace GameServerStandIn
         public Players Players { get; private set; }
         public Shop Shop { get; private set; }
 
-        /// <summary>The players and the catalogue are read from players.json and catalogue.json in dataFolder (default: beside the program).</summary>
+        /// <summary>The players' data files and the catalogue (catalogue.json) are read from dataFolder (default: beside the program).</summary>
         public GameServer(string dataFolder = null)
         {
             dataFolder = dataFolder ?? AppContext.BaseDirectory;
-            Players = new Players(Path.Combine(dataFolder, "players.json"));
+            Players = new Players(dataFolder);
             Shop = new Shop(Path.Combine(dataFolder, "catalogue.json"), Players);
+            Players.Shop = Shop;
             Players.Register(m_calls);
             Shop.Register(m_calls);
         }

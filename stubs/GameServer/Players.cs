@@ -1,6 +1,8 @@
 // Stand-in for the game's server: the players, their sessions and the stored games, in memory, and the Player/*,
-// Game/*, Ladder/* and Debug/* calls. A player is kept under the names the client reads (NetworkPlayer); the
-// opponents of players.json are loaded at start.
+// Game/*, Ladder/* and Debug/* calls. A player is kept under the names the client reads (NetworkPlayer). Data files
+// read at start: the opponents (players.json), the news sent with each connection (news.json), the bosses of the day
+// (bosses.json), the daily quests (quests.json), the gift codes redeemed for players (gifts.json) and the prisms that
+// achievement steps pay (achievements.json).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -13,6 +15,10 @@ namespace GameServerStandIn
     public class Players
     {
         const int Colours = 6;
+        /// <summary>The wait between two free packs, as FreeBoosterManager counts it.</summary>
+        const int FreePackWait = 8 * 3600;
+        /// <summary>The tips a new player still has to see: 0 to 4 (bit i for tip i), as the opponents of NetworkWrapperOffline carry them.</summary>
+        const int NewPlayerTips = 31;
         static readonly int[] s_leagueElo = { 800, 1200, 2000 };
 
         readonly List<JsonObject> m_players = new List<JsonObject>();
@@ -20,13 +26,30 @@ namespace GameServerStandIn
         int m_nextId = 1;
         int m_nextSession = 1;
 
-        /// <summary>The news sent with every connection (last_news: title, content).</summary>
-        public readonly JsonArray News = new JsonArray();
+        readonly JsonArray m_news;
+        readonly List<JsonObject> m_bosses;
+        readonly List<JsonObject> m_quests;
+        readonly List<JsonObject> m_gifts;
+        readonly JsonObject m_achievements;
 
-        public Players(string file)
+        /// <summary>The store, which picks the cards that attacks, bosses and the free pack drop.</summary>
+        public Shop Shop;
+
+        /// <summary>Reads the data files of the folder.</summary>
+        public Players(string folder)
         {
-            foreach (JsonNode player in JsonNode.Parse(File.ReadAllText(file)).AsArray())
+            foreach (JsonNode player in Read(folder, "players.json").AsArray())
                 Add(NewPlayer(player["name"].GetValue<string>(), player["color"].GetValue<int>(), "en"), (JsonObject)player);
+            m_news = Read(folder, "news.json").AsArray();
+            m_bosses = Read(folder, "bosses.json").AsArray().Select(b => b.AsObject()).ToList();
+            m_quests = Read(folder, "quests.json").AsArray().Select(b => b.AsObject()).ToList();
+            m_gifts = Read(folder, "gifts.json").AsArray().Select(b => b.AsObject()).ToList();
+            m_achievements = Read(folder, "achievements.json").AsObject();
+        }
+
+        static JsonNode Read(string folder, string file)
+        {
+            return JsonNode.Parse(File.ReadAllText(Path.Combine(folder, file)));
         }
 
         public void Register(Dictionary<string, Func<JsonObject, Reply>> calls)
@@ -41,35 +64,35 @@ namespace GameServerStandIn
             calls["Player/Update"] = q => Change(q, p => Merge(p, Parse(q["fields"]).AsObject()));
             calls["Player/SetData"] = q => Change(q, p => Obj(p, "data")[Text(q, "key")] = q["value"]?.DeepClone());
             calls["Player/SetSkin"] = q => Change(q, p => p["clothing"] = Int(q, "skin_id"));
-            calls["Player/GetGiftCode"] = q => Change(q, p => { });
-            calls["Player/TryToWinKey"] = q => Change(q, p => { });
+            calls["Player/GetGiftCode"] = GetGiftCode;
+            calls["Player/TryToWinKey"] = TryToWinKey;
             calls["Player/StartAttack"] = StartAttack;
-            calls["Player/GetCard"] = q => Change(q, p => { });
-            calls["Player/GetCardBoss"] = q => Change(q, p => { });
+            calls["Player/GetCard"] = q => Change(q, p => TakeDrop(p, Int(q, "slot")));
+            calls["Player/GetCardBoss"] = q => Change(q, p => TakeDrop(p, -Int(q, "slot")));
             calls["Player/CollectCard"] = q => Change(q, p => AddCard(p, Text(q, "item_id"), Int(q, "card_id"), true));
             calls["Player/UnlockItem"] = q => Change(q, p => Obj(p, "hidden_collection")[Text(q, "item_id")] = q["upgrade"] == null ? "0" : Text(q, "upgrade"));
             calls["Player/GetPieces"] = q => Change(q, p => p["pillaging_pieces"] = Pieces(p, Int(q, "territory_id"), Int(q, "circle_index"), false));
             calls["Player/PillagePieces"] = PillagePieces;
             calls["Player/UseKey"] = q => Change(q, p => Obj(p, "data")["Keys"] = Math.Max(0, Int(Obj(p, "data"), "Keys") - 1));
             calls["Player/ModifyAchievement"] = ModifyAchievement;
-            calls["Player/UpdateDailyQuest"] = q => Change(q, p => Obj(p, "current_daily_quests")[Text(q, "id")] = new JsonObject { ["variable_count"] = Int(q, "variable_count"), ["state_id"] = Int(q, "state") });
+            calls["Player/UpdateDailyQuest"] = q => Change(q, p => UpdateDailyQuest(p, q));
             calls["Player/Activateboost"] = ActivateBoost;
             calls["Player/UpdateBoss"] = q => Change(q, p => p["boss"] = Parse(q["definition"]));
             calls["Player/ActivateBoss"] = q => Change(q, p => p["boss_state"] = 1);
-            calls["Player/TryBossOfTheDay"] = q => Change(q, p => { JsonObject day = Obj(p, "boss_of_the_day"); day["state"] = Int(q, "victory") == 1 ? 2 : 1; day["remaining_time"] = SecondsToMidnight(); });
-            calls["Player/BeatBoss"] = q => Change(q, p => { });
-            calls["Player/InviteFriends"] = q => Change(q, p => { });
+            calls["Player/TryBossOfTheDay"] = TryBossOfTheDay;
+            calls["Player/BeatBoss"] = BeatBoss;
+            calls["Player/InviteFriends"] = InviteFriends;
             calls["Player/RegisterExternal"] = q => Change(q, p => { p["external_type"] = Text(q, "external_type"); p["external_id"] = Text(q, "external_id"); });
             calls["Player/SendEvent"] = q => Reply.Ok(new JsonObject());
             calls["Player/SendEvents"] = q => Reply.Ok(new JsonObject());
-            calls["Player/GetFacebookLinkedAccount"] = q => Reply.Status(422);
-            calls["Player/GetGPGLinkedAccount"] = q => Reply.Status(422);
+            calls["Player/GetFacebookLinkedAccount"] = q => Linked("FACEBOOK", Text(q, "access_token"));
+            calls["Player/GetGPGLinkedAccount"] = q => Linked("GOOGLEPLAY", Text(q, "id_token"));
             calls["Debug/Delete"] = q => { m_players.Remove(Find(Text(q, "name"))); return Reply.Ok(new JsonObject()); };
             calls["Debug/GetHash"] = q => Find(Text(q, "name")) is JsonObject p ? Reply.Ok(new JsonObject { ["value"] = Text(p, "security_hash") }) : Reply.Status(404);
             calls["Game/Store"] = Store;
             calls["Game/GetStats"] = q => Reply.Ok(new JsonObject { ["stats"] = Stats(m_games) });
-            calls["Game/GetColorWarState"] = q => Reply.Ok(ColorWar());
-            calls["Game/TakeAward"] = q => Reply.Ok(new JsonObject { ["stats"] = Stats(m_games) });
+            calls["Game/GetColorWarState"] = q => Authenticate(q) is JsonObject p ? Reply.Ok(ColorWar(p)) : Reply.Status(403);
+            calls["Game/TakeAward"] = q => Change(q, p => p["award_taken"] = Date(Monday().AddDays(-7)));
             calls["Ladder/GetTopsByLeague"] = q => Reply.Ok(new JsonObject { ["list"] = Ladder(Ranked().Where(p => League(p) == Int(q, "league")).Take(Math.Max(1, Int(q, "limit")))) });
             calls["Ladder/GetRanks"] = q => Reply.Ok(new JsonObject { ["ranks"] = Ranks(Int(q, "league"), Int(q, "division")) });
             calls["Ladder/GetFriendsRanking"] = GetFriendsRanking;
@@ -102,7 +125,7 @@ namespace GameServerStandIn
                 ["id"] = m_nextId++, ["name"] = name, ["security_hash"] = Guid.NewGuid().ToString("N"), ["lang"] = lang,
                 ["level"] = 1, ["xp"] = 0, ["money"] = 0, ["hard_currency"] = 0, ["elo"] = 500, ["color"] = color,
                 ["tutorial_step"] = 0, ["current_title"] = 0, ["war_fighter"] = 0, ["invite_remaining"] = 0, ["invite_friends_price"] = 0,
-                ["clothing"] = 0, ["free_booster_remaining_time"] = 0, ["game_version"] = "", ["data"] = new JsonObject(),
+                ["clothing"] = 0, ["game_version"] = "", ["data"] = new JsonObject { ["ToolTipsId"] = NewPlayerTips },
                 ["map_unlocked"] = "", ["current_grade_medals"] = "", ["mercenaries"] = "", ["pillaging_pieces"] = "",
                 ["unviewed"] = new JsonArray(), ["revenge_done"] = new JsonArray(), ["current_boost"] = new JsonArray(),
                 ["create_date"] = Date(DateTime.Now),
@@ -169,7 +192,7 @@ namespace GameServerStandIn
                 return Reply.Status(403);
             player["session_id"] = m_nextSession++;
             player["push_token"] = Text(q, "push_token");
-            return Reply.Ok(new JsonObject { ["shop_version"] = 1, ["session_id"] = Int(player, "session_id"), ["last_news"] = News.DeepClone() });
+            return Reply.Ok(new JsonObject { ["shop_version"] = 1, ["session_id"] = Int(player, "session_id"), ["last_news"] = m_news.DeepClone() });
         }
 
         /// <summary>The whole stored player, its ranks and the server time; the games it has not seen are sent once.</summary>
@@ -178,6 +201,7 @@ namespace GameServerStandIn
             JsonObject player = Authenticate(q);
             if (player == null)
                 return Reply.Status(403);
+            Today(player);
             JsonObject answer = Public(player);
             answer["time_server"] = new JsonObject { ["date"] = Date(DateTime.Now) };
             player["unviewed"] = new JsonArray();
@@ -189,6 +213,9 @@ namespace GameServerStandIn
         {
             JsonObject copy = player.DeepClone().AsObject();
             copy.Remove("security_hash");
+            copy["free_booster_remaining_time"] = (int)Math.Max(0, Int(player, "free_booster_next") - DateTimeOffset.Now.ToUnixTimeSeconds());
+            if (copy["boss_of_the_day"] is JsonObject day)
+                day["remaining_time"] = SecondsToMidnight();
             List<JsonObject> ranked = Ranked().ToList();
             copy["rank"] = new JsonObject
             {
@@ -226,6 +253,97 @@ namespace GameServerStandIn
             return Reply.Ok(new JsonObject());
         }
 
+        /// <summary>
+        /// A new day for the player: the day's boss to fight (bosses.json in turn, one a day) and three of the quests
+        /// of quests.json in turn, with no progress yet.
+        /// </summary>
+        void Today(JsonObject player)
+        {
+            string today = DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+            if (Text(player, "day") == today)
+                return;
+            player["day"] = today;
+            int day = (int)(DateTime.Today - DateTime.UnixEpoch).TotalDays;
+            player["boss_of_the_day"] = new JsonObject { ["state"] = 0, ["boss"] = m_bosses[day % m_bosses.Count].DeepClone() };
+            JsonObject quests = new JsonObject();
+            for (int i = 0; i < Math.Min(3, m_quests.Count); i++)
+            {
+                JsonObject quest = m_quests[(day * 3 + i) % m_quests.Count].DeepClone().AsObject();
+                string id = Text(quest, "id");
+                quest.Remove("id");
+                quests[id] = quest;
+            }
+            player["daily_quests"] = quests;
+            player["current_daily_quests"] = new JsonObject();
+        }
+
+        /// <summary>The gift codes redeemed for the player (gifts.json) and not yet given: their gold, prisms and keys are added, once.</summary>
+        Reply GetGiftCode(JsonObject q)
+        {
+            JsonObject player = Authenticate(q);
+            if (player == null)
+                return Reply.Status(403);
+            JsonArray given = player["gift_codes"] as JsonArray ?? new JsonArray();
+            player["gift_codes"] = given;
+            JsonObject gift = new JsonObject { ["money"] = 0, ["hard_currency"] = 0, ["keys"] = 0 };
+            foreach (JsonObject code in m_gifts.Where(g => string.Equals(Text(g, "name"), Text(player, "name"), StringComparison.OrdinalIgnoreCase)))
+            {
+                if (given.Any(c => Text(code, "code") == c.GetValue<string>()))
+                    continue;
+                given.Add(Text(code, "code"));
+                foreach (string key in new[] { "money", "hard_currency", "keys" })
+                    gift[key] = Int(gift, key) + Int(code, key);
+            }
+            player["money"] = Int(player, "money") + Int(gift, "money");
+            player["hard_currency"] = Int(player, "hard_currency") + Int(gift, "hard_currency");
+            Obj(player, "data")["Keys"] = Int(Obj(player, "data"), "Keys") + Int(gift, "keys");
+            return Reply.Ok(gift);
+        }
+
+        /// <summary>A key is won at the first try of each day (won 1), not at the others (won 0).</summary>
+        Reply TryToWinKey(JsonObject q)
+        {
+            JsonObject player = Authenticate(q);
+            if (player == null)
+                return Reply.Status(403);
+            string today = DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+            bool won = Text(player, "key_won") != today;
+            if (won)
+            {
+                player["key_won"] = today;
+                Obj(player, "data")["Keys"] = Int(Obj(player, "data"), "Keys") + 1;
+            }
+            return Reply.Ok(new JsonObject { ["won"] = won ? 1 : 0 });
+        }
+
+        /// <summary>
+        /// The account that RegisterExternal linked to the sign-in (status 0, name, hash and colour), or 422 when none is.
+        /// The sign-in stand-ins have no token service, so a token stands for the sign-in's own id.
+        /// </summary>
+        Reply Linked(string type, string token)
+        {
+            JsonObject player = string.IsNullOrEmpty(token) ? null : Named().FirstOrDefault(p => Text(p, "external_type") == type && Text(p, "external_id") == token);
+            if (player == null)
+                return Reply.Status(422);
+            return Reply.Ok(new JsonObject { ["name"] = Text(player, "name"), ["security_hash"] = Text(player, "security_hash"), ["color"] = Int(player, "color") });
+        }
+
+        /// <summary>
+        /// The invited friends who already play (players linked to Facebook, at most the count invited) win the player a
+        /// prism each, while invitations remain.
+        /// </summary>
+        Reply InviteFriends(JsonObject q)
+        {
+            JsonObject player = Authenticate(q);
+            if (player == null)
+                return Reply.Status(403);
+            int count = Math.Min(Int(q, "count"), Int(player, "invite_remaining"));
+            int won = Math.Min(count, Named().Count(p => p != player && Text(p, "external_type") == "FACEBOOK"));
+            player["invite_remaining"] = Int(player, "invite_remaining") - Math.Max(0, count);
+            player["hard_currency"] = Int(player, "hard_currency") + won;
+            return Reply.Ok(new JsonObject { ["won"] = won });
+        }
+
         #endregion
 
         #region progress
@@ -236,7 +354,78 @@ namespace GameServerStandIn
             if (player == null)
                 return Reply.Status(403);
             player["attack"] = new JsonObject { ["defender"] = Int(q, "defender"), ["area_id"] = Int(q, "area_id"), ["elo_lost_if_leave"] = Int(q, "elo_lost_if_leave") };
-            return Reply.Ok(new JsonObject { ["defender_cheater"] = 0 });
+            player["drops"] = new JsonObject();
+            JsonObject answer = new JsonObject { ["defender_cheater"] = 0 };
+            // A silver card lies on the first defended tile of the attacked area.
+            JsonObject defender = FindById(Int(q, "defender"));
+            JsonArray items = defender == null ? null : (Parse(defender["map_informations"]) as JsonObject)?[Text(q, "area_id")]?["items"] as JsonArray;
+            int slot = items == null ? -1 : items.Select(i => Int(i.AsObject(), "id")).ToList().FindIndex(id => id != 0);
+            if (slot >= 0)
+                answer["current_drop"] = new JsonObject { [slot.ToString()] = Drop(player, slot, "Carte_argent") };
+            return Reply.Ok(answer);
+        }
+
+        /// <summary>A card of the rarity that the player finds on a slot, kept there until GetCard takes it (server rarity: 1 silver, 2 gold, 3 platinum).</summary>
+        JsonObject Drop(JsonObject player, int slot, string rarity)
+        {
+            JsonObject card = Shop.PickCard(player, rarity);
+            JsonObject drop = new JsonObject { ["item_id"] = Text(card, "item_id"), ["card_id"] = Int(card, "card_id"), ["rarity"] = Array.IndexOf(Shop.Rarities, rarity) + 1 };
+            Obj(player, "drops")[slot.ToString()] = drop.DeepClone();
+            return drop;
+        }
+
+        /// <summary>The card kept on the slot enters the collection (not collected yet), once.</summary>
+        static void TakeDrop(JsonObject player, int slot)
+        {
+            JsonObject drops = Obj(player, "drops");
+            if (drops[slot.ToString()] is JsonObject drop)
+            {
+                AddCard(player, Text(drop, "item_id"), Int(drop, "card_id"), false);
+                drops.Remove(slot.ToString());
+            }
+        }
+
+        /// <summary>A try at the boss of the day leaves it to retry; a victory closes it for the day and drops a gold card (GetCard slot -1).</summary>
+        Reply TryBossOfTheDay(JsonObject q)
+        {
+            JsonObject player = Authenticate(q);
+            if (player == null)
+                return Reply.Status(403);
+            JsonObject day = Obj(player, "boss_of_the_day");
+            if (Int(q, "victory") != 1)
+            {
+                day["state"] = 1;
+                return Reply.Ok(new JsonObject());
+            }
+            day["state"] = 2;
+            return Reply.Ok(new JsonObject { ["drop"] = new JsonArray(Drop(player, -1, "Carte_or")) });
+        }
+
+        /// <summary>The defender's active boss is beaten (destroyed until its owner repairs it); the victory drops a gold card (GetCard slot -1).</summary>
+        Reply BeatBoss(JsonObject q)
+        {
+            JsonObject player = Authenticate(q);
+            if (player == null)
+                return Reply.Status(403);
+            JsonObject defender = FindById(Int(q, "defender"));
+            if (defender != null && Int(defender, "boss_state") == 2)
+                defender["boss_state"] = 3;
+            return Reply.Ok(new JsonObject { ["drop"] = new JsonArray(Drop(player, -1, "Carte_or")) });
+        }
+
+        /// <summary>The quest of the day keeps the progress and state sent; its reward is paid once, when it is first collected (state 2).</summary>
+        void UpdateDailyQuest(JsonObject player, JsonObject q)
+        {
+            string id = Text(q, "id");
+            JsonObject current = Obj(player, "current_daily_quests");
+            if (!(Obj(player, "daily_quests")[id] is JsonObject quest) || (current[id] is JsonObject old && Int(old, "state_id") == 2))
+                return;
+            current[id] = new JsonObject { ["variable_count"] = Int(q, "variable_count"), ["state_id"] = Int(q, "state") };
+            if (Int(q, "state") != 2)
+                return;
+            string purse = Text(quest, "reward_type") == "HC" ? "hard_currency" : Text(quest, "reward_type") == "SC" ? "money" : "xp";
+            player[purse] = Int(player, purse) + Int(quest, "reward_quantity");
+            player["last_daily_quest_success"] = Date(DateTime.Now);
         }
 
         Reply PillagePieces(JsonObject q)
@@ -274,16 +463,21 @@ namespace GameServerStandIn
             JsonObject player = Authenticate(q);
             if (player == null)
                 return Reply.Status(403);
+            // Each achievement sent replaces the stored one; the steps it passed pay their prisms (achievements.json).
             JsonObject success = Obj(player, "success");
-            foreach (JsonNode entry in q.Where(kv => kv.Value is JsonArray).SelectMany(kv => kv.Value.AsArray()))
+            int prisms = 0;
+            foreach (KeyValuePair<string, JsonNode> sent in Parse(q["success"]).AsObject())
             {
-                foreach (KeyValuePair<string, JsonNode> step in Parse(entry).AsObject())
-                    success[step.Key] = step.Value?.DeepClone();
+                int step = success[sent.Key] is JsonObject old ? Int(old, "current_step") : 0;
+                for (; step < Int(sent.Value.AsObject(), "current_step"); step++)
+                    prisms += m_achievements[sent.Key] is JsonArray steps && step < steps.Count ? steps[step].GetValue<int>() : 0;
+                success[sent.Key] = sent.Value.DeepClone();
             }
-            return Reply.Ok(new JsonObject { ["amount"] = 0, ["cards"] = new JsonArray() });
+            player["hard_currency"] = Int(player, "hard_currency") + prisms;
+            return Reply.Ok(new JsonObject { ["amount"] = prisms, ["cards"] = new JsonArray() });
         }
 
-        /// <summary>A potion (100 XP, 101 gold, 102 chance) runs for an hour; the free pack (900) comes back in a day.</summary>
+        /// <summary>A potion (100 XP, 101 gold, 102 chance) runs for an hour; the free pack (900) drops its cards and comes back after its wait, not before.</summary>
         Reply ActivateBoost(JsonObject q)
         {
             JsonObject player = Authenticate(q);
@@ -292,15 +486,16 @@ namespace GameServerStandIn
             int id = Int(q, "sItemId");
             if (id == 900)
             {
-                player["free_booster_remaining_time"] = 24 * 3600;
+                long now = DateTimeOffset.Now.ToUnixTimeSeconds();
+                if (Int(player, "free_booster_next") > now)
+                    return Reply.Status(403);
+                player["free_booster_next"] = now + FreePackWait;
+                return Reply.Ok(new JsonObject { ["drop"] = Shop.FreePack(player) });
             }
-            else
-            {
-                JsonArray boosts = player["current_boost"].AsArray();
-                foreach (JsonNode old in boosts.Where(b => Int(b.AsObject(), "id") == id).ToList())
-                    boosts.Remove(old);
-                boosts.Add(new JsonObject { ["id"] = id, ["remaining_time"] = 3600 });
-            }
+            JsonArray boosts = player["current_boost"].AsArray();
+            foreach (JsonNode old in boosts.Where(b => Int(b.AsObject(), "id") == id).ToList())
+                boosts.Remove(old);
+            boosts.Add(new JsonObject { ["id"] = id, ["remaining_time"] = 3600 });
             return Reply.Ok(new JsonObject { ["drop"] = new JsonArray() });
         }
 
@@ -363,25 +558,69 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// The season of this week, from the games stored since Monday: after each game a state holds, per colour, one
-        /// piece per victory (the beaten colour) and the points (victories); the season ends next Monday.
+        /// The season of this week (the games stored since Monday; it ends next Monday) and the ladders and colour ranking
+        /// of last week's; the award of last season, until taken, for a player who attacked in it: the better his colour's
+        /// rank, the more rewards its wheel holds (maxlevel), and it stops on the last of them (id).
         /// </summary>
-        JsonObject ColorWar()
+        JsonObject ColorWar(JsonObject player)
         {
-            DateTime monday = DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7));
-            List<JsonObject> season = m_games.Where(g => DateTime.Parse(Text(g, "date"), CultureInfo.InvariantCulture) >= monday).ToList();
+            DateTime monday = Monday();
+            JsonObject current = Season(monday, monday.AddDays(7));
+            JsonObject last = Season(monday.AddDays(-7), monday);
+            JsonArray ranking = current["ranking"].AsArray();
+            current.Remove("ranking");
+            current["endtime"] = Date(monday.AddDays(7));
+            JsonObject answer = new JsonObject { ["last"] = new JsonObject { ["ladders"] = last["ladders"].DeepClone(), ["ranking"] = last["ranking"].DeepClone() }, ["current"] = current };
+            if (Text(player, "award_taken") != Date(monday.AddDays(-7)) && Games(monday.AddDays(-7), monday).Any(g => Int(g, "attacker") == Int(player, "id")))
+            {
+                int rewards = Colours - last["ranking"].AsArray().Select(c => c.GetValue<int>()).ToList().IndexOf(Int(player, "color"));
+                answer["award"] = new JsonObject { ["id"] = rewards, ["maxlevel"] = rewards };
+            }
+            return answer;
+        }
+
+        static DateTime Monday()
+        {
+            return DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7));
+        }
+
+        List<JsonObject> Games(DateTime from, DateTime to)
+        {
+            return m_games.Where(g => DateTime.Parse(Text(g, "date"), CultureInfo.InvariantCulture) >= from && DateTime.Parse(Text(g, "date"), CultureInfo.InvariantCulture) < to).ToList();
+        }
+
+        /// <summary>
+        /// A season's stats, ladders, colour ranking (by points) and states: after each game a state holds, per colour, its
+        /// pieces and points (victories). A victory takes a piece from the beaten colour when it has one; the client animates
+        /// each piece of another colour than its owner's as won from that colour, so the piece won carries the beaten
+        /// colour in that game's state only, and its owner's colour in the later ones.
+        /// </summary>
+        JsonObject Season(DateTime from, DateTime to)
+        {
+            List<JsonObject> season = Games(from, to);
             JsonArray states = new JsonArray();
-            List<int>[] pieces = Enumerable.Range(0, Colours).Select(c => new List<int>()).ToArray();
+            int[] pieces = new int[Colours];
+            int[] points = new int[Colours];
             foreach (JsonObject game in season)
             {
-                if (Int(game, "victory_attacker") == 1)
-                    pieces[Int(game, "attacker_color")].Add(Math.Max(0, Int(game, "defender_color")));
-                states.Add(new JsonObject
+                int winner = Int(game, "victory_attacker") == 1 ? Int(game, "attacker_color") : -1;
+                int beaten = Math.Max(0, Int(game, "defender_color"));
+                if (winner >= 0)
                 {
-                    ["pieces"] = new JsonArray(pieces.Select(p => (JsonNode)new JsonArray(p.Select(x => (JsonNode)x).ToArray())).ToArray()),
-                    ["points"] = new JsonArray(pieces.Select(p => (JsonNode)p.Count).ToArray()),
-                    ["date"] = Text(game, "date"),
-                });
+                    pieces[winner]++;
+                    points[winner]++;
+                    if (beaten != winner && pieces[beaten] > 0)
+                        pieces[beaten]--;
+                }
+                JsonArray colours = new JsonArray();
+                for (int c = 0; c < Colours; c++)
+                {
+                    List<int> owned = Enumerable.Repeat(c, pieces[c]).ToList();
+                    if (c == winner)
+                        owned[owned.Count - 1] = beaten;
+                    colours.Add(new JsonArray(owned.Select(x => (JsonNode)x).ToArray()));
+                }
+                states.Add(new JsonObject { ["pieces"] = colours, ["points"] = new JsonArray(points.Select(p => (JsonNode)p).ToArray()), ["date"] = Text(game, "date") });
             }
             JsonObject ladders = new JsonObject
             {
@@ -390,8 +629,8 @@ namespace GameServerStandIn
                 ["scorers"] = Colour(ByCount(season.Where(g => Int(g, "victory_attacker") == 1).Select(g => Int(g, "attacker_color")))),
                 ["generals"] = Colour(ByCount(Named().Select(p => Int(p, "color")))),
             };
-            JsonObject current = new JsonObject { ["stats"] = Stats(season), ["ladders"] = ladders, ["state"] = states, ["endtime"] = Date(monday.AddDays(7)) };
-            return new JsonObject { ["last"] = new JsonObject(), ["current"] = current };
+            JsonArray ranking = new JsonArray(Enumerable.Range(0, Colours).OrderByDescending(c => points[c]).Select(c => (JsonNode)c).ToArray());
+            return new JsonObject { ["stats"] = Stats(season), ["ladders"] = ladders, ["state"] = states, ["ranking"] = ranking };
         }
 
         static JsonArray Colour(JsonObject byCount)

@@ -1,7 +1,9 @@
 // Stand-in for the game's server: the store. API keys bound to players (Player/CreateApiKey), the catalogue of
 // catalogue.json (Shop/CategoriesList, ArticlesListBy*), purchases (Shop/Buy) paid from the player's gold (SFT) or
 // prisms (PRI) and refused (602) when the player can't pay; a real-money article (FAK) only creates an order, which
-// is paid only when billing's receipt comes back (Shop/MobileValidateOrder).
+// is paid only when billing's receipt comes back (Shop/MobileValidateOrder) and a test's own call
+// (TestOnlyMarkReceiptPaid) marked that receipt paid; every other receipt is refused. The cards that packs, the free
+// pack (catalogue.json's free_pack), attacks and bosses drop are catalogue.json's cards.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,6 +18,8 @@ namespace GameServerStandIn
         readonly JsonArray m_categories;
         readonly List<JsonObject> m_articles;
         readonly List<JsonObject> m_cards;
+        readonly JsonObject m_freePack;
+        readonly HashSet<string> m_paidReceipts = new HashSet<string>();
         readonly Dictionary<string, JsonObject> m_keys = new Dictionary<string, JsonObject>();
         readonly List<JsonObject> m_orders = new List<JsonObject>();
 
@@ -26,6 +30,22 @@ namespace GameServerStandIn
             m_categories = catalogue["categories"].AsArray();
             m_articles = catalogue["articles"].AsArray().Select(a => a.AsObject()).ToList();
             m_cards = catalogue["cards"].AsArray().Select(c => c.AsObject()).ToList();
+            m_freePack = catalogue["free_pack"].AsObject();
+        }
+
+        /// <summary>The card rarities of the catalogue, from the lowest (the client's rarity order).</summary>
+        public static readonly string[] Rarities = { "Carte_argent", "Carte_or", "Carte_platine" };
+
+        /// <summary>For a test only: billing's receipt that the store takes as paid.</summary>
+        public void TestOnlyMarkReceiptPaid(string receipt)
+        {
+            m_paidReceipts.Add(receipt);
+        }
+
+        /// <summary>The contents of the free pack, given to the player; the drop lists them as the client reads it.</summary>
+        public JsonArray FreePack(JsonObject player)
+        {
+            return Give(player, new List<(JsonObject, int)> { (m_freePack, 1) });
         }
 
         public void Register(Dictionary<string, Func<JsonObject, Reply>> calls)
@@ -99,11 +119,11 @@ namespace GameServerStandIn
             return Reply.Ok(new JsonObject { ["drop"] = Give(player, lines) });
         }
 
-        /// <summary>Billing's receipt for an order: the order is paid and its articles given.</summary>
+        /// <summary>Billing's receipt for an order: the order is paid and its articles given, when the receipt is marked paid.</summary>
         Reply Validate(JsonObject q)
         {
             JsonObject order = m_orders.FirstOrDefault(o => Players.Int(o, "order_id") == Players.Int(q, "order_id"));
-            if (order == null || string.IsNullOrEmpty(Players.Text(q, "receipt")))
+            if (order == null || !m_paidReceipts.Contains(Players.Text(q, "receipt")))
                 return Reply.Status(602, new JsonObject { ["reason"] = "PAIDFAILED" });
             if (!order["paid"].GetValue<bool>())
             {
@@ -164,12 +184,18 @@ namespace GameServerStandIn
             return drop;
         }
 
-        /// <summary>The first card of the rarity that the player lacks (else the first of the rarity), added to the collection as not collected.</summary>
-        JsonObject GiveCard(JsonObject player, string rarity)
+        /// <summary>The first card of the rarity that the player lacks, else the first of the rarity.</summary>
+        public JsonObject PickCard(JsonObject player, string rarity)
         {
             List<JsonObject> cards = m_cards.Where(c => Players.Text(c, "rarity") == rarity).ToList();
             JsonObject owned = Players.Obj(player, "collection");
-            JsonObject card = cards.FirstOrDefault(c => !(owned[Players.Text(c, "item_id")]?["unlocked"] is JsonArray unlocked && unlocked.Any(u => Players.Int(u.AsObject(), "id") == Players.Int(c, "card_id")))) ?? cards[0];
+            return cards.FirstOrDefault(c => !(owned[Players.Text(c, "item_id")]?["unlocked"] is JsonArray unlocked && unlocked.Any(u => Players.Int(u.AsObject(), "id") == Players.Int(c, "card_id")))) ?? cards[0];
+        }
+
+        /// <summary>A card picked for the player, added to the collection as not collected.</summary>
+        JsonObject GiveCard(JsonObject player, string rarity)
+        {
+            JsonObject card = PickCard(player, rarity);
             Players.AddCard(player, Players.Text(card, "item_id"), Players.Int(card, "card_id"), false);
             return new JsonObject { ["item_id"] = Players.Text(card, "item_id"), ["card_id"] = Players.Int(card, "card_id"), ["prisms_given"] = 0, ["gold_given"] = 0 };
         }

@@ -43,8 +43,6 @@ public class AdsNewsJobTests : EngineTest
     {
         using (Online online = new Online())
         {
-            online.Server.Players.News.Add(new JsonObject { ["title"] = "News1", ["content"] = "Text1" });
-            online.Server.Players.News.Add(new JsonObject { ["title"] = "News2", ["content"] = "Text2" });
             PlayerPrefs.SetString("push_token", "token-1");
             online.Player("Bob", 1);
             online.RunUntil(() => NetworkWrapper.Instance.Connected);
@@ -54,13 +52,13 @@ public class AdsNewsJobTests : EngineTest
             NetworkWrapper.Instance.StartCoroutine(NewsPopup.CreatePopup());
             online.RunUntil(() => Object.FindObjectOfType(typeof(GenericPopup)) != null);
             GenericPopup first = (GenericPopup)Object.FindObjectOfType(typeof(GenericPopup));
-            Assert.Equal("News1", first.Title.text);
+            Assert.Equal("Welcome", first.Title.text);
             Assert.True(first.ParentOK.activeSelf);
             first.ClickYesOK();
             EngineLoop.Run(1);
             online.RunUntil(() => Object.FindObjectOfType(typeof(GenericPopup)) != null);
             GenericPopup second = (GenericPopup)Object.FindObjectOfType(typeof(GenericPopup));
-            Assert.Equal("Text2", second.ClassicContent.text);
+            Assert.Equal("A new season starts every Monday.", second.ClassicContent.text);
             second.ClickYesOK();
             EngineLoop.RunSeconds(1f);
 
@@ -74,7 +72,7 @@ public class AdsNewsJobTests : EngineTest
     {
         using (Online online = new Online())
         {
-            NetworkPlayer player = online.Player("Bob", 1, p => p["data"] = new JsonObject { ["Keys"] = 1 });
+            NetworkPlayer player = online.Player("Bob", 1, () => Online.SetData("Keys", 1));
             // A lost training on the player's own area, as the battle leaves it.
             LevelAttack.StartNewAttack();
             LevelAttack.PlayerToAttack = player;

@@ -272,10 +272,10 @@ public class BattleTests : EngineTest
     /// What the attack map leaves for an attack of the stored player Attacker (his stored values
     /// set by attacker) on Defender's area 0 of areas to attack, holding item on tile 0.
     /// </summary>
-    private static void StartAnAttack(Online server, System.Action<System.Text.Json.Nodes.JsonObject> attacker, int areas, CommonLoader.SpecialItem item)
+    private static void StartAnAttack(Online server, System.Action attacker, int areas, CommonLoader.SpecialItem item)
     {
         NetworkPlayer defender = server.Player("Defender", 2);
-        server.Player("Attacker", 1, p => { p["tutorial_step"] = 20; attacker(p); });
+        server.Player("Attacker", 1, () => { Online.Update(("tutorial_step", 20)); attacker(); });
         new GameObject("ShopInfos").AddComponent<ShopInfo>();
         server.RunUntil(() => ShopInfo.Instance.IsReady);
         // What the attack map leaves: the defender, his map, the attacked area and its items.
@@ -294,7 +294,7 @@ public class BattleTests : EngineTest
     /// </summary>
     private static ScoringLevel LoseAnAttack(Online server, int prisms)
     {
-        StartAnAttack(server, p => p["hard_currency"] = prisms, 1, CommonLoader.SpecialItem.Turret);
+        StartAnAttack(server, () => Online.Update(("hard_currency", prisms)), 1, CommonLoader.SpecialItem.Turret);
         BuildBattleScene(Vector3.zero, new Vector3(18f, 0f, 0f));
         // The battle is lost; the scoring scene is loaded over it (its fireworks stopped).
         server.RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.GameOver && FireWorksManager.Instance == null);
@@ -393,7 +393,7 @@ public class BattleTests : EngineTest
     {
         using (Online server = new Online())
         {
-            StartAnAttack(server, p => p["data"] = new System.Text.Json.Nodes.JsonObject { ["Keys"] = 1 }, 2, CommonLoader.SpecialItem.Soldiers);
+            StartAnAttack(server, () => Online.SetData("Keys", 1), 2, CommonLoader.SpecialItem.Soldiers);
             CapturePoint capture = BuildCapturePoint(new Vector3(0f, 0f, 30f), "Def", new Vector3(0f, 0f, 50f));
             // The squad beats the post (tile 0, before the point), then takes the point and beats
             // the wave that the point's script sends.
@@ -501,12 +501,8 @@ public class BattleTests : EngineTest
     {
         using (Online server = new Online())
         {
-            // Today's boss, as the server holds it: a front decoration on its body.
-            server.Player("Challenger", 1, p =>
-            {
-                p["tutorial_step"] = 20;
-                p["boss_of_the_day"] = new System.Text.Json.Nodes.JsonObject { ["state"] = 0, ["boss"] = new System.Text.Json.Nodes.JsonObject { ["FrontDeco"] = new System.Text.Json.Nodes.JsonObject { ["ID"] = 880 } } };
-            });
+            // Today's boss comes with the player, as the server's data holds it (a front decoration on its body).
+            server.Player("Challenger", 1, () => Online.Update(("tutorial_step", 20)));
             ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
             GameObject hub = new GameObject("BossChallenge");
             hub.SetActive(false);
@@ -587,7 +583,7 @@ public class BattleTests : EngineTest
     {
         using (Online server = new Online())
         {
-            NetworkPlayer player = server.Player("Trainer", 3, p => p["tutorial_step"] = 20);
+            NetworkPlayer player = server.Player("Trainer", 3, () => Online.Update(("tutorial_step", 20)));
             ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
             GameObject hub = new GameObject("MacroLevelCommon");
             MacroLevelCommon common = hub.AddComponent<MacroLevelCommon>();

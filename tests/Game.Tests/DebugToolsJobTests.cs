@@ -11,7 +11,7 @@ public class DebugToolsJobTests : EngineTest
     {
         using (Online server = new Online())
         {
-            server.Player("Cheater", 1, p => { p["money"] = 5; p["hard_currency"] = 7; });
+            server.Player("Cheater", 1, () => Online.Update(("money", 5), ("hard_currency", 7)));
             OptionMenu options = new GameObject("Options").AddComponent<OptionMenu>();
             GameObject button = new GameObject("ButtonCheat");
             button.transform.parent = options.transform;

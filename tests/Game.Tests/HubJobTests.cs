@@ -34,7 +34,7 @@ public class HubJobTests : EngineTest, IDisposable
         Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + port);
         // Rewards that an earlier battle left for the hub to add belong to that battle.
         ScoringLevel.XPToAdd = ScoringLevel.MedalToAdd = ScoringLevel.PrismToAdd = LevelCreation.KeysToAdd = 0;
-        // News that an earlier connection queued would hold the hub's feedback behind their popup.
+        // News that an earlier test's connection queued are not this player's.
         ((System.Collections.IList)typeof(NewsPopup).GetField("s_news", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
     }
 
@@ -72,12 +72,8 @@ public class HubJobTests : EngineTest, IDisposable
     [Fact]
     public void HubReplacesTheDefencesDestroyedWhileAwayAsFarAsTheStockCovers()
     {
-
-        JsonObject bob = Account("Bob", 3);
-        bob["tutorial_step"] = 50;
-        bob["map_informations"] = JsonNode.Parse(Map);
-        bob["items"] = JsonNode.Parse("{\"id0\":{\"count\":0},\"id1\":{\"count\":3}}");
-        bob["unviewed"] = JsonNode.Parse("[" + Attack("Green", 2, "0 2 3 5") + "]");
+        Account("Bob", 3);
+        AttackedWithItsMap("0 2 3 5");
 
         LevelCreation hub = Hub();
         RunUntil(() => hub.AnimationEnded, 30);
@@ -107,11 +103,13 @@ public class HubJobTests : EngineTest, IDisposable
     [Fact]
     public void HubShowsTheLeagueOfTheEloAndTheWornTitleWhichTheCollectionSwitches()
     {
-        JsonObject bob = Account("Bob", 3);
-        bob["tutorial_step"] = 50;
-        bob["elo"] = 900;
-        bob["current_title"] = 600;
-        bob["collection"] = JsonNode.Parse("{\"600\":{\"unlocked\":[{\"id\":0}],\"not_collected\":[],\"upgrade\":[]}}");
+        Account("Bob", 3);
+        Online.Update(("tutorial_step", 50), ("current_title", 600));
+        // The tips, the collection's among them, already seen.
+        Online.SetData("ToolTipsId", 0);
+        NetworkWrapper.Instance.CollectCard("600", 0);
+        // A won game that raised his Elo to 900.
+        Online.StoreGame("Bob", "Blue", true, 400, 0, "{}", string.Empty, done => RunUntil(done, 10));
         LevelCreation hub = Hub();
         RunUntil(() => hub.AnimationEnded, 30);
         Assert.Equal("Plate_2_silver", GameObject.Find("League").GetComponent<UISprite>().spriteName);
@@ -142,9 +140,9 @@ public class HubJobTests : EngineTest, IDisposable
     [Fact]
     public void BossTutorialEndOpensTheWorkshopThenStoresItselfDoneAndFlagsTheBossTips()
     {
-        JsonObject bob = Account("Bob", 3);
-        bob["tutorial_step"] = 50;
-        bob["data"] = JsonNode.Parse("{\"BossTutoStep\":4}");
+        Account("Bob", 3);
+        Online.Update(("tutorial_step", 50));
+        Online.SetData("BossTutoStep", 4);
         new GameObject("ShopInfos").AddComponent<ShopInfo>();
         RunUntil(() => ShopInfo.Instance.IsReady, 10);
         LevelCreation hub = Hub(BossWorkshop());
@@ -182,11 +180,12 @@ public class HubJobTests : EngineTest, IDisposable
     [Fact]
     public void BossTutorialWalksThroughTheWorkshopToTheTestFight()
     {
-        JsonObject bob = Account("Bob", 3);
-        bob["tutorial_step"] = 50;
-        bob["data"] = JsonNode.Parse("{\"BossTutoStep\":2}");
+        Account("Bob", 3);
+        Online.Update(("tutorial_step", 50));
+        Online.SetData("BossTutoStep", 2);
+        Online.SetData("ToolTipsId", 0);
         // The cannon the tutorial has the player fit, among his cards.
-        bob["collection"] = JsonNode.Parse("{\"821\":{\"unlocked\":[{\"id\":0}],\"not_collected\":[]}}");
+        NetworkWrapper.Instance.CollectCard("821", 0);
         new GameObject("ShopInfos").AddComponent<ShopInfo>();
         RunUntil(() => ShopInfo.Instance.IsReady, 10);
         LevelCreation hub = Hub(BossWorkshop());
@@ -211,6 +210,7 @@ public class HubJobTests : EngineTest, IDisposable
         {
             EngineLoop.Step();
             System.Threading.Thread.Sleep(1);
+            TapNews();
             if (tutoManager.TutoTextDrawer != null && tutoManager.TutoTextDrawer.IsPaused)
             {
                 // The player reads each hint, then validates it.
@@ -313,13 +313,14 @@ public class HubJobTests : EngineTest, IDisposable
     [Fact]
     public void LevelUpWithATerritoryBonusClaimsTheTappedTerritory()
     {
-        JsonObject bob = Account("Bob", 3);
-        bob["tutorial_step"] = 50;
-        bob["xp"] = 140;
-        bob["map_informations"] = JsonNode.Parse("{\"1\":{\"difficulty\":1,\"items\":[]}}");
+        Account("Bob", 3);
+        Online.Update(("tutorial_step", 50));
+        NetworkWrapper.Instance.UpdatePlayerXP(1, 140, null);
+        NetworkWrapper.Instance.UpdatePlayerMap(string.Empty, Online.Node("map_informations", "{\"1\":{\"difficulty\":1,\"items\":[]}}"));
         // The battle just won left its XP to add.
         ScoringLevel.XPToAdd = 20;
         LevelCreation hub = Hub();
+
         RunUntil(() => hub.WaitingAreaExtension && !hub.AnimationPlaying, 30);
         Assert.Equal(LevelCreation.LevelCreationState.ChooseTerritory, hub.State);
         Assert.Equal(2, GameTools.Player.Level);
@@ -344,11 +345,9 @@ public class HubJobTests : EngineTest, IDisposable
     [Fact]
     public void DifficultyIsRefusedWithoutTheMoneyThenBoughtAndTheAreaRebuiltAtIt()
     {
-        JsonObject bob = Account("Bob", 3);
-        bob["tutorial_step"] = 50;
-        bob["money"] = 150;
-        bob["territories"] = "{\"1\":\"1\"}";
-        bob["map_informations"] = JsonNode.Parse("{\"1\":{\"difficulty\":1,\"items\":[]}}");
+        Account("Bob", 3);
+        Online.Update(("tutorial_step", 50), ("money", 150), ("territories", "{\"1\":\"1\"}"));
+        NetworkWrapper.Instance.UpdatePlayerMap(string.Empty, Online.Node("map_informations", "{\"1\":{\"difficulty\":1,\"items\":[]}}"));
         LevelCreation hub = Hub();
         RunUntil(() => hub.AnimationEnded, 30);
         // The tech tree node that allows difficulty changes (the picker is built with the area's buttons).
@@ -395,9 +394,9 @@ public class HubJobTests : EngineTest, IDisposable
     [Fact]
     public void AttackButtonHandsTheAttackedAreasDefencesToTheBattle()
     {
-        JsonObject bob = Account("Bob", 3);
-        bob["tutorial_step"] = 14;
-        m_server.Players.Find("Green")["map_informations"] = JsonNode.Parse("{\"1\":{\"difficulty\":2,\"items\":[{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":1},{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":0}]}}");
+        // Green's map, as the server's data holds it: area 1 at difficulty 2, a turret on tile 3.
+        Account("Bob", 3);
+        Online.Update(("tutorial_step", 14));
         LevelAttack attack = AttackScene("Green");
         RunUntil(() => attack.Started, 10);
         EngineLoop.RunSeconds(10);
@@ -472,11 +471,8 @@ public class HubJobTests : EngineTest, IDisposable
     /// </summary>
     private DebriefItem WarDiaryRow(bool attackerWon, string history)
     {
-        JsonObject bob = Account("Bob", 3);
-        bob["tutorial_step"] = 50;
-        bob["map_informations"] = JsonNode.Parse(Map);
-        bob["items"] = JsonNode.Parse("{\"id0\":{\"count\":0},\"id1\":{\"count\":3}}");
-        bob["unviewed"] = JsonNode.Parse("[" + Attack("Green", 2, "No_Destruction", attackerWon, history) + "]");
+        Account("Bob", 3);
+        AttackedWithItsMap("No_Destruction", attackerWon, history);
         LevelCreation hub = Hub();
         RunUntil(() => hub.AnimationEnded, 30);
         hub.ShowWarDiary();
@@ -649,18 +645,23 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// An attack suffered, as Game/Store keeps it in the defender's unviewed games (the attacker won).
+    /// The player past the tutorial with his map (Map) and a stock of three turrets, whom Green (id 2, colour 1) then
+    /// attacked on it while he was away, as Green's game stores it.
     /// </summary>
-    private static string Attack(string attacker, int attackerID, string destructions, bool attackerWon = true, string history = "0@#")
+    private static void AttackedWithItsMap(string destructions, bool attackerWon = true, string history = "0@#")
     {
-        return "{\"informations\":{\"name\":\"" + attacker + "\",\"id\":" + attackerID + ",\"color\":1,\"win\":\"" + (attackerWon ? "true" : "false") + "\",\"defender_score\":\"D\",\"attacker_step\":0,\"maps\":" + Map + ",\"map_attacked\":0,\"history\":\"" + history + "\"},\"destructions\":\"" + destructions + "\",\"game_elo_offset_defender\":\"-10\",\"date\":\"2026-12-13T10:00:00\",\"version\":\"1.0.0\"}";
+        Online.Update(("tutorial_step", 50));
+        NetworkWrapper.Instance.UpdatePlayerMap(string.Empty, Online.Node("map_informations", Map));
+        NetworkWrapper.Instance.UpdatePlayerInventory(Online.Node("items", "{\"id0\":{\"count\":0},\"id1\":{\"count\":3}}"));
+        string informations = "{\"name\":\"Green\",\"id\":2,\"color\":1,\"win\":\"" + (attackerWon ? "true" : "false") + "\",\"defender_score\":\"D\",\"attacker_step\":0,\"maps\":" + Map + ",\"map_attacked\":0,\"history\":\"" + history + "\"}";
+        Online.StoreGame("Green", "Bob", attackerWon, 10, -10, informations, destructions, done => RunUntil(done, 10));
     }
 
     /// <summary>
     /// An account made through the game's own call, as the creation screen makes it (name and hash
-    /// kept in PlayerPrefs); returns the player as the server stores it.
+    /// kept in PlayerPrefs).
     /// </summary>
-    private JsonObject Account(string name, int color)
+    private static void Account(string name, int color)
     {
         bool created = false;
         NetworkWrapper.Instance.OldCreateAccount(name, color, (state, node) =>
@@ -670,7 +671,6 @@ public class HubJobTests : EngineTest, IDisposable
             created = true;
         });
         RunUntil(() => created, 10);
-        return m_server.Players.Find(name);
     }
 
     /// <summary>
@@ -686,7 +686,20 @@ public class HubJobTests : EngineTest, IDisposable
         return stored;
     }
 
-    /// <summary>Runs frames, each followed by a short pause for the server's answers, until done (at most the given game seconds).</summary>
+    /// <summary>The player taps away the news popup that the hub shows on entry, if it is up.</summary>
+    private static void TapNews()
+    {
+        GenericPopup news = UnityEngine.Object.FindObjectOfType<GenericPopup>();
+        if (news != null && news.ParentOK.activeSelf)
+        {
+            news.ClickYesOK();
+        }
+    }
+
+    /// <summary>
+    /// Runs frames, each followed by a short pause for the server's answers, until done (at most the given game seconds);
+    /// the player taps away the news that the hub shows on entry.
+    /// </summary>
     private static void RunUntil(Func<bool> done, float seconds)
     {
         float end = Time.time + seconds;
@@ -694,6 +707,7 @@ public class HubJobTests : EngineTest, IDisposable
         {
             EngineLoop.Step();
             System.Threading.Thread.Sleep(2);
+            TapNews();
         }
     }
 
@@ -732,6 +746,10 @@ public class HubJobTests : EngineTest, IDisposable
     /// </summary>
     private static LevelCreation Hub(GameObject workshopPrefab = null)
     {
+        // The calls that made the player's earlier state are answered (in order) before the scene opens.
+        bool answered = false;
+        NetworkWrapper.Instance.GetPlayer(GameTools.GetPlayerPseudo(), (state, node) => answered = true);
+        RunUntil(() => answered, 10);
         MacroCommon();
         PlayerProgression progression = new GameObject("PlayerProgression").AddComponent<PlayerProgression>();
         progression.LevelInfos = new List<LevelInfos> { new LevelInfos { Level = 1, Xp = 0 }, new LevelInfos { Level = 2, Xp = 150, Bonus = LevelInfos.BonusInfo.Territory } };

@@ -120,11 +120,11 @@ public class MetaJobTests : EngineTest, System.IDisposable
     {
         using (Online server = new Online())
         {
-            foreach ((string name, int elo) in new[] { ("Ann", 1000), ("Bea", 1150), ("Cid", 850) })
+            // Each raised his Elo from 500 by a won game.
+            foreach ((string name, int colour, int elo) in new[] { ("Ann", 1, 1000), ("Bea", 1, 1150), ("Cid", 1, 850), ("Dan", 2, 900) })
             {
-                server.Player(name, 1, p => p["elo"] = elo);
+                server.Player(name, colour, () => Online.StoreGame(name, "Blue", true, elo - 500, 0, "{}", string.Empty, server.RunUntil));
             }
-            server.Player("Dan", 2, p => p["elo"] = 900);
             RankingPanelController ranking = OpenRanking();
             server.RunUntil(() => ranking.Grid.transform.Find("Entry_001").GetComponent<RankingUIEntryContainer>().NameLabel.text == "Bea");
 
@@ -154,7 +154,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
     {
         using (Online server = new Online())
         {
-            server.Player("Builder", 3, p => { p["money"] = 500; p["tutorial_step"] = 50; });
+            server.Player("Builder", 3, () => Online.Update(("money", 500), ("tutorial_step", 50)));
             Hub();
             EnableNode mines = TechNode("Mines", 1, 300, null);
             EnableNode minesUp = TechNode("MinesUp", 5, 100, mines);
@@ -272,15 +272,14 @@ public class MetaJobTests : EngineTest, System.IDisposable
     {
         using (Online server = new Online())
         {
-            Translations("M1043", "M1020");
+            Translations("M1043", "M1020", "M1028");
             SuccesManager succes = Succes();
             new GameObject("DailyQuestItemPastille").AddComponent<NewPastilleBehavior>();
             LevelCreation hub = Hub();
-            server.Player("Quester", 0, p => p["daily_quests"] = System.Text.Json.Nodes.JsonNode.Parse(
-                "{\"M1043\":{\"quantity\":1,\"reward_type\":\"SC\",\"reward_quantity\":50},\"M1020\":{\"quantity\":2,\"reward_type\":\"XP\",\"reward_quantity\":30}}"));
+            server.Player("Quester", 0);
             succes.ReadDescription();
             List<DailyQuest> quests = GameTools.Player.DailyQuestManager.DailyQuests;
-            Assert.Equal(new[] { "M1043", "M1020", "QUEST_UNAVAILABLE" }, quests.ConvertAll(q => q.ID));
+            Assert.Equal(new[] { "M1043", "M1020", "M1028" }, quests.ConvertAll(q => q.ID));
 
             DailyQuestSingleton.Instance.PushDailyQuest(DailyQuestSingleton.UnlockTechtree, 1);
             DailyQuestSingleton.Instance.PushDailyQuest("M1020", 1);
@@ -295,6 +294,12 @@ public class MetaJobTests : EngineTest, System.IDisposable
             Assert.Equal(SuccesState.Completed, quests[0].State);
             Assert.Equal("1", hub.KeyLabel.text);
             server.RunUntil(() => server.Stored("Quester")["current_daily_quests"]["M1043"]["state_id"].GetValue<int>() == 2);
+            Assert.Equal(50, (int)server.Stored("Quester")["money"]);
+            // Told again that it is collected, the server pays it no more.
+            bool told = false;
+            NetworkWrapper.Instance.UpdateDailyQuest("M1043", 1, (int)SuccesState.Completed, (state, node) => told = true);
+            server.RunUntil(() => told);
+            Assert.Equal(50, (int)server.Stored("Quester")["money"]);
 
             DailyQuestSingleton.Instance.PushDailyQuest(DailyQuestSingleton.UnlockTechtree, 1);
             Assert.Equal(1, quests[0].CurrentValue);
@@ -363,7 +368,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
         {
             SuccesManager succes = Succes();
             Hub();
-            server.Player("Collector", 4, p => p["money"] = 1000);
+            server.Player("Collector", 4, () => Online.Update(("money", 1000)));
             succes.ReadDescription();
             CollectionManagerUI collection = Collection();
             collection.Initialise(GameTools.Player.CollectionRawData);
@@ -388,7 +393,12 @@ public class MetaJobTests : EngineTest, System.IDisposable
             free.SetAvailable();
             free.Click();
             server.RunUntil(() => free.LabelTime.text.StartsWith("07h59"));
-            Assert.Equal(24 * 3600, (int)server.Stored("Collector")["free_booster_remaining_time"]);
+            // The free pack's silver cards: the one still missing, then the first again.
+            Assert.Equal("[{\"id\":0},{\"id\":1}]", server.Stored("Collector")["collection"]["13"]["unlocked"].ToJsonString());
+            NetworkPlayer stored = null;
+            NetworkWrapper.Instance.PullPlayer("Collector", GameTools.GetPlayerHash(), (state, node) => stored = new NetworkPlayer("Collector", node));
+            server.RunUntil(() => stored != null);
+            Assert.InRange(stored.BoosterFreeRemainingTime, 8 * 3600 - 60, 8 * 3600);
         }
     }
 
@@ -477,7 +487,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
         using (Online server = new Online())
         {
             Succes();
-            server.Player("Warrior", 2, p => { p["data"] = new System.Text.Json.Nodes.JsonObject { ["TutoGDC"] = 1 }; p["tutorial_step"] = 50; });
+            server.Player("Warrior", 2, () => { Online.SetData("TutoGDC", 1); Online.Update(("tutorial_step", 50)); });
             int blue = (int)server.Stored("Blue")["id"];
             bool stored = false;
             NetworkWrapper.Instance.StoreGame(new GameStoreDatas(true, GameTools.Player.ID, blue, new JSONClass(), string.Empty, 10, -10, new JSONClass()), (state, node) => stored = true);
@@ -564,7 +574,8 @@ public class MetaJobTests : EngineTest, System.IDisposable
         using (Online server = new Online())
         {
             LevelCreation hub = Hub();
-            server.Player("Reader", 5, p => { p["tutorial_step"] = 50; p["data"] = new System.Text.Json.Nodes.JsonObject { ["ToolTipsId"] = 4 + 1 }; });
+            // A new player has tips 0 to 4 still to show.
+            server.Player("Reader", 5, () => Online.Update(("tutorial_step", 50)));
             Collection().Initialise(GameTools.Player.CollectionRawData);
             GameObject map = new GameObject("MacroLevelCommon");
             GameObject area = Child(map, "Area0");
@@ -581,7 +592,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
             EngineLoop.Run(2);
             Assert.Equal("Tuto_54", text.OriginalText);
             Assert.True(pastille == null);
-            server.RunUntil(() => (int)server.Stored("Reader")["data"]["ToolTipsId"] == 1);
+            server.RunUntil(() => (int)server.Stored("Reader")["data"]["ToolTipsId"] == 31 - 4);
             EngineLoop.Run(90);
             valider.OnClick();
             Assert.Equal("Tuto_55", text.OriginalText);
@@ -626,11 +637,13 @@ public class MetaJobTests : EngineTest, System.IDisposable
         using (Online server = new Online())
         {
             Succes();
-            server.Player("Builder", 1, p =>
+            server.Player("Builder", 1, () =>
             {
-                p["boss"] = System.Text.Json.Nodes.JsonNode.Parse("{\"Leg\":{\"ID\":800},\"Long\":{\"ID\":900},\"Cannon0\":{\"ID\":850},\"Cannon1\":{\"ID\":851},\"BackDeco\":{\"ID\":860}}");
-                p["collection"] = System.Text.Json.Nodes.JsonNode.Parse("{\"800\":{\"unlocked\":[{\"id\":0}],\"not_collected\":[]},\"821\":{\"unlocked\":[{\"id\":0}],\"not_collected\":[]},"
-                    + "\"850\":{\"unlocked\":[{\"id\":0}],\"not_collected\":[]},\"851\":{\"unlocked\":[{\"id\":0}],\"not_collected\":[]}}");
+                NetworkWrapper.Instance.UpdateBoss(Online.Node("definition", "{\"Leg\":{\"ID\":800},\"Long\":{\"ID\":900},\"Cannon0\":{\"ID\":850},\"Cannon1\":{\"ID\":851},\"BackDeco\":{\"ID\":860}}"));
+                foreach (string card in new[] { "800", "821", "850", "851" })
+                {
+                    NetworkWrapper.Instance.CollectCard(card, 0);
+                }
             });
             Collection().Initialise(GameTools.Player.CollectionRawData);
             new GameObject("ShopInfos").AddComponent<ShopInfo>();

@@ -38,7 +38,7 @@ public class PurchaseTests : EngineTest
         using (Online server = new Online())
         {
             MetaJobTests.Succes();
-            server.Player("Shopper", 1, p => { p["money"] = 700; p["tutorial_step"] = 50; });
+            server.Player("Shopper", 1, () => Online.Update(("money", 700), ("tutorial_step", 50)));
             Unibiller.TestOnlyReset();
             new GameObject("ShopInfos").AddComponent<ShopInfo>();
             server.RunUntil(() => ShopInfo.Instance.IsReady);
@@ -77,6 +77,7 @@ public class PurchaseTests : EngineTest
 
             // Only the test's own call marks it paid: the order is validated and its prisms given.
             Unibiller.TestOnlyMarkAsPaid("hard_currency_pack_1");
+            server.Server.Shop.TestOnlyMarkReceiptPaid("test-receipt:hard_currency_pack_1");
             Assert.Equal("received", Purchase(server, prisms));
             Assert.Equal(50, GameTools.Player.HardCurrency);
             Assert.Equal(50, (int)server.Stored("Shopper")["hard_currency"]);
