@@ -69,6 +69,42 @@ public class MetaJobTests : EngineTest, System.IDisposable
     }
 
     /// <summary>
+    /// Job 21, online: the achievements are saved on the server, which pays the prisms of a step
+    /// once it is collected, and only once.
+    /// </summary>
+    [Fact]
+    public void CollectedAchievementStepIsStoredAndPaysItsPrismsFromTheServerOnce()
+    {
+        using (Online server = new Online())
+        {
+            SuccesManager manager = Succes();
+            Hub();
+            server.Player("Achiever", 3);
+            manager.ReadDescription();
+            manager.PauseSuccesOnly = false;
+            EngineLoop.Run(manager.Successes.Count + 5);
+            Success first = manager.Successes.Find(s => s.ID == "AA000");
+            manager.AddVarData("AA000", 1);
+            EngineLoop.Run(2);
+            Assert.Equal(SuccesState.Unlocked, first.State);
+
+            int prisms = ScoringLevel.PrismToAdd;
+            first.OnCollectReward();
+            server.RunUntil(() => ScoringLevel.PrismToAdd == prisms + 5);
+            Assert.Equal(2, (int)server.Stored("Achiever")["success"]["AA000"]["state_id"]);
+            Assert.Equal(5, (int)server.Stored("Achiever")["hard_currency"]);
+
+            // Saved again with more progress, the step already paid gives nothing more.
+            manager.AddVarData("AA000", 1);
+            manager.PushToDataBase();
+            server.RunUntil(() => (int)server.Stored("Achiever")["success"]["AA000"]["local_variable"] == 2);
+            EngineLoop.Run(2);
+            Assert.Equal(prisms + 5, ScoringLevel.PrismToAdd);
+            Assert.Equal(5, (int)server.Stored("Achiever")["hard_currency"]);
+        }
+    }
+
+    /// <summary>
     /// Job 22, offline: wins stored by three accounts go to the scores file; the hub preloads the
     /// leagues, the ranking panel opens on the player's league and lists them in score order, the
     /// player's own row among them.
@@ -479,7 +515,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
     /// <summary>
     /// Job 19: the Colour War screen reads the season from the server after a won attack: the
     /// winner's colour leads the scores with its crown, its path takes the conquered hexagon, and
-    /// the season's countdown runs.
+    /// the season's countdown runs; after a second win the screen plays it and the path holds two.
     /// </summary>
     [Fact]
     public void ColourWarSeasonShowsTheWinningColourAheadWithItsConqueredHexagon()
@@ -509,6 +545,19 @@ public class MetaJobTests : EngineTest, System.IDisposable
             Assert.True(season.ColorWarPathRoots[2].HexaProgression[0].Hexagons[0].gameObject.activeSelf);
             Assert.Equal(0, season.ColorWarPathRoots[0].HexaProgression[0].SubHexaActivated);
             Assert.Matches(@"^\d+:\d\d:\d\d:\d\d$", season.LabelDateColorWar.text);
+
+            // A second win: shown again, the season plays it from the first one and the path holds two hexagons.
+            stored = false;
+            NetworkWrapper.Instance.StoreGame(new GameStoreDatas(true, GameTools.Player.ID, blue, new JSONClass(), string.Empty, 10, -10, new JSONClass()), (state, node) => stored = true);
+            server.RunUntil(() => stored);
+            Object.Destroy(season.gameObject);
+            EngineLoop.Run(1);
+            season = ColourWar();
+            server.RunUntil(() => season.TimeEnd != default(System.DateTime));
+            EngineLoop.RunSeconds(20f);
+            int hexagons = 0;
+            season.ColorWarPathRoots[2].HexaProgression.ForEach(h => hexagons += System.Array.FindAll(h.Hexagons, x => x.gameObject.activeSelf).Length);
+            Assert.Equal(2, hexagons);
         }
     }
 
