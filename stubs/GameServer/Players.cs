@@ -337,9 +337,9 @@ namespace GameServerStandIn
             JsonObject player = Authenticate(q);
             if (player == null)
                 return Reply.Status(403);
-            int count = Math.Min(Int(q, "count"), Int(player, "invite_remaining"));
+            int count = Math.Max(0, Math.Min(Int(q, "count"), Int(player, "invite_remaining")));
             int won = Math.Min(count, Named().Count(p => p != player && Text(p, "external_type") == "FACEBOOK"));
-            player["invite_remaining"] = Int(player, "invite_remaining") - Math.Max(0, count);
+            player["invite_remaining"] = Int(player, "invite_remaining") - count;
             player["hard_currency"] = Int(player, "hard_currency") + won;
             return Reply.Ok(new JsonObject { ["won"] = won });
         }
@@ -356,22 +356,30 @@ namespace GameServerStandIn
             player["attack"] = new JsonObject { ["defender"] = Int(q, "defender"), ["area_id"] = Int(q, "area_id"), ["elo_lost_if_leave"] = Int(q, "elo_lost_if_leave") };
             player["drops"] = new JsonObject();
             JsonObject answer = new JsonObject { ["defender_cheater"] = 0 };
-            // A silver card lies on the first defended tile of the attacked area.
+            // A silver card lies on the first defended tile of the attacked area; the defender's active boss holds a gold
+            // one (boss slot 1, which the client keys -1).
             JsonObject defender = FindById(Int(q, "defender"));
             JsonArray items = defender == null ? null : (Parse(defender["map_informations"]) as JsonObject)?[Text(q, "area_id")]?["items"] as JsonArray;
             int slot = items == null ? -1 : items.Select(i => Int(i.AsObject(), "id")).ToList().FindIndex(id => id != 0);
             if (slot >= 0)
                 answer["current_drop"] = new JsonObject { [slot.ToString()] = Drop(player, slot, "Carte_argent") };
+            if (defender != null && Int(defender, "boss_state") == 2)
+                answer["boss_drop"] = new JsonObject { ["1"] = Drop(player, -1, "Carte_or") };
             return Reply.Ok(answer);
         }
 
         /// <summary>A card of the rarity that the player finds on a slot, kept there until GetCard takes it (server rarity: 1 silver, 2 gold, 3 platinum).</summary>
         JsonObject Drop(JsonObject player, int slot, string rarity)
         {
-            JsonObject card = Shop.PickCard(player, rarity);
-            JsonObject drop = new JsonObject { ["item_id"] = Text(card, "item_id"), ["card_id"] = Int(card, "card_id"), ["rarity"] = Array.IndexOf(Shop.Rarities, rarity) + 1 };
+            JsonObject drop = Card(player, rarity);
             Obj(player, "drops")[slot.ToString()] = drop.DeepClone();
             return drop;
+        }
+
+        JsonObject Card(JsonObject player, string rarity)
+        {
+            JsonObject card = Shop.PickCard(player, rarity);
+            return new JsonObject { ["item_id"] = Text(card, "item_id"), ["card_id"] = Int(card, "card_id"), ["rarity"] = Array.IndexOf(Shop.Rarities, rarity) + 1 };
         }
 
         /// <summary>The card kept on the slot enters the collection (not collected yet), once.</summary>
@@ -385,7 +393,7 @@ namespace GameServerStandIn
             }
         }
 
-        /// <summary>A try at the boss of the day leaves it to retry; a victory closes it for the day and drops a gold card (GetCard slot -1).</summary>
+        /// <summary>A try at the boss of the day leaves it to retry; a victory closes it for the day and drops a gold card into the collection.</summary>
         Reply TryBossOfTheDay(JsonObject q)
         {
             JsonObject player = Authenticate(q);
@@ -398,10 +406,10 @@ namespace GameServerStandIn
                 return Reply.Ok(new JsonObject());
             }
             day["state"] = 2;
-            return Reply.Ok(new JsonObject { ["drop"] = new JsonArray(Drop(player, -1, "Carte_or")) });
+            return Reply.Ok(new JsonObject { ["drop"] = new JsonArray(BossCard(player)) });
         }
 
-        /// <summary>The defender's active boss is beaten (destroyed until its owner repairs it); the victory drops a gold card (GetCard slot -1).</summary>
+        /// <summary>The defender's active boss is beaten (destroyed until its owner repairs it); the victory drops a gold card into the collection.</summary>
         Reply BeatBoss(JsonObject q)
         {
             JsonObject player = Authenticate(q);
@@ -410,7 +418,15 @@ namespace GameServerStandIn
             JsonObject defender = FindById(Int(q, "defender"));
             if (defender != null && Int(defender, "boss_state") == 2)
                 defender["boss_state"] = 3;
-            return Reply.Ok(new JsonObject { ["drop"] = new JsonArray(Drop(player, -1, "Carte_or")) });
+            return Reply.Ok(new JsonObject { ["drop"] = new JsonArray(BossCard(player)) });
+        }
+
+        /// <summary>A beaten boss's gold card, added to the collection at once (the client asks no GetCard for its first boss card).</summary>
+        JsonObject BossCard(JsonObject player)
+        {
+            JsonObject drop = Card(player, "Carte_or");
+            AddCard(player, Text(drop, "item_id"), Int(drop, "card_id"), false);
+            return drop;
         }
 
         /// <summary>The quest of the day keeps the progress and state sent; its reward is paid once, when it is first collected (state 2).</summary>

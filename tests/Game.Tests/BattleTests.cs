@@ -501,7 +501,7 @@ public class BattleTests : EngineTest
     {
         using (Online server = new Online())
         {
-            // Today's boss comes with the player, as the server's data holds it (a front decoration on its body).
+            // Today's boss comes with the player, as the server's data holds it (tracks and a front decoration on its body).
             server.Player("Challenger", 1, () => Online.Update(("tutorial_step", 20)));
             ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
             GameObject hub = new GameObject("BossChallenge");
@@ -542,6 +542,7 @@ public class BattleTests : EngineTest
             Squad boss = SoldiersManager.Instance.GetSquad(0, 100);
             Assert.IsType<BossGeneric>(boss.FirstUnit);
             Assert.Equal("FrontDeco_01(Clone)", boss.FirstUnit.GameObject.GetComponent<BossGenericMonoBehavior>().FrontDeco.name);
+            Assert.Equal("CaterpillarTracks(Clone)", boss.FirstUnit.GameObject.GetComponent<BossGenericMonoBehavior>().Legs.name);
             SoldiersManager.Instance.MoveCurrentSquad(new Vector3(0f, 0f, 14f));
             server.RunUntil(() => (int)server.Stored("Challenger")["boss_of_the_day"]["state"] == (int)BossChallengeState.Closed);
             Assert.True(boss.FirstUnit.IsDead);
