@@ -269,8 +269,8 @@ public class BattleTests : EngineTest
     }
 
     /// <summary>
-    /// What the attack map leaves for an attack of the stored player Attacker (his stored values
-    /// set by attacker) on Defender's area 0 of areas to attack, holding item on tile 0.
+    /// What the attack map leaves for an attack of the stored player Attacker (his earlier state
+    /// made by attacker's calls) on Defender's area 0 of areas to attack, holding item on tile 0.
     /// </summary>
     private static void StartAnAttack(Online server, System.Action attacker, int areas, CommonLoader.SpecialItem item)
     {
