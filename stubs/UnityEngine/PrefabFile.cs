@@ -6,7 +6,8 @@
 // it holds spaces), x,y[,z[,w]] for vectors and colours, x,y,w,h for a Rect, or, for an object reference, the
 // path of an object of this prefab ("." is the root; the component of the field's type on it) or else a resource
 // path (Resources.Load). Array and List elements are separated by ';' ("[]" is empty). A [Serializable] class value
-// is {field=value,field=value}. '#' starts a comment line.
+// is {field=value,field=value} (its serialized fields, public or not; it may hold lists of such values). '#' starts a
+// comment line; a line that starts with a space or tab continues the line before it (its leading blanks dropped).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -26,6 +27,8 @@ namespace UnityEngine
             GameObject root = null;
             Dictionary<string, GameObject> objects = new Dictionary<string, GameObject>();
             List<(Component, string, string, string)> fields = new List<(Component, string, string, string)>();
+            // Each object's line, with the lines that continue it, and the number of its first line.
+            List<(string, int)> lines = new List<(string, int)>();
             int lineNumber = 0;
             foreach (string rawLine in File.ReadAllLines(file))
             {
@@ -35,7 +38,16 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                string where = file + ":" + lineNumber;
+                if (lines.Count > 0 && char.IsWhiteSpace(rawLine[0]))
+                {
+                    lines[lines.Count - 1] = (lines[lines.Count - 1].Item1 + line, lines[lines.Count - 1].Item2);
+                    continue;
+                }
+                lines.Add((line, lineNumber));
+            }
+            foreach ((string line, int number) in lines)
+            {
+                string where = file + ":" + number;
                 int colon = line.IndexOf(':');
                 if (colon < 0)
                 {
@@ -150,12 +162,12 @@ namespace UnityEngine
         {
             if (type == typeof(string))
             {
-                return value;
+                return Unquote(value);
             }
             if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
             {
                 Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
-                string[] parts = value == "[]" ? new string[0] : value.Split(';');
+                string[] parts = value == "[]" ? new string[0] : Split(value, ';').ToArray();
                 IList list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
                 foreach (string part in parts)
                 {
@@ -212,7 +224,8 @@ namespace UnityEngine
             if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && value.StartsWith("{") && value.EndsWith("}"))
             {
                 // A serialized class: {field=value,field=value}; its lists and arrays not written start empty, as Unity's.
-                object instance = Activator.CreateInstance(type);
+                // As Unity's serializer, a class without a parameterless constructor is made without running one.
+                object instance = type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
                 foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
                 {
                     if (f.GetValue(instance) == null && (f.FieldType.IsArray || typeof(IList).IsAssignableFrom(f.FieldType)))
@@ -220,10 +233,10 @@ namespace UnityEngine
                         f.SetValue(instance, Convert(root, objects, f.FieldType, "[]", where));
                     }
                 }
-                foreach (string part in value.Substring(1, value.Length - 2).Split(',', StringSplitOptions.RemoveEmptyEntries))
+                foreach (string part in Split(value.Substring(1, value.Length - 2), ','))
                 {
                     int eq = part.IndexOf('=');
-                    FieldInfo f = eq < 0 ? null : type.GetField(part.Substring(0, eq).Trim(), BindingFlags.Instance | BindingFlags.Public);
+                    FieldInfo f = eq < 0 ? null : type.GetField(part.Substring(0, eq).Trim(), Flags);
                     if (f == null)
                     {
                         throw new FormatException(where + ": " + type.Name + " has no field " + part);
@@ -264,6 +277,40 @@ namespace UnityEngine
                 tokens.Add(text.Substring(start, i - start));
             }
             return tokens;
+        }
+
+        /// <summary>The parts of text between separators that stand outside quotes and {} (blank parts left out).</summary>
+        static List<string> Split(string text, char separator)
+        {
+            List<string> parts = new List<string>();
+            int depth = 0;
+            bool quoted = false;
+            int start = 0;
+            for (int i = 0; i <= text.Length; i++)
+            {
+                char c = i < text.Length ? text[i] : separator;
+                if (c == '"')
+                {
+                    quoted = !quoted;
+                }
+                else if (!quoted && c == '{')
+                {
+                    depth++;
+                }
+                else if (!quoted && c == '}')
+                {
+                    depth--;
+                }
+                else if (!quoted && depth == 0 && c == separator)
+                {
+                    if (text.Substring(start, i - start).Trim().Length > 0)
+                    {
+                        parts.Add(text.Substring(start, i - start).Trim());
+                    }
+                    start = i + 1;
+                }
+            }
+            return parts;
         }
 
         static string Unquote(string value)

@@ -114,7 +114,7 @@ public class SplashTests : EngineTest
 
             // A tap within the countdown gives the game back.
             Input.SetMouseButton(0, true);
-            DisconnectionInactivity.Instance.TryWakeUp();
+            Tap(DisconnectionInactivity.Instance);
             EngineLoop.Run(1);
             Input.SetMouseButton(0, false);
             EngineLoop.RunSeconds(200f);
@@ -125,11 +125,19 @@ public class SplashTests : EngineTest
 
             // Left alone past the countdown, a tap restarts the game from the splash.
             EngineLoop.RunSeconds(110f);
-            DisconnectionInactivity.Instance.TryWakeUp();
+            Tap(DisconnectionInactivity.Instance);
             EngineLoop.Run(1);
             Assert.Equal("Splash", Application.loadedLevelName);
             Assert.False(NetworkWrapper.InstanceExists);
         }
+    }
+
+    /// <summary>A tap on the inactivity screen's button.</summary>
+    private static void Tap(DisconnectionInactivity screen)
+    {
+        UIButton button = screen.GetComponentInChildren<UIButton>();
+        button.OnPress(true);
+        button.OnPress(false);
     }
 
     [Fact]
