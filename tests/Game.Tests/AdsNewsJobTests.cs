@@ -101,6 +101,15 @@ public class AdsNewsJobTests : EngineTest
             EngineLoop.Run(1);
             Assert.Null(Object.FindObjectOfType(typeof(ShopValidationKey)));
             Assert.False(scoring.Chest.GetComponent<BoxCollider>().enabled);
+
+            // Accepted, the offer opens the shop scene, loaded over the scoring.
+            new GameObject("ShopInfos").AddComponent<ShopInfo>();
+            scoring.OpenChest();
+            ((ShopValidationKey)Object.FindObjectOfType(typeof(ShopValidationKey))).OnclickValidate();
+            ShopRootUI shop = PurchaseTests.ShopRoot();
+            online.RunUntil(() => shop.Grey.GetComponent<UISprite>().enabled);
+            Assert.True(shop.NavRibbonShort.activeSelf);
+            Assert.Null(Object.FindObjectOfType(typeof(ShopValidationKey)));
         }
     }
 }

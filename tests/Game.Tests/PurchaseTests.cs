@@ -90,7 +90,7 @@ public class PurchaseTests : EngineTest
     }
 
     /// <summary>The hub's shop screen ("ShopRoot") with its category grids, and the hub objects the shop button turns on.</summary>
-    private static ShopRootUI ShopRoot()
+    internal static ShopRootUI ShopRoot()
     {
         foreach (string name in new[] { "Root_Gameplay", "Code", "Root_Front" })
         {
@@ -112,6 +112,8 @@ public class PurchaseTests : EngineTest
         shop.NavRibbon = MetaJobTests.Child(go, "NavRibbon");
         shop.NavRibbonShort = MetaJobTests.Child(go, "NavRibbonShort");
         shop.QuitButton = MetaJobTests.Child(go, "Quit");
+        shop.Grey = MetaJobTests.Child(go, "Grey");
+        shop.Grey.AddComponent<UISprite>().enabled = false;
         shop.TitleLabel = MetaJobTests.Child(go, "Title").AddComponent<UILabel>();
         shop.SoftCurrencyLabel = MetaJobTests.Child(go, "Soft").AddComponent<UILabel>();
         shop.HardCurrencyLabel = MetaJobTests.Child(go, "Hard").AddComponent<UILabel>();
