@@ -7,7 +7,8 @@
 // path of an object of this prefab ("." is the root; the component of the field's type on it) or else a resource
 // path (Resources.Load). Array and List elements are separated by ';' ("[]" is empty). A [Serializable] class value
 // is {field=value,field=value} (its serialized fields, public or not; it may hold lists of such values). '#' starts a
-// comment line; a line that starts with a space or tab continues the line before it (its leading blanks dropped).
+// comment line; a line that starts with a space or tab continues the line before it; blanks after '=', ';', ',' or '{'
+// are left out, so a value may go on over the next lines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -40,7 +41,7 @@ namespace UnityEngine
                 }
                 if (lines.Count > 0 && char.IsWhiteSpace(rawLine[0]))
                 {
-                    lines[lines.Count - 1] = (lines[lines.Count - 1].Item1 + line, lines[lines.Count - 1].Item2);
+                    lines[lines.Count - 1] = (lines[lines.Count - 1].Item1 + " " + line, lines[lines.Count - 1].Item2);
                     continue;
                 }
                 lines.Add((line, lineNumber));
@@ -260,10 +261,15 @@ namespace UnityEngine
                     i++;
                     continue;
                 }
-                int start = i;
+                System.Text.StringBuilder token = new System.Text.StringBuilder();
                 bool quoted = false;
-                while (i < text.Length && (quoted || !char.IsWhiteSpace(text[i])))
+                while (i < text.Length && (quoted || !char.IsWhiteSpace(text[i]) || "=;,{".IndexOf(token[token.Length - 1]) >= 0))
                 {
+                    // Blanks after '=', ';', ',' or '{' (a value continued on the next line) are not part of it.
+                    if (quoted || !char.IsWhiteSpace(text[i]))
+                    {
+                        token.Append(text[i]);
+                    }
                     if (text[i] == '"')
                     {
                         quoted = !quoted;
@@ -274,7 +280,7 @@ namespace UnityEngine
                 {
                     throw new FormatException(where + ": unclosed quote");
                 }
-                tokens.Add(text.Substring(start, i - start));
+                tokens.Add(token.ToString());
             }
             return tokens;
         }

@@ -320,9 +320,16 @@ public class HubJobTests : EngineTest, IDisposable
         // The battle just won left its XP to add.
         ScoringLevel.XPToAdd = 20;
         LevelCreation hub = Hub();
+        // The level-up banner shows the new level, then the soldier's new stats; both are gone before the choice.
+        RunUntil(() => GameObject.Find("LevelUpFeedback") != null, 30);
+        Assert.Equal("2", GameObject.Find("LevelUpFeedback").GetComponent<LevelUpFeedbackManager>().LevelLabelsArray[0].text);
+        RunUntil(() => GameObject.FindObjectOfType<NewStatsPanel>() != null, 10);
+        Assert.Equal("+ 20", GameObject.FindObjectOfType<NewStatsPanel>().LabelLifeBonus.text);
         RunUntil(() => hub.WaitingAreaExtension && !hub.AnimationPlaying, 30);
         Assert.Equal(LevelCreation.LevelCreationState.ChooseTerritory, hub.State);
         Assert.Equal(2, GameTools.Player.Level);
+        Assert.Null(GameObject.Find("LevelUpFeedback"));
+        Assert.Null(GameObject.FindObjectOfType<NewStatsPanel>());
 
         GameObject.Find("Level4").transform.Find("LockTerritory").SendMessage("OnClick");
         EngineLoop.RunSeconds(2);
