@@ -1,5 +1,6 @@
 // The start: the host's part. Unity opens the first scene, "Splash", whose GameObject holds SplashScene
-// (with its UIRoot and SplashCamera), and runs the frame loop; the game's own code does the rest.
+// (with its UIRoot and SplashCamera) beside the translations (LocalisationPrefab), and runs the frame loop; the game's
+// own code does the rest.
 using System;
 using System.Globalization;
 using UnityEngine;
@@ -32,7 +33,10 @@ public static class Program
         Screen.height = 720;
         OfflineVersion.IsOffline = offline;
 
-        // The Splash scene as it would hold its objects; Awake runs when SplashScene is added.
+        // The Splash scene as it would hold its objects; Awake runs when SplashScene is added. The scene holds the
+        // translations, an instance of the LocalisationPrefab prefab, which keeps itself across scenes.
+        GameObject localisation = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("LocalisationPrefab"));
+        localisation.name = "LocalisationPrefab";
         GameObject uiRoot = new GameObject("UIRoot");
         uiRoot.AddComponent<UIRoot>();
         Camera splashCamera = new GameObject("SplashCamera").AddComponent<Camera>();

@@ -17,11 +17,12 @@ public class AdsNewsJobTests : EngineTest
         {
             PlayerPrefs.SetString("ratePopupLevel", "6");
             Assert.True(RateUtils.AllowShowRatePopup());
+            SplashTests.Localisation();
 
             AndroidRatePopup.ShowRatePopup();
             EngineLoop.RunSeconds(0.3f);
             GenericPopup popup = Object.FindObjectOfType(typeof(GenericPopup)) as GenericPopup;
-            Assert.Equal(AndroidRatePopup.TitleKey, popup.Title.text);
+            Assert.Equal("EN RatePopup_Title", popup.Title.text);
             Assert.True(popup.ParentYesNoLater.activeSelf);
             Assert.False(popup.ParentOK.activeSelf);
 

@@ -272,7 +272,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
     {
         using (Online server = new Online())
         {
-            Translations("M1043", "M1020");
+            SplashTests.Localisation();
             SuccesManager succes = Succes();
             new GameObject("DailyQuestItemPastille").AddComponent<NewPastilleBehavior>();
             LevelCreation hub = Hub();
@@ -299,23 +299,6 @@ public class MetaJobTests : EngineTest, System.IDisposable
             DailyQuestSingleton.Instance.PushDailyQuest(DailyQuestSingleton.UnlockTechtree, 1);
             Assert.Equal(1, quests[0].CurrentValue);
         }
-    }
-
-    /// <summary>The language prefab ("LocalisationPrefab"), holding the texts of the given keys in English.</summary>
-    private static void Translations(params string[] keys)
-    {
-        GameObject go = new GameObject("Localisation");
-        go.SetActive(false);
-        go.tag = "LocalisationPrefab";
-        TranslationBase translations = go.AddComponent<TranslationBase>();
-        Encyclopedia english = new Encyclopedia("EN");
-        english.Pages.Add(new EncyclopediaPages("Quests"));
-        foreach (string key in keys)
-        {
-            english.Pages[0].Add(new Definition { Key = key, Trad = key + " text" });
-        }
-        translations.Encyclopedias = new List<Encyclopedia> { english };
-        go.SetActive(true);
     }
 
     /// <summary>One quest row of the daily quest panel, as the scene wires it.</summary>

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -10,7 +9,7 @@ public class OptionsJobTests : EngineTest
     [Fact]
     public void ChoosingFrenchTranslatesTheLabelsAndIsKeptForTheNextLaunch()
     {
-        TranslationBase translations = MakeTranslations();
+        TranslationBase translations = SplashTests.Localisation();
         UILabel label = new GameObject("Tip").AddComponent<UILabel>();
         label.text = "Tip_14";
         Assert.Equal("EN Tip_14", label.text);
@@ -20,13 +19,13 @@ public class OptionsJobTests : EngineTest
         french.ChangeLangage();
 
         Assert.Equal("FR Tip_14", label.text);
-        Assert.Equal("Tip FR", translations.GetTranslationFor("Login_6"));
+        Assert.Equal("FR Login_6", translations.GetTranslationFor("Login_6"));
         Assert.Equal("FR", PlayerPrefs.GetString("Lang"));
 
         // The next launch starts in the saved language.
         EngineLoop.Reset();
         PlayerPrefs.SetString("Lang", "FR");
-        Assert.Equal("Tip FR", MakeTranslations().GetTranslationFor("Login_6"));
+        Assert.Equal("FR Login_6", SplashTests.Localisation().GetTranslationFor("Login_6"));
         Assert.Equal("FR", Localization.instance.currentLanguage);
     }
 
@@ -49,27 +48,6 @@ public class OptionsJobTests : EngineTest
         Assert.Equal(0f, PlayerPrefs.GetFloat("FXVolume", 1f));
         Assert.Equal(0f, AudioController.MusicsVolume);
         Assert.False(options.MusicObject.transform.Find("On").gameObject.activeSelf);
-    }
-
-    /// <summary>The scene's translation object (tagged LocalisationPrefab) with its English and French encyclopedias.</summary>
-    private static TranslationBase MakeTranslations()
-    {
-        GameObject go = new GameObject("Localisation");
-        go.SetActive(false);
-        go.tag = "LocalisationPrefab";
-        TranslationBase translations = go.AddComponent<TranslationBase>();
-        translations.Encyclopedias = new List<Encyclopedia> { Encyclopedia("EN"), Encyclopedia("FR") };
-        go.SetActive(true);
-        return translations;
-    }
-
-    private static Encyclopedia Encyclopedia(string lang)
-    {
-        Encyclopedia encyclopedia = new Encyclopedia(lang);
-        EncyclopediaPages page = new EncyclopediaPages("Login");
-        page.Add(new Definition { Key = "Login_6", Trad = "Tip " + lang });
-        encyclopedia.Pages.Add(page);
-        return encyclopedia;
     }
 
     private static GameObject Toggle(string name, string volumeKey)

@@ -163,6 +163,7 @@ public class SplashTests : EngineTest
     /// <summary>The Splash scene as the start builds it (start/Program.cs); Awake runs when it is activated.</summary>
     internal static SplashScene BuildSplash()
     {
+        Localisation();
         GameObject splash = new GameObject("Splash");
         splash.SetActive(false);
         SplashScene scene = splash.AddComponent<SplashScene>();
@@ -171,5 +172,13 @@ public class SplashTests : EngineTest
         scene.Scene16_9 = "IntroAnim";
         splash.SetActive(true);
         return scene;
+    }
+
+    /// <summary>The translations that the Splash scene holds (the shipped LocalisationPrefab), kept across scenes.</summary>
+    internal static TranslationBase Localisation()
+    {
+        GameObject localisation = (GameObject)Object.Instantiate(Resources.Load("LocalisationPrefab"));
+        localisation.name = "LocalisationPrefab";
+        return localisation.GetComponent<TranslationBase>();
     }
 }
