@@ -42,10 +42,10 @@ public class CustomDraggableItem : MonoBehaviour
 
     void OnPress(bool isPressed)
     {
-        // Presses are ignored unless creation is in the ChooseDifficulty or ChooseCharacter state.
+        // Presses are ignored while creation is in the ChooseDifficulty or ChooseCharacter state.
         if (LevelCreation.Instance != null &&
-            LevelCreation.Instance.State != LevelCreation.LevelCreationState.ChooseDifficulty &&
-            LevelCreation.Instance.State != LevelCreation.LevelCreationState.ChooseCharacter)
+            (LevelCreation.Instance.State == LevelCreation.LevelCreationState.ChooseDifficulty ||
+            LevelCreation.Instance.State == LevelCreation.LevelCreationState.ChooseCharacter))
             return;
 		
         if (isPressed && !m_isPressed)

@@ -11,7 +11,7 @@ public class MacroLevelCommon : MonoBehaviour
 {
     public const string AreaPrefabFolder = "Territories/";
     public const string DefaultAreaPrefab = "Territories/Level_Easy_0";
-    public const string ItemPrefab = "Macro3/MacroDropableItem";
+    public const string ItemPrefab = "Macro3/Macro_Item";
 
     public static MacroLevelCommon Instance;
 

@@ -101,6 +101,79 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
+    /// Job 06: in the map editor two turrets are dragged from the picker onto tiles of the area, and
+    /// one of them, held down, is moved to another tile; the map is stored on the server each time.
+    /// </summary>
+    [Fact]
+    public void DefencesDraggedFromThePickerAndMovedByALongPressAreStoredWithTheMap()
+    {
+        // What earlier scenes left: a player past the tutorial, two turrets in stock and one empty area.
+        Account("Bob", 3);
+        NetworkWrapper.Instance.SetTutorialStep("Bob", GameTools.GetPlayerHash(), 50);
+        JSONNode stock = JSON.Parse("{\"id1\":{\"count\":2}}");
+        stock.Name = "items";
+        NetworkWrapper.Instance.UpdatePlayerInventory(stock);
+        JSONNode map = JSON.Parse("{\"1\":{\"difficulty\":1,\"items\":[]}}");
+        map.Name = "map_informations";
+        NetworkWrapper.Instance.UpdatePlayerMap("", map);
+        LevelCreation hub = Hub();
+        RunUntil(() => hub.AnimationEnded, 30);
+        AreaBehavior area = MacroLevelCommon.Instance.Areas[0];
+        ItemSelector turret = Array.Find(hub.Menu.ChooseItemGrid.GetComponentsInChildren<ItemSelector>(), s => s.ItemInfos != null && s.ItemInfos.Index == 1);
+
+        DragFromPicker(turret, area.GetTileMacro(5));
+        DragFromPicker(turret, area.GetTileMacro(6));
+        Assert.Equal("Item_Turret", area.GetTileMacro(5).GetItem().ItemInfos.TextureName);
+        Assert.Equal(2, turret.ItemInfos.CurrentCount);
+        List<int> items = new MapDescription(Stored().LevelDescription).GetArea(1).Items;
+        Assert.Equal(new[] { 1, 1, 0 }, new[] { items[5], items[6], items[10] });
+
+        // A long press lifts the turret off tile 5; the finger takes it to tile 10.
+        Finger(Camera.main.WorldToScreenPoint(area.GetTileMacro(5).transform.position), true, 0.3f);
+        Assert.NotNull(hub.CurrentItem);
+        Finger(OnScreen(area.GetTileMacro(10)), true, 0.2f);
+        Finger(OnScreen(area.GetTileMacro(10)), false, 0.2f);
+
+        Assert.Empty(area.GetTileMacro(5).GetItems());
+        Assert.Single(area.GetTileMacro(10).GetItems());
+        Assert.Equal(2, turret.ItemInfos.CurrentCount);
+        items = new MapDescription(Stored().LevelDescription).GetArea(1).Items;
+        Assert.Equal(new[] { 0, 1, 1 }, new[] { items[5], items[6], items[10] });
+    }
+
+    /// <summary>
+    /// A drag out of the picker's slot onto a tile of the map: the finger goes down on the slot (the
+    /// UI camera tells the slot), up the screen, over the tile, and is lifted there.
+    /// </summary>
+    private static void DragFromPicker(ItemSelector selector, TileMacro tile)
+    {
+        Vector2 slot = new Vector2(640, 60);
+        Input.mousePosition = slot;
+        Input.SetMouseButton(0, true);
+        selector.SendMessage("OnPress", true);
+        Finger(slot + new Vector2(0, 40), true, 0.2f);
+        Assert.NotNull(LevelCreation.Instance.CurrentItem);
+        Finger(OnScreen(tile), true, 0.2f);
+        Finger(OnScreen(tile), false, 0.2f);
+        selector.SendMessage("OnPress", false);
+    }
+
+    /// <summary>Where the finger holds a dragged item over the tile: the item is shown 60 pixels above it (UIDropableItem.Offset).</summary>
+    private static Vector2 OnScreen(TileMacro tile)
+    {
+        Vector2 point = Camera.main.WorldToScreenPoint(tile.transform.position);
+        return point - new Vector2(0, 60);
+    }
+
+    /// <summary>The finger (the mouse stands for it) at a point of the screen, down or lifted, for a while.</summary>
+    private static void Finger(Vector2 at, bool down, float seconds)
+    {
+        Input.mousePosition = at;
+        Input.SetMouseButton(0, down);
+        RunUntil(() => false, seconds);
+    }
+
+    /// <summary>
     /// Job 21: the hub shows the player's league from his Elo and the title he wears, named by the
     /// collection sheet; the title's board takes it off and puts it back on, stored on the server.
     /// </summary>
@@ -705,12 +778,13 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// The MacroCommon scene: the map, its territories (areas 1-9, each a place-holder "Level" + id
-    /// with its WildArea) and the item catalogue.
+    /// The MacroCommon scene: the map (at the scale of its tiles' pixels), its territories (areas 1-9,
+    /// each a place-holder "Level" + id with its WildArea, side by side) and the item catalogue.
     /// </summary>
     private static void MacroCommon()
     {
         GameObject common = new GameObject("MacroCommon");
+        common.transform.localScale = Vector3.one * 0.01f;
         common.AddComponent<MacroLevelCommon>();
         MacroItemInfos items = common.AddComponent<MacroItemInfos>();
         items.Items = new List<ItemInfos>
@@ -729,6 +803,7 @@ public class HubJobTests : EngineTest, IDisposable
             }
             territories.TerritoryChoices.Add(choice);
             GameObject place = Child(common, "Level" + id);
+            place.transform.localPosition = new Vector3(1000 * id, 0, 0);
             place.AddComponent<WildArea>().AreaId = id;
             Child(place, "Center");
         }
@@ -751,7 +826,9 @@ public class HubJobTests : EngineTest, IDisposable
         cameraUI.AddComponent<Camera>();
         Child(cameraUI, "AnchorCenter");
         GameObject mainCamera = new GameObject("MainCamera") { tag = "MainCamera" };
-        mainCamera.AddComponent<Camera>();
+        mainCamera.AddComponent<Camera>().orthographic = true;
+        mainCamera.transform.position = new Vector3(0, 0, -10);
+        new GameObject("Inputs").AddComponent<InputsMonoBehaviour>();
         Child(uiRoot, "LabelPseudo").AddComponent<UILabel>();
         foreach (string name in new[] { "League", "Star_0", "Star_1", "Star_2" })
         {
@@ -862,7 +939,11 @@ public class HubJobTests : EngineTest, IDisposable
         hub.Menu = menu.AddComponent<LevelCreation_Menu>();
         hub.Menu.UIRoot = uiRoot;
         hub.Menu.ButtonToColorList = new List<UIButton>();
-        hub.Menu.ChooseItemGrid = Child(menu, "Grid");
+        // The picker: its grid in a clipped panel that scrolls sideways.
+        GameObject itemPanel = Child(menu, "ItemPanel");
+        itemPanel.AddComponent<UIPanel>().clipRange = new Vector4(0, 0, 2000, 300);
+        itemPanel.AddComponent<UIDraggablePanel>();
+        hub.Menu.ChooseItemGrid = Child(itemPanel, "Grid");
         hub.Menu.ChooseItemGrid.AddComponent<UIGrid>();
         hub.Menu.ItemSelector = Resources.Load<GameObject>("Macro3/ItemSelector");
         hub.PanelRanking.gameObject.SetActive(true);
