@@ -16,11 +16,12 @@ public class AdsNewsJobTests : EngineTest
         {
             PlayerPrefs.SetString("ratePopupLevel", "6");
             Assert.True(RateUtils.AllowShowRatePopup());
+            SplashTests.Localisation();
 
             AndroidRatePopup.ShowRatePopup();
             EngineLoop.RunSeconds(0.3f);
             GenericPopup popup = Object.FindObjectOfType(typeof(GenericPopup)) as GenericPopup;
-            Assert.Equal(AndroidRatePopup.TitleKey, popup.Title.text);
+            Assert.Equal("EN RatePopup_Title", popup.Title.text);
             Assert.True(popup.ParentYesNoLater.activeSelf);
             Assert.False(popup.ParentOK.activeSelf);
 
@@ -98,6 +99,15 @@ public class AdsNewsJobTests : EngineTest
             EngineLoop.Run(1);
             Assert.Null(Object.FindObjectOfType(typeof(ShopValidationKey)));
             Assert.False(scoring.Chest.GetComponent<BoxCollider>().enabled);
+
+            // Accepted, the offer opens the shop scene, loaded over the scoring.
+            new GameObject("ShopInfos").AddComponent<ShopInfo>();
+            scoring.OpenChest();
+            ((ShopValidationKey)Object.FindObjectOfType(typeof(ShopValidationKey))).OnclickValidate();
+            ShopRootUI shop = PurchaseTests.ShopRoot();
+            online.RunUntil(() => shop.Grey.GetComponent<UISprite>().enabled);
+            Assert.True(shop.NavRibbonShort.activeSelf);
+            Assert.Null(Object.FindObjectOfType(typeof(ShopValidationKey)));
         }
     }
 }

@@ -114,7 +114,7 @@ public class SplashTests : EngineTest
 
             // A tap within the countdown gives the game back.
             Input.SetMouseButton(0, true);
-            DisconnectionInactivity.Instance.TryWakeUp();
+            Tap(DisconnectionInactivity.Instance);
             EngineLoop.Run(1);
             Input.SetMouseButton(0, false);
             EngineLoop.RunSeconds(200f);
@@ -125,11 +125,19 @@ public class SplashTests : EngineTest
 
             // Left alone past the countdown, a tap restarts the game from the splash.
             EngineLoop.RunSeconds(110f);
-            DisconnectionInactivity.Instance.TryWakeUp();
+            Tap(DisconnectionInactivity.Instance);
             EngineLoop.Run(1);
             Assert.Equal("Splash", Application.loadedLevelName);
             Assert.False(NetworkWrapper.InstanceExists);
         }
+    }
+
+    /// <summary>A tap on the inactivity screen's button.</summary>
+    private static void Tap(DisconnectionInactivity screen)
+    {
+        UIButton button = screen.GetComponentInChildren<UIButton>();
+        button.OnPress(true);
+        button.OnPress(false);
     }
 
     [Fact]
@@ -155,6 +163,7 @@ public class SplashTests : EngineTest
     /// <summary>The Splash scene as the start builds it (start/Program.cs); Awake runs when it is activated.</summary>
     internal static SplashScene BuildSplash()
     {
+        Localisation();
         GameObject splash = new GameObject("Splash");
         splash.SetActive(false);
         SplashScene scene = splash.AddComponent<SplashScene>();
@@ -163,5 +172,13 @@ public class SplashTests : EngineTest
         scene.Scene16_9 = "IntroAnim";
         splash.SetActive(true);
         return scene;
+    }
+
+    /// <summary>The translations that the Splash scene holds (the shipped LocalisationPrefab), kept across scenes.</summary>
+    internal static TranslationBase Localisation()
+    {
+        GameObject localisation = (GameObject)Object.Instantiate(Resources.Load("LocalisationPrefab"));
+        localisation.name = "LocalisationPrefab";
+        return localisation.GetComponent<TranslationBase>();
     }
 }
