@@ -427,12 +427,13 @@ public class HubJobTests : EngineTest, IDisposable
         Account("Bob", 3);
         Online.Update(("tutorial_step", 50), ("money", 150), ("territories", "{\"1\":\"1\"}"));
         NetworkWrapper.Instance.UpdatePlayerMap(string.Empty, Online.Node("map_informations", "{\"1\":{\"difficulty\":1,\"items\":[]}}"));
+        NetworkWrapper.Instance.UpdatePlayerXP(5, 0, null);
         LevelCreation hub = Hub();
-        RunUntil(() => hub.AnimationEnded, 30);
-        // The tech tree node that allows difficulty changes (the picker is built with the area's buttons).
-        GlobalsVariables.EnableDifficultyChange = true;
-        hub.CheckTileArea(MacroLevelCommon.Instance.Areas[0], true);
+        // At level 5 the tree unlocks its daily quests node, which opens the difficulty choice: the
+        // area gets its picker, and the daily quests button shows.
+        RunUntil(() => hub.AnimationEnded && MacroLevelCommon.Instance.Areas[0].DifficultySelector != null, 30);
         EngineLoop.Run(2);
+        Assert.True(hub.DailyQuestButton.activeSelf);
 
         GameObject picker = MacroLevelCommon.Instance.Areas[0].DifficultySelector;
         picker.transform.Find("Opener").SendMessage("OnClick");
@@ -861,7 +862,12 @@ public class HubJobTests : EngineTest, IDisposable
         GameObject techTree = new GameObject("TechTree");
         techTree.SetActive(false);
         TechTreeSpace.TechTree tree = techTree.AddComponent<TechTreeSpace.TechTree>();
-        tree.Nodes = new List<TechTreeRootNode>();
+        // The daily quests node, unlocked on its own from level 5.
+        DailyQuestAndDifficultyNode daily = Child(techTree, "DailyQuest").AddComponent<DailyQuestAndDifficultyNode>();
+        daily.RequestLevel = 5;
+        daily.AutoUnlock = true;
+        daily.OverrideLevelForColor = new List<int>();
+        tree.Nodes = new List<TechTreeRootNode> { new TechTreeRootNode { SaveID = "DailyQuest", Node = daily } };
         tree.Root = Child(techTree, "Root").AddComponent<TechTreeRoot>();
         techTree.SetActive(true);
         GameObject treeRoot = new GameObject("TreeRoot");
@@ -885,6 +891,9 @@ public class HubJobTests : EngineTest, IDisposable
         GameObject code = Child(root, "Code");
         code.SetActive(false);
         LevelCreation hub = code.AddComponent<LevelCreation>();
+        tree.NotifyChange = code;
+        hub.DailyQuestButton = Child(uiRoot, "ButtonMissions");
+        hub.DailyQuestButton.SetActive(false);
         code.AddComponent<CreationCameraUpdater>();
         new GameObject("MacroTexturesModifier").AddComponent<TexturesModifier>();
         if (SuccesManager.Instance == null)
