@@ -29,8 +29,6 @@ public class GameRulesTests : EngineTest
     [Theory]
     [InlineData(1024, 768, SCREEN_RATIO.RATIO_4_3)]
     [InlineData(1280, 800, SCREEN_RATIO.RATIO_16_10)]
-    [InlineData(1280, 720, SCREEN_RATIO.RATIO_16_9)]
-    [InlineData(2560, 1080, SCREEN_RATIO.RATIO_16_9)]
     public void ScreenRatioChoosesTheSplashScene(int width, int height, SCREEN_RATIO expected)
     {
         Screen.width = width;

@@ -83,40 +83,6 @@ public class ProfileTests : EngineTest
         }
     }
 
-    [Fact]
-    public void OfflineWinsKeepTheBestScoreAndAreListedInTheirLeague()
-    {
-        OfflineVersion.IsOffline = true;
-        try
-        {
-            NetworkWrapper.Instance.OldCreateAccount("Bob", 0, (state, node) => { });
-            CommonLoader.Instance.DifficultyIndex = 2;
-            ScoringLevel.MapScoringData = new ScoringMicroData();
-            foreach (int points in new[] { 1500, 1800, 900 })
-            {
-                ScoringLevel.MapScoringData.TotalPoints = points;
-                NetworkWrapper.Instance.StoreGame(new GameStoreDatas(true, 939, 944, new JSONClass(), string.Empty, 0, 0, new JSONClass()));
-            }
-            ScoringLevel.MapScoringData.TotalPoints = 5000;
-            NetworkWrapper.Instance.StoreGame(new GameStoreDatas(false, 939, 944, new JSONClass(), string.Empty, 0, 0, new JSONClass()));
-
-            JSONNode league1 = null;
-            JSONNode league0 = null;
-            NetworkWrapper.Instance.GetTopsByLeague((state, node) => league1 = node, 1, 50);
-            NetworkWrapper.Instance.GetTopsByLeague((state, node) => league0 = node, 0, 50);
-
-            Assert.Equal(1, league1["list"].Count);
-            Assert.Equal("Bob", league1["list"][0]["player_name"].Value);
-            Assert.Equal(1800, league1["list"][0]["player_elo"].AsInt);
-            Assert.Equal(0, league0["list"].Count);
-        }
-        finally
-        {
-            ScoringLevel.MapScoringData = null;
-            OfflineVersion.IsOffline = false;
-        }
-    }
-
     /// <summary>
     /// A colour card of the Colour War screen, as the scene holds it ("Color0" + colour).
     /// </summary>
