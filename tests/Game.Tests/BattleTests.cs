@@ -405,9 +405,6 @@ public class BattleTests : EngineTest
             EngineLoop.RunSeconds(15f);
             Assert.Same(capture, CapturePoint.CurrentPoint);
             Assert.Empty(SoldiersManager.Instance.GetSquadEnemies());
-            // The level's script ends the defence with the point's EndCapture; the node that does
-            // so is not in the game's code, so the test makes that call.
-            capture.EndCapture();
             server.RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.Victory && FireWorksManager.Instance == null);
             Assert.True(ScoringLevel.Win);
 
