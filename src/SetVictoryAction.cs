@@ -33,7 +33,7 @@ public class SetVictoryAction : BehaviorNode
 
     protected override NodeState UpdateInternal()
     {
-        if (CapturePoint.CurrentPointIndex >= CapturePoints)
+        if (CapturePoints == 0 || CapturePoint.CurrentPointIndex >= CapturePoints)
         {
             ClassicGameplay.Instance.SetVictory();
         }

@@ -491,7 +491,8 @@ public class BattleTests : EngineTest
     /// one after it tells the server a try is made (the boss then waits for a retry) and loads the
     /// boss level in challenge mode. There the squad's way into a trigger brings the boss of the
     /// day down (built as the server holds it) with its AI; shot to half its life it goes to its
-    /// second phase, then dies, and the server is told it is beaten (closed for the day).
+    /// second phase, then dies: the fight ends in victory and the server is told the boss is beaten
+    /// (closed for the day).
     /// </summary>
     [Fact]
     public void BossOfTheDayIsChallengedFoughtInItsLevelAndBeatenOnTheServer()
@@ -545,6 +546,7 @@ public class BattleTests : EngineTest
             Assert.Equal("FrontDeco_01(Clone)", boss.FirstUnit.GameObject.GetComponent<BossGenericMonoBehavior>().FrontDeco.name);
             SoldiersManager.Instance.MoveCurrentSquad(new Vector3(0f, 0f, 14f));
             server.RunUntil(() => (int)server.Stored("Challenger")["boss_of_the_day"]["state"] == (int)BossChallengeState.Closed);
+            server.RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.Victory);
             Assert.True(boss.FirstUnit.IsDead);
             Assert.Equal(-1, boss.FirstUnit.MinimumLife);
         }
