@@ -443,25 +443,23 @@ public class BattleTests : EngineTest
     /// <summary>
     /// Job 03: the intro video plays and loads the tutorial battle; there the squad walks into the
     /// start trigger, whose script shows the first text, puts the battle under way and sends the
-    /// first fight, which the squad wins.
+    /// first fight, which the squad wins; then it takes the capture point and beats the wave that
+    /// the point's script sends: the tutorial is won and the attack map loads.
     /// </summary>
     [Fact]
-    public void IntroVideoLeadsToTheTutorialBattleWhoseScriptsRunItsFirstFight()
+    public void IntroVideoLeadsToTheTutorialBattleWhoseScriptsRunItsFightsToTheWin()
     {
         ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
         new GameObject("VideoManager").AddComponent<VideoManager>();
         EngineLoop.RunSeconds(3f);
         Assert.Equal("scene_tuto_micro", Application.loadedLevelName);
 
-        // The tutorial scene: its battle (no attacked area), the tutorial's text, spawn point and
-        // start trigger.
+        // The tutorial scene: its battle (no attacked area), the tutorial's text, capture point,
+        // spawn point and start trigger.
         CommonLoader.ItemInfos = null;
         new GameObject("MicroTuto").AddComponent<MicroTuto>();
         new GameObject("TutoTxt").AddComponent<UILabel>();
-        GameObject spawnPoints = new GameObject("SpawnPoints");
-        GameObject enemySpawn = new GameObject("TutoEnemy");
-        enemySpawn.transform.parent = spawnPoints.transform;
-        enemySpawn.transform.position = new Vector3(0f, 0f, 14f);
+        CapturePoint capture = BuildCapturePoint(new Vector3(0f, 0f, 30f), "TutoCapture", new Vector3(0f, 0f, 50f));
         GameObject trigger = new GameObject("TutoStart") { layer = LayerMask.NameToLayer("Triggerable") };
         trigger.SetActive(false);
         BoxCollider zone = trigger.AddComponent<BoxCollider>();
@@ -484,6 +482,13 @@ public class BattleTests : EngineTest
         EngineLoop.RunSeconds(20f);
         Assert.Empty(SoldiersManager.Instance.GetSquadEnemies());
         Assert.True(SoldiersManager.Instance.GetTeamSoldierCount(0) > 0);
+
+        SoldiersManager.Instance.MoveCurrentSquad(capture.transform.position);
+        EngineLoop.RunSeconds(8f);
+        Assert.Equal("Tuto_3", GameObject.Find("TutoTxt").GetComponent<UILabel>().OriginalText);
+        Assert.Single(SoldiersManager.Instance.GetSquadEnemies());
+        EngineLoop.RunSeconds(15f);
+        Assert.Equal("LevelAttack", Application.loadedLevelName);
     }
 
     /// <summary>
