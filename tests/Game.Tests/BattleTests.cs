@@ -367,6 +367,14 @@ public class BattleTests : EngineTest
         GameObject enemySpawn = new GameObject("TutoEnemy");
         enemySpawn.transform.parent = new GameObject("SpawnPoints").transform;
         enemySpawn.transform.position = spawn;
+        return AddCapturePoint(position, script);
+    }
+
+    /// <summary>
+    /// One more capture point of the level, at position with its defence script.
+    /// </summary>
+    private static CapturePoint AddCapturePoint(Vector3 position, string script)
+    {
         GameObject point = new GameObject("CapturePoint") { layer = LayerMask.NameToLayer("Triggerable") };
         point.transform.position = position;
         point.SetActive(false);
@@ -437,6 +445,40 @@ public class BattleTests : EngineTest
             EngineLoop.RunSeconds(1.5f);
             new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
             server.RunUntil(() => Application.loadedLevelName == "LevelAttack");
+        }
+    }
+
+    /// <summary>
+    /// Job 10 from level 5 on: the defence of the level's first capture point beaten, the battle
+    /// goes on; the defence of the second beaten, it is won.
+    /// </summary>
+    [Fact]
+    public void FromLevel5TheBattleIsWonAfterTheDefenceOfTheSecondCapturePoint()
+    {
+        using (Online server = new Online())
+        {
+            // The attacker has reached level 6, stored as the hub's level-up stores it.
+            server.Player("Attacker", 1);
+            NetworkWrapper.Instance.UpdatePlayerXP(6, 0, null);
+            NetworkWrapper.Instance.PullPlayer("Attacker", GameTools.GetPlayerHash(), (state, node) => GameTools.Player = new NetworkPlayer("Attacker", node));
+            server.RunUntil(() => GameTools.Player.Level == 6);
+            ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
+            LevelAttack.PlayerToAttack = null;
+            CommonLoader.ItemInfos = null;
+            CapturePoint first = BuildCapturePoint(new Vector3(0f, 0f, 30f), "Def", new Vector3(0f, 0f, 50f));
+            CapturePoint second = AddCapturePoint(Vector3.zero, "Def");
+            BuildBattleScene(new Vector3(0f, 0f, 15f));
+            EngineLoop.RunSeconds(2f);
+
+            SoldiersManager.Instance.MoveCurrentSquad(first.transform.position);
+            EngineLoop.RunSeconds(15f);
+            Assert.Equal(1, CapturePoint.CurrentPointIndex);
+            Assert.Equal(ClassicGameplay.GameState.Playing, ClassicGameplay.Instance.State);
+
+            SoldiersManager.Instance.MoveCurrentSquad(second.transform.position);
+            EngineLoop.RunSeconds(15f);
+            Assert.Equal(2, CapturePoint.CurrentPointIndex);
+            Assert.Equal(ClassicGameplay.GameState.Victory, ClassicGameplay.Instance.State);
         }
     }
 
