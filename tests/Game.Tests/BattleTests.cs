@@ -457,8 +457,8 @@ public class BattleTests : EngineTest
     {
         using (Online server = new Online())
         {
-            // The attacker has reached level 6, stored as the hub's level-up stores it.
-            server.Player("Attacker", 1);
+            // The attacker, past the tutorial, has reached level 6 (stored as the hub stores them).
+            server.Player("Attacker", 1).TutorialStep = 20;
             NetworkWrapper.Instance.UpdatePlayerXP(6, 0, null);
             NetworkWrapper.Instance.PullPlayer("Attacker", GameTools.GetPlayerHash(), (state, node) => GameTools.Player = new NetworkPlayer("Attacker", node));
             server.RunUntil(() => GameTools.Player.Level == 6);
