@@ -466,18 +466,16 @@ public class BattleTests : EngineTest
             LevelAttack.PlayerToAttack = null;
             CommonLoader.ItemInfos = null;
             CapturePoint first = BuildCapturePoint(new Vector3(0f, 0f, 30f), "Def", new Vector3(0f, 0f, 50f));
-            CapturePoint second = AddCapturePoint(Vector3.zero, "Def");
-            BuildBattleScene(new Vector3(0f, 0f, 15f));
+            CapturePoint second = AddCapturePoint(new Vector3(0f, 0f, 8f), "Def");
+            BuildBattleScene(new Vector3(0f, 0f, -20f));
             EngineLoop.RunSeconds(2f);
 
             SoldiersManager.Instance.MoveCurrentSquad(first.transform.position);
-            EngineLoop.RunSeconds(15f);
-            Assert.Equal(1, CapturePoint.CurrentPointIndex);
+            server.RunUntil(() => CapturePoint.CurrentPointIndex == 1);
             Assert.Equal(ClassicGameplay.GameState.Playing, ClassicGameplay.Instance.State);
 
             SoldiersManager.Instance.MoveCurrentSquad(second.transform.position);
-            EngineLoop.RunSeconds(15f);
-            Assert.Equal(2, CapturePoint.CurrentPointIndex);
+            server.RunUntil(() => CapturePoint.CurrentPointIndex == 2);
             Assert.Equal(ClassicGameplay.GameState.Victory, ClassicGameplay.Instance.State);
         }
     }
