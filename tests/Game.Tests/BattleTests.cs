@@ -367,6 +367,14 @@ public class BattleTests : EngineTest
         GameObject enemySpawn = new GameObject("TutoEnemy");
         enemySpawn.transform.parent = new GameObject("SpawnPoints").transform;
         enemySpawn.transform.position = spawn;
+        return AddCapturePoint(position, script);
+    }
+
+    /// <summary>
+    /// One more capture point of the level, at position with its defence script.
+    /// </summary>
+    private static CapturePoint AddCapturePoint(Vector3 position, string script)
+    {
         GameObject point = new GameObject("CapturePoint") { layer = LayerMask.NameToLayer("Triggerable") };
         point.transform.position = position;
         point.SetActive(false);
@@ -405,9 +413,6 @@ public class BattleTests : EngineTest
             EngineLoop.RunSeconds(15f);
             Assert.Same(capture, CapturePoint.CurrentPoint);
             Assert.Empty(SoldiersManager.Instance.GetSquadEnemies());
-            // The level's script ends the defence with the point's EndCapture; the node that does
-            // so is not in the game's code, so the test makes that call.
-            capture.EndCapture();
             server.RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.Victory && FireWorksManager.Instance == null);
             Assert.True(ScoringLevel.Win);
 
@@ -444,27 +449,57 @@ public class BattleTests : EngineTest
     }
 
     /// <summary>
-    /// Job 03: the intro video plays and loads the tutorial battle; there the squad walks into the
-    /// start trigger, whose script shows the first text, puts the battle under way and sends the
-    /// first fight, which the squad wins.
+    /// Job 10 from level 5 on: the defence of the level's first capture point beaten, the battle
+    /// goes on; the defence of the second beaten, it is won.
     /// </summary>
     [Fact]
-    public void IntroVideoLeadsToTheTutorialBattleWhoseScriptsRunItsFirstFight()
+    public void FromLevel5TheBattleIsWonAfterTheDefenceOfTheSecondCapturePoint()
+    {
+        using (Online server = new Online())
+        {
+            // The attacker, past the tutorial, has reached level 6 (stored as the hub stores them).
+            server.Player("Attacker", 1).TutorialStep = 20;
+            NetworkWrapper.Instance.UpdatePlayerXP(6, 0, null);
+            NetworkWrapper.Instance.PullPlayer("Attacker", GameTools.GetPlayerHash(), (state, node) => GameTools.Player = new NetworkPlayer("Attacker", node));
+            server.RunUntil(() => GameTools.Player.Level == 6);
+            ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
+            LevelAttack.PlayerToAttack = null;
+            CommonLoader.ItemInfos = null;
+            CapturePoint first = BuildCapturePoint(new Vector3(0f, 0f, 30f), "Def", new Vector3(0f, 0f, 50f));
+            CapturePoint second = AddCapturePoint(new Vector3(0f, 0f, 8f), "Def");
+            BuildBattleScene(new Vector3(0f, 0f, -20f));
+            EngineLoop.RunSeconds(2f);
+
+            SoldiersManager.Instance.MoveCurrentSquad(first.transform.position);
+            server.RunUntil(() => CapturePoint.CurrentPointIndex == 1);
+            Assert.Equal(ClassicGameplay.GameState.Playing, ClassicGameplay.Instance.State);
+
+            SoldiersManager.Instance.MoveCurrentSquad(second.transform.position);
+            server.RunUntil(() => CapturePoint.CurrentPointIndex == 2);
+            Assert.Equal(ClassicGameplay.GameState.Victory, ClassicGameplay.Instance.State);
+        }
+    }
+
+    /// <summary>
+    /// Job 03: the intro video plays and loads the tutorial battle; there the squad walks into the
+    /// start trigger, whose script shows the first text, puts the battle under way and sends the
+    /// first fight, which the squad wins; then it takes the capture point and beats the wave that
+    /// the point's script sends: the tutorial is won and the attack map loads.
+    /// </summary>
+    [Fact]
+    public void IntroVideoLeadsToTheTutorialBattleWhoseScriptsRunItsFightsToTheWin()
     {
         ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
         new GameObject("VideoManager").AddComponent<VideoManager>();
         EngineLoop.RunSeconds(3f);
         Assert.Equal("scene_tuto_micro", Application.loadedLevelName);
 
-        // The tutorial scene: its battle (no attacked area), the tutorial's text, spawn point and
-        // start trigger.
+        // The tutorial scene: its battle (no attacked area), the tutorial's text, capture point,
+        // spawn point and start trigger.
         CommonLoader.ItemInfos = null;
         new GameObject("MicroTuto").AddComponent<MicroTuto>();
         new GameObject("TutoTxt").AddComponent<UILabel>();
-        GameObject spawnPoints = new GameObject("SpawnPoints");
-        GameObject enemySpawn = new GameObject("TutoEnemy");
-        enemySpawn.transform.parent = spawnPoints.transform;
-        enemySpawn.transform.position = new Vector3(0f, 0f, 14f);
+        CapturePoint capture = BuildCapturePoint(new Vector3(0f, 0f, 30f), "TutoCapture", new Vector3(0f, 0f, 50f));
         GameObject trigger = new GameObject("TutoStart") { layer = LayerMask.NameToLayer("Triggerable") };
         trigger.SetActive(false);
         BoxCollider zone = trigger.AddComponent<BoxCollider>();
@@ -487,6 +522,13 @@ public class BattleTests : EngineTest
         EngineLoop.RunSeconds(20f);
         Assert.Empty(SoldiersManager.Instance.GetSquadEnemies());
         Assert.True(SoldiersManager.Instance.GetTeamSoldierCount(0) > 0);
+
+        SoldiersManager.Instance.MoveCurrentSquad(capture.transform.position);
+        EngineLoop.RunSeconds(8f);
+        Assert.Equal("Tuto_3", GameObject.Find("TutoTxt").GetComponent<UILabel>().OriginalText);
+        Assert.Single(SoldiersManager.Instance.GetSquadEnemies());
+        EngineLoop.RunSeconds(15f);
+        Assert.Equal("LevelAttack", Application.loadedLevelName);
     }
 
     /// <summary>
@@ -494,7 +536,8 @@ public class BattleTests : EngineTest
     /// one after it tells the server a try is made (the boss then waits for a retry) and loads the
     /// boss level in challenge mode. There the squad's way into a trigger brings the boss of the
     /// day down (built as the server holds it) with its AI; shot to half its life it goes to its
-    /// second phase, then dies, and the server is told it is beaten (closed for the day).
+    /// second phase, then dies: the fight ends in victory and the server is told the boss is beaten
+    /// (closed for the day).
     /// </summary>
     [Fact]
     public void BossOfTheDayIsChallengedFoughtInItsLevelAndBeatenOnTheServer()
@@ -545,6 +588,7 @@ public class BattleTests : EngineTest
             Assert.Equal("CaterpillarTracks(Clone)", boss.FirstUnit.GameObject.GetComponent<BossGenericMonoBehavior>().Legs.name);
             SoldiersManager.Instance.MoveCurrentSquad(new Vector3(0f, 0f, 14f));
             server.RunUntil(() => (int)server.Stored("Challenger")["boss_of_the_day"]["state"] == (int)BossChallengeState.Closed);
+            server.RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.Victory);
             Assert.True(boss.FirstUnit.IsDead);
             Assert.Equal(-1, boss.FirstUnit.MinimumLife);
         }
