@@ -458,10 +458,8 @@ public class BattleTests : EngineTest
         using (Online server = new Online())
         {
             // The attacker, past the tutorial, has reached level 6 (stored as the hub stores them).
-            server.Player("Attacker", 1).TutorialStep = 20;
-            NetworkWrapper.Instance.UpdatePlayerXP(6, 0, null);
-            NetworkWrapper.Instance.PullPlayer("Attacker", GameTools.GetPlayerHash(), (state, node) => GameTools.Player = new NetworkPlayer("Attacker", node));
-            server.RunUntil(() => GameTools.Player.Level == 6);
+            server.Player("Attacker", 1, () => { Online.Update(("tutorial_step", 20)); NetworkWrapper.Instance.UpdatePlayerXP(6, 0, null); });
+            Assert.Equal(6, GameTools.Player.Level);
             ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
             LevelAttack.PlayerToAttack = null;
             CommonLoader.ItemInfos = null;
