@@ -103,10 +103,7 @@ public class AccountJobTests : EngineTest
     [Fact]
     public void LogoutForgetsTheAccountAndRestartsFromTheSplash()
     {
-        GameObject successes = new GameObject("SuccesManager");
-        successes.SetActive(false);
-        successes.AddComponent<SuccesManager>().CSVFiles = new System.Collections.Generic.List<TextAsset>();
-        successes.SetActive(true);
+        MetaJobTests.Succes();
         PlayerPrefs.SetString("Login", "Bob");
         PlayerPrefs.SetString("Hash", "h1");
         Application.LoadLevel("CreationMap");

@@ -634,10 +634,7 @@ public class HubJobTests : EngineTest, IDisposable
         progression.LevelInfos = new List<LevelInfos> { new LevelInfos { Level = 1, Xp = 0 }, new LevelInfos { Level = 2, Xp = 150 } };
         if (SuccesManager.Instance == null)
         {
-            GameObject succes = new GameObject("SuccesManager");
-            succes.SetActive(false);
-            succes.AddComponent<SuccesManager>().CSVFiles = new List<TextAsset>();
-            succes.SetActive(true);
+            MetaJobTests.Succes();
         }
         GameObject uiRoot = new GameObject("Root_Gameplay");
         uiRoot.AddComponent<UIRoot>();
@@ -898,10 +895,7 @@ public class HubJobTests : EngineTest, IDisposable
         new GameObject("MacroTexturesModifier").AddComponent<TexturesModifier>();
         if (SuccesManager.Instance == null)
         {
-            GameObject succes = new GameObject("SuccesManager");
-            succes.SetActive(false);
-            succes.AddComponent<SuccesManager>().CSVFiles = new List<TextAsset>();
-            succes.SetActive(true);
+            MetaJobTests.Succes();
         }
         hub.UICameraObject = cameraUI;
         hub.OptionMenuPrefab = Panel<OptionMenu>("Options");
@@ -912,7 +906,9 @@ public class HubJobTests : EngineTest, IDisposable
         debugShop.SetActive(false);
         hub.DebugShopInfo = debugShop.AddComponent<ShopInfo>();
         hub.PanelSucces = Child(uiRoot, "PanelSucces").AddComponent<UIPanel>();
-        hub.PanelSucces.gameObject.AddComponent<SuccesManagerUI>();
+        SuccesManagerUI succesRows = hub.PanelSucces.gameObject.AddComponent<SuccesManagerUI>();
+        succesRows.SuccesBoard = Resources.Load<GameObject>("UI/CreationMap/SuccesBoard");
+        succesRows.MetaSuccesBoard = Resources.Load<GameObject>("UI/CreationMap/MetaSuccesBoard");
         hub.PanelSucces.gameObject.AddComponent<SuccesGridManager>();
         Child(Child(hub.PanelSucces.gameObject, "chgt"), "PanelDiary").AddComponent<UIGrid>();
         hub.PanelRanking = Child(uiRoot, "PanelRanking").AddComponent<UIPanel>();
