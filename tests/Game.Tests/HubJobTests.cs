@@ -560,42 +560,16 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// Job 08, online: the colour cards show one stored player of each other colour; the player's
-    /// own colour offers none, and a tap on another colour's card starts the attack on its player.
+    /// Job 08, online: the hub's Colour War button opens the colour cards, which show one stored
+    /// player of each other colour; the player's own colour offers none, and a tap on another
+    /// colour's card starts the attack on its player.
     /// </summary>
     [Fact]
     public void ColourCardTappedStartsTheAttackOnThatColoursPlayer()
     {
         Account("Bob", 3);
-        NetworkWrapper.Instance.PullPlayer("Bob", GameTools.GetPlayerHash(), (state, node) => GameTools.Player = new NetworkPlayer("Bob", node));
-        RunUntil(() => GameTools.Player != null, 10);
-        // The ColorWarSelection scene: its loader, the season container and the six colour cards.
-        GameObject root = new GameObject("ColorWarSelectionRoot");
-        SceneManager loader = root.AddComponent<SceneManager>();
-        Child(root, "Camera").AddComponent<UICamera>();
-        GameObject container = Child(root, "ColorWarContainer");
-        container.SetActive(false);
-        ColorwarContainer season = container.AddComponent<ColorwarContainer>();
-        season.Couronne = Child(container, "Couronne");
-        season.HomeRoot = Child(container, "Home");
-        season.ScorePanel = Child(container, "Scores");
-        season.LabelDateColorWar = Child(Child(container, "Date"), "Label").AddComponent<UILabel>();
-        season.LabelDateNextTurn = Child(container, "NextTurn").AddComponent<UILabel>();
-        season.ColorWarPathRoots = new ColorWarPathRoot[0];
-        season.Scores = new ColorScoreUI[0];
-        container.SetActive(true);
-        ColorWarButton[] cards = new ColorWarButton[6];
-        for (int i = 0; i < 6; i++)
-        {
-            cards[i] = ProfileTests.MakeCard(i);
-            cards[i].transform.parent = container.transform;
-            cards[i].SceneLoader = loader;
-            cards[i].ZoomDestination = Child(cards[i].gameObject, "Zoom");
-            cards[i].Pastille.transform.parent = Child(cards[i].gameObject, "Token").transform;
-        }
-        EngineLoop.Run(1);
-
-        ColorWarScene.SearchPlayers();
+        Online.Update(("tutorial_step", 50));
+        ColorWarButton[] cards = LaunchColourWar();
         RunUntil(() => cards[1].Player != null, 10);
         Assert.Null(cards[3].Player);
         Assert.False(cards[3].collider.enabled);
@@ -611,6 +585,92 @@ public class HubJobTests : EngineTest, IDisposable
         Assert.Equal(ColorTool.GetColorFromIndex(1), GameTools.EnemyColor);
         Assert.Empty(LevelAttack.AttackedMapIDs);
         Assert.Single(new MapDescription(LevelAttack.PlayerToAttack.LevelDescription).AreasDescription);
+    }
+
+    /// <summary>
+    /// Job 08, offline: the colour cards show the offline opponents, none of the player's own
+    /// colour; a level 1 player meets the first three at level 1.
+    /// </summary>
+    [Fact]
+    public void ColourWarCardsShowTheOfflineOpponentsButNotThePlayersOwnColour()
+    {
+        OfflineVersion.IsOffline = true;
+        try
+        {
+            Account("Bob", 5);
+            ColorWarButton[] cards = LaunchColourWar();
+            RunUntil(() => cards[1].Player != null, 10);
+
+            Assert.Null(cards[5].Player);
+            Assert.Equal("Green", cards[1].NameLabel.text);
+            Assert.Equal("500", cards[1].EloLabel.text);
+            Assert.Equal("lvl : 13", cards[1].LevelLabel.text);
+            Assert.Equal(1763, (int)cards[1].Player.Money);
+            Assert.Equal("Blue", cards[0].NameLabel.text);
+            Assert.Equal(0, cards[0].Player.ColorID);
+            Assert.Equal("Pink", cards[3].NameLabel.text);
+            Assert.Equal("lvl : 1", cards[3].LevelLabel.text);
+            Assert.Equal("lvl : 1", cards[4].LevelLabel.text);
+            Assert.True(cards[1].NameLabel.transform.parent.gameObject.activeSelf);
+        }
+        finally
+        {
+            OfflineVersion.IsOffline = false;
+        }
+    }
+
+    /// <summary>
+    /// The hub, whose Colour War button the player taps once it is idle; then the ColorWarSelection
+    /// scene that it loads: its loader, the transition's hexagons, the season container and the six
+    /// colour cards.
+    /// </summary>
+    private static ColorWarButton[] LaunchColourWar()
+    {
+        LevelCreation hub = Hub();
+        RunUntil(() => hub.AnimationEnded, 30);
+        GameObject.Find("ButtonLaunchColorWar").SendMessage("OnPress", true);
+        RunUntil(() => Application.loadedLevelName == "ColorWarSelection", 10);
+
+        GameObject root = new GameObject("ColorWarSelectionRoot");
+        SceneManager loader = root.AddComponent<SceneManager>();
+        Child(root, "Camera").AddComponent<UICamera>();
+        GameObject container = Child(root, "ColorWarContainer");
+        container.SetActive(false);
+        ColorWarScene scene = root.AddComponent<ColorWarScene>();
+        scene.TransitionHexaParent = Child(root, "TransitionHexa");
+        scene.ContainerColorWar = container;
+        ColorwarContainer season = container.AddComponent<ColorwarContainer>();
+        season.Couronne = Child(container, "Couronne");
+        season.HomeRoot = Child(container, "Home");
+        season.ScorePanel = Child(container, "Scores");
+        season.LabelDateColorWar = Child(Child(container, "Date"), "Label").AddComponent<UILabel>();
+        season.LabelDateNextTurn = Child(container, "NextTurn").AddComponent<UILabel>();
+        season.ColorWarPathRoots = new ColorWarPathRoot[0];
+        season.Scores = new ColorScoreUI[0];
+        container.SetActive(true);
+        ColorWarButton[] cards = new ColorWarButton[6];
+        for (int i = 0; i < 6; i++)
+        {
+            GameObject go = Child(container, "Color0" + i);
+            go.SetActive(false);
+            go.AddComponent<BoxCollider>();
+            ColorWarButton card = cards[i] = go.AddComponent<ColorWarButton>();
+            card.ColorID = i;
+            card.SceneLoader = loader;
+            card.TintedSprites = new List<UISprite>();
+            card.MyColorIndic = Child(go, "MyColor");
+            card.Pastille = Child(Child(go, "Token"), "Pastille");
+            card.Pastille.AddComponent<UISprite>();
+            card.SpriteLeague = Child(go, "League").AddComponent<UISprite>();
+            card.SpriteStars = new UISprite[0];
+            card.ZoomDestination = Child(go, "Zoom");
+            GameObject plate = Child(go, "Plate");
+            card.NameLabel = Child(plate, "Name").AddComponent<UILabel>();
+            card.EloLabel = Child(plate, "Elo").AddComponent<UILabel>();
+            card.LevelLabel = Child(plate, "Level").AddComponent<UILabel>();
+            go.SetActive(true);
+        }
+        return cards;
     }
 
     /// <summary>
@@ -879,7 +939,9 @@ public class HubJobTests : EngineTest, IDisposable
         treeScene.DragPanel = drag.AddComponent<UIDraggablePanel>();
         drag.AddComponent<UIPanel>();
         treeMenu.TechGrid = Child(drag, "Grid");
-        Child(uiRoot, "FakeTexture").AddComponent<UITexture>();
+        GameObject colourWar = Child(uiRoot, "ButtonLaunchColorWar");
+        colourWar.AddComponent<BoxCollider>();
+        colourWar.AddComponent<UIButton>().onClick.Add(new EventDelegate(colourWar.AddComponent<ButtonLaunchColorWar>(), "StartTransition"));
         treeRoot.SetActive(true);
         Child(uiRoot, "ButtonTechtree").AddComponent<OpenTechTreeButton>().GameObjectName = "TreeRoot";
 
@@ -934,11 +996,13 @@ public class HubJobTests : EngineTest, IDisposable
         collectionPanel.SetActive(true);
         hub.MyCollection = MetaJobTests.Collection();
         hub.MyCollection.transform.parent = collectionList.transform;
-        // The screen capture that the menus fade over: the final camera, and the Colour War root's.
+        // The screen capture that the menus fade over: the final camera, and the Colour War root with
+        // its camera and the texture that shows the capture (kept over a scene change).
         new GameObject("FinalCamera") { tag = "FinalCamera" }.AddComponent<Camera>();
         GameObject colourWarRoot = new GameObject("Root_ColorWar");
         colourWarRoot.AddComponent<UIRoot>();
         Child(colourWarRoot, "Camera").AddComponent<Camera>();
+        Child(colourWarRoot, "FakeTexture").AddComponent<UITexture>();
         Child(uiRoot, "MoneyLabelsParent");
         hub.DebriefItemsParent = Child(uiRoot, "DebriefItems");
         hub.MoneyLabel = Child(uiRoot, "Money").AddComponent<UILabel>();
