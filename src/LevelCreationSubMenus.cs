@@ -401,9 +401,9 @@ public class LevelCreationSubMenus
         m_rankingController.InitializePlates();
         _panelDic.SetActive(true);
         m_rankingController.CallAwake();
-        // The league ranking is requested after the panel is active, so its reply fills plates
-        // that are already initialised.
-        NetworkWrapper.Instance.StartCoroutine(LevelCreation.Instance.AskLeagueRanking(0));
+        // AskLeagueRanking is a coroutine that this call does not start: the list stays on the
+        // league that CallAwake selected (the player's).
+        LevelCreation.Instance.AskLeagueRanking(0);
         yield return new WaitForSeconds(0.3f);
     }
 
