@@ -9,8 +9,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The hub (territory map, defence map editor, while-away feedback), territory unlock, the attack's
-/// map phase and the replays of attacks suffered.
+/// The hub (territory map, defence map editor, while-away feedback, its menus: Colour War, ranking,
+/// daily quests, tips), territory unlock, the attack's map phase and the replays of attacks suffered.
 /// </summary>
 public class HubJobTests : EngineTest, IDisposable
 {
@@ -43,13 +43,13 @@ public class HubJobTests : EngineTest, IDisposable
         Environment.SetEnvironmentVariable("GAME_SERVER", m_previousServer);
         m_server.Stop();
         GameTools.Player = null;
-        ScoringLevel.XPToAdd = 0;
+        ScoringLevel.XPToAdd = ScoringLevel.MedalToAdd = ScoringLevel.PrismToAdd = LevelCreation.KeysToAdd = 0;
         LevelAttack.PlayerToAttack = null;
         LevelAttack.ReplayMode = false;
         ScoringLevel.IsRevenge = false;
         ButtonRevenge.LockRevengeStarted = false;
         ColorwarContainer.Reset();
-        GlobalsVariables.EnableDifficultyChange = false;
+        GlobalsVariables.EnableDifficultyChange = GlobalsVariables.DailyQuestEnable = false;
         LevelCreationSubMenus.MenuActivated = false;
         TutoMacroManager.WaitPlayerInput = false;
         ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
@@ -674,6 +674,167 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
+    /// Job 22, offline: wins stored by three accounts go to the scores file; the hub's ranking
+    /// button opens the panel on the player's league, which lists them in score order, the
+    /// player's own row among them.
+    /// </summary>
+    [Fact]
+    public void RankingListsTheStoredPlayersInScoreOrder()
+    {
+        OfflineVersion.IsOffline = true;
+        try
+        {
+            CommonLoader.Instance.DifficultyIndex = 1;
+            ScoringLevel.MapScoringData = new ScoringMicroData();
+            foreach ((string name, int points) in new[] { ("Ann", 1500), ("Bea", 1800), ("Bob", 900) })
+            {
+                Account(name, 1);
+                ScoringLevel.MapScoringData.TotalPoints = points;
+                NetworkWrapper.Instance.StoreGame(new GameStoreDatas(true, 939, 944, new JSONClass(), string.Empty, 0, 0, new JSONClass()));
+            }
+            RankingPanelController ranking = OpenRanking();
+            RunUntil(() => ranking.ListPanel.gameObject.activeSelf, 10);
+
+            Assert.Equal(new[] { "Bea", "Ann", "Bob", null }, Names(ranking, 4));
+            Assert.Equal("1800", ranking.Grid.transform.Find("Entry_001").GetComponent<RankingUIEntryContainer>().EloLabel.text);
+            Assert.False(ranking.OutOfListPersoContainer.activeSelf);
+        }
+        finally
+        {
+            ScoringLevel.MapScoringData = null;
+            OfflineVersion.IsOffline = false;
+        }
+    }
+
+    /// <summary>
+    /// Job 22, online: the hub preloads each league's top list and rank curve through the Ladder
+    /// calls; its ranking button opens the panel on the player's league, which lists its stored
+    /// players in Elo order, the player's own row among them; the plate of a league with no
+    /// players shows its (empty) list rather than waiting for it.
+    /// </summary>
+    [Fact]
+    public void RankingOnlineListsTheLeaguesStoredPlayersInEloOrder()
+    {
+        // Each raised his Elo from 500 by a won game; the last one, the player, has read the tips.
+        foreach ((string name, int colour, int elo) in new[] { ("Ann", 1, 1000), ("Bea", 1, 1150), ("Cid", 1, 850), ("Dan", 2, 900) })
+        {
+            Account(name, colour);
+            Online.StoreGame(name, "Blue", true, elo - 500, 0, "{}", string.Empty, done => RunUntil(done, 10));
+        }
+        Online.Update(("tutorial_step", 50));
+        Online.SetData("ToolTipsId", 0);
+        RankingPanelController ranking = OpenRanking();
+        RunUntil(() => ranking.Grid.transform.Find("Entry_001").GetComponent<RankingUIEntryContainer>().NameLabel.text == "Bea", 10);
+
+        Assert.Equal(new[] { "Bea", "Ann", "Dan", "Cid", null }, Names(ranking, 5));
+        Assert.Equal("900", ranking.Grid.transform.Find("Entry_003").GetComponent<RankingUIEntryContainer>().EloLabel.text);
+
+        // The gold league has no players: its plate still shows its list.
+        EngineLoop.RunSeconds(2);
+        ranking.PlateLeague[2].OnClic();
+        Assert.False(ranking.ListPanel.gameObject.activeSelf);
+        RunUntil(() => ranking.ListPanel.gameObject.activeSelf, 10);
+        Assert.True(ranking.ListPanel.gameObject.activeSelf);
+    }
+
+    /// <summary>
+    /// Job 25, the map's tips: a new player opening the ranking is shown the league tips page by
+    /// page as he validates, their pastille removed and the tips stored as seen; opened again, the
+    /// ranking shows none.
+    /// </summary>
+    [Fact]
+    public void TipIsShownPageByPageOnceAndStoredAsSeen()
+    {
+        // A new player past the tutorial, with his first area; he has tips 0 to 4 still to show.
+        Account("Reader", 5);
+        Online.Update(("tutorial_step", 50));
+        NetworkWrapper.Instance.UpdatePlayerMap(string.Empty, Online.Node("map_informations", "{\"1\":{\"difficulty\":1,\"items\":[]}}"));
+        PauseButtonValider valider = MetaJobTests.HandRoot();
+        UILabel text = GameObject.Find("TutoTxt").GetComponent<UILabel>();
+        new GameObject("TutoMacro").AddComponent<TutoMacroManager>().MissionsButton = new GameObject("MissionsButton");
+        RankingPanelController ranking = OpenRanking();
+        RunUntil(() => text.OriginalText == "Tuto_54", 5);
+        Assert.Null(GameObject.Find("LeaguePastilleRoot"));
+        RunUntil(() => m_server.Players.Find("Reader")["data"]["ToolTipsId"]?.GetValue<int>() == 31 - 4, 5);
+        Assert.Equal(31 - 4, m_server.Players.Find("Reader")["data"]["ToolTipsId"].GetValue<int>());
+        foreach (string page in new[] { "Tuto_55", "Tuto_56" })
+        {
+            EngineLoop.Run(90);
+            valider.OnClick();
+            Assert.Equal(page, text.OriginalText);
+        }
+        EngineLoop.Run(90);
+        valider.OnClick();
+        Assert.False(valider.collider.enabled);
+
+        ranking.CloseButton.SendMessage("OnPress", true);
+        RunUntil(() => !LevelCreationSubMenus.MenuActivated, 5);
+        GameObject.Find("ButtonRanking").SendMessage("OnPress", true);
+        RunUntil(() => ranking.ListPanel.gameObject.activeSelf, 10);
+        EngineLoop.RunSeconds(2);
+        Assert.False(valider.collider.enabled);
+    }
+
+    /// <summary>The hub, idle, whose ranking button the player taps: the ranking panel it opens.</summary>
+    private static RankingPanelController OpenRanking()
+    {
+        LevelCreation hub = Hub();
+        RunUntil(() => hub.AnimationEnded, 30);
+        GameObject.Find("ButtonRanking").SendMessage("OnPress", true);
+        return hub.PanelRanking.GetComponent<RankingPanelController>();
+    }
+
+    /// <summary>The names on the first rows of the ranking list (null for a row not shown).</summary>
+    private static string[] Names(RankingPanelController ranking, int count)
+    {
+        string[] names = new string[count];
+        for (int i = 0; i < count; i++)
+        {
+            Transform entry = ranking.Grid.transform.Find("Entry_00" + (i + 1));
+            names[i] = entry.gameObject.activeSelf ? entry.GetComponent<RankingUIEntryContainer>().NameLabel.text : null;
+        }
+        return names;
+    }
+
+    /// <summary>
+    /// Job 20: at level 5 the tree's daily quests node shows the daily quests button, whose panel
+    /// lists the day's quests with the progress an earlier session stored; the reward button of
+    /// the quest done pays its reward and a key, once, stored on the server.
+    /// </summary>
+    [Fact]
+    public void DailyQuestCompletedByProgressPaysItsRewardOnceCollected()
+    {
+        Account("Quester", 0);
+        Online.Update(("tutorial_step", 50));
+        Online.SetData("ToolTipsId", 0);
+        NetworkWrapper.Instance.UpdatePlayerXP(5, 0, null);
+        // An earlier session of the day: its quests handed out, a tech node bought (M1043 done), one of two A grades (M1020).
+        Stored();
+        NetworkWrapper.Instance.UpdateDailyQuest("M1043", 1, (int)SuccesState.Unlocked, null);
+        NetworkWrapper.Instance.UpdateDailyQuest("M1020", 1, (int)SuccesState.Locked, null);
+        LevelCreation hub = Hub();
+        RunUntil(() => hub.AnimationEnded && hub.DailyQuestButton.activeSelf, 30);
+        Assert.True(hub.DailyQuestButton.activeSelf);
+        hub.DailyQuestButton.SendMessage("OnPress", true);
+        DailyQuestPanelControl panel = hub.PanelDailyQuest.GetComponent<DailyQuestPanelControl>();
+        DailyQuestContainer[] rows = Array.ConvertAll(new[] { panel.QuestContainer1, panel.QuestContainer2, panel.QuestContainer3 }, r => r.GetComponent<DailyQuestContainer>());
+        RunUntil(() => rows[2].DailyQuest != null, 5);
+        EngineLoop.Run(1);
+        Assert.Equal(new[] { "M1043", "M1020", "M1028" }, Array.ConvertAll(rows, r => r.Title.text));
+        Assert.Equal("1/2", rows[1].ProgressLabel.text);
+        Assert.False(rows[1].RewardButton.gameObject.activeSelf);
+        Assert.True(rows[0].RewardButton.gameObject.activeSelf);
+
+        rows[0].RewardButton.SendMessage("OnPress", true);
+        Assert.Equal(50, ScoringLevel.MedalToAdd);
+        Assert.Equal(SuccesState.Completed, rows[0].DailyQuest.State);
+        Assert.False(rows[0].RewardButton.gameObject.activeSelf);
+        Assert.Equal("1", hub.KeyLabel.text);
+        RunUntil(() => m_server.Players.Find("Quester")["current_daily_quests"]["M1043"]["state_id"].GetValue<int>() == 2, 5);
+        Assert.Equal(50, m_server.Players.Find("Quester")["money"].GetValue<int>());
+    }
+
+    /// <summary>
     /// The attack scene (LevelAttack) with the MacroCommon scene it loads, as they wire it, against
     /// the stored player of that name, as the opponent choice leaves it.
     /// </summary>
@@ -940,8 +1101,7 @@ public class HubJobTests : EngineTest, IDisposable
         drag.AddComponent<UIPanel>();
         treeMenu.TechGrid = Child(drag, "Grid");
         GameObject colourWar = Child(uiRoot, "ButtonLaunchColorWar");
-        colourWar.AddComponent<BoxCollider>();
-        colourWar.AddComponent<UIButton>().onClick.Add(new EventDelegate(colourWar.AddComponent<ButtonLaunchColorWar>(), "StartTransition"));
+        Button(colourWar, colourWar.AddComponent<ButtonLaunchColorWar>(), "StartTransition");
         treeRoot.SetActive(true);
         Child(uiRoot, "ButtonTechtree").AddComponent<OpenTechTreeButton>().GameObjectName = "TreeRoot";
 
@@ -951,13 +1111,16 @@ public class HubJobTests : EngineTest, IDisposable
         code.SetActive(false);
         LevelCreation hub = code.AddComponent<LevelCreation>();
         tree.NotifyChange = code;
-        hub.DailyQuestButton = Child(uiRoot, "ButtonMissions");
+        hub.DailyQuestButton = Button(Child(uiRoot, "ButtonMissions"), hub, "ShowDailyQuest");
         hub.DailyQuestButton.SetActive(false);
+        Child(uiRoot, "DailyQuestItemPastille").AddComponent<NewPastilleBehavior>();
+        Child(Button(Child(uiRoot, "ButtonRanking"), hub, "ShowRanking"), "LeaguePastilleRoot");
         code.AddComponent<CreationCameraUpdater>();
         new GameObject("MacroTexturesModifier").AddComponent<TexturesModifier>();
         if (SuccesManager.Instance == null)
         {
             MetaJobTests.Succes();
+            SplashTests.Localisation();
         }
         hub.UICameraObject = cameraUI;
         hub.OptionMenuPrefab = Panel<OptionMenu>("Options");
@@ -973,17 +1136,9 @@ public class HubJobTests : EngineTest, IDisposable
         succesRows.MetaSuccesBoard = Resources.Load<GameObject>("UI/CreationMap/MetaSuccesBoard");
         hub.PanelSucces.gameObject.AddComponent<SuccesGridManager>();
         Child(Child(hub.PanelSucces.gameObject, "chgt"), "PanelDiary").AddComponent<UIGrid>();
-        hub.PanelRanking = Child(uiRoot, "PanelRanking").AddComponent<UIPanel>();
-        hub.PanelRanking.gameObject.SetActive(false);
-        RankingPanelController ranking = hub.PanelRanking.gameObject.AddComponent<RankingPanelController>();
-        ranking.Grid = Child(hub.PanelRanking.gameObject, "Grid").AddComponent<UIGrid>();
-        ranking.RankingEntryPrefab = Panel<RankingUIEntryContainer>("Entry");
-        ranking.LoadingParent = Child(hub.PanelRanking.gameObject, "Loading");
-        ranking.OutOfListPersoContainer = Child(hub.PanelRanking.gameObject, "OutOfList");
-        ranking.ListPanel = Child(hub.PanelRanking.gameObject, "List").AddComponent<UIPanel>();
-        ranking.PlateLeague = new List<PlateButton>();
+        hub.PanelRanking = Ranking(front, hub);
         hub.PanelWarDiary = Child(uiRoot, "PanelWarDiary").AddComponent<UIPanel>();
-        hub.PanelDailyQuest = Child(uiRoot, "PanelDailyQuest").AddComponent<UIPanel>();
+        hub.PanelDailyQuest = DailyQuests(front, hub);
         GameObject collectionPanel = Child(front, "CollectionTweenPanel");
         collectionPanel.SetActive(false);
         hub.CollectionPanel = collectionPanel.AddComponent<UIPanel>();
@@ -1032,7 +1187,6 @@ public class HubJobTests : EngineTest, IDisposable
         hub.Menu.ChooseItemGrid = Child(itemPanel, "Grid");
         hub.Menu.ChooseItemGrid.AddComponent<UIGrid>();
         hub.Menu.ItemSelector = Resources.Load<GameObject>("Macro3/ItemSelector");
-        hub.PanelRanking.gameObject.SetActive(true);
         code.SetActive(true);
         return hub;
     }
@@ -1050,6 +1204,129 @@ public class HubJobTests : EngineTest, IDisposable
             go.AddComponent<T>();
         }
         return go;
+    }
+
+    /// <summary>A button of the scene: its collider, and its UIButton, which calls the target's method on a tap.</summary>
+    private static GameObject Button(GameObject go, MonoBehaviour target, string method)
+    {
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<UIButton>().onClick.Add(new EventDelegate(target, method));
+        return go;
+    }
+
+    /// <summary>
+    /// The hub's ranking panel ("RankingTweenPanel"): the list in its inner panel, the entry row, the close button and
+    /// the league plates, as the scene wires them.
+    /// </summary>
+    private static UIPanel Ranking(GameObject front, LevelCreation hub)
+    {
+        GameObject go = Child(front, "RankingTweenPanel");
+        go.SetActive(false);
+        UIPanel panel = go.AddComponent<UIPanel>();
+        RankingPanelController ranking = go.AddComponent<RankingPanelController>();
+        GameObject inner = Child(Child(go, "chgt"), "PanelDiary");
+        inner.AddComponent<UIPanel>();
+        ranking.ListPanel = Child(inner, "List").AddComponent<UIPanel>();
+        ranking.ListPanel.gameObject.AddComponent<UIDraggablePanel>();
+        ranking.Grid = Child(ranking.ListPanel.gameObject, "Grid").AddComponent<UIGrid>();
+        ranking.LoadingParent = Child(go, "Loading");
+        ranking.CloseButton = Button(Child(go, "Close"), hub, "HideRanking").GetComponent<UIButton>();
+        ranking.OutOfListPersoContainer = Child(go, "OutOfList");
+        RankingEntryRow(Child(ranking.OutOfListPersoContainer, "RankingEntry"));
+        ranking.RankingEntryPrefab = new GameObject("RankingEntry");
+        ranking.RankingEntryPrefab.SetActive(false);
+        RankingEntryRow(ranking.RankingEntryPrefab);
+        ranking.PlateLeague = new List<PlateButton>();
+        for (int i = 0; i < 5; i++)
+        {
+            GameObject plate = Child(go, "Plate" + i);
+            plate.AddComponent<UISprite>();
+            Child(plate, "outline_BG");
+            PlateButton button = plate.AddComponent<PlateButton>();
+            button.LeagueID = i;
+            ranking.PlateLeague.Add(button);
+        }
+        foreach (PlateButton plate in ranking.PlateLeague)
+        {
+            plate.Plate1 = ranking.PlateLeague[0];
+            plate.Plate2 = ranking.PlateLeague[1];
+            plate.Plate3 = ranking.PlateLeague[2];
+            plate.Plate4 = ranking.PlateLeague[3];
+            plate.Plate5 = ranking.PlateLeague[4];
+        }
+        go.SetActive(true);
+        return panel;
+    }
+
+    private static void RankingEntryRow(GameObject row)
+    {
+        RankingUIEntryContainer entry = row.AddComponent<RankingUIEntryContainer>();
+        entry.NameLabel = Child(row, "Name").AddComponent<UILabel>();
+        entry.EloLabel = Child(Child(row, "EloRoot"), "Elo").AddComponent<UILabel>();
+        entry.RankLabel = Child(row, "Rank").AddComponent<UILabel>();
+        entry.TitleSprite = Child(row, "Title").AddComponent<UISprite>();
+        entry.SpriteToColor = Child(row, "Color").AddComponent<UISprite>();
+        entry.SelfOutline = Child(row, "SelfOutline");
+        entry.SelfOutline.AddComponent<UISprite>();
+        entry.Background = Child(row, "Background").AddComponent<UISprite>();
+        entry.UpIndicator = Child(row, "Up");
+        Child(entry.UpIndicator, "Label").AddComponent<UILabel>();
+        entry.DownIndicator = Child(row, "Down");
+        Child(entry.DownIndicator, "Label").AddComponent<UILabel>();
+        entry.EqualIndicator = Child(row, "Equal");
+        entry.Medals = new List<UISprite>();
+        entry.GoldName = Child(row, "GoldName");
+        entry.PlatiniumName = Child(row, "PlatiniumName");
+        entry.Zoom = Child(row, "Zoom");
+    }
+
+    /// <summary>
+    /// The hub's daily quests panel: its three quest rows in its inner panel (each with its reward button), the time
+    /// left and the close button, as the scene wires them.
+    /// </summary>
+    private static UIPanel DailyQuests(GameObject front, LevelCreation hub)
+    {
+        GameObject go = Child(front, "DailyQuestTweenPanel");
+        go.SetActive(false);
+        UIPanel panel = go.AddComponent<UIPanel>();
+        DailyQuestPanelControl control = go.AddComponent<DailyQuestPanelControl>();
+        GameObject inner = Child(Child(go, "chgt"), "PanelDiary");
+        inner.AddComponent<UIPanel>();
+        control.RemainingTimeLabel = Child(go, "RemainingTime").AddComponent<UILabel>();
+        control.CloseButton = Button(Child(go, "Close"), hub, "HideDailyQuest").GetComponent<UIButton>();
+        control.SpriteToTint = new List<UISprite>();
+        GameObject[] rows = new GameObject[3];
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject row = rows[i] = Child(inner, "QuestContainer" + (i + 1));
+            DailyQuestContainer container = row.AddComponent<DailyQuestContainer>();
+            container.Title = Child(row, "Title").AddComponent<UILabel>();
+            container.RewardButton = Button(Child(row, "Reward"), container, "GetReward").GetComponent<UIButton>();
+            container.RewardRect = Child(row, "RewardRect");
+            container.RewardCountLabel = Child(row, "RewardCount").AddComponent<UILabel>();
+            container.FinishObj = Child(row, "Finish");
+            Child(container.FinishObj, "Label").AddComponent<UILabel>();
+            container.XSprite = Child(row, "X");
+            container.XPRewardObj = Child(row, "XP");
+            container.XPRewardObj.AddComponent<UILabel>();
+            container.SCRewardObj = Child(row, "SC");
+            container.SCRewardObj.AddComponent<UISprite>();
+            container.HCRewardObj = Child(row, "HC");
+            container.HCRewardObj.AddComponent<UISprite>();
+            container.KeyLabel = Child(row, "KeyLabel");
+            container.KeyLabel.AddComponent<UILabel>();
+            container.KeySprite = Child(row, "KeySprite");
+            container.KeySprite.AddComponent<UISprite>();
+            container.KeyX = Child(row, "KeyX");
+            container.KeyX.AddComponent<UISprite>();
+            container.ProgressBar = Child(row, "Progress").AddComponent<UISlider>();
+            container.ProgressLabel = Child(row, "ProgressLabel").AddComponent<UILabel>();
+        }
+        control.QuestContainer1 = rows[0];
+        control.QuestContainer2 = rows[1];
+        control.QuestContainer3 = rows[2];
+        go.SetActive(true);
+        return panel;
     }
 
     private static GameObject Child(GameObject parent, string name)

@@ -4,8 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The meta-game's jobs: shop, tech tree, collection, boss workshop, Colour War season, daily quests,
-/// successes, ranking and map tutorials.
+/// The meta-game's jobs: shop, tech tree, collection, boss workshop, Colour War season and successes.
 /// </summary>
 public class MetaJobTests : EngineTest, System.IDisposable
 {
@@ -101,83 +100,6 @@ public class MetaJobTests : EngineTest, System.IDisposable
             EngineLoop.Run(2);
             Assert.Equal(prisms + 5, ScoringLevel.PrismToAdd);
             Assert.Equal(5, (int)server.Stored("Achiever")["hard_currency"]);
-        }
-    }
-
-    /// <summary>
-    /// Job 22, offline: wins stored by three accounts go to the scores file; the hub preloads the
-    /// leagues, the ranking panel opens on the player's league and lists them in score order, the
-    /// player's own row among them.
-    /// </summary>
-    [Fact]
-    public void RankingListsTheStoredPlayersInScoreOrder()
-    {
-        OfflineVersion.IsOffline = true;
-        try
-        {
-            CommonLoader.Instance.DifficultyIndex = 1;
-            ScoringLevel.MapScoringData = new ScoringMicroData();
-            foreach ((string name, int points) in new[] { ("Ann", 1500), ("Bea", 1800), ("Bob", 900) })
-            {
-                NetworkWrapper.Instance.OldCreateAccount(name, 1, (state, node) => { });
-                ScoringLevel.MapScoringData.TotalPoints = points;
-                NetworkWrapper.Instance.StoreGame(new GameStoreDatas(true, 939, 944, new JSONClass(), string.Empty, 0, 0, new JSONClass()));
-            }
-            NetworkWrapper.Instance.PullPlayer("Bob", OfflineVersion.Hash, (state, node) => GameTools.Player = new NetworkPlayer("Bob", node));
-            RankingPanelController ranking = OpenRanking();
-            EngineLoop.Run(90);
-
-            string[] names = new string[4];
-            for (int i = 0; i < 4; i++)
-            {
-                Transform entry = ranking.Grid.transform.Find("Entry_00" + (i + 1));
-                names[i] = entry.gameObject.activeSelf ? entry.GetComponent<RankingUIEntryContainer>().NameLabel.text : null;
-            }
-            Assert.Equal(new[] { "Bea", "Ann", "Bob", null }, names);
-            Assert.Equal("1800", ranking.Grid.transform.Find("Entry_001").GetComponent<RankingUIEntryContainer>().EloLabel.text);
-            Assert.False(ranking.OutOfListPersoContainer.activeSelf);
-        }
-        finally
-        {
-            ScoringLevel.MapScoringData = null;
-            GameTools.Player = null;
-            OfflineVersion.IsOffline = false;
-        }
-    }
-
-    /// <summary>
-    /// Job 22, online: the hub preloads each league's top list and rank curve through the Ladder
-    /// calls; the ranking panel opens on the player's league and lists its stored players in Elo
-    /// order, the player's own row among them; the plate of a league with no players shows its
-    /// (empty) list rather than waiting for it.
-    /// </summary>
-    [Fact]
-    public void RankingOnlineListsTheLeaguesStoredPlayersInEloOrder()
-    {
-        using (Online server = new Online())
-        {
-            // Each raised his Elo from 500 by a won game.
-            foreach ((string name, int colour, int elo) in new[] { ("Ann", 1, 1000), ("Bea", 1, 1150), ("Cid", 1, 850), ("Dan", 2, 900) })
-            {
-                server.Player(name, colour, () => Online.StoreGame(name, "Blue", true, elo - 500, 0, "{}", string.Empty, server.RunUntil));
-            }
-            RankingPanelController ranking = OpenRanking();
-            server.RunUntil(() => ranking.Grid.transform.Find("Entry_001").GetComponent<RankingUIEntryContainer>().NameLabel.text == "Bea");
-
-            string[] names = new string[5];
-            for (int i = 0; i < 5; i++)
-            {
-                Transform entry = ranking.Grid.transform.Find("Entry_00" + (i + 1));
-                names[i] = entry.gameObject.activeSelf ? entry.GetComponent<RankingUIEntryContainer>().NameLabel.text : null;
-            }
-            Assert.Equal(new[] { "Bea", "Ann", "Dan", "Cid", null }, names);
-            Assert.Equal("900", ranking.Grid.transform.Find("Entry_003").GetComponent<RankingUIEntryContainer>().EloLabel.text);
-
-            // The gold league has no players: its plate still shows its list.
-            EngineLoop.RunSeconds(2);
-            ranking.PlateLeague[2].OnClic();
-            Assert.False(ranking.ListPanel.gameObject.activeSelf);
-            server.RunUntil(() => ranking.ListPanel.gameObject.activeSelf);
         }
     }
 
@@ -296,83 +218,6 @@ public class MetaJobTests : EngineTest, System.IDisposable
         hexa.AddComponent<UISprite>();
         hexa.AddComponent<TweenScale>();
         return branch;
-    }
-
-    /// <summary>
-    /// Job 20: the day's quests come with the pulled player; a tech purchase pushed as quest progress
-    /// completes one and stores it, the panel's reward tap pays it and a key, and a quest already
-    /// collected takes no more progress.
-    /// </summary>
-    [Fact]
-    public void DailyQuestCompletedByProgressPaysItsRewardOnceCollected()
-    {
-        using (Online server = new Online())
-        {
-            SplashTests.Localisation();
-            SuccesManager succes = Succes();
-            new GameObject("DailyQuestItemPastille").AddComponent<NewPastilleBehavior>();
-            LevelCreation hub = Hub();
-            server.Player("Quester", 0);
-            succes.ReadDescription();
-            List<DailyQuest> quests = GameTools.Player.DailyQuestManager.DailyQuests;
-            Assert.Equal(new[] { "M1043", "M1020", "M1028" }, quests.ConvertAll(q => q.ID));
-
-            DailyQuestSingleton.Instance.PushDailyQuest(DailyQuestSingleton.UnlockTechtree, 1);
-            DailyQuestSingleton.Instance.PushDailyQuest("M1020", 1);
-            Assert.Equal(SuccesState.Unlocked, quests[0].State);
-            Assert.Equal(SuccesState.Locked, quests[1].State);
-            server.RunUntil(() => server.Stored("Quester")["current_daily_quests"]?["M1043"]?["variable_count"]?.GetValue<int>() == 1);
-
-            DailyQuestContainer container = QuestContainer(quests[0]);
-            int medals = ScoringLevel.MedalToAdd;
-            container.GetReward();
-            Assert.Equal(medals + 50, ScoringLevel.MedalToAdd);
-            Assert.Equal(SuccesState.Completed, quests[0].State);
-            Assert.Equal("1", hub.KeyLabel.text);
-            server.RunUntil(() => server.Stored("Quester")["current_daily_quests"]["M1043"]["state_id"].GetValue<int>() == 2);
-            Assert.Equal(50, (int)server.Stored("Quester")["money"]);
-            // Told again that it is collected, the server pays it no more.
-            bool told = false;
-            NetworkWrapper.Instance.UpdateDailyQuest("M1043", 1, (int)SuccesState.Completed, (state, node) => told = true);
-            server.RunUntil(() => told);
-            Assert.Equal(50, (int)server.Stored("Quester")["money"]);
-
-            DailyQuestSingleton.Instance.PushDailyQuest(DailyQuestSingleton.UnlockTechtree, 1);
-            Assert.Equal(1, quests[0].CurrentValue);
-        }
-    }
-
-    /// <summary>One quest row of the daily quest panel, as the scene wires it.</summary>
-    private static DailyQuestContainer QuestContainer(DailyQuest quest)
-    {
-        GameObject go = new GameObject("QuestContainer1");
-        go.SetActive(false);
-        DailyQuestContainer container = go.AddComponent<DailyQuestContainer>();
-        container.Title = Child(go, "Title").AddComponent<UILabel>();
-        container.RewardButton = Child(go, "Reward").AddComponent<UIButton>();
-        container.RewardRect = Child(go, "RewardRect");
-        container.RewardCountLabel = Child(go, "RewardCount").AddComponent<UILabel>();
-        container.FinishObj = Child(go, "Finish");
-        Child(container.FinishObj, "Label").AddComponent<UILabel>();
-        container.XSprite = Child(go, "X");
-        container.XPRewardObj = Child(go, "XP");
-        container.XPRewardObj.AddComponent<UILabel>();
-        container.SCRewardObj = Child(go, "SC");
-        container.SCRewardObj.AddComponent<UISprite>();
-        container.HCRewardObj = Child(go, "HC");
-        container.HCRewardObj.AddComponent<UISprite>();
-        container.KeyLabel = Child(go, "KeyLabel");
-        container.KeyLabel.AddComponent<UILabel>();
-        container.KeySprite = Child(go, "KeySprite");
-        container.KeySprite.AddComponent<UISprite>();
-        container.KeyX = Child(go, "KeyX");
-        container.KeyX.AddComponent<UISprite>();
-        container.ProgressBar = Child(go, "Progress").AddComponent<UISlider>();
-        container.ProgressLabel = Child(go, "ProgressLabel").AddComponent<UILabel>();
-        go.SetActive(true);
-        container.DailyQuest = quest;
-        container.Initialise();
-        return container;
     }
 
     /// <summary>
@@ -595,49 +440,6 @@ public class MetaJobTests : EngineTest, System.IDisposable
         return season;
     }
 
-    /// <summary>
-    /// Job 25, the map's tips: past the tutorial, the tips manager loads its text panel; a tip not
-    /// yet seen is shown page by page as the player validates, its pastille removed and the seen
-    /// flag stored; asked again, it is not shown.
-    /// </summary>
-    [Fact]
-    public void TipIsShownPageByPageOnceAndStoredAsSeen()
-    {
-        using (Online server = new Online())
-        {
-            LevelCreation hub = Hub();
-            // A new player has tips 0 to 4 still to show.
-            server.Player("Reader", 5, () => Online.Update(("tutorial_step", 50)));
-            Collection().Initialise(GameTools.Player.CollectionRawData);
-            GameObject map = new GameObject("MacroLevelCommon");
-            GameObject area = Child(map, "Area0");
-            area.SetActive(false);
-            map.AddComponent<MacroLevelCommon>().Areas.Add(area.AddComponent<AreaBehavior>());
-            PauseButtonValider valider = HandRoot();
-            UILabel text = GameObject.Find("TutoTxt").GetComponent<UILabel>();
-            GameObject validate = valider.gameObject;
-            GameObject pastille = new GameObject("LeaguePastilleRoot");
-            new GameObject("TutoMacro").AddComponent<TutoMacroManager>().MissionsButton = new GameObject("MissionsButton");
-            EngineLoop.Run(90);
-
-            hub.DrawTips("LeaguePastilleRoot", 2, 0f, "Tuto_54", "Tuto_55");
-            EngineLoop.Run(2);
-            Assert.Equal("Tuto_54", text.OriginalText);
-            Assert.True(pastille == null);
-            server.RunUntil(() => (int)server.Stored("Reader")["data"]["ToolTipsId"] == 31 - 4);
-            EngineLoop.Run(90);
-            valider.OnClick();
-            Assert.Equal("Tuto_55", text.OriginalText);
-            EngineLoop.Run(90);
-            valider.OnClick();
-            Assert.False(validate.GetComponent<BoxCollider>().enabled);
-
-            hub.DrawTips("LeaguePastilleRoot", 2, 0f, "Tuto_54");
-            EngineLoop.Run(2);
-            Assert.False(validate.GetComponent<BoxCollider>().enabled);
-        }
-    }
-
     /// <summary>The map tutorials' additive scene: the hand ("HandRootMacro") and the text panel, whose validate button is returned.</summary>
     internal static PauseButtonValider HandRoot()
     {
@@ -855,87 +657,6 @@ public class MetaJobTests : EngineTest, System.IDisposable
         LevelCreation.Instance = hub;
         return hub;
     }
-    /// <summary>The hub's ranking panel ("RankingTweenPanel"), its grid, league plates and entry row, as the scene wires them.</summary>
-    private static RankingPanelController Ranking()
-    {
-        GameObject go = new GameObject("RankingTweenPanel");
-        go.SetActive(false);
-        go.AddComponent<UIPanel>();
-        RankingPanelController ranking = go.AddComponent<RankingPanelController>();
-        ranking.ListPanel = Child(go, "List").AddComponent<UIPanel>();
-        ranking.ListPanel.gameObject.AddComponent<UIDraggablePanel>();
-        ranking.Grid = Child(ranking.ListPanel.gameObject, "Grid").AddComponent<UIGrid>();
-        ranking.LoadingParent = Child(go, "Loading");
-        ranking.CloseButton = Child(go, "Close").AddComponent<UIButton>();
-        ranking.OutOfListPersoContainer = Child(go, "OutOfList");
-        RankingEntryRow(ranking.OutOfListPersoContainer);
-        ranking.RankingEntryPrefab = RankingEntryRow(null);
-        ranking.PlateLeague = new List<PlateButton>();
-        for (int i = 0; i < 5; i++)
-        {
-            GameObject plate = Child(go, "Plate" + i);
-            plate.AddComponent<UISprite>();
-            Child(plate, "outline_BG");
-            PlateButton button = plate.AddComponent<PlateButton>();
-            button.LeagueID = i;
-            ranking.PlateLeague.Add(button);
-        }
-        foreach (PlateButton plate in ranking.PlateLeague)
-        {
-            plate.Plate1 = ranking.PlateLeague[0];
-            plate.Plate2 = ranking.PlateLeague[1];
-            plate.Plate3 = ranking.PlateLeague[2];
-            plate.Plate4 = ranking.PlateLeague[3];
-            plate.Plate5 = ranking.PlateLeague[4];
-        }
-        go.SetActive(true);
-        return ranking;
-    }
-
-    private static GameObject RankingEntryRow(GameObject parent)
-    {
-        GameObject row = parent == null ? new GameObject("RankingEntry") : Child(parent, "RankingEntry");
-        RankingUIEntryContainer entry = row.AddComponent<RankingUIEntryContainer>();
-        entry.NameLabel = Child(row, "Name").AddComponent<UILabel>();
-        entry.EloLabel = Child(Child(row, "EloRoot"), "Elo").AddComponent<UILabel>();
-        entry.RankLabel = Child(row, "Rank").AddComponent<UILabel>();
-        entry.TitleSprite = Child(row, "Title").AddComponent<UISprite>();
-        entry.SpriteToColor = Child(row, "Color").AddComponent<UISprite>();
-        entry.SelfOutline = Child(row, "SelfOutline");
-        entry.SelfOutline.AddComponent<UISprite>();
-        entry.Background = Child(row, "Background").AddComponent<UISprite>();
-        entry.UpIndicator = Child(row, "Up");
-        Child(entry.UpIndicator, "Label").AddComponent<UILabel>();
-        entry.DownIndicator = Child(row, "Down");
-        Child(entry.DownIndicator, "Label").AddComponent<UILabel>();
-        entry.EqualIndicator = Child(row, "Equal");
-        entry.Medals = new List<UISprite>();
-        entry.GoldName = Child(row, "GoldName");
-        entry.PlatiniumName = Child(row, "PlatiniumName");
-        entry.Zoom = Child(row, "Zoom");
-        return row;
-    }
-
-    /// <summary>The hub with its ranking panel, in a new session (the hub keeps each league's list and curve for the
-    /// whole session): the leagues preloaded as the hub does and the panel opened.</summary>
-    private static RankingPanelController OpenRanking()
-    {
-        Hub();
-        RankingPanelController ranking = Ranking();
-        LevelCreation.Instance.PanelRanking = ranking.GetComponent<UIPanel>();
-        EngineLoop.Run(1);
-        ClearSessionCache(typeof(LevelCreation), "m_preloadOnLeagueHandler");
-        ClearSessionCache(typeof(RankingPanelController), "m_preloadedRanks");
-        LevelCreation.Instance.PreloadLeagueRanking();
-        ranking.CallAwake();
-        return ranking;
-    }
-
-    private static void ClearSessionCache(System.Type type, string field)
-    {
-        ((System.Collections.IDictionary)type.GetField(field, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
-    }
-
     internal static GameObject Child(GameObject parent, string name)
     {
         GameObject go = new GameObject(name);
