@@ -392,7 +392,7 @@ public class BattleTests : EngineTest
     /// <summary>
     /// Jobs 10 and 11 to victory: the squad beats the post guarding the capture point, takes the
     /// point and beats the wave of its defence script; the defence ended, a player below level 5
-    /// wins. The won game is stored for the defender; the chest, opened with a key, holds the XP
+    /// (here 3) wins. The won game is stored for the defender; the chest, opened with a key, holds the XP
     /// and money of the battle's grade, which the continue tap grants on the server before the
     /// attack goes on to its next area.
     /// </summary>
@@ -401,7 +401,8 @@ public class BattleTests : EngineTest
     {
         using (Online server = new Online())
         {
-            StartAnAttack(server, () => Online.SetData("Keys", 1), 2, CommonLoader.SpecialItem.Soldiers);
+            StartAnAttack(server, () => { Online.SetData("Keys", 1); NetworkWrapper.Instance.UpdatePlayerXP(3, 300, null); }, 2, CommonLoader.SpecialItem.Soldiers);
+            Assert.Equal(3, GameTools.Player.Level);
             CapturePoint capture = BuildCapturePoint(new Vector3(0f, 0f, 30f), "Def", new Vector3(0f, 0f, 50f));
             // The squad beats the post (tile 0, before the point), then takes the point and beats
             // the wave that the point's script sends.
