@@ -259,7 +259,7 @@ namespace GameServerStandIn
         /// </summary>
         void Today(JsonObject player)
         {
-            string today = DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+            string today = Day();
             if (Text(player, "day") == today)
                 return;
             player["day"] = today;
@@ -306,7 +306,7 @@ namespace GameServerStandIn
             JsonObject player = Authenticate(q);
             if (player == null)
                 return Reply.Status(403);
-            string today = DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+            string today = Day();
             bool won = Text(player, "key_won") != today;
             if (won)
             {
@@ -583,7 +583,6 @@ namespace GameServerStandIn
             DateTime monday = Monday();
             JsonObject current = Season(monday, monday.AddDays(7));
             JsonObject last = Season(monday.AddDays(-7), monday);
-            JsonArray ranking = current["ranking"].AsArray();
             current.Remove("ranking");
             current["endtime"] = Date(monday.AddDays(7));
             JsonObject answer = new JsonObject { ["last"] = new JsonObject { ["ladders"] = last["ladders"].DeepClone(), ["ranking"] = last["ranking"].DeepClone() }, ["current"] = current };
@@ -595,6 +594,12 @@ namespace GameServerStandIn
             return answer;
         }
 
+        /// <summary>Today, as the player's daily marks hold it.</summary>
+        static string Day()
+        {
+            return DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+        }
+
         static DateTime Monday()
         {
             return DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7));
@@ -602,7 +607,7 @@ namespace GameServerStandIn
 
         List<JsonObject> Games(DateTime from, DateTime to)
         {
-            return m_games.Where(g => DateTime.Parse(Text(g, "date"), CultureInfo.InvariantCulture) >= from && DateTime.Parse(Text(g, "date"), CultureInfo.InvariantCulture) < to).ToList();
+            return m_games.Where(g => DateTime.Parse(Text(g, "date"), CultureInfo.InvariantCulture) is DateTime date && date >= from && date < to).ToList();
         }
 
         /// <summary>
