@@ -53,7 +53,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Destroys everything and puts the engine back to its start: time 0, fresh persistentDataPath, no PlayerPrefs.</summary>
+        /// <summary>Destroys everything and puts the engine back to its start: time 0, fresh persistentDataPath, no PlayerPrefs, Random at seed 0.</summary>
         public static void Reset()
         {
             foreach (GameObject go in s_gameObjects.ToArray())
@@ -90,6 +90,7 @@ namespace UnityEngine
             Resources.Reset();
             Input.Reset();
             Screen.Reset();
+            Random.seed = 0;
         }
 
         /// <summary>Runs the given number of frames.</summary>
