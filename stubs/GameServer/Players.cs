@@ -20,6 +20,8 @@ namespace GameServerStandIn
         /// <summary>The tips a new player still has to see: 0 to 4 (bit i for tip i), as the opponents of NetworkWrapperOffline carry them.</summary>
         const int NewPlayerTips = 31;
         static readonly int[] s_leagueElo = { 800, 1200, 2000 };
+        /// <summary>The last tutorial step that TutoMacroManager stores: past it, the boss tutorial begins.</summary>
+        const int MapTutorialDone = 17;
 
         readonly List<JsonObject> m_players = new List<JsonObject>();
         readonly List<JsonObject> m_games = new List<JsonObject>();
@@ -61,7 +63,12 @@ namespace GameServerStandIn
             calls["Player/Pull"] = Pull;
             calls["Player/Get"] = q => Find(Text(q, "player_to_get")) is JsonObject p ? Reply.Ok(Public(p)) : Reply.Status(404);
             calls["Player/GetRandoms"] = GetRandoms;
-            calls["Player/Update"] = q => Change(q, p => Merge(p, Parse(q["fields"]).AsObject()));
+            calls["Player/Update"] = q => Change(q, p =>
+            {
+                Merge(p, Parse(q["fields"]).AsObject());
+                if (Int(p, "tutorial_step") >= MapTutorialDone)
+                    BossTutoStep(p, 0);
+            });
             calls["Player/SetData"] = q => Change(q, p => Obj(p, "data")[Text(q, "key")] = q["value"]?.DeepClone());
             calls["Player/SetSkin"] = q => Change(q, p => p["clothing"] = Int(q, "skin_id"));
             calls["Player/GetGiftCode"] = GetGiftCode;
@@ -77,8 +84,9 @@ namespace GameServerStandIn
             calls["Player/ModifyAchievement"] = ModifyAchievement;
             calls["Player/UpdateDailyQuest"] = q => Change(q, p => UpdateDailyQuest(p, q));
             calls["Player/Activateboost"] = ActivateBoost;
-            calls["Player/UpdateBoss"] = q => Change(q, p => p["boss"] = Parse(q["definition"]));
-            calls["Player/ActivateBoss"] = q => Change(q, p => p["boss_state"] = 1);
+            // boss_state as the client reads it (NetworkPlayer.BossState): 0 never used, 1 inactive, 2 active, 3 destroyed.
+            calls["Player/UpdateBoss"] = q => Change(q, p => { p["boss"] = Parse(q["definition"]); p["boss_state"] = Math.Max(1, Int(p, "boss_state")); });
+            calls["Player/ActivateBoss"] = q => Change(q, p => p["boss_state"] = 2);
             calls["Player/TryBossOfTheDay"] = TryBossOfTheDay;
             calls["Player/BeatBoss"] = BeatBoss;
             calls["Player/InviteFriends"] = InviteFriends;
@@ -406,19 +414,39 @@ namespace GameServerStandIn
                 return Reply.Ok(new JsonObject());
             }
             day["state"] = 2;
+            BossTutoStep(player, 1);
             return Reply.Ok(new JsonObject { ["drop"] = new JsonArray(BossCard(player)) });
         }
 
-        /// <summary>The defender's active boss is beaten (destroyed until its owner repairs it); the victory drops a gold card into the collection.</summary>
+        /// <summary>
+        /// The defender's boss is beaten: an active one is destroyed (until its owner repairs it) and its card came with the
+        /// attack; otherwise the victory drops a gold card into the collection.
+        /// </summary>
         Reply BeatBoss(JsonObject q)
         {
             JsonObject player = Authenticate(q);
             if (player == null)
                 return Reply.Status(403);
             JsonObject defender = FindById(Int(q, "defender"));
+            BossTutoStep(player, 1);
+            // The client keys StartAttack's boss_drop -1, as it would this drop.
             if (defender != null && Int(defender, "boss_state") == 2)
+            {
                 defender["boss_state"] = 3;
+                return Reply.Ok(new JsonObject());
+            }
             return Reply.Ok(new JsonObject { ["drop"] = new JsonArray(BossCard(player)) });
+        }
+
+        /// <summary>
+        /// The boss tutorial's steps that the server sets (the client writes 0, 3, 4 and 5): 1 once the map tutorial is
+        /// done, 2 once a boss is beaten; each only from the step before it.
+        /// </summary>
+        static void BossTutoStep(JsonObject player, int from)
+        {
+            JsonObject data = Obj(player, "data");
+            if (Int(data, "BossTutoStep") == from)
+                data["BossTutoStep"] = from + 1;
         }
 
         /// <summary>A beaten boss's gold card, added to the collection at once (the client asks no GetCard for its first boss card).</summary>

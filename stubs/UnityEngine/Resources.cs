@@ -60,7 +60,8 @@ namespace UnityEngine
 
         public static Object Load(string path, Type systemTypeInstance)
         {
-            if (path == null)
+            // An empty path names no asset: nothing is loaded, as in Unity.
+            if (string.IsNullOrEmpty(path))
             {
                 return null;
             }

@@ -594,6 +594,82 @@ public class BattleTests : EngineTest
     }
 
     /// <summary>
+    /// Job 18: a defender's boss, built (once with all its parts, once with no decoration) and
+    /// activated from his workshop, comes at the end of an attack on him at level 6, after the first
+    /// point's defence; the attacker's squads outlast it: the fight is won, the boss stored
+    /// destroyed, and the card it held, tapped, enters the attacker's collection.
+    /// </summary>
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void DefendersActivatedBossComesAfterTheFirstPointAndIsBeatenForItsCard(bool decorated)
+    {
+        using (Online server = new Online())
+        {
+            string decorations = decorated ? ",\"FrontDeco\":{\"ID\":880},\"BackDeco\":{\"ID\":860}" : string.Empty;
+            server.Player("Defender", 2, () =>
+            {
+                Online.Update(("tutorial_step", 50));
+                Online.SetData("ToolTipsId", 0);
+                NetworkWrapper.Instance.UpdatePlayerMap(string.Empty, Online.Node("map_informations", "{\"1\":{\"difficulty\":1,\"items\":[]}}"));
+                NetworkWrapper.Instance.UpdateBoss(Online.Node("definition", "{\"Leg\":{\"ID\":800},\"Long\":{\"ID\":850},\"Cannon0\":{\"ID\":821},\"Cannon1\":{\"ID\":851}" + decorations + "}"));
+                foreach (string card in new[] { "800", "821", "850", "851" })
+                {
+                    NetworkWrapper.Instance.CollectCard(card, 0);
+                }
+            });
+            MetaJobTests.Succes();
+            MetaJobTests.Collection().Initialise(GameTools.Player.CollectionRawData);
+            new GameObject("ShopInfos").AddComponent<ShopInfo>();
+            server.RunUntil(() => ShopInfo.Instance.IsReady);
+            BossWorkShopRoot workshop = MetaJobTests.Workshop();
+            workshop.OnOpenWorkshop();
+            EngineLoop.Run(2);
+            workshop.ButtonActivate.SendMessage("OnPress", true);
+            EngineLoop.RunSeconds(1f);
+            Assert.True(workshop.ActivatedButton.activeSelf);
+
+            // The attacker, at level 6 (before the mercenaries' step), chooses him and launches the attack from the attack map.
+            server.Player("Attacker", 1, () => { Online.Update(("tutorial_step", 14)); NetworkWrapper.Instance.UpdatePlayerXP(6, 0, null); });
+            Application.LoadLevel("LevelAttack");
+            EngineLoop.Run(1);
+            LevelAttack attack = HubJobTests.AttackScene("Defender");
+            server.RunUntil(() => attack.Started);
+            Assert.True(LevelAttack.PlayerToAttack.BossStatus == NetworkPlayer.BossState.Active);
+            EngineLoop.RunSeconds(10);
+            GameObject.Find("ButtonAttack").SendMessage("OnPress", true);
+            server.RunUntil(() => Application.loadedLevelName == "VersusScene");
+
+            CapturePoint first = BuildCapturePoint(new Vector3(0f, 0f, 30f), "Def", new Vector3(0f, 0f, 50f));
+            CapturePoint second = AddCapturePoint(new Vector3(0f, 0f, 8f), "Def");
+            BuildBattleScene(new Vector3(0f, 0f, -20f));
+            EngineLoop.RunSeconds(2f);
+            Assert.Equal(ClassicGameplay.BossModeState.Fight, ClassicGameplay.BossModeActive);
+            SoldiersManager.Instance.MoveCurrentSquad(first.transform.position);
+            server.RunUntil(() => CapturePoint.CurrentPointIndex == 1);
+            SoldiersManager.Instance.MoveCurrentSquad(second.transform.position);
+            server.RunUntil(() => SoldiersManager.Instance.GetSquad(0, 100) != null);
+            BossGenericMonoBehavior boss = SoldiersManager.Instance.GetSquad(0, 100).FirstUnit.GameObject.GetComponent<BossGenericMonoBehavior>();
+            Assert.Equal("HeavyCannon(Clone)", boss.Cannons[0].name);
+            Assert.Equal(decorated, boss.FrontDeco != null);
+            // The player takes his squad out from under the falling boss.
+            SoldiersManager.Instance.MoveCurrentSquad(second.transform.position + new Vector3(0f, 0f, 16f));
+
+            server.RunUntil(() => GameObject.Find("CollectionCard(Clone)") != null);
+            EngineLoop.RunSeconds(1f);
+            string card = DropConfig.DropInformations[-1].ItemId;
+            GameObject.Find("CollectionCard(Clone)").SendMessage("OnPress", true);
+            server.RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.Victory);
+            NetworkPlayer defender = null, attacker = null;
+            NetworkWrapper.Instance.GetPlayer("Defender", (state, node) => defender = new NetworkPlayer(node));
+            NetworkWrapper.Instance.PullPlayer("Attacker", GameTools.GetPlayerHash(), (state, node) => attacker = new NetworkPlayer("Attacker", node));
+            server.RunUntil(() => defender != null && attacker != null);
+            Assert.Equal(NetworkPlayer.BossState.Destroyed, defender.BossStatus);
+            Assert.NotNull(SimpleJSON.JSON.Parse(attacker.CollectionRawData)[card]);
+        }
+    }
+
+    /// <summary>
     /// The boss level: its crates' places and a trigger ahead (at z 30) whose script brings the boss,
     /// in the battle scene.
     /// </summary>

@@ -838,7 +838,7 @@ public class HubJobTests : EngineTest, IDisposable
     /// The attack scene (LevelAttack) with the MacroCommon scene it loads, as they wire it, against
     /// the stored player of that name, as the opponent choice leaves it.
     /// </summary>
-    private LevelAttack AttackScene(string defender)
+    internal static LevelAttack AttackScene(string defender)
     {
         if (defender != null)
         {
@@ -898,6 +898,8 @@ public class HubJobTests : EngineTest, IDisposable
         attack.LeftPlayerELOLabel = Child(front, "LeftElo").AddComponent<UILabel>();
         attack.RightPlayerELOLabel = Child(front, "RightElo").AddComponent<UILabel>();
         attack.BossSlot = Child(uiRoot, "BossSlot");
+        attack.BossSlot.AddComponent<UISprite>();
+        Child(attack.BossSlot, "Icon").AddComponent<UISprite>();
         attack.TopPanel = Child(front, "TopPanel");
         attack.TopPanelView = Child(front, "TopPanelView");
         attack.BonusCWButton = Child(front, "BonusCW");

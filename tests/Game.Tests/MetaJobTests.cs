@@ -546,7 +546,8 @@ public class MetaJobTests : EngineTest, System.IDisposable
         workshop.BossViewTexture = Child(go, "BossView").AddComponent<UITexture>();
         workshop.ActivatePriceLabel = Child(go, "ActivatePrice").AddComponent<UILabel>();
         workshop.ButtonActivate = Child(go, "Activate");
-        workshop.ButtonActivate.AddComponent<UIButton>();
+        workshop.ButtonActivate.AddComponent<BoxCollider>();
+        workshop.ButtonActivate.AddComponent<UIButton>().onClick.Add(new EventDelegate(workshop, "ActiveBoss"));
         workshop.ActivatedButton = Child(go, "Activated");
         workshop.RightPanelTuto = Child(go, "RightPanelTuto");
         workshop.PreviewParent = Child(go, "PreviewParent");
