@@ -531,9 +531,9 @@ public class BattleTests : EngineTest
     }
 
     /// <summary>
-    /// Job 18: the boss of the day, offered on the hub; a tap before the boss tutorial is ignored,
-    /// one after it tells the server a try is made (the boss then waits for a retry) and loads the
-    /// boss level in challenge mode. There the squad's way into a trigger brings the boss of the
+    /// Job 18: the boss of the day, offered on the hub to a player past the map tutorial; a tap
+    /// tells the server a try is made (the boss then waits for a retry) and loads the boss level in
+    /// challenge mode. There the squad's way into a trigger brings the boss of the
     /// day down (built as the server holds it) with its AI; shot to half its life it goes to its
     /// second phase, then dies: the fight ends in victory and the server is told the boss is beaten
     /// (closed for the day).
@@ -543,8 +543,9 @@ public class BattleTests : EngineTest
     {
         using (Online server = new Online())
         {
-            // Today's boss comes with the player, as the server's data holds it (tracks and a front decoration on its body).
-            server.Player("Challenger", 1, () => Online.Update(("tutorial_step", 20)));
+            // Today's boss comes with the player, as the server's data holds it (tracks and a front decoration on its body);
+            // the map tutorial's last step is stored.
+            server.Player("Challenger", 1, () => Online.Update(("tutorial_step", 17)));
             ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
             GameObject hub = new GameObject("BossChallenge");
             hub.SetActive(false);
@@ -563,12 +564,6 @@ public class BattleTests : EngineTest
             Assert.True(button.DailyBossNormalButton.activeSelf);
             Assert.False(button.DailyBossWaitButton.activeSelf);
 
-            // Before the boss tutorial has begun, the tap does nothing.
-            button.ChallengeBoss();
-            EngineLoop.RunSeconds(1f);
-            Assert.Equal(ClassicGameplay.BossModeState.None, ClassicGameplay.BossModeActive);
-
-            GameTools.Player.BossTutoStep = 1;
             button.ChallengeBoss();
             server.RunUntil(() => ClassicGameplay.BossModeActive == ClassicGameplay.BossModeState.Challenge);
             EngineLoop.Run(2);

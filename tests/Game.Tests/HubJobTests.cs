@@ -206,56 +206,20 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// Job 25: back from the boss tutorial's test fight (step 4), the hub plays the tutorial's end:
-    /// the step is stored as done, the workshop opens by itself with its buttons held while the
-    /// hints are read, then the boss skill tips are flagged and the buttons given back.
+    /// Jobs 25 and 17: a player past the map tutorial who has beaten the boss of the day finds the
+    /// workshop unlocked in the hub, which walks him through it: the workshop button, a cannon
+    /// fitted, its upgrade and equip buttons, then the test fight (step 3 stored before it, with the
+    /// boss built along the way). There his boss falls (step 4) and is beaten; back in the hub the
+    /// tutorial's end opens the workshop with its buttons held while the hints are read, stores
+    /// itself done (step 5), flags the boss skill tips and gives the buttons back.
     /// </summary>
     [Fact]
-    public void BossTutorialEndOpensTheWorkshopThenStoresItselfDoneAndFlagsTheBossTips()
+    public void BossTutorialWalksThroughTheWorkshopAndItsTestFightToItsEnd()
     {
         Account("Bob", 3);
+        // The map tutorial done and the boss of the day beaten, through the game's own calls.
         Online.Update(("tutorial_step", 50));
-        Online.SetData("BossTutoStep", 4);
-        new GameObject("ShopInfos").AddComponent<ShopInfo>();
-        RunUntil(() => ShopInfo.Instance.IsReady, 10);
-        LevelCreation hub = Hub(BossWorkshop());
-        PauseButtonValider valider = MetaJobTests.HandRoot();
-        UILabel text = GameObject.Find("TutoTxt").GetComponent<UILabel>();
-        new GameObject("TutoMacro").AddComponent<TutoMacroManager>().MissionsButton = new GameObject("MissionsButton");
-        BossTutoButtons();
-        RunUntil(() => GameObject.Find("BossWorkshop(Clone)") != null, 30);
-        BossWorkShopRoot workshop = GameObject.Find("BossWorkshop(Clone)").GetComponent<BossWorkShopRoot>();
-        BossButtonRoot buttons = workshop.ButtonRoot.GetComponent<BossButtonRoot>();
-        RunUntil(() => !workshop.CloseButton.activeSelf, 5);
-        Assert.False(buttons.TestButton.enabled);
-        RunUntil(() => m_server.Players.Find("Bob")["data"]["BossTutoStep"]?.GetValue<int>() == 5, 5);
-        Assert.Equal(5, m_server.Players.Find("Bob")["data"]["BossTutoStep"].GetValue<int>());
-        foreach (string hint in new[] { "Tuto_81_1", "Tuto_82", "Tuto_83" })
-        {
-            RunUntil(() => text.OriginalText == hint, 10);
-            Assert.Equal(hint, text.OriginalText);
-            EngineLoop.Run(90);
-            valider.OnClick();
-        }
-        RunUntil(() => workshop.CloseButton.activeSelf, 10);
-        Assert.True(buttons.TestButton.enabled && buttons.ActiveButton.enabled);
-        Assert.Null(GameTools.Player.SaveBossData);
-        // Each tip is stored by its own request, sent together, so the server may keep either one last.
-        Assert.True(GameTools.Player.ToolTipsNeeded[(int)NetworkPlayer.ToolTips.BossSkillButton]);
-        Assert.True(GameTools.Player.ToolTipsNeeded[(int)NetworkPlayer.ToolTips.BossUltimateButton]);
-    }
-
-    /// <summary>
-    /// Job 25: at step 2 of the boss tutorial the hub walks the player through the workshop: the
-    /// workshop button, a cannon fitted, its upgrade and equip buttons, then the test fight; the
-    /// step is stored as 3 before the test, and the boss built along the way with it.
-    /// </summary>
-    [Fact]
-    public void BossTutorialWalksThroughTheWorkshopToTheTestFight()
-    {
-        Account("Bob", 3);
-        Online.Update(("tutorial_step", 50));
-        Online.SetData("BossTutoStep", 2);
+        NetworkWrapper.Instance.BossVictory(null);
         Online.SetData("ToolTipsId", 0);
         // The cannon the tutorial has the player fit, among his cards.
         NetworkWrapper.Instance.CollectCard("821", 0);
@@ -263,17 +227,11 @@ public class HubJobTests : EngineTest, IDisposable
         RunUntil(() => ShopInfo.Instance.IsReady, 10);
         LevelCreation hub = Hub(BossWorkshop());
         PauseButtonValider valider = MetaJobTests.HandRoot();
-        TutoMacroManager tutoManager = new GameObject("TutoMacro").AddComponent<TutoMacroManager>();
-        foreach (string name in new[] { "Option", "Attack", "Succes", "Collec", "Debrief", "Shop", "TechTree", "GridInventory", "Ranking", "Missions", "FreeBooster", "Workshop", "ChallengeButton" })
-        {
-            GameObject button = new GameObject(name + "Button");
-            button.AddComponent<UIButton>();
-            button.AddComponent<BoxCollider>();
-            typeof(TutoMacroManager).GetField(name == "GridInventory" ? name : name + "Button").SetValue(tutoManager, button);
-        }
-        tutoManager.AttackButton.AddComponent<TweenScale>();
-        tutoManager.CollecButton.AddComponent<CollectionButtonEnabler>();
-        BossTutoButtons();
+        TutoMacroManager tutoManager = TutoButtons();
+        BossTuto tuto = BossTutoButtons();
+        GameObject workshopLock = tuto.WorkshopButton.GetComponent<BossWorkshopButton>().Lock;
+        RunUntil(() => GameTools.Player != null && !workshopLock.activeSelf, 10);
+        Assert.False(workshopLock.activeSelf);
 
         int hintFrames = 0;
         BossWorkShopRoot workshop = null;
@@ -318,14 +276,69 @@ public class HubJobTests : EngineTest, IDisposable
                 workshop.Inventory.GetModule(821, ModuleType.SHORT).GetComponent<ModuleSelector>().OnSingleClick();
         }
         Assert.True(tested);
-        RunUntil(() => m_server.Players.Find("Bob")["data"]["BossTutoStep"]?.GetValue<int>() == 3, 5);
-        Assert.Equal(3, m_server.Players.Find("Bob")["data"]["BossTutoStep"].GetValue<int>());
         // The boss built along the way is stored: the fitted cannon on the right with its first upgrade.
-        JsonNode boss = m_server.Players.Find("Bob")["boss"];
-        Assert.Equal(821, boss["Cannon0"]["ID"].GetValue<int>());
-        Assert.Equal((int)BossMonoBehavior.BossPartCannonType.UpgradeA, boss["Cannon0"]["Upgrade"].GetValue<int>());
-        Assert.Equal(800, boss["Leg"]["ID"].GetValue<int>());
-        Assert.Equal(841, boss["Long"]["ID"].GetValue<int>());
+        NetworkPlayer stored = Stored();
+        Assert.Equal(3, stored.BossTutoStep);
+        Assert.Equal(821, stored.SaveBossData.Cannon0.Id);
+        Assert.Equal(BossMonoBehavior.BossPartCannonType.UpgradeA, stored.SaveBossData.Cannon0.Upgrade);
+        Assert.Equal(800, stored.SaveBossData.Legs.Id);
+        Assert.Equal(841, stored.SaveBossData.LongCannon.Id);
+
+        // The test fight: the Loading scene's screen loads the boss level, whose trigger brings the boss down.
+        new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
+        RunUntil(() => Application.loadedLevelName == "BOSS", 10);
+        BattleTests.BuildBossLevel();
+        EngineLoop.RunSeconds(4f);
+        SoldiersManager.Instance.MoveCurrentSquad(new Vector3(0f, 0f, 30f));
+        RunUntil(() => GameTools.Player.BossTutoStep == 4, 10);
+        EngineLoop.RunSeconds(5f);
+        SoldiersManager.Instance.MoveCurrentSquad(new Vector3(0f, 0f, 14f));
+        RunUntil(() => Application.loadedLevelName == "Loading", 60);
+        new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
+        RunUntil(() => Application.loadedLevelName == "CreationMap", 10);
+        Assert.Equal(4, Stored().BossTutoStep);
+
+        // Back in the hub, the tutorial's end.
+        hub = Hub(BossWorkshop());
+        valider = MetaJobTests.HandRoot();
+        UILabel text = GameObject.Find("TutoTxt").GetComponent<UILabel>();
+        new GameObject("TutoMacro").AddComponent<TutoMacroManager>().MissionsButton = new GameObject("MissionsButton");
+        BossTutoButtons();
+        RunUntil(() => GameObject.Find("BossWorkshop(Clone)") != null, 30);
+        workshop = GameObject.Find("BossWorkshop(Clone)").GetComponent<BossWorkShopRoot>();
+        BossButtonRoot workshopButtons = workshop.ButtonRoot.GetComponent<BossButtonRoot>();
+        RunUntil(() => !workshop.CloseButton.activeSelf, 5);
+        Assert.False(workshopButtons.TestButton.enabled);
+        foreach (string hint in new[] { "Tuto_81_1", "Tuto_82", "Tuto_83" })
+        {
+            RunUntil(() => text.OriginalText == hint, 10);
+            Assert.Equal(hint, text.OriginalText);
+            EngineLoop.Run(90);
+            valider.OnClick();
+        }
+        RunUntil(() => workshop.CloseButton.activeSelf, 10);
+        Assert.True(workshopButtons.TestButton.enabled && workshopButtons.ActiveButton.enabled);
+        Assert.Null(GameTools.Player.SaveBossData);
+        Assert.Equal(5, Stored().BossTutoStep);
+        // Each tip is stored by its own request, sent together, so the server may keep either one last.
+        Assert.True(GameTools.Player.ToolTipsNeeded[(int)NetworkPlayer.ToolTips.BossSkillButton]);
+        Assert.True(GameTools.Player.ToolTipsNeeded[(int)NetworkPlayer.ToolTips.BossUltimateButton]);
+    }
+
+    /// <summary>The hub's map tutorial with the buttons it locks and unlocks.</summary>
+    private static TutoMacroManager TutoButtons()
+    {
+        TutoMacroManager tutoManager = new GameObject("TutoMacro").AddComponent<TutoMacroManager>();
+        foreach (string name in new[] { "Option", "Attack", "Succes", "Collec", "Debrief", "Shop", "TechTree", "GridInventory", "Ranking", "Missions", "FreeBooster", "Workshop", "ChallengeButton" })
+        {
+            GameObject button = new GameObject(name + "Button");
+            button.AddComponent<UIButton>();
+            button.AddComponent<BoxCollider>();
+            typeof(TutoMacroManager).GetField(name == "GridInventory" ? name : name + "Button").SetValue(tutoManager, button);
+        }
+        tutoManager.AttackButton.AddComponent<TweenScale>();
+        tutoManager.CollecButton.AddComponent<CollectionButtonEnabler>();
+        return tutoManager;
     }
 
     /// <summary>The hub's workshop prefab, with the parts its tutorial reads.</summary>

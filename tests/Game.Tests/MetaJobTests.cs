@@ -295,6 +295,11 @@ public class MetaJobTests : EngineTest, System.IDisposable
         board.SetActive(true);
         collection.lockprefab = new GameObject("Lock");
         Child(collection.lockprefab, "BG").AddComponent<UISprite>();
+        // The card shown on a board for each part not yet collected.
+        collection.NewCardMenuPrefab = new GameObject("NewCard");
+        collection.NewCardMenuPrefab.AddComponent<BoxCollider>();
+        collection.NewCardMenuPrefab.AddComponent<NewCardInUI>();
+        Child(collection.NewCardMenuPrefab, "BG").AddComponent<UISprite>();
         go.SetActive(true);
         return collection;
     }
