@@ -531,7 +531,8 @@ public class BattleTests : EngineTest
     }
 
     /// <summary>
-    /// Job 18: the boss of the day, offered on the hub to a player past the map tutorial; a tap
+    /// Job 18: the boss of the day, unlocked on the hub for a player past the map tutorial (the
+    /// workshop not yet); a tap
     /// tells the server a try is made (the boss then waits for a retry) and loads the boss level in
     /// challenge mode. There the squad's way into a trigger brings the boss of the
     /// day down (built as the server holds it) with its AI; shot to half its life it goes to its
@@ -547,22 +548,14 @@ public class BattleTests : EngineTest
             // the map tutorial's last step is stored.
             server.Player("Challenger", 1, () => Online.Update(("tutorial_step", 17)));
             ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
-            GameObject hub = new GameObject("BossChallenge");
-            hub.SetActive(false);
-            hub.AddComponent<BoxCollider>();
-            hub.AddComponent<UIButton>();
-            BossChallengeButton button = hub.AddComponent<BossChallengeButton>();
-            button.PastilleRoot = new GameObject("Pastille");
-            button.DailyBossNormalButton = new GameObject("Normal");
-            button.DailyBossRetryButton = new GameObject("Retry");
-            button.DailyBossWaitButton = new GameObject("Wait");
-            button.DailyBossWaitTime = new GameObject("WaitTime").AddComponent<UILabel>();
-            button.DailyBossRetryPriceLabel = new GameObject("RetryPrice").AddComponent<UILabel>();
-            button.LockObject = new GameObject("Lock");
-            hub.SetActive(true);
+            // The hub's boss buttons: the daily boss's, and the workshop's.
+            BossTuto tuto = HubJobTests.BossTutoButtons();
+            BossChallengeButton button = tuto.DailyBossButton.GetComponent<BossChallengeButton>();
             EngineLoop.RunSeconds(0.5f);
             Assert.True(button.DailyBossNormalButton.activeSelf);
             Assert.False(button.DailyBossWaitButton.activeSelf);
+            Assert.False(button.LockObject.activeSelf);
+            Assert.True(tuto.WorkshopButton.GetComponent<BossWorkshopButton>().Lock.activeSelf);
 
             button.ChallengeBoss();
             server.RunUntil(() => ClassicGameplay.BossModeActive == ClassicGameplay.BossModeState.Challenge);

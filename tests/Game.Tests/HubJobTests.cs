@@ -363,7 +363,7 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>The hub's boss tutorial with the workshop and daily boss buttons it locks and unlocks.</summary>
-    private static BossTuto BossTutoButtons()
+    internal static BossTuto BossTutoButtons()
     {
         GameObject go = new GameObject("BossTuto");
         go.SetActive(false);
