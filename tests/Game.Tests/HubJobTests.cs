@@ -498,13 +498,14 @@ public class HubJobTests : EngineTest, IDisposable
 
     /// <summary>
     /// Job 12: the war diary's replay button opens the stored attack in the attack scene, which
-    /// plays it on the map as it was attacked, to the defender's victory; a revenge tap meanwhile is
-    /// refused.
+    /// plays it on the map as it was attacked (the turret's shots, after which it goes back to its
+    /// tile), to the defender's victory; a revenge tap meanwhile is refused.
     /// </summary>
     [Fact]
     public void ReplayButtonPlaysTheStoredAttackOnTheMapAsItWasAttacked()
     {
-        DebriefItem row = WarDiaryRow(false, "1@12 0 0.9@#");
+        // A soldier lost to the turret on tile 3, then the attacker's game over.
+        DebriefItem row = WarDiaryRow(false, "2@4 1 3 0.4@12 0 0.9@#");
         row.transform.Find("ButtonShowReplay").GetComponent<ButtonShowReplay>().ShowReplay();
         row.RevengeButton.GetComponent<ButtonRevenge>().ClickRevenge();
         EngineLoop.RunSeconds(2);
