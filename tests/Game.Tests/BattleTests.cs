@@ -334,6 +334,35 @@ public class BattleTests : EngineTest
     }
 
     /// <summary>
+    /// Job 10 in the tutorial: the first training attack (tutorial step 8), lost, ends on the
+    /// tutorial's text in the hand's panel; the player's tap on its button moves the tutorial on to
+    /// step 9, stored on the server, and the hub loads.
+    /// </summary>
+    [Fact]
+    public void FirstTrainingAttackEndsOnTheTutorialsTextUntilTheTapMovesTheTutorialOn()
+    {
+        using (Online server = new Online())
+        {
+            StartAnAttack(server, () => Online.Update(("tutorial_step", 8)), 1, CommonLoader.SpecialItem.Turret);
+            // The level's terrains, which the tutorial's preview looks over.
+            new GameObject("terrainsParent");
+            BuildBattleScene(Vector3.zero, new Vector3(18f, 0f, 0f));
+            Transform panel = GameObject.Find("HandRoot").transform.Find("Camera/Panel/bottom/container");
+            UILabel text = panel.Find("BG/TutoTxt").GetComponent<UILabel>();
+            server.RunUntil(() => text.OriginalText == "Tuto_24");
+            Assert.Equal(ClassicGameplay.GameState.GameOver, ClassicGameplay.Instance.State);
+            EngineLoop.RunSeconds(5f);
+            Assert.Equal(8, GameTools.Player.TutorialStep);
+
+            panel.Find("button").SendMessage("OnClick");
+            server.RunUntil(() => (int)server.Stored("Attacker")["tutorial_step"] == 9);
+            EngineLoop.RunSeconds(2.5f);
+            new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
+            server.RunUntil(() => Application.loadedLevelName == "CreationMap");
+        }
+    }
+
+    /// <summary>
     /// Job 11: a retry the player can pay is bought on the server, its prisms taken, and the
     /// attack starts again from the versus screen.
     /// </summary>
@@ -493,11 +522,10 @@ public class BattleTests : EngineTest
         EngineLoop.RunSeconds(3f);
         Assert.Equal("scene_tuto_micro", Application.loadedLevelName);
 
-        // The tutorial scene: its battle (no attacked area), the tutorial's text, capture point,
-        // spawn point and start trigger.
+        // The tutorial scene: its battle (no attacked area), capture point, spawn point and start
+        // trigger.
         CommonLoader.ItemInfos = null;
         new GameObject("MicroTuto").AddComponent<MicroTuto>();
-        new GameObject("TutoTxt").AddComponent<UILabel>();
         CapturePoint capture = BuildCapturePoint(new Vector3(0f, 0f, 30f), "TutoCapture", new Vector3(0f, 0f, 50f));
         GameObject trigger = new GameObject("TutoStart") { layer = LayerMask.NameToLayer("Triggerable") };
         trigger.SetActive(false);
