@@ -1,8 +1,8 @@
 // Stand-in for the game's server: the players, their sessions and the stored games, in memory, and the Player/*,
 // Game/*, Ladder/* and Debug/* calls. A player is kept under the names the client reads (NetworkPlayer). Data files
-// read at start: the opponents (players.json), the news sent with each connection (news.json), the bosses of the day
-// (bosses.json), the daily quests (quests.json), the gift codes redeemed for players (gifts.json) and the prisms that
-// achievement steps pay (achievements.json).
+// read at start: the opponents (players.json), the news (news.json, each sent to a player at one connection), the
+// bosses of the day (bosses.json), the daily quests (quests.json), the gift codes redeemed for players (gifts.json)
+// and the prisms that achievement steps pay (achievements.json).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -192,7 +192,10 @@ namespace GameServerStandIn
                 return Reply.Status(403);
             player["session_id"] = m_nextSession++;
             player["push_token"] = Text(q, "push_token");
-            return Reply.Ok(new JsonObject { ["shop_version"] = 1, ["session_id"] = Int(player, "session_id"), ["last_news"] = m_news.DeepClone() });
+            // Each news item goes to a player once: those after the ones an earlier connection sent.
+            JsonArray news = new JsonArray(m_news.Skip(Int(player, "news_sent")).Select(n => n.DeepClone()).ToArray());
+            player["news_sent"] = m_news.Count;
+            return Reply.Ok(new JsonObject { ["shop_version"] = 1, ["session_id"] = Int(player, "session_id"), ["last_news"] = news });
         }
 
         /// <summary>The whole stored player, its ranks and the server time; the games it has not seen are sent once.</summary>

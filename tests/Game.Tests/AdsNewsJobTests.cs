@@ -64,6 +64,12 @@ public class AdsNewsJobTests : EngineTest
 
             Assert.Null(Object.FindObjectOfType(typeof(GenericPopup)));
             Assert.False(NewsPopup.NewsAvailable());
+
+            // The next launch's splash connects again: the news already shown do not come back.
+            int session = NetworkWrapper.Instance.SessionID;
+            SplashTests.BuildSplash();
+            online.RunUntil(() => NetworkWrapper.Instance.SessionID != session);
+            Assert.False(NewsPopup.NewsAvailable());
         }
     }
 
