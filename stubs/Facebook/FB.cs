@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK for Unity (sign-in service): FB, its loader base and callback delegates. Init calls back; the user is never logged in; Login answers cancelled and API calls answer with an error.
+// Stand-in for the Facebook SDK for Unity (sign-in service): FB, its loader base and callback delegates. Init calls back; Login answers cancelled, unless a test's own call (TestOnlySignInAs) names the user who signs in; API calls answer with an error.
 using System.Collections.Generic;
 using Facebook;
 using UnityEngine;
@@ -19,22 +19,33 @@ public static class FB
         protected abstract IFacebook fb { get; }
     }
 
+    private static string s_account;
+    private static string s_userId;
+
     public static bool IsInitialized { get; private set; }
 
-    /// <summary>Always false: nobody is ever signed in here.</summary>
+    /// <summary>True once a login signed the user in, until Logout.</summary>
     public static bool IsLoggedIn
     {
-        get { return false; }
+        get { return s_userId != null; }
     }
 
     public static string UserId
     {
-        get { return string.Empty; }
+        get { return s_userId ?? string.Empty; }
     }
 
+    /// <summary>The user's id: the server stand-in takes a token for the id it stands for.</summary>
     public static string AccessToken
     {
-        get { return string.Empty; }
+        get { return s_userId ?? string.Empty; }
+    }
+
+    /// <summary>Test only: the logins that follow sign in as this user (null: they are cancelled again).</summary>
+    public static void TestOnlySignInAs(string userId)
+    {
+        s_account = userId;
+        s_userId = null;
     }
 
     /// <summary>Marks the SDK initialised and calls onInitComplete at once. onHideUnity is never called: no dialog is shown.</summary>
@@ -47,17 +58,19 @@ public static class FB
         }
     }
 
-    /// <summary>The login dialog is cancelled: the callback gets a result with "cancelled" and the user stays logged out.</summary>
+    /// <summary>The login dialog is cancelled (a result with "cancelled", the user stays logged out), unless a test named who signs in.</summary>
     public static void Login(string scope = "", FacebookDelegate callback = null)
     {
-        Answer(callback, new FBResult("{\"is_logged_in\":false,\"cancelled\":true}"));
+        s_userId = s_account;
+        Answer(callback, new FBResult(s_userId == null ? "{\"is_logged_in\":false,\"cancelled\":true}" : "{\"is_logged_in\":true}"));
     }
 
     public static void Logout()
     {
+        s_userId = null;
     }
 
-    /// <summary>Every Graph API call fails: nobody is logged in.</summary>
+    /// <summary>Every Graph API call fails: there is no Graph service here.</summary>
     public static void API(string query, HttpMethod method, FacebookDelegate callback = null)
     {
         Answer(callback, NotLoggedIn());

@@ -82,7 +82,7 @@ namespace GameServerStandIn
             calls["Player/TryBossOfTheDay"] = TryBossOfTheDay;
             calls["Player/BeatBoss"] = BeatBoss;
             calls["Player/InviteFriends"] = InviteFriends;
-            calls["Player/RegisterExternal"] = q => Change(q, p => { p["external_type"] = Text(q, "external_type"); p["external_id"] = Text(q, "external_id"); });
+            calls["Player/RegisterExternal"] = q => Change(q, p => Obj(p, "external_ids")[Text(q, "external_type")] = Text(q, "external_id"));
             calls["Player/SendEvent"] = q => Reply.Ok(new JsonObject());
             calls["Player/SendEvents"] = q => Reply.Ok(new JsonObject());
             calls["Player/GetFacebookLinkedAccount"] = q => Linked("FACEBOOK", Text(q, "access_token"));
@@ -325,10 +325,16 @@ namespace GameServerStandIn
         /// </summary>
         Reply Linked(string type, string token)
         {
-            JsonObject player = string.IsNullOrEmpty(token) ? null : Named().FirstOrDefault(p => Text(p, "external_type") == type && Text(p, "external_id") == token);
+            JsonObject player = string.IsNullOrEmpty(token) ? null : Named().FirstOrDefault(p => External(p, type) == token);
             if (player == null)
                 return Reply.Status(422);
             return Reply.Ok(new JsonObject { ["name"] = Text(player, "name"), ["security_hash"] = Text(player, "security_hash"), ["color"] = Int(player, "color") });
+        }
+
+        /// <summary>The player's id at the sign-in service (RegisterExternal keeps one for each service), or "".</summary>
+        static string External(JsonObject player, string type)
+        {
+            return player["external_ids"] is JsonObject ids ? Text(ids, type) : "";
         }
 
         /// <summary>
@@ -341,7 +347,7 @@ namespace GameServerStandIn
             if (player == null)
                 return Reply.Status(403);
             int count = Math.Max(0, Math.Min(Int(q, "count"), Int(player, "invite_remaining")));
-            int won = Math.Min(count, Named().Count(p => p != player && Text(p, "external_type") == "FACEBOOK"));
+            int won = Math.Min(count, Named().Count(p => p != player && External(p, "FACEBOOK") != ""));
             player["invite_remaining"] = Int(player, "invite_remaining") - count;
             player["hard_currency"] = Int(player, "hard_currency") + won;
             return Reply.Ok(new JsonObject { ["won"] = won });
@@ -667,8 +673,8 @@ namespace GameServerStandIn
             JsonObject player = Authenticate(q);
             if (player == null)
                 return Reply.Status(403);
-            HashSet<string> ids = new HashSet<string>(Parse(q["external_ids"]).AsArray().Select(f => Text(f.AsObject(), "id")));
-            return Reply.Ok(new JsonObject { ["ranks"] = Ladder(Ranked().Where(p => p == player || ids.Contains(Text(p, "external_id")))) });
+            List<JsonObject> friends = Parse(q["external_ids"]).AsArray().Select(f => f.AsObject()).ToList();
+            return Reply.Ok(new JsonObject { ["ranks"] = Ladder(Ranked().Where(p => p == player || friends.Any(f => External(p, Text(f, "type")) == Text(f, "id")))) });
         }
 
         IEnumerable<JsonObject> Named()

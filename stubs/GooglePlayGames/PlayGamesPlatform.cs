@@ -1,4 +1,4 @@
-// Stand-in for the Google Play Games plugin for Unity (sign-in service): PlayGamesPlatform and PlayGamesLocalUser. The user is never authenticated; Authenticate and every report answer false.
+// Stand-in for the Google Play Games plugin for Unity (sign-in service): PlayGamesPlatform and PlayGamesLocalUser. Authenticate answers false, unless a test's own call (TestOnlySignInAs) names the player who signs in; every report answers false.
 using System;
 using GooglePlayGames.BasicApi;
 using UnityEngine;
@@ -46,6 +46,14 @@ namespace GooglePlayGames
 
         public void SignOut()
         {
+            PlayGamesLocalUser.s_id = null;
+        }
+
+        /// <summary>Test only: the sign-ins that follow authenticate this player (null: they fail again).</summary>
+        public static void TestOnlySignInAs(string id)
+        {
+            PlayGamesLocalUser.s_account = id;
+            PlayGamesLocalUser.s_id = null;
         }
 
         public void ReportScore(long score, string board, Action<bool> callback)
@@ -84,22 +92,26 @@ namespace GooglePlayGames
         }
     }
 
-    /// <summary>The signed-out player: empty ids and tokens, no picture, no friends.</summary>
+    /// <summary>The player, signed out (empty ids and tokens) until a sign-in a test allowed; no picture, no friends.</summary>
     public class PlayGamesLocalUser : ILocalUser
     {
+        internal static string s_account;
+        internal static string s_id;
+
         public bool authenticated
         {
-            get { return false; }
+            get { return s_id != null; }
         }
 
         public string id
         {
-            get { return string.Empty; }
+            get { return s_id ?? string.Empty; }
         }
 
+        /// <summary>The player's id: the server stand-in takes a token for the id it stands for.</summary>
         public string idToken
         {
-            get { return string.Empty; }
+            get { return s_id ?? string.Empty; }
         }
 
         public string accessToken
@@ -122,12 +134,13 @@ namespace GooglePlayGames
             get { return new IUserProfile[0]; }
         }
 
-        /// <summary>Sign-in always fails: the callback gets false at once.</summary>
+        /// <summary>Sign-in fails (the callback gets false at once), unless a test named who signs in.</summary>
         public void Authenticate(Action<bool> callback)
         {
+            s_id = s_account;
             if (callback != null)
             {
-                callback(false);
+                callback(s_id != null);
             }
         }
 

@@ -136,15 +136,9 @@ public class AccountJobTests : EngineTest
     [Fact]
     public void RefusedSignInsGiveTheLoginButtonBackAndTurnOffPlayGamesAutoLogin()
     {
-        GameObject panel = new GameObject("FacebookPanel");
-        GameObject login = new GameObject("Login");
-        login.transform.parent = panel.transform;
-        login.AddComponent<BoxCollider>();
-        UIButton loginButton = login.AddComponent<UIButton>();
-        login.AddComponent<UILabel>().LocalisationAvailable = false;
-        FacebookLoginButton facebook = panel.AddComponent<FacebookLoginButton>();
-        facebook.LoginButton = login;
-        EngineLoop.Run(1);
+        FacebookLoginButton facebook = FacebookButton();
+        GameObject login = facebook.LoginButton;
+        UIButton loginButton = login.GetComponent<UIButton>();
         Assert.Equal("Login", login.GetComponent<UILabel>().text);
 
         facebook.OnClickNotified();
@@ -169,6 +163,88 @@ public class AccountJobTests : EngineTest
         Assert.False(GPGManager.Authenticated);
         Assert.Equal(1, PlayerPrefs.GetInt(GPGManager.GPGAutoLoginUnactivated));
         Assert.Null(social.GetFriendList());
+    }
+
+    /// <summary>
+    /// Job 05: a player links his account to Facebook (he accepts the link offered at his sign-in)
+    /// and to Play Games (linked at the next launch's sign-in); on another device, each service's
+    /// sign-in finds his account and gives it back.
+    /// </summary>
+    [Fact]
+    public void AccountLinkedToFacebookAndPlayGamesIsFoundByEachOnAnotherDevice()
+    {
+        try
+        {
+            using (Online online = new Online())
+            {
+                online.Player("Linked", 2);
+                SignInAs("fb-7", "gpg-7");
+                FacebookButton().LoginButton.SendMessage("OnPress", true);
+                // Not linked yet: the sign-in offers the link (again at each resend of the look-up), which he accepts.
+                for (GenericPopup offer = Popup(); offer != null; offer = Popup())
+                {
+                    offer.ClickYesOK();
+                    EngineLoop.Run(1);
+                }
+                // The next launch's sign-in to Play Games links it at once, with no offer.
+                SplashTests.BuildSplash();
+                Assert.Null(Popup());
+
+                // Another device: no account kept (as a logout leaves it), nobody signed in yet.
+                System.Action[] signIns = { () => FacebookButton().LoginButton.SendMessage("OnPress", true), () => SplashTests.BuildSplash() };
+                foreach (System.Action signIn in signIns)
+                {
+                    MetaJobTests.Succes();
+                    new GameObject("Logout").AddComponent<LogoutButton>().OnClick();
+                    EngineLoop.Run(1);
+                    SignInAs("fb-7", "gpg-7");
+                    signIn();
+                    GenericPopup offer = Popup();
+                    Assert.Contains("Linked", offer.LabelParameters.Parameters);
+                    offer.ClickYesOK();
+                    Assert.Equal("Linked", GameTools.GetPlayerPseudo());
+                }
+            }
+        }
+        finally
+        {
+            SignInAs(null, null);
+        }
+    }
+
+    /// <summary>The user whom the next Facebook and Play Games sign-ins sign in (null: they fail).</summary>
+    private static void SignInAs(string facebook, string playGames)
+    {
+        FB.TestOnlySignInAs(facebook);
+        GooglePlayGames.PlayGamesPlatform.TestOnlySignInAs(playGames);
+    }
+
+    /// <summary>The options' Facebook panel: its login button (with its caption), whose tap the panel handles, started.</summary>
+    private static FacebookLoginButton FacebookButton()
+    {
+        GameObject panel = new GameObject("FacebookPanel");
+        GameObject login = new GameObject("Login");
+        login.transform.parent = panel.transform;
+        login.AddComponent<BoxCollider>();
+        UIButton button = login.AddComponent<UIButton>();
+        login.AddComponent<UILabel>().LocalisationAvailable = false;
+        FacebookLoginButton facebook = panel.AddComponent<FacebookLoginButton>();
+        facebook.LoginButton = login;
+        button.onClick.Add(new EventDelegate(facebook, "OnClickNotified"));
+        EngineLoop.Run(1);
+        return facebook;
+    }
+
+    /// <summary>The popup that comes up within two seconds, or null.</summary>
+    private static GenericPopup Popup()
+    {
+        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        while (Object.FindObjectOfType(typeof(GenericPopup)) == null && clock.Elapsed.TotalSeconds < 2)
+        {
+            EngineLoop.Step();
+            System.Threading.Thread.Sleep(5);
+        }
+        return (GenericPopup)Object.FindObjectOfType(typeof(GenericPopup));
     }
 
     private static void Type(LoginSceneController controller, string name)
