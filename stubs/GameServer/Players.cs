@@ -438,7 +438,10 @@ namespace GameServerStandIn
             return drop;
         }
 
-        /// <summary>The quest of the day keeps the progress and state sent; its reward is paid once, when it is first collected (state 2).</summary>
+        /// <summary>
+        /// The quest of the day keeps the progress and state sent; a prisms reward is paid once, when it is first collected
+        /// (state 2). The client pays the money and XP rewards itself and sends its totals.
+        /// </summary>
         void UpdateDailyQuest(JsonObject player, JsonObject q)
         {
             string id = Text(q, "id");
@@ -448,8 +451,8 @@ namespace GameServerStandIn
             current[id] = new JsonObject { ["variable_count"] = Int(q, "variable_count"), ["state_id"] = Int(q, "state") };
             if (Int(q, "state") != 2)
                 return;
-            string purse = Text(quest, "reward_type") == "HC" ? "hard_currency" : Text(quest, "reward_type") == "SC" ? "money" : "xp";
-            player[purse] = Int(player, purse) + Int(quest, "reward_quantity");
+            if (Text(quest, "reward_type") == "HC")
+                player["hard_currency"] = Int(player, "hard_currency") + Int(quest, "reward_quantity");
             player["last_daily_quest_success"] = Date(DateTime.Now);
         }
 

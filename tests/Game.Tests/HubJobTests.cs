@@ -799,23 +799,39 @@ public class HubJobTests : EngineTest, IDisposable
 
     /// <summary>
     /// Job 20: at level 5 the tree's daily quests node shows the daily quests button, whose panel
-    /// lists the day's quests with the progress an earlier session stored; the reward button of
-    /// the quest done pays its reward and a key, once, stored on the server.
+    /// lists the day's quests with their progress: a tech node bought on the hub's tree completes
+    /// its quest; the reward buttons of the quests done pay a key each, and the money and prisms,
+    /// added once the panel is closed, are the player's once, at the next session too.
     /// </summary>
     [Fact]
     public void DailyQuestCompletedByProgressPaysItsRewardOnceCollected()
     {
         Account("Quester", 0);
-        Online.Update(("tutorial_step", 50));
+        Online.Update(("tutorial_step", 50), ("money", 100));
         Online.SetData("ToolTipsId", 0);
         NetworkWrapper.Instance.UpdatePlayerXP(5, 0, null);
-        // An earlier session of the day: its quests handed out, a tech node bought (M1043 done), one of two A grades (M1020).
+        // An earlier session of the day: its quests handed out, a won attack (M1028), one of two A grades (M1020).
         Stored();
-        NetworkWrapper.Instance.UpdateDailyQuest("M1043", 1, (int)SuccesState.Unlocked, null);
+        NetworkWrapper.Instance.UpdateDailyQuest("M1028", 1, (int)SuccesState.Unlocked, null);
         NetworkWrapper.Instance.UpdateDailyQuest("M1020", 1, (int)SuccesState.Locked, null);
         LevelCreation hub = Hub();
         RunUntil(() => hub.AnimationEnded && hub.DailyQuestButton.activeSelf, 30);
         Assert.True(hub.DailyQuestButton.activeSelf);
+
+        // The tree opened, its node tapped and bought for all the player's money, the tree closed.
+        GameObject.Find("ButtonTechtree").SendMessage("OnPress", true);
+        Transform branch = GameObject.Find("TreeRoot").GetComponentInChildren<TechTreeBranch>(true).transform;
+        GameObject node = branch.GetComponentInChildren<TechTreeGraphicNode>(true).gameObject;
+        RunUntil(() => node.activeInHierarchy, 5);
+        node.SendMessage("OnPress", true);
+        node.SendMessage("OnPress", false);
+        GameObject buy = branch.GetComponentInChildren<TechTreeNodeDescriptor>(true).NoGiftSprite.transform.Find("Button").gameObject;
+        RunUntil(() => buy.activeInHierarchy, 5);
+        buy.SendMessage("OnPress", true);
+        Assert.Equal(0, (int)GameTools.Player.Money);
+        GameObject.Find("TreeRoot").GetComponent<TechTreeSceneRoot>().CloseButton.SendMessage("OnPress", true);
+        RunUntil(() => !LevelCreationSubMenus.MenuActivated, 5);
+
         hub.DailyQuestButton.SendMessage("OnPress", true);
         DailyQuestPanelControl panel = hub.PanelDailyQuest.GetComponent<DailyQuestPanelControl>();
         DailyQuestContainer[] rows = Array.ConvertAll(new[] { panel.QuestContainer1, panel.QuestContainer2, panel.QuestContainer3 }, r => r.GetComponent<DailyQuestContainer>());
@@ -827,12 +843,17 @@ public class HubJobTests : EngineTest, IDisposable
         Assert.True(rows[0].RewardButton.gameObject.activeSelf);
 
         rows[0].RewardButton.SendMessage("OnPress", true);
-        Assert.Equal(50, ScoringLevel.MedalToAdd);
+        rows[2].RewardButton.SendMessage("OnPress", true);
         Assert.Equal(SuccesState.Completed, rows[0].DailyQuest.State);
         Assert.False(rows[0].RewardButton.gameObject.activeSelf);
-        Assert.Equal("1", hub.KeyLabel.text);
-        RunUntil(() => m_server.Players.Find("Quester")["current_daily_quests"]["M1043"]["state_id"].GetValue<int>() == 2, 5);
-        Assert.Equal(50, m_server.Players.Find("Quester")["money"].GetValue<int>());
+        Assert.Equal("2", hub.KeyLabel.text);
+        panel.CloseButton.SendMessage("OnPress", true);
+        RunUntil(() => hub.MoneyLabel.text == "50" && hub.HardCurrencyLabel.text == "2", 10);
+        Assert.Equal("50", hub.MoneyLabel.text);
+        Assert.Equal("2", hub.HardCurrencyLabel.text);
+        NetworkPlayer next = Stored();
+        Assert.Equal(50, (int)next.Money);
+        Assert.Equal(2, next.HardCurrency);
     }
 
     /// <summary>
@@ -1081,12 +1102,13 @@ public class HubJobTests : EngineTest, IDisposable
         GameObject techTree = new GameObject("TechTree");
         techTree.SetActive(false);
         TechTreeSpace.TechTree tree = techTree.AddComponent<TechTreeSpace.TechTree>();
-        // The daily quests node, unlocked on its own from level 5.
+        // The daily quests node, unlocked on its own from level 5, and a node to buy (its branch below).
         DailyQuestAndDifficultyNode daily = Child(techTree, "DailyQuest").AddComponent<DailyQuestAndDifficultyNode>();
         daily.RequestLevel = 5;
         daily.AutoUnlock = true;
         daily.OverrideLevelForColor = new List<int>();
-        tree.Nodes = new List<TechTreeRootNode> { new TechTreeRootNode { SaveID = "DailyQuest", Node = daily } };
+        EnableNode mines = MetaJobTests.TechNode("Mines", 1, 100, null);
+        tree.Nodes = new List<TechTreeRootNode> { new TechTreeRootNode { SaveID = "DailyQuest", Node = daily }, new TechTreeRootNode { SaveID = "Mines", Node = mines } };
         tree.Root = Child(techTree, "Root").AddComponent<TechTreeRoot>();
         techTree.SetActive(true);
         GameObject treeRoot = new GameObject("TreeRoot");
@@ -1096,15 +1118,20 @@ public class HubJobTests : EngineTest, IDisposable
         treeMenu.Root = Child(treeRoot, "Root");
         treeScene.LevelLabel = Child(treeMenu.Root, "Level").AddComponent<UILabel>();
         treeScene.MoneyLabel = Child(treeMenu.Root, "Money").AddComponent<UILabel>();
-        treeScene.CloseButton = Child(Child(treeMenu.Root, "Top"), "Close").AddComponent<UIButton>();
+        treeScene.CloseButton = Button(Child(Child(treeMenu.Root, "Top"), "Close"), treeMenu, "OnDesactivateTree").GetComponent<UIButton>();
         GameObject drag = Child(treeMenu.Root, "Drag");
         treeScene.DragPanel = drag.AddComponent<UIDraggablePanel>();
         drag.AddComponent<UIPanel>();
         treeMenu.TechGrid = Child(drag, "Grid");
+        MetaJobTests.TechBranch(treeMenu.TechGrid, mines);
+        treeMenu.TechGrid.AddComponent<TechTreeBranchContainer>();
         GameObject colourWar = Child(uiRoot, "ButtonLaunchColorWar");
         Button(colourWar, colourWar.AddComponent<ButtonLaunchColorWar>(), "StartTransition");
         treeRoot.SetActive(true);
-        Child(uiRoot, "ButtonTechtree").AddComponent<OpenTechTreeButton>().GameObjectName = "TreeRoot";
+        GameObject techButton = Child(uiRoot, "ButtonTechtree");
+        OpenTechTreeButton opener = techButton.AddComponent<OpenTechTreeButton>();
+        opener.GameObjectName = "TreeRoot";
+        Button(techButton, opener, "OnOpenTree");
 
         GameObject root = new GameObject("CreationMapRoot");
         root.AddComponent<SceneManager>();
@@ -1170,9 +1197,13 @@ public class HubJobTests : EngineTest, IDisposable
         hub.ProgressBarXP = Child(uiRoot, "ProgressBarXP").AddComponent<UISlider>();
         Child(hub.ProgressBarXP.gameObject, "LabelLevel").AddComponent<UILabel>();
         Child(uiRoot, "SpawnMoney");
-        GameObject money = Child(uiRoot, "MoneyWeak");
-        money.AddComponent<TweenPosition>().enabled = false;
-        Child(money, "Light").AddComponent<TweenScale>().enabled = false;
+        // The money and prisms counters that the rewards fly to.
+        foreach (string counter in new[] { "MoneyWeak", "MoneyStrong" })
+        {
+            GameObject money = Child(uiRoot, counter);
+            money.AddComponent<TweenPosition>().enabled = false;
+            Child(money, "Light").AddComponent<TweenScale>().enabled = false;
+        }
         Child(cameraUI, "AnchorLeft");
         hub.BackgroundGrey = Child(uiRoot, "BackgroundGrey").AddComponent<UISprite>();
 

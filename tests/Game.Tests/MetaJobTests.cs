@@ -153,7 +153,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
         }
     }
 
-    private static EnableNode TechNode(string name, int level, int cost, TechTreeNode parent)
+    internal static EnableNode TechNode(string name, int level, int cost, TechTreeNode parent)
     {
         EnableNode node = new GameObject(name).AddComponent<EnableNode>();
         node.RequestLevel = level;
@@ -169,8 +169,11 @@ public class MetaJobTests : EngineTest, System.IDisposable
         return node;
     }
 
-    /// <summary>A branch of the tree screen, with its node panel, description panel and node rows, as the scene wires them.</summary>
-    private static TechTreeBranch TechBranch(GameObject treeRoot, TechTreeNode first)
+    /// <summary>
+    /// A branch of the tree screen, with its node panel, description panel (whose buy button buys the
+    /// selected node) and node rows (a tap selects the node), as the scene wires them.
+    /// </summary>
+    internal static TechTreeBranch TechBranch(GameObject treeRoot, TechTreeNode first)
     {
         GameObject go = Child(treeRoot, "Branch0");
         go.AddComponent<BoxCollider>();
@@ -195,13 +198,18 @@ public class MetaJobTests : EngineTest, System.IDisposable
         descriptor.GiftCount = Child(branch.NodeDescriptionPanel, "GiftCount").AddComponent<UILabel>();
         descriptor.GiftSprite = Child(branch.NodeDescriptionPanel, "Gift");
         descriptor.NoGiftSprite = Child(branch.NodeDescriptionPanel, "NoGift");
-        Child(descriptor.NoGiftSprite, "Button").AddComponent<UISprite>();
+        GameObject buy = Child(descriptor.NoGiftSprite, "Button");
+        buy.AddComponent<UISprite>();
+        buy.AddComponent<BoxCollider>();
+        buy.AddComponent<UIButton>().onClick.Add(new EventDelegate(branch, "OnNodeBuy"));
         branch.BranchNodeSeuilPrefab = new GameObject("Seuil");
         branch.BranchNodeSeuilPrefab.AddComponent<MultipleUIDragPanelContents>();
         GameObject row = branch.BranchNodePrefab = new GameObject("Node");
         row.AddComponent<BoxCollider>();
         row.AddComponent<UIPlayTween>();
         row.AddComponent<MultipleUIDragPanelContents>();
+        row.AddComponent<CustomDraggableItem>().UsePanelClipping = false;
+        row.AddComponent<TreeNodeUiListener>();
         TechTreeGraphicNode graphic = row.AddComponent<TechTreeGraphicNode>();
         graphic.LevelLabel = Child(row, "Level").AddComponent<UILabel>();
         graphic.MedalLabel = Child(row, "Medal").AddComponent<UILabel>();
