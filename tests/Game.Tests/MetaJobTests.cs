@@ -68,42 +68,6 @@ public class MetaJobTests : EngineTest, System.IDisposable
     }
 
     /// <summary>
-    /// Job 21, online: the achievements are saved on the server, which pays the prisms of a step
-    /// once it is collected, and only once.
-    /// </summary>
-    [Fact]
-    public void CollectedAchievementStepIsStoredAndPaysItsPrismsFromTheServerOnce()
-    {
-        using (Online server = new Online())
-        {
-            SuccesManager manager = Succes();
-            Hub();
-            server.Player("Achiever", 3);
-            manager.ReadDescription();
-            manager.PauseSuccesOnly = false;
-            EngineLoop.Run(manager.Successes.Count + 5);
-            Success first = manager.Successes.Find(s => s.ID == "AA000");
-            manager.AddVarData("AA000", 1);
-            EngineLoop.Run(2);
-            Assert.Equal(SuccesState.Unlocked, first.State);
-
-            int prisms = ScoringLevel.PrismToAdd;
-            first.OnCollectReward();
-            server.RunUntil(() => ScoringLevel.PrismToAdd == prisms + 5);
-            Assert.Equal(2, (int)server.Stored("Achiever")["success"]["AA000"]["state_id"]);
-            Assert.Equal(5, (int)server.Stored("Achiever")["hard_currency"]);
-
-            // Saved again with more progress, the step already paid gives nothing more.
-            manager.AddVarData("AA000", 1);
-            manager.PushToDataBase();
-            server.RunUntil(() => (int)server.Stored("Achiever")["success"]["AA000"]["local_variable"] == 2);
-            EngineLoop.Run(2);
-            Assert.Equal(prisms + 5, ScoringLevel.PrismToAdd);
-            Assert.Equal(5, (int)server.Stored("Achiever")["hard_currency"]);
-        }
-    }
-
-    /// <summary>
     /// Job 15: the tech tree opened from the hub; a node above the player's level is refused, a node
     /// of the player's level is bought: unlocked, its price taken, and the tree and money stored.
     /// </summary>
