@@ -842,6 +842,7 @@ public class HubJobTests : EngineTest, IDisposable
         Assert.False(rows[1].RewardButton.gameObject.activeSelf);
         Assert.True(rows[0].RewardButton.gameObject.activeSelf);
 
+        // The tech node's quest (money) and the won attack's (prisms) collected.
         rows[0].RewardButton.SendMessage("OnPress", true);
         rows[2].RewardButton.SendMessage("OnPress", true);
         Assert.Equal(SuccesState.Completed, rows[0].DailyQuest.State);
