@@ -1,8 +1,8 @@
 // Stand-in for the game's server: the players, their sessions and the stored games, in memory, and the Player/*,
 // Game/*, Ladder/* and Debug/* calls. A player is kept under the names the client reads (NetworkPlayer). Data files
-// read at start: the opponents (players.json), the news sent with each connection (news.json), the bosses of the day
-// (bosses.json), the daily quests (quests.json), the gift codes redeemed for players (gifts.json) and the prisms that
-// achievement steps pay (achievements.json).
+// read at start: the opponents (players.json), the news (news.json, each sent to a player at one connection), the
+// bosses of the day (bosses.json), the daily quests (quests.json), the gift codes redeemed for players (gifts.json)
+// and the prisms that achievement steps pay (achievements.json).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -90,7 +90,7 @@ namespace GameServerStandIn
             calls["Player/TryBossOfTheDay"] = TryBossOfTheDay;
             calls["Player/BeatBoss"] = BeatBoss;
             calls["Player/InviteFriends"] = InviteFriends;
-            calls["Player/RegisterExternal"] = q => Change(q, p => { p["external_type"] = Text(q, "external_type"); p["external_id"] = Text(q, "external_id"); });
+            calls["Player/RegisterExternal"] = q => Change(q, p => Obj(p, "external_ids")[Text(q, "external_type")] = Text(q, "external_id"));
             calls["Player/SendEvent"] = q => Reply.Ok(new JsonObject());
             calls["Player/SendEvents"] = q => Reply.Ok(new JsonObject());
             calls["Player/GetFacebookLinkedAccount"] = q => Linked("FACEBOOK", Text(q, "access_token"));
@@ -200,7 +200,10 @@ namespace GameServerStandIn
                 return Reply.Status(403);
             player["session_id"] = m_nextSession++;
             player["push_token"] = Text(q, "push_token");
-            return Reply.Ok(new JsonObject { ["shop_version"] = 1, ["session_id"] = Int(player, "session_id"), ["last_news"] = m_news.DeepClone() });
+            // Each news item goes to a player once: those after the ones an earlier connection sent.
+            JsonArray news = new JsonArray(m_news.Skip(Int(player, "news_sent")).Select(n => n.DeepClone()).ToArray());
+            player["news_sent"] = m_news.Count;
+            return Reply.Ok(new JsonObject { ["shop_version"] = 1, ["session_id"] = Int(player, "session_id"), ["last_news"] = news });
         }
 
         /// <summary>The whole stored player, its ranks and the server time; the games it has not seen are sent once.</summary>
@@ -330,10 +333,16 @@ namespace GameServerStandIn
         /// </summary>
         Reply Linked(string type, string token)
         {
-            JsonObject player = string.IsNullOrEmpty(token) ? null : Named().FirstOrDefault(p => Text(p, "external_type") == type && Text(p, "external_id") == token);
+            JsonObject player = string.IsNullOrEmpty(token) ? null : Named().FirstOrDefault(p => External(p, type) == token);
             if (player == null)
                 return Reply.Status(422);
             return Reply.Ok(new JsonObject { ["name"] = Text(player, "name"), ["security_hash"] = Text(player, "security_hash"), ["color"] = Int(player, "color") });
+        }
+
+        /// <summary>The player's id at the sign-in service (RegisterExternal keeps one for each service), or "".</summary>
+        static string External(JsonObject player, string type)
+        {
+            return player["external_ids"] is JsonObject ids ? Text(ids, type) : "";
         }
 
         /// <summary>
@@ -346,7 +355,7 @@ namespace GameServerStandIn
             if (player == null)
                 return Reply.Status(403);
             int count = Math.Max(0, Math.Min(Int(q, "count"), Int(player, "invite_remaining")));
-            int won = Math.Min(count, Named().Count(p => p != player && Text(p, "external_type") == "FACEBOOK"));
+            int won = Math.Min(count, Named().Count(p => p != player && External(p, "FACEBOOK") != ""));
             player["invite_remaining"] = Int(player, "invite_remaining") - count;
             player["hard_currency"] = Int(player, "hard_currency") + won;
             return Reply.Ok(new JsonObject { ["won"] = won });
@@ -457,7 +466,10 @@ namespace GameServerStandIn
             return drop;
         }
 
-        /// <summary>The quest of the day keeps the progress and state sent; its reward is paid once, when it is first collected (state 2).</summary>
+        /// <summary>
+        /// The quest of the day keeps the progress and state sent; a prisms reward is paid once, when it is first collected
+        /// (state 2). The client pays the money and XP rewards itself and sends its totals.
+        /// </summary>
         void UpdateDailyQuest(JsonObject player, JsonObject q)
         {
             string id = Text(q, "id");
@@ -467,8 +479,8 @@ namespace GameServerStandIn
             current[id] = new JsonObject { ["variable_count"] = Int(q, "variable_count"), ["state_id"] = Int(q, "state") };
             if (Int(q, "state") != 2)
                 return;
-            string purse = Text(quest, "reward_type") == "HC" ? "hard_currency" : Text(quest, "reward_type") == "SC" ? "money" : "xp";
-            player[purse] = Int(player, purse) + Int(quest, "reward_quantity");
+            if (Text(quest, "reward_type") == "HC")
+                player["hard_currency"] = Int(player, "hard_currency") + Int(quest, "reward_quantity");
             player["last_daily_quest_success"] = Date(DateTime.Now);
         }
 
@@ -692,8 +704,8 @@ namespace GameServerStandIn
             JsonObject player = Authenticate(q);
             if (player == null)
                 return Reply.Status(403);
-            HashSet<string> ids = new HashSet<string>(Parse(q["external_ids"]).AsArray().Select(f => Text(f.AsObject(), "id")));
-            return Reply.Ok(new JsonObject { ["ranks"] = Ladder(Ranked().Where(p => p == player || ids.Contains(Text(p, "external_id")))) });
+            List<JsonObject> friends = Parse(q["external_ids"]).AsArray().Select(f => f.AsObject()).ToList();
+            return Reply.Ok(new JsonObject { ["ranks"] = Ladder(Ranked().Where(p => p == player || friends.Any(f => External(p, Text(f, "type")) == Text(f, "id")))) });
         }
 
         IEnumerable<JsonObject> Named()

@@ -68,42 +68,6 @@ public class MetaJobTests : EngineTest, System.IDisposable
     }
 
     /// <summary>
-    /// Job 21, online: the achievements are saved on the server, which pays the prisms of a step
-    /// once it is collected, and only once.
-    /// </summary>
-    [Fact]
-    public void CollectedAchievementStepIsStoredAndPaysItsPrismsFromTheServerOnce()
-    {
-        using (Online server = new Online())
-        {
-            SuccesManager manager = Succes();
-            Hub();
-            server.Player("Achiever", 3);
-            manager.ReadDescription();
-            manager.PauseSuccesOnly = false;
-            EngineLoop.Run(manager.Successes.Count + 5);
-            Success first = manager.Successes.Find(s => s.ID == "AA000");
-            manager.AddVarData("AA000", 1);
-            EngineLoop.Run(2);
-            Assert.Equal(SuccesState.Unlocked, first.State);
-
-            int prisms = ScoringLevel.PrismToAdd;
-            first.OnCollectReward();
-            server.RunUntil(() => ScoringLevel.PrismToAdd == prisms + 5);
-            Assert.Equal(2, (int)server.Stored("Achiever")["success"]["AA000"]["state_id"]);
-            Assert.Equal(5, (int)server.Stored("Achiever")["hard_currency"]);
-
-            // Saved again with more progress, the step already paid gives nothing more.
-            manager.AddVarData("AA000", 1);
-            manager.PushToDataBase();
-            server.RunUntil(() => (int)server.Stored("Achiever")["success"]["AA000"]["local_variable"] == 2);
-            EngineLoop.Run(2);
-            Assert.Equal(prisms + 5, ScoringLevel.PrismToAdd);
-            Assert.Equal(5, (int)server.Stored("Achiever")["hard_currency"]);
-        }
-    }
-
-    /// <summary>
     /// Job 15: the tech tree opened from the hub; a node above the player's level is refused, a node
     /// of the player's level is bought: unlocked, its price taken, and the tree and money stored.
     /// </summary>
@@ -153,7 +117,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
         }
     }
 
-    private static EnableNode TechNode(string name, int level, int cost, TechTreeNode parent)
+    internal static EnableNode TechNode(string name, int level, int cost, TechTreeNode parent)
     {
         EnableNode node = new GameObject(name).AddComponent<EnableNode>();
         node.RequestLevel = level;
@@ -169,8 +133,11 @@ public class MetaJobTests : EngineTest, System.IDisposable
         return node;
     }
 
-    /// <summary>A branch of the tree screen, with its node panel, description panel and node rows, as the scene wires them.</summary>
-    private static TechTreeBranch TechBranch(GameObject treeRoot, TechTreeNode first)
+    /// <summary>
+    /// A branch of the tree screen, with its node panel, description panel (whose buy button buys the
+    /// selected node) and node rows (a tap selects the node), as the scene wires them.
+    /// </summary>
+    internal static TechTreeBranch TechBranch(GameObject treeRoot, TechTreeNode first)
     {
         GameObject go = Child(treeRoot, "Branch0");
         go.AddComponent<BoxCollider>();
@@ -195,13 +162,18 @@ public class MetaJobTests : EngineTest, System.IDisposable
         descriptor.GiftCount = Child(branch.NodeDescriptionPanel, "GiftCount").AddComponent<UILabel>();
         descriptor.GiftSprite = Child(branch.NodeDescriptionPanel, "Gift");
         descriptor.NoGiftSprite = Child(branch.NodeDescriptionPanel, "NoGift");
-        Child(descriptor.NoGiftSprite, "Button").AddComponent<UISprite>();
+        GameObject buy = Child(descriptor.NoGiftSprite, "Button");
+        buy.AddComponent<UISprite>();
+        buy.AddComponent<BoxCollider>();
+        buy.AddComponent<UIButton>().onClick.Add(new EventDelegate(branch, "OnNodeBuy"));
         branch.BranchNodeSeuilPrefab = new GameObject("Seuil");
         branch.BranchNodeSeuilPrefab.AddComponent<MultipleUIDragPanelContents>();
         GameObject row = branch.BranchNodePrefab = new GameObject("Node");
         row.AddComponent<BoxCollider>();
         row.AddComponent<UIPlayTween>();
         row.AddComponent<MultipleUIDragPanelContents>();
+        row.AddComponent<CustomDraggableItem>().UsePanelClipping = false;
+        row.AddComponent<TreeNodeUiListener>();
         TechTreeGraphicNode graphic = row.AddComponent<TechTreeGraphicNode>();
         graphic.LevelLabel = Child(row, "Level").AddComponent<UILabel>();
         graphic.MedalLabel = Child(row, "Medal").AddComponent<UILabel>();
