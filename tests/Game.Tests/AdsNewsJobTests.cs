@@ -85,28 +85,29 @@ public class AdsNewsJobTests : EngineTest
             scoring.Recommendation.gameObject.AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
             EngineLoop.RunSeconds(1f);
 
-            scoring.OpenChest();
+            scoring.Chest.SendMessage("OnPress", true);
             Assert.Equal(0, player.Keys);
             Assert.Equal("0", scoring.LabelKeysCount.text);
             online.RunUntil(() => (int)online.Stored("Bob")["data"]["Keys"] == 0);
             // The chest's animation ends by giving the quit button back.
             online.RunUntil(() => scoring.QuitButton.activeSelf);
 
-            scoring.OpenChest();
-            ShopValidationKey offer = (ShopValidationKey)Object.FindObjectOfType(typeof(ShopValidationKey));
-            Assert.NotNull(offer);
-            offer.OnClickCancel();
-            EngineLoop.Run(1);
-            Assert.Null(Object.FindObjectOfType(typeof(ShopValidationKey)));
-            Assert.False(scoring.Chest.GetComponent<BoxCollider>().enabled);
-
-            // Accepted, the offer opens the shop scene, loaded over the scoring.
+            // With no key left the tap offers the key shop; accepted, it opens the shop scene, loaded over the
+            // scoring, and the chest can be tapped again.
             new GameObject("ShopInfos").AddComponent<ShopInfo>();
-            scoring.OpenChest();
+            online.RunUntil(() => scoring.Chest.collider.enabled);
+            scoring.Chest.SendMessage("OnPress", true);
             ((ShopValidationKey)Object.FindObjectOfType(typeof(ShopValidationKey))).OnclickValidate();
             ShopRootUI shop = PurchaseTests.ShopRoot();
             online.RunUntil(() => shop.Grey.GetComponent<UISprite>().enabled);
             Assert.True(shop.NavRibbonShort.activeSelf);
+            Assert.Null(Object.FindObjectOfType(typeof(ShopValidationKey)));
+
+            // Offered again and refused, the chest stays shut: a tap on it does nothing.
+            scoring.Chest.SendMessage("OnPress", true);
+            ((ShopValidationKey)Object.FindObjectOfType(typeof(ShopValidationKey))).OnClickCancel();
+            EngineLoop.Run(1);
+            scoring.Chest.SendMessage("OnPress", true);
             Assert.Null(Object.FindObjectOfType(typeof(ShopValidationKey)));
         }
     }

@@ -113,7 +113,10 @@ public class BattleTests : EngineTest
         successes.AddComponent<SuccesManager>().CSVFiles = new List<TextAsset> { Resources.Load("Succes/Succes") as TextAsset };
         successes.SetActive(true);
 
-        new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        // The battle camera looks down at 25 degrees on the point it follows (the UI's CameraOffset behind it).
+        Camera camera = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        camera.orthographic = true;
+        camera.transform.rotation = Quaternion.Euler(25f, 0f, 0f);
         new GameObject("TargetCamera");
         new GameObject("Start").transform.position = start;
         for (int i = 0; i < tiles.Length; i++)
@@ -138,6 +141,7 @@ public class BattleTests : EngineTest
         GameObject ui = new GameObject("UI");
         new GameObject("CameraUI").AddComponent<Camera>().transform.parent = ui.transform;
         UI hud = ui.AddComponent<UI>();
+        hud.CameraOffset = new Vector3(0f, 25f, -54f);
         hud.AnchorTopLeft = new GameObject("AnchorTopLeft");
         hud.AnchorTopRight = new GameObject("AnchorTopRight");
         hud.Victory = new GameObject("Victory");
@@ -158,6 +162,20 @@ public class BattleTests : EngineTest
         classic.MedalsParent.transform.parent = hudPanel.transform;
         gameplay.SetActive(true);
         new GameObject("CommonLoader").AddComponent<CommonLoader>();
+    }
+
+    /// <summary>
+    /// The player's finger on the battle ground at worldPoint, as the main camera shows it, lifted on the next frame.
+    /// </summary>
+    internal static void TouchGround(Vector3 worldPoint)
+    {
+        Vector2 screen = Camera.main.WorldToScreenPoint(worldPoint);
+        Assert.True(new Rect(0f, 0f, Screen.width, Screen.height).Contains(screen));
+        Input.SetTouches(new Touch { position = screen, phase = TouchPhase.Began });
+        EngineLoop.Step();
+        Input.SetTouches(new Touch { position = screen, phase = TouchPhase.Ended });
+        EngineLoop.Step();
+        Input.SetTouches();
     }
 
     /// <summary>
@@ -235,9 +253,11 @@ public class BattleTests : EngineTest
         scoring.ScoringDatas = Child(root, "ScoringDatas");
         scoring.ScoringDatas.AddComponent<ScoringDatas>().Steps = new ScoringSteps();
         scoring.DefeatSprite = Child(root, "Defeat");
+        Child(scoring.DefeatSprite, "Label").AddComponent<UILabel>();
         scoring.WinSprite = Child(root, "Win");
         scoring.Stamps = new List<GameObject> { Child(root, "S0"), Child(root, "S1"), Child(root, "S2"), Child(root, "S3") };
         scoring.Chest = Button("Chest");
+        scoring.Chest.AddComponent<UIButton>().onClick.Add(new EventDelegate(scoring, "OpenChest"));
         scoring.QuitButton = Button("Quit");
         scoring.ContinueButton = Button("Continue");
         scoring.RetryButton = Button("Retry");
@@ -410,7 +430,7 @@ public class BattleTests : EngineTest
             EngineLoop.RunSeconds(6f);
             Assert.Empty(SoldiersManager.Instance.GetSquadEnemies());
 
-            SoldiersManager.Instance.MoveCurrentSquad(capture.transform.position);
+            TouchGround(capture.transform.position);
             EngineLoop.RunSeconds(15f);
             Assert.Same(capture, CapturePoint.CurrentPoint);
             Assert.Empty(SoldiersManager.Instance.GetSquadEnemies());
@@ -430,7 +450,7 @@ public class BattleTests : EngineTest
             new GameObject("ChestSprite").AddComponent<UISprite>().transform.parent = scoring.Chest.transform;
             scoring.Recommendation.gameObject.AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
             EngineLoop.RunSeconds(1f);
-            scoring.OpenChest();
+            scoring.Chest.SendMessage("OnPress", true);
             server.RunUntil(() => scoring.QuitButton.activeSelf);
             // The grade the battle earned is shown; the chest holds that grade's rewards.
             int grade = 0;
@@ -464,16 +484,16 @@ public class BattleTests : EngineTest
             ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
             LevelAttack.PlayerToAttack = null;
             CommonLoader.ItemInfos = null;
-            CapturePoint first = BuildCapturePoint(new Vector3(0f, 0f, 30f), "Def", new Vector3(0f, 0f, 50f));
-            CapturePoint second = AddCapturePoint(new Vector3(0f, 0f, 8f), "Def");
+            CapturePoint first = BuildCapturePoint(new Vector3(0f, 0f, 8f), "Def", new Vector3(0f, 0f, 50f));
+            CapturePoint second = AddCapturePoint(new Vector3(0f, 0f, 30f), "Def");
             BuildBattleScene(new Vector3(0f, 0f, -20f));
-            EngineLoop.RunSeconds(2f);
+            EngineLoop.RunSeconds(3f);
 
-            SoldiersManager.Instance.MoveCurrentSquad(first.transform.position);
+            TouchGround(first.transform.position);
             server.RunUntil(() => CapturePoint.CurrentPointIndex == 1);
             Assert.Equal(ClassicGameplay.GameState.Playing, ClassicGameplay.Instance.State);
 
-            SoldiersManager.Instance.MoveCurrentSquad(second.transform.position);
+            TouchGround(second.transform.position);
             server.RunUntil(() => CapturePoint.CurrentPointIndex == 2);
             Assert.Equal(ClassicGameplay.GameState.Victory, ClassicGameplay.Instance.State);
         }
@@ -522,7 +542,7 @@ public class BattleTests : EngineTest
         Assert.Empty(SoldiersManager.Instance.GetSquadEnemies());
         Assert.True(SoldiersManager.Instance.GetTeamSoldierCount(0) > 0);
 
-        SoldiersManager.Instance.MoveCurrentSquad(capture.transform.position);
+        TouchGround(capture.transform.position);
         EngineLoop.RunSeconds(8f);
         Assert.Equal("Tuto_3", GameObject.Find("TutoTxt").GetComponent<UILabel>().OriginalText);
         Assert.Single(SoldiersManager.Instance.GetSquadEnemies());

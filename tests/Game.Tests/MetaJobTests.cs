@@ -522,7 +522,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
 
             BattleTests.BuildBossLevel();
             EngineLoop.RunSeconds(4f);
-            SoldiersManager.Instance.MoveCurrentSquad(new Vector3(0f, 0f, 30f));
+            BattleTests.TouchGround(new Vector3(0f, 0f, 30f));
             EngineLoop.RunSeconds(5f);
             BossGenericMonoBehavior fought = SoldiersManager.Instance.GetSquad(0, 100).FirstUnit.GameObject.GetComponent<BossGenericMonoBehavior>();
             Assert.Equal("HeavyCannon(Clone)", fought.Cannons[1].name);
