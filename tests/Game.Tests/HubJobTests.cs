@@ -36,6 +36,8 @@ public class HubJobTests : EngineTest, IDisposable
         ScoringLevel.XPToAdd = ScoringLevel.MedalToAdd = ScoringLevel.PrismToAdd = LevelCreation.KeysToAdd = 0;
         // News that an earlier test's connection queued are not this player's.
         ((System.Collections.IList)typeof(NewsPopup).GetField("s_news", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        // The Splash scene's translations, kept across the scenes before the hub.
+        SplashTests.Localisation();
     }
 
     public void Dispose()
@@ -417,15 +419,15 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// Job 07: in the difficulty picker of an area, a locked difficulty is refused while the money
-    /// does not cover it, then bought (money taken, difficulty owned on the server) and validated:
-    /// the area is rebuilt at that difficulty and the map saved.
+    /// Job 07: in the difficulty picker of an area, a locked difficulty is bought (money taken,
+    /// difficulty owned on the server), the next one refused while the prisms do not cover it,
+    /// and the bought one validated: the area is rebuilt at that difficulty and the map saved.
     /// </summary>
     [Fact]
-    public void DifficultyIsRefusedWithoutTheMoneyThenBoughtAndTheAreaRebuiltAtIt()
+    public void DifficultyIsBoughtTheNextRefusedWithoutThePrismsAndTheAreaRebuiltAtTheBoughtOne()
     {
         Account("Bob", 3);
-        Online.Update(("tutorial_step", 50), ("money", 150), ("territories", "{\"1\":\"1\"}"));
+        Online.Update(("tutorial_step", 50), ("money", 250), ("territories", "{\"1\":\"1\"}"));
         NetworkWrapper.Instance.UpdatePlayerMap(string.Empty, Online.Node("map_informations", "{\"1\":{\"difficulty\":1,\"items\":[]}}"));
         NetworkWrapper.Instance.UpdatePlayerXP(5, 0, null);
         LevelCreation hub = Hub();
@@ -443,19 +445,24 @@ public class HubJobTests : EngineTest, IDisposable
         EngineLoop.RunSeconds(1);
         GameObject price = picker.transform.Find("TerritoryPrice").gameObject;
         Assert.Equal("200", price.transform.Find("text").GetComponent<UILabel>().text);
-
-        price.SendMessage("OnClick");
-        Assert.True(price.collider.enabled);
-        Assert.Equal(150, (int)GameTools.Player.Money);
-        Assert.False(GameTools.Player.OwnTerritoryDifficulty(1, 2));
-
-        // A reward comes in; the second tap buys the difficulty.
-        hub.ModifyPlayerMoney(100);
-        RunUntil(() => false, 1);
         price.SendMessage("OnClick");
         Assert.Equal(50, (int)GameTools.Player.Money);
         Assert.True(GameTools.Player.OwnTerritoryDifficulty(1, 2));
 
+        // The next one costs 5 prisms, which the player does not have: refused; the currency shop offered is declined.
+        picker.transform.Find("Star3").SendMessage("OnClick");
+        EngineLoop.RunSeconds(1);
+        Assert.Equal("5", price.transform.Find("text").GetComponent<UILabel>().text);
+        price.SendMessage("OnClick");
+        Assert.True(price.collider.enabled);
+        Assert.False(GameTools.Player.OwnTerritoryDifficulty(1, 3));
+        EngineLoop.Run(1);
+        GameObject.Find("Popup").GetComponent<ShopValidationWindow>().Deny();
+        EngineLoop.Run(1);
+        Assert.Null(GameObject.Find("OpenShopCurrencyPack"));
+
+        picker.transform.Find("Star2").SendMessage("OnClick");
+        EngineLoop.RunSeconds(1);
         picker.transform.Find("Validate").SendMessage("OnClick");
         RunUntil(() => hub.State == LevelCreation.LevelCreationState.Normal, 5);
         EngineLoop.RunSeconds(1);
@@ -693,7 +700,6 @@ public class HubJobTests : EngineTest, IDisposable
                 NetworkWrapper.Instance.StoreGame(new GameStoreDatas(true, 939, 944, new JSONClass(), string.Empty, 0, 0, new JSONClass()));
             }
             RankingPanelController ranking = OpenRanking();
-            RunUntil(() => ranking.ListPanel.gameObject.activeSelf, 10);
 
             Assert.Equal(new[] { "Bea", "Ann", "Bob", null }, Names(ranking, 4));
             Assert.Equal("1800", ranking.Grid.transform.Find("Entry_001").GetComponent<RankingUIEntryContainer>().EloLabel.text);
@@ -767,10 +773,10 @@ public class HubJobTests : EngineTest, IDisposable
         valider.OnClick();
         Assert.False(valider.collider.enabled);
 
+        // Closed, the ranking gives the hub back once its feedbacks have played; the button opens it again.
         ranking.CloseButton.SendMessage("OnPress", true);
-        RunUntil(() => !LevelCreationSubMenus.MenuActivated, 5);
-        GameObject.Find("ButtonRanking").SendMessage("OnPress", true);
-        RunUntil(() => ranking.ListPanel.gameObject.activeSelf, 10);
+        RunUntil(() => !LevelCreationSubMenus.MenuActivated && LevelCreation.Instance.AnimationEnded, 10);
+        TapRanking();
         EngineLoop.RunSeconds(2);
         Assert.False(valider.collider.enabled);
     }
@@ -780,8 +786,18 @@ public class HubJobTests : EngineTest, IDisposable
     {
         LevelCreation hub = Hub();
         RunUntil(() => hub.AnimationEnded, 30);
+        return TapRanking();
+    }
+
+    /// <summary>The player taps the idle hub's ranking button: the ranking panel, which was shut and is now open.</summary>
+    private static RankingPanelController TapRanking()
+    {
+        RankingPanelController ranking = LevelCreation.Instance.PanelRanking.GetComponent<RankingPanelController>();
+        Assert.False(ranking.ListPanel.gameObject.activeInHierarchy);
         GameObject.Find("ButtonRanking").SendMessage("OnPress", true);
-        return hub.PanelRanking.GetComponent<RankingPanelController>();
+        RunUntil(() => ranking.ListPanel.gameObject.activeInHierarchy, 10);
+        Assert.True(ranking.ListPanel.gameObject.activeInHierarchy);
+        return ranking;
     }
 
     /// <summary>The names on the first rows of the ranking list (null for a row not shown).</summary>
@@ -1120,7 +1136,6 @@ public class HubJobTests : EngineTest, IDisposable
         if (SuccesManager.Instance == null)
         {
             MetaJobTests.Succes();
-            SplashTests.Localisation();
         }
         hub.UICameraObject = cameraUI;
         hub.OptionMenuPrefab = Panel<OptionMenu>("Options");
