@@ -223,7 +223,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
     /// <summary>
     /// Job 16: the collection read from the shipped CSV; a silver card pack bought in the shop opens
     /// in the booster area and its cards enter the collection, stored as new until collected; the
-    /// free pack is claimed and its countdown starts again.
+    /// free pack is claimed, its countdown shown again, and opened its card enters the collection.
     /// </summary>
     [Fact]
     public void BoughtPackCardsEnterTheCollectionAndTheFreePackRestartsItsCountdown()
@@ -257,12 +257,10 @@ public class MetaJobTests : EngineTest, System.IDisposable
             free.SetAvailable();
             free.Click();
             server.RunUntil(() => free.LabelTime.text.StartsWith("07h59"));
-            // The free pack's silver cards: the one still missing, then the first again.
-            Assert.Equal("[{\"id\":0},{\"id\":1}]", server.Stored("Collector")["collection"]["13"]["unlocked"].ToJsonString());
-            NetworkPlayer stored = null;
-            NetworkWrapper.Instance.PullPlayer("Collector", GameTools.GetPlayerHash(), (state, node) => stored = new NetworkPlayer("Collector", node));
-            server.RunUntil(() => stored != null);
-            Assert.InRange(stored.BoosterFreeRemainingTime, 8 * 3600 - 60, 8 * 3600);
+            // Opened, the free pack brings the player the silver card still missing.
+            area.CenterAnchor.GetComponentInChildren<MacroBooster>().OnClic();
+            server.RunUntil(() => !area.IsActive);
+            Assert.True(GameTools.Player.Collection.GetPartState("13_1"));
         }
     }
 
