@@ -1222,7 +1222,7 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>A button of the scene: its collider, and its UIButton, which calls the target's method on a tap.</summary>
-    private static GameObject Button(GameObject go, MonoBehaviour target, string method)
+    internal static GameObject Button(GameObject go, MonoBehaviour target, string method)
     {
         go.AddComponent<BoxCollider>();
         go.AddComponent<UIButton>().onClick.Add(new EventDelegate(target, method));

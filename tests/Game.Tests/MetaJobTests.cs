@@ -232,7 +232,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
         {
             SuccesManager succes = Succes();
             Hub();
-            server.Player("Collector", 4, () => Online.Update(("money", 1000)));
+            server.Player("Collector", 4, () => Online.Update(("money", 1000), ("tutorial_step", 50)));
             succes.ReadDescription();
             CollectionManagerUI collection = Collection();
             collection.Initialise(GameTools.Player.CollectionRawData);
@@ -240,7 +240,13 @@ public class MetaJobTests : EngineTest, System.IDisposable
             new GameObject("ShopInfos").AddComponent<ShopInfo>();
             server.RunUntil(() => ShopInfo.Instance.IsReady);
 
-            Assert.Equal("received", PurchaseTests.Purchase(server, ShopInfo.Instance.GetBoosterByArticleID(103)));
+            ShopRootUI shop = PurchaseTests.ShopRoot();
+            PurchaseTests.ShopButton().OnOpenShop();
+            EngineLoop.Run(30);
+            PurchaseTests.BuyAtTile(server, shop, shop.BoosterGrid, ShopInfo.Instance.GetBoosterByArticleID(103));
+            // Back from the shop, the player finds the pack in the booster area and opens it.
+            server.RunUntil(() => (int)GameTools.Player.Money == 500);
+            shop.ForceQuit();
             server.RunUntil(() => area.IsActive);
             area.GetComponentInChildren<MacroBooster>().OnClic();
             server.RunUntil(() => !area.IsActive);
