@@ -14,13 +14,17 @@ public class MetaJobTests : EngineTest, System.IDisposable
         LevelAttack.PlayerToAttack = null;
     }
 
-    /// <summary>Rewards collected here stay pending for the hub's feedback, which no later test should play.</summary>
+    /// <summary>
+    /// Rewards collected here stay pending for the hub's feedback, which no later test should play; the cards new to
+    /// the collection, kept by the game for the session, are not the next test's.
+    /// </summary>
     public void Dispose()
     {
         ScoringLevel.XPToAdd = 0;
         ScoringLevel.MedalToAdd = 0;
         ScoringLevel.PrismToAdd = 0;
         LevelCreation.KeysToAdd = 0;
+        ((List<string>)typeof(CollectionManager).GetField("s_justUnlockedPart", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null))?.Clear();
     }
 
     /// <summary>
