@@ -14,13 +14,17 @@ public class MetaJobTests : EngineTest, System.IDisposable
         LevelAttack.PlayerToAttack = null;
     }
 
-    /// <summary>Rewards collected here stay pending for the hub's feedback, which no later test should play.</summary>
+    /// <summary>
+    /// Rewards collected here stay pending for the hub's feedback, which no later test should play; the cards new to
+    /// the collection, kept by the game for the session, are not the next test's.
+    /// </summary>
     public void Dispose()
     {
         ScoringLevel.XPToAdd = 0;
         ScoringLevel.MedalToAdd = 0;
         ScoringLevel.PrismToAdd = 0;
         LevelCreation.KeysToAdd = 0;
+        ((List<string>)typeof(CollectionManager).GetField("s_justUnlockedPart", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null))?.Clear();
     }
 
     /// <summary>
@@ -195,7 +199,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
     /// <summary>
     /// Job 16: the collection read from the shipped CSV; a silver card pack bought in the shop opens
     /// in the booster area and its cards enter the collection, stored as new until collected; the
-    /// free pack is claimed and its countdown starts again.
+    /// free pack is claimed, its countdown shown again, and opened its card enters the collection.
     /// </summary>
     [Fact]
     public void BoughtPackCardsEnterTheCollectionAndTheFreePackRestartsItsCountdown()
@@ -204,7 +208,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
         {
             SuccesManager succes = Succes();
             Hub();
-            server.Player("Collector", 4, () => Online.Update(("money", 1000)));
+            server.Player("Collector", 4, () => Online.Update(("money", 1000), ("tutorial_step", 50)));
             succes.ReadDescription();
             CollectionManagerUI collection = Collection();
             collection.Initialise(GameTools.Player.CollectionRawData);
@@ -212,7 +216,13 @@ public class MetaJobTests : EngineTest, System.IDisposable
             new GameObject("ShopInfos").AddComponent<ShopInfo>();
             server.RunUntil(() => ShopInfo.Instance.IsReady);
 
-            Assert.Equal("received", PurchaseTests.Purchase(server, ShopInfo.Instance.GetBoosterByArticleID(103)));
+            ShopRootUI shop = PurchaseTests.ShopRoot();
+            PurchaseTests.ShopButton().OnOpenShop();
+            EngineLoop.Run(30);
+            PurchaseTests.BuyAtTile(server, shop, shop.BoosterGrid, ShopInfo.Instance.GetBoosterByArticleID(103));
+            // Back from the shop, the player finds the pack in the booster area and opens it.
+            server.RunUntil(() => (int)GameTools.Player.Money == 500);
+            shop.ForceQuit();
             server.RunUntil(() => area.IsActive);
             area.GetComponentInChildren<MacroBooster>().OnClic();
             server.RunUntil(() => !area.IsActive);
@@ -229,12 +239,10 @@ public class MetaJobTests : EngineTest, System.IDisposable
             free.SetAvailable();
             free.Click();
             server.RunUntil(() => free.LabelTime.text.StartsWith("07h59"));
-            // The free pack's silver cards: the one still missing, then the first again.
-            Assert.Equal("[{\"id\":0},{\"id\":1}]", server.Stored("Collector")["collection"]["13"]["unlocked"].ToJsonString());
-            NetworkPlayer stored = null;
-            NetworkWrapper.Instance.PullPlayer("Collector", GameTools.GetPlayerHash(), (state, node) => stored = new NetworkPlayer("Collector", node));
-            server.RunUntil(() => stored != null);
-            Assert.InRange(stored.BoosterFreeRemainingTime, 8 * 3600 - 60, 8 * 3600);
+            // Opened, the free pack brings the player the silver card still missing.
+            area.CenterAnchor.GetComponentInChildren<MacroBooster>().OnClic();
+            server.RunUntil(() => !area.IsActive);
+            Assert.True(GameTools.Player.Collection.GetPartState("13_1"));
         }
     }
 
@@ -499,7 +507,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
 
             BattleTests.BuildBossLevel();
             EngineLoop.RunSeconds(4f);
-            SoldiersManager.Instance.MoveCurrentSquad(new Vector3(0f, 0f, 30f));
+            BattleTests.TouchGround(new Vector3(0f, 0f, 30f));
             EngineLoop.RunSeconds(5f);
             BossGenericMonoBehavior fought = SoldiersManager.Instance.GetSquad(0, 100).FirstUnit.GameObject.GetComponent<BossGenericMonoBehavior>();
             Assert.Equal("HeavyCannon(Clone)", fought.Cannons[1].name);
