@@ -615,13 +615,13 @@ public class BattleTests : EngineTest
 
             BuildBossLevel();
             EngineLoop.RunSeconds(4f);
-            SoldiersManager.Instance.MoveCurrentSquad(new Vector3(0f, 0f, 30f));
+            TouchGround(new Vector3(0f, 0f, 30f));
             EngineLoop.RunSeconds(5f);
             Squad boss = SoldiersManager.Instance.GetSquad(0, 100);
             Assert.IsType<BossGeneric>(boss.FirstUnit);
             Assert.Equal("FrontDeco_01(Clone)", boss.FirstUnit.GameObject.GetComponent<BossGenericMonoBehavior>().FrontDeco.name);
             Assert.Equal("CaterpillarTracks(Clone)", boss.FirstUnit.GameObject.GetComponent<BossGenericMonoBehavior>().Legs.name);
-            SoldiersManager.Instance.MoveCurrentSquad(new Vector3(0f, 0f, 14f));
+            TouchGround(new Vector3(0f, 0f, 14f));
             server.RunUntil(() => (int)server.Stored("Challenger")["boss_of_the_day"]["state"] == (int)BossChallengeState.Closed);
             server.RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.Victory);
             Assert.True(boss.FirstUnit.IsDead);
@@ -676,20 +676,20 @@ public class BattleTests : EngineTest
             GameObject.Find("ButtonAttack").SendMessage("OnPress", true);
             server.RunUntil(() => Application.loadedLevelName == "VersusScene");
 
-            CapturePoint first = BuildCapturePoint(new Vector3(0f, 0f, 30f), "Def", new Vector3(0f, 0f, 50f));
-            CapturePoint second = AddCapturePoint(new Vector3(0f, 0f, 8f), "Def");
+            CapturePoint first = BuildCapturePoint(new Vector3(0f, 0f, 8f), "Def", new Vector3(0f, 0f, 50f));
+            CapturePoint second = AddCapturePoint(new Vector3(0f, 0f, 30f), "Def");
             BuildBattleScene(new Vector3(0f, 0f, -20f));
-            EngineLoop.RunSeconds(2f);
+            EngineLoop.RunSeconds(3f);
             Assert.Equal(ClassicGameplay.BossModeState.Fight, ClassicGameplay.BossModeActive);
-            SoldiersManager.Instance.MoveCurrentSquad(first.transform.position);
+            TouchGround(first.transform.position);
             server.RunUntil(() => CapturePoint.CurrentPointIndex == 1);
-            SoldiersManager.Instance.MoveCurrentSquad(second.transform.position);
+            TouchGround(second.transform.position);
             server.RunUntil(() => SoldiersManager.Instance.GetSquad(0, 100) != null);
             BossGenericMonoBehavior boss = SoldiersManager.Instance.GetSquad(0, 100).FirstUnit.GameObject.GetComponent<BossGenericMonoBehavior>();
             Assert.Equal("HeavyCannon(Clone)", boss.Cannons[0].name);
             Assert.Equal(decorated, boss.FrontDeco != null);
             // The player takes his squad out from under the falling boss.
-            SoldiersManager.Instance.MoveCurrentSquad(second.transform.position + new Vector3(0f, 0f, 16f));
+            TouchGround(second.transform.position - new Vector3(0f, 0f, 16f));
 
             server.RunUntil(() => GameObject.Find("CollectionCard(Clone)") != null);
             EngineLoop.RunSeconds(1f);

@@ -291,10 +291,10 @@ public class HubJobTests : EngineTest, IDisposable
         RunUntil(() => Application.loadedLevelName == "BOSS", 10);
         BattleTests.BuildBossLevel();
         EngineLoop.RunSeconds(4f);
-        SoldiersManager.Instance.MoveCurrentSquad(new Vector3(0f, 0f, 30f));
+        BattleTests.TouchGround(new Vector3(0f, 0f, 30f));
         RunUntil(() => GameTools.Player.BossTutoStep == 4, 10);
         EngineLoop.RunSeconds(5f);
-        SoldiersManager.Instance.MoveCurrentSquad(new Vector3(0f, 0f, 14f));
+        BattleTests.TouchGround(new Vector3(0f, 0f, 14f));
         RunUntil(() => Application.loadedLevelName == "Loading", 60);
         new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
         RunUntil(() => Application.loadedLevelName == "CreationMap", 10);
