@@ -77,7 +77,7 @@ namespace GameServerStandIn
             calls["Player/GetCard"] = q => Change(q, p => TakeDrop(p, Int(q, "slot")));
             calls["Player/GetCardBoss"] = q => Change(q, p => TakeDrop(p, -Int(q, "slot")));
             calls["Player/CollectCard"] = q => Change(q, p => AddCard(p, Text(q, "item_id"), Int(q, "card_id"), true));
-            calls["Player/UnlockItem"] = q => Change(q, p => Obj(p, "hidden_collection")[Text(q, "item_id")] = q["upgrade"] == null ? "0" : Text(q, "upgrade"));
+            calls["Player/UnlockItem"] = UnlockItem;
             calls["Player/GetPieces"] = q => Change(q, p => p["pillaging_pieces"] = Pieces(p, Int(q, "territory_id"), Int(q, "circle_index"), false));
             calls["Player/PillagePieces"] = PillagePieces;
             calls["Player/UseKey"] = q => Change(q, p => Obj(p, "data")["Keys"] = Math.Max(0, Int(Obj(p, "data"), "Keys") - 1));
@@ -459,6 +459,24 @@ namespace GameServerStandIn
         }
 
         /// <summary>A beaten boss's gold card, added to the collection at once (the client asks no GetCard for its first boss card).</summary>
+        /// <summary>
+        /// The whole collection item bought: its cards that the player lacks are his, paid from his prisms at their
+        /// price (Shop.Price); refused (602), changing nothing, when he has too few.
+        /// </summary>
+        Reply UnlockItem(JsonObject q)
+        {
+            JsonObject player = Authenticate(q);
+            if (player == null)
+                return Reply.Status(403);
+            List<JsonObject> cards = Shop.MissingCards(player, Text(q, "item_id"));
+            int price = Shop.Price(cards);
+            if (Int(player, "hard_currency") < price)
+                return Reply.Status(602, new JsonObject { ["reason"] = "PAIDFAILED" });
+            player["hard_currency"] = Int(player, "hard_currency") - price;
+            cards.ForEach(c => AddCard(player, Text(c, "item_id"), Int(c, "card_id"), true));
+            return Reply.Ok(new JsonObject());
+        }
+
         JsonObject BossCard(JsonObject player)
         {
             JsonObject drop = Card(player, "Carte_or");

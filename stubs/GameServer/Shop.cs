@@ -3,7 +3,8 @@
 // prisms (PRI) and refused (602) when the player can't pay; a real-money article (FAK) only creates an order, which
 // is paid only when billing's receipt comes back (Shop/MobileValidateOrder) and a test's own call
 // (TestOnlyMarkReceiptPaid) marked that receipt paid; every other receipt is refused. The cards that packs, the free
-// pack (catalogue.json's free_pack), attacks and bosses drop are catalogue.json's cards.
+// pack (catalogue.json's free_pack), attacks and bosses drop are catalogue.json's cards; a collection item bought
+// whole (Player/UnlockItem) costs the cards it gives at catalogue.json's card_prices.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,6 +20,7 @@ namespace GameServerStandIn
         readonly List<JsonObject> m_articles;
         readonly List<JsonObject> m_cards;
         readonly JsonObject m_freePack;
+        readonly JsonObject m_cardPrices;
         readonly HashSet<string> m_paidReceipts = new HashSet<string>();
         readonly Dictionary<string, JsonObject> m_keys = new Dictionary<string, JsonObject>();
         readonly List<JsonObject> m_orders = new List<JsonObject>();
@@ -31,6 +33,7 @@ namespace GameServerStandIn
             m_articles = catalogue["articles"].AsArray().Select(a => a.AsObject()).ToList();
             m_cards = catalogue["cards"].AsArray().Select(c => c.AsObject()).ToList();
             m_freePack = catalogue["free_pack"].AsObject();
+            m_cardPrices = catalogue["card_prices"].AsObject();
         }
 
         /// <summary>The card rarities of the catalogue, from the lowest (the client's rarity order).</summary>
@@ -188,8 +191,25 @@ namespace GameServerStandIn
         public JsonObject PickCard(JsonObject player, string rarity)
         {
             List<JsonObject> cards = m_cards.Where(c => Players.Text(c, "rarity") == rarity).ToList();
+            return cards.FirstOrDefault(c => !Owns(player, c)) ?? cards[0];
+        }
+
+        static bool Owns(JsonObject player, JsonObject card)
+        {
             JsonObject owned = Players.Obj(player, "collection");
-            return cards.FirstOrDefault(c => !(owned[Players.Text(c, "item_id")]?["unlocked"] is JsonArray unlocked && unlocked.Any(u => Players.Int(u.AsObject(), "id") == Players.Int(c, "card_id")))) ?? cards[0];
+            return owned[Players.Text(card, "item_id")]?["unlocked"] is JsonArray unlocked && unlocked.Any(u => Players.Int(u.AsObject(), "id") == Players.Int(card, "card_id"));
+        }
+
+        /// <summary>The item's cards that the player doesn't own yet, which unlocking the whole item gives him.</summary>
+        public List<JsonObject> MissingCards(JsonObject player, string itemId)
+        {
+            return m_cards.Where(c => Players.Text(c, "item_id") == itemId && !Owns(player, c)).ToList();
+        }
+
+        /// <summary>The price of cards: each at its rarity's card price (catalogue.json's card_prices), as the collection shows it.</summary>
+        public int Price(List<JsonObject> cards)
+        {
+            return cards.Sum(c => Players.Int(m_cardPrices, Players.Text(c, "rarity")));
         }
 
         /// <summary>A card picked for the player, added to the collection as not collected.</summary>

@@ -199,7 +199,8 @@ public class MetaJobTests : EngineTest, System.IDisposable
     /// <summary>
     /// Job 16: the collection read from the shipped CSV; a silver card pack bought in the shop opens
     /// in the booster area and its cards enter the collection, stored as new until collected; the
-    /// free pack is claimed, its countdown shown again, and opened its card enters the collection.
+    /// free pack is claimed, its countdown shown again, and opened its card enters the collection; with both silver
+    /// gatling cards, the gatling is bought at its board for the price shown, paid on the server.
     /// </summary>
     [Fact]
     public void BoughtPackCardsEnterTheCollectionAndTheFreePackRestartsItsCountdown()
@@ -208,7 +209,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
         {
             SuccesManager succes = Succes();
             Hub();
-            server.Player("Collector", 4, () => Online.Update(("money", 1000), ("tutorial_step", 50)));
+            server.Player("Collector", 4, () => Online.Update(("money", 1000), ("hard_currency", 30), ("tutorial_step", 50)));
             succes.ReadDescription();
             CollectionManagerUI collection = Collection();
             collection.Initialise(GameTools.Player.CollectionRawData);
@@ -243,7 +244,51 @@ public class MetaJobTests : EngineTest, System.IDisposable
             area.CenterAnchor.GetComponentInChildren<MacroBooster>().OnClic();
             server.RunUntil(() => !area.IsActive);
             Assert.True(GameTools.Player.Collection.GetPartState("13_1"));
+
+            // With both silver gatling cards, the player buys the gatling for its platinum card's price.
+            NetworkPlayer pulled = BuyGatling(server, "25");
+            Assert.Equal(5, pulled.HardCurrency);
+            Assert.Contains("\"id\":2", server.Stored("Collector")["collection"]["13"]["unlocked"].ToJsonString());
         }
+    }
+
+    /// <summary>Job 16: a player with both silver gatling cards but too few prisms doesn't get the gatling when he confirms its price.</summary>
+    [Fact]
+    public void GatlingIsNotGivenForTooFewPrisms()
+    {
+        using (Online server = new Online())
+        {
+            Hub();
+            server.Player("Saver", 2, () =>
+            {
+                Online.Update(("hard_currency", 20), ("tutorial_step", 50));
+                NetworkWrapper.Instance.CollectCard("13", 0);
+                NetworkWrapper.Instance.CollectCard("13", 1);
+            });
+            Collection().Initialise(GameTools.Player.CollectionRawData);
+            NetworkPlayer pulled = BuyGatling(server, "25");
+            Assert.Equal(20, pulled.HardCurrency);
+            Assert.Equal("[{\"id\":0},{\"id\":1}]", server.Stored("Saver")["collection"]["13"]["unlocked"].ToJsonString());
+        }
+    }
+
+    /// <summary>
+    /// The player taps the gatling board's buy button in the collection (its root holding the confirmation, as the
+    /// scene does), checks the price shown and confirms it; the player pulled at the next session.
+    /// </summary>
+    private static NetworkPlayer BuyGatling(Online server, string price)
+    {
+        CollectionRoot root = GameObject.Find("Collection").GetComponent<CollectionRoot>();
+        CollectionBoard board = System.Array.Find(Object.FindObjectsOfType<CollectionBoard>(), b => b.Item != null && b.Item.ID == "13");
+        board.CollectButton.SendMessage("OnPress", true);
+        server.RunUntil(() => root.ValidationWindow.gameObject.activeSelf);
+        Assert.Equal(price, root.ValidationWindow.YesButtonLabel.text);
+        root.ValidationWindow.YesMoneyButton.SendMessage("OnPress", true);
+        EngineLoop.RunSeconds(2f);
+        NetworkPlayer pulled = null;
+        NetworkWrapper.Instance.PullPlayer(GameTools.GetPlayerPseudo(), GameTools.GetPlayerHash(), (state, node) => pulled = new NetworkPlayer(GameTools.GetPlayerPseudo(), node));
+        server.RunUntil(() => pulled != null);
+        return pulled;
     }
 
     /// <summary>The collection screen: its grid and the board rows the scene wires.</summary>
@@ -263,7 +308,10 @@ public class MetaJobTests : EngineTest, System.IDisposable
         row.CollectionCache = Child(board, "Cache");
         row.TitleLabel = Child(board, "Title").AddComponent<UILabel>();
         row.CollectButton = Child(board, "Collect");
-        row.CollectButton.AddComponent<BuyCardButton>().BuySprites = Child(row.CollectButton, "BuySprites");
+        BuyCardButton buy = row.CollectButton.AddComponent<BuyCardButton>();
+        buy.BuySprites = Child(row.CollectButton, "BuySprites");
+        buy.ItemParent = row;
+        HubJobTests.Button(row.CollectButton, buy, "ButtonClic");
         row.ActivationButton = Child(board, "Activation");
         CollectionFamePin pin = row.ActivationButton.AddComponent<CollectionFamePin>();
         pin.ItemParent = row;
@@ -280,6 +328,12 @@ public class MetaJobTests : EngineTest, System.IDisposable
         collection.NewCardMenuPrefab.AddComponent<BoxCollider>();
         collection.NewCardMenuPrefab.AddComponent<NewCardInUI>();
         Child(collection.NewCardMenuPrefab, "BG").AddComponent<UISprite>();
+        // The root above the boards: the prisms counter and the confirmation of a purchase.
+        CollectionRoot root = go.AddComponent<CollectionRoot>();
+        root.HardCurrencyLabel = Child(go, "HardCurrency").AddComponent<UILabel>();
+        root.Feedback = Child(go, "Feedback");
+        root.Feedback.AddComponent<UILabel>();
+        root.ValidationWindow = PurchaseTests.Confirmation(go);
         go.SetActive(true);
         return collection;
     }

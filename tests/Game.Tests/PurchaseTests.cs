@@ -204,7 +204,7 @@ public class PurchaseTests : EngineTest
     }
 
     /// <summary>The purchase confirmation: the pack's picture and price, and the button that pays it.</summary>
-    private static ShopValidationWindow Confirmation(GameObject camera)
+    internal static ShopValidationWindow Confirmation(GameObject camera)
     {
         GameObject go = MetaJobTests.Child(camera, "ItemValidation");
         go.SetActive(false);
@@ -220,6 +220,9 @@ public class PurchaseTests : EngineTest
         window.Ribbon = MetaJobTests.Child(go, "Ribbon").AddComponent<ShopBranchRibbon>();
         window.Ribbon.PromoCountSoft = MetaJobTests.Child(window.Ribbon.gameObject, "PromoSoft");
         window.Ribbon.PromoCountHard = MetaJobTests.Child(window.Ribbon.gameObject, "PromoHard");
+        window.Ribbon.Ribbon = MetaJobTests.Child(window.Ribbon.gameObject, "Band").AddComponent<UISprite>();
+        window.Ribbon.BonusCountToColor = MetaJobTests.Child(window.Ribbon.gameObject, "Count").AddComponent<UISprite>();
+        window.Ribbon.RibbonText = MetaJobTests.Child(window.Ribbon.gameObject, "Text").AddComponent<UILabel>();
         return window;
     }
 
