@@ -95,7 +95,7 @@ public class HubJobTests : EngineTest, IDisposable
         Assert.Equal(1, map.GetArea(1).Items[3]);
         Assert.Equal(0, map.GetArea(1).Items[5]);
         // The attack is in the war diary.
-        Assert.Equal("Green", hub.DebriefItemsParent.GetComponentInChildren<DebriefItem>().LabelPseudo.text);
+        Assert.Equal("Green", hub.DebriefItemsParent.GetComponentInChildren<DebriefItem>(true).LabelPseudo.text);
     }
 
     /// <summary>
@@ -518,16 +518,18 @@ public class HubJobTests : EngineTest, IDisposable
 
     /// <summary>
     /// Job 12: the war diary's replay button opens the stored attack in the attack scene, which
-    /// plays it on the map as it was attacked (the turret's shots, after which it goes back to its
+    /// plays it on the map as it was attacked (the bonus soldiers, a soldier lost to an enemy, the
+    /// turret on tile 5 destroyed, the turret on tile 3's shots, after which it goes back to its
     /// tile), to the defender's victory; a revenge tap meanwhile is refused.
     /// </summary>
     [Fact]
     public void ReplayButtonPlaysTheStoredAttackOnTheMapAsItWasAttacked()
     {
-        // A soldier lost to the turret on tile 3, then the attacker's game over.
-        DebriefItem row = WarDiaryRow(false, "2@4 1 3 0.4@12 0 0.9@#");
-        row.transform.Find("ButtonShowReplay").GetComponent<ButtonShowReplay>().ShowReplay();
-        row.RevengeButton.GetComponent<ButtonRevenge>().ClickRevenge();
+        // Two bonus soldiers, a soldier lost to an enemy, the turret on tile 5 destroyed, a soldier
+        // lost to the turret on tile 3, then the attacker's game over.
+        DebriefItem row = WarDiaryRow(false, "5@1 2 0.1@0 1 0.2@5 0 5 0.3@4 1 3 0.4@12 0 0.9@#");
+        row.transform.Find("ButtonShowReplay").SendMessage("OnPress", true);
+        row.RevengeButton.SendMessage("OnPress", true);
         EngineLoop.RunSeconds(2);
         Assert.True(LevelAttack.ReplayMode);
         Assert.Equal("Green", LevelAttackReplay.PlayerAttacker);
@@ -537,13 +539,29 @@ public class HubJobTests : EngineTest, IDisposable
         new GameObject("LoadingScreen").AddComponent<LoadingScreen>().Root = new GameObject("LoadingRoot");
         RunUntil(() => Application.loadedLevelName == "LevelAttack", 10);
         LevelAttack attack = AttackScene(null);
-        RunUntil(() => attack.VictorySprite.activeSelf, 30);
+        // The counts that the attacker's soldier shows as the replay goes on.
+        List<string> counts = new List<string>();
+        RunUntil(() =>
+        {
+            GameObject soldier = GameObject.Find("MacroSoldier(Clone)");
+            string count = soldier == null ? null : soldier.transform.Find("Quantity").GetComponent<UILabel>().text;
+            if (count != null && (counts.Count == 0 || counts[counts.Count - 1] != count))
+            {
+                counts.Add(count);
+            }
+            return attack.VictorySprite.activeSelf;
+        }, 30);
 
         Assert.True(attack.VictorySprite.activeSelf);
+        Assert.Equal(new[] { "9", "10", "11", "10", "9", "0" }, counts);
+        // The enemy who shot the soldier, and the mark where he appeared, are gone.
+        Assert.Null(GameObject.Find("ReplaySoldier(Clone)"));
+        Assert.Null(GameObject.Find("ReplayCross(Clone)"));
         Assert.False(attack.GameOverSprite.activeSelf);
         AreaBehavior area = MacroLevelCommon.Instance.Areas[0];
         Assert.Equal(1, area.AreaId);
         Assert.Equal("Turret", area.GetTileMacro(3).GetItem().ItemInfos.DisplayName);
+        Assert.Null(area.GetTileMacro(5).GetItem());
     }
 
     /// <summary>
@@ -555,7 +573,7 @@ public class HubJobTests : EngineTest, IDisposable
     {
         DebriefItem row = WarDiaryRow(true, "0@#");
         Assert.True(row.RevengeButton.activeSelf);
-        row.RevengeButton.GetComponent<ButtonRevenge>().ClickRevenge();
+        row.RevengeButton.SendMessage("OnPress", true);
         RunUntil(() => LevelAttack.PlayerToAttack != null, 10);
         EngineLoop.RunSeconds(1);
 
@@ -574,9 +592,13 @@ public class HubJobTests : EngineTest, IDisposable
     {
         Account("Bob", 3);
         AttackedWithItsMap("No_Destruction", attackerWon, history);
+        // He has seen the hub's tips, the war diary's among them.
+        Online.SetData("ToolTipsId", 0);
         LevelCreation hub = Hub();
         RunUntil(() => hub.AnimationEnded, 30);
-        hub.ShowWarDiary();
+        GameObject.Find("ButtonDebrief").SendMessage("OnPress", true);
+        // The diary opens, its list shown a second later.
+        RunUntil(() => false, 2);
         return hub.DebriefItemsParent.GetComponentInChildren<DebriefItem>();
     }
 
@@ -1196,7 +1218,13 @@ public class HubJobTests : EngineTest, IDisposable
         hub.PanelSucces.gameObject.AddComponent<SuccesGridManager>();
         Child(Child(hub.PanelSucces.gameObject, "chgt"), "PanelDiary").AddComponent<UIGrid>();
         hub.PanelRanking = Ranking(front, hub);
-        hub.PanelWarDiary = Child(uiRoot, "PanelWarDiary").AddComponent<UIPanel>();
+        // The war diary, up while the fade hides Root_Gameplay: its rows in its list.
+        hub.PanelWarDiary = Child(front, "PanelWarDiary").AddComponent<UIPanel>();
+        Child(hub.PanelWarDiary.gameObject, "NoDebriefParent");
+        GameObject diary = Child(Child(hub.PanelWarDiary.gameObject, "chgt"), "PanelDiary");
+        diary.AddComponent<UIPanel>();
+        hub.DebriefItemsParent = Child(diary, "DebriefItems");
+        Button(Child(uiRoot, "ButtonDebrief"), hub, "ShowWarDiary");
         hub.PanelDailyQuest = DailyQuests(front, hub);
         GameObject collectionPanel = Child(front, "CollectionTweenPanel");
         collectionPanel.SetActive(false);
@@ -1218,7 +1246,6 @@ public class HubJobTests : EngineTest, IDisposable
         Child(colourWarRoot, "Camera").AddComponent<Camera>();
         Child(colourWarRoot, "FakeTexture").AddComponent<UITexture>();
         Child(uiRoot, "MoneyLabelsParent");
-        hub.DebriefItemsParent = Child(uiRoot, "DebriefItems");
         hub.MoneyLabel = Child(uiRoot, "Money").AddComponent<UILabel>();
         hub.KeyLabel = Child(uiRoot, "Keys").AddComponent<UILabel>();
         hub.HardCurrencyLabel = Child(uiRoot, "Hard").AddComponent<UILabel>();
