@@ -183,7 +183,7 @@ public class AccountJobTests : EngineTest
                 // Not linked yet: the sign-in offers the link (again at each resend of the look-up), which he accepts.
                 for (GenericPopup offer = Popup(); offer != null; offer = Popup())
                 {
-                    offer.ClickYesOK();
+                    offer.ParentYesNo.transform.Find("Yes").SendMessage("OnPress", true);
                     EngineLoop.Run(1);
                 }
                 // The next launch's sign-in to Play Games links it at once, with no offer.
@@ -201,7 +201,7 @@ public class AccountJobTests : EngineTest
                     signIn();
                     GenericPopup offer = Popup();
                     Assert.Contains("Linked", offer.LabelParameters.Parameters);
-                    offer.ClickYesOK();
+                    offer.ParentYesNo.transform.Find("Yes").SendMessage("OnPress", true);
                     Assert.Equal("Linked", GameTools.GetPlayerPseudo());
                 }
             }

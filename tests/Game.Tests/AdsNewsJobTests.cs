@@ -8,8 +8,11 @@ using Xunit;
 /// </summary>
 public class AdsNewsJobTests : EngineTest
 {
+    /// <summary>
+    /// The rate popup answered later asks again one level up two days later; declined then, it asks no more.
+    /// </summary>
     [Fact]
-    public void RatePopupAnsweredLaterAsksAgainOneLevelUpTwoDaysLater()
+    public void RatePopupAnsweredLaterAsksAgainOneLevelUpTwoDaysLaterAndNoMoreOnceDeclined()
     {
         GameTools.Player = new NetworkPlayer("Bob", JSON.Parse("{\"level\":6,\"time_server\":{\"date\":\"2026-03-30T10:00:00\"}}"));
         try
@@ -25,10 +28,21 @@ public class AdsNewsJobTests : EngineTest
             Assert.True(popup.ParentYesNoLater.activeSelf);
             Assert.False(popup.ParentOK.activeSelf);
 
-            popup.ClickLater();
+            popup.ParentYesNoLater.transform.Find("Later").SendMessage("OnPress", true);
             EngineLoop.Run(1);
 
             Assert.Equal("7_1", PlayerPrefs.GetString("ratePopupLevel"));
+            Assert.False(RateUtils.AllowShowRatePopup());
+            Assert.Null(Object.FindObjectOfType(typeof(GenericPopup)));
+
+            GameTools.Player = new NetworkPlayer("Bob", JSON.Parse("{\"level\":7,\"time_server\":{\"date\":\"2026-04-01T10:00:00\"}}"));
+            Assert.True(RateUtils.AllowShowRatePopup());
+            AndroidRatePopup.ShowRatePopup();
+            EngineLoop.RunSeconds(0.3f);
+            popup = Object.FindObjectOfType(typeof(GenericPopup)) as GenericPopup;
+            popup.ParentYesNoLater.transform.Find("No").SendMessage("OnPress", true);
+            EngineLoop.Run(1);
+
             Assert.False(RateUtils.AllowShowRatePopup());
             Assert.Null(Object.FindObjectOfType(typeof(GenericPopup)));
         }
@@ -54,12 +68,12 @@ public class AdsNewsJobTests : EngineTest
             GenericPopup first = (GenericPopup)Object.FindObjectOfType(typeof(GenericPopup));
             Assert.Equal("Welcome", first.Title.text);
             Assert.True(first.ParentOK.activeSelf);
-            first.ClickYesOK();
+            first.ParentOK.transform.Find("OK").SendMessage("OnPress", true);
             EngineLoop.Run(1);
             online.RunUntil(() => Object.FindObjectOfType(typeof(GenericPopup)) != null);
             GenericPopup second = (GenericPopup)Object.FindObjectOfType(typeof(GenericPopup));
             Assert.Equal("A new season starts every Monday.", second.ClassicContent.text);
-            second.ClickYesOK();
+            second.ParentOK.transform.Find("OK").SendMessage("OnPress", true);
             EngineLoop.RunSeconds(1f);
 
             Assert.Null(Object.FindObjectOfType(typeof(GenericPopup)));

@@ -34,6 +34,8 @@ public class HubJobTests : EngineTest, IDisposable
         Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + port);
         // Rewards that an earlier battle left for the hub to add belong to that battle.
         ScoringLevel.XPToAdd = ScoringLevel.MedalToAdd = ScoringLevel.PrismToAdd = LevelCreation.KeysToAdd = 0;
+        // Nor is the opponent of an earlier battle.
+        LevelAttack.PlayerToAttack = null;
         // News that an earlier test's connection queued are not this player's.
         ((System.Collections.IList)typeof(NewsPopup).GetField("s_news", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         // The Splash scene's translations, kept across the scenes before the hub.
@@ -1066,7 +1068,7 @@ public class HubJobTests : EngineTest, IDisposable
         GenericPopup news = UnityEngine.Object.FindObjectOfType<GenericPopup>();
         if (news != null && news.ParentOK.activeSelf)
         {
-            news.ClickYesOK();
+            news.ParentOK.transform.Find("OK").SendMessage("OnPress", true);
         }
     }
 
