@@ -532,15 +532,10 @@ public class HubJobTests : EngineTest, IDisposable
         DebriefItem row = WarDiaryRow(false, "5@1 2 0.1@0 1 0.2@5 0 5 0.3@4 1 3 0.4@12 0 0.9@#");
         row.transform.Find("ButtonShowReplay").SendMessage("OnPress", true);
         row.RevengeButton.SendMessage("OnPress", true);
-        EngineLoop.RunSeconds(2);
+        LevelAttack attack = ReplayScene();
         Assert.True(LevelAttack.ReplayMode);
         Assert.Equal("Green", LevelAttackReplay.PlayerAttacker);
         Assert.Null(LevelAttack.PlayerToAttack);
-
-        // The Loading scene, added for the load, holds the loading screen.
-        new GameObject("LoadingScreen").AddComponent<LoadingScreen>().Root = new GameObject("LoadingRoot");
-        RunUntil(() => Application.loadedLevelName == "LevelAttack", 10);
-        LevelAttack attack = AttackScene(null);
         // The counts that the attacker's soldier shows as the replay goes on.
         List<string> counts = new List<string>();
         RunUntil(() =>
@@ -567,6 +562,25 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
+    /// Job 12: the replay of an attack that took the area past its boss shows the boss fight, the
+    /// boss destroyed by the attacker and his allies, then the area taken.
+    /// </summary>
+    [Fact]
+    public void ReplayOfAnAttackThatBeatTheBossShowsItDestroyedAndTheAreaTaken()
+    {
+        // The area's boss, its fight, two soldiers lost to it, then the attacker's victory.
+        DebriefItem row = WarDiaryRow(true, "4@13 0 0.1@14 0 0.2@0 2 0.5@11 0 0.9@#");
+        row.transform.Find("ButtonShowReplay").SendMessage("OnPress", true);
+        LevelAttack attack = ReplayScene();
+        RunUntil(() => attack.GameOverSprite.activeSelf, 60);
+
+        Assert.True(attack.GameOverSprite.activeSelf);
+        Assert.False(attack.VictorySprite.activeSelf);
+        Assert.True(attack.BossSlot == null);
+        Assert.False(MacroLevelCommon.Instance.Areas[0].GetTileMacro(3).GetItem().gameObject.activeSelf);
+    }
+
+    /// <summary>
     /// Job 12: the war diary's revenge button fetches the attacker and starts an attack on him,
     /// after which no second revenge on him is offered.
     /// </summary>
@@ -584,6 +598,18 @@ public class HubJobTests : EngineTest, IDisposable
         Assert.True(ScoringLevel.IsRevenge);
         Assert.False(LevelAttack.ReplayMode);
         Assert.False(GameTools.Player.RevengeAvailable(2));
+    }
+
+    /// <summary>
+    /// The attack scene that a replay button's tap loads, with the Loading scene added for the load (it holds the
+    /// loading screen).
+    /// </summary>
+    private static LevelAttack ReplayScene()
+    {
+        EngineLoop.RunSeconds(2);
+        new GameObject("LoadingScreen").AddComponent<LoadingScreen>().Root = new GameObject("LoadingRoot");
+        RunUntil(() => Application.loadedLevelName == "LevelAttack", 10);
+        return AttackScene(null);
     }
 
     /// <summary>
@@ -1104,6 +1130,7 @@ public class HubJobTests : EngineTest, IDisposable
         };
         TerritoriesManager territories = common.AddComponent<TerritoriesManager>();
         territories.TerritoryChoices = new List<TerritoryChoice>();
+        GameObject borders = Child(common, "SelectedBorders");
         for (int id = 1; id < 10; id++)
         {
             TerritoryChoice choice = new TerritoryChoice { AreaID = id, Territories = new List<TerritoryInfos>() };
@@ -1116,6 +1143,7 @@ public class HubJobTests : EngineTest, IDisposable
             place.transform.localPosition = new Vector3(1000 * id, 0, 0);
             place.AddComponent<WildArea>().AreaId = id;
             Child(place, "Center");
+            Child(borders, "LevelBorders" + id);
         }
     }
 
