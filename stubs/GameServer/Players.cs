@@ -22,6 +22,8 @@ namespace GameServerStandIn
         static readonly int[] s_leagueElo = { 800, 1200, 2000 };
         /// <summary>The last tutorial step that TutoMacroManager stores: past it, the boss tutorial begins.</summary>
         const int MapTutorialDone = 17;
+        /// <summary>The map tutorial's last step (TutoMacroManager.UpdateStep14) and the step of the success it waits for (UpdateStep16).</summary>
+        const int MapTutorialEnd = 15;
 
         readonly List<JsonObject> m_players = new List<JsonObject>();
         readonly List<JsonObject> m_games = new List<JsonObject>();
@@ -525,6 +527,9 @@ namespace GameServerStandIn
             foreach (KeyValuePair<string, JsonNode> sent in Parse(q["success"]).AsObject())
             {
                 int step = success[sent.Key] is JsonObject old ? Int(old, "current_step") : 0;
+                // The first reward collected after the map tutorial is its success: the hub's next visit plays step 16.
+                if (step < Int(sent.Value.AsObject(), "current_step") && Int(player, "tutorial_step") == MapTutorialEnd)
+                    player["tutorial_step"] = MapTutorialEnd + 1;
                 for (; step < Int(sent.Value.AsObject(), "current_step"); step++)
                     prisms += m_achievements[sent.Key] is JsonArray steps && step < steps.Count ? steps[step].GetValue<int>() : 0;
                 success[sent.Key] = sent.Value.DeepClone();
