@@ -80,7 +80,7 @@ namespace GameServerStandIn
             calls["Player/GetCardBoss"] = q => Change(q, p => TakeDrop(p, -Int(q, "slot")));
             calls["Player/CollectCard"] = q => Change(q, p => AddCard(p, Text(q, "item_id"), Int(q, "card_id"), true));
             calls["Player/UnlockItem"] = q => Change(q, p => Obj(p, "hidden_collection")[Text(q, "item_id")] = q["upgrade"] == null ? "0" : Text(q, "upgrade"));
-            calls["Player/GetPieces"] = q => Change(q, p => p["pillaging_pieces"] = Pieces(p, Int(q, "territory_id"), Int(q, "circle_index"), false));
+            calls["Player/GetPieces"] = q => Change(q, p => p["pillaging_pieces"] = Pieces(p, Int(q, "territory_id"), Int(q, "circle_index")));
             calls["Player/PillagePieces"] = PillagePieces;
             calls["Player/UseKey"] = q => Change(q, p => Obj(p, "data")["Keys"] = Math.Max(0, Int(Obj(p, "data"), "Keys") - 1));
             calls["Player/ModifyAchievement"] = ModifyAchievement;
@@ -136,7 +136,7 @@ namespace GameServerStandIn
                 ["level"] = 1, ["xp"] = 0, ["money"] = 0, ["hard_currency"] = 0, ["elo"] = 500, ["color"] = color,
                 ["tutorial_step"] = 0, ["current_title"] = 0, ["war_fighter"] = 0, ["invite_remaining"] = 0, ["invite_friends_price"] = 0,
                 ["clothing"] = 0, ["game_version"] = "", ["data"] = new JsonObject { ["ToolTipsId"] = NewPlayerTips },
-                ["map_unlocked"] = "", ["current_grade_medals"] = "", ["mercenaries"] = "", ["pillaging_pieces"] = "",
+                ["map_unlocked"] = "", ["current_grade_medals"] = "", ["mercenaries"] = "", ["pillaging_pieces"] = "0",
                 ["unviewed"] = new JsonArray(), ["revenge_done"] = new JsonArray(), ["current_boost"] = new JsonArray(),
                 ["create_date"] = Date(DateTime.Now),
             };
@@ -492,28 +492,26 @@ namespace GameServerStandIn
             return Change(q, p =>
             {
                 if (defender != null)
-                    defender["pillaging_pieces"] = Pieces(defender, Int(q, "territory_id"), Int(q, "circle_index"), true);
+                    defender["pillaging_pieces"] = Pieces(defender, Int(q, "territory_id"), Int(q, "circle_index"));
             });
         }
 
         /// <summary>
-        /// pillaging_pieces holds groups "territory circle time" : the player gets a piece back (GetPieces) or the
-        /// defender has one taken (PillagePieces) on that territory's circle.
+        /// pillaging_pieces as the client reads it (NetworkPlayer): the count of areas, then "area time small big" for each,
+        /// the pieces on its small and big circle. The player collects a circle's pieces (GetPieces) or the defender has
+        /// them taken (PillagePieces): the circle is empty from then on.
         /// </summary>
-        static string Pieces(JsonObject player, int territory, int circle, bool taken)
+        static string Pieces(JsonObject player, int territory, int circle)
         {
-            List<string> words = Text(player, "pillaging_pieces").Split(' ', StringSplitOptions.RemoveEmptyEntries).ToList();
-            for (int i = 0; i + 2 < words.Count; i += 3)
-            {
-                if (words[i] == territory.ToString() && words[i + 1] == circle.ToString())
-                {
-                    words.RemoveRange(i, 3);
-                    break;
-                }
-            }
-            if (taken)
-                words.AddRange(new[] { territory.ToString(), circle.ToString(), DateTimeOffset.Now.ToUnixTimeSeconds().ToString() });
-            return string.Join(" ", words);
+            List<string> words = Text(player, "pillaging_pieces").Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).ToList();
+            int at = 0;
+            while (at + 3 < words.Count && words[at] != territory.ToString())
+                at += 4;
+            if (at + 3 >= words.Count)
+                words.AddRange(new[] { territory.ToString(), "0", "0", "0" });
+            words[at + 1] = DateTimeOffset.Now.ToUnixTimeSeconds().ToString();
+            words[at + 2 + circle] = "0";
+            return words.Count / 4 + " " + string.Join(" ", words);
         }
 
         Reply ModifyAchievement(JsonObject q)

@@ -327,6 +327,78 @@ public class HubJobTests : EngineTest, IDisposable
         Assert.True(GameTools.Player.ToolTipsNeeded[(int)NetworkPlayer.ToolTips.BossUltimateButton]);
     }
 
+    /// <summary>
+    /// Job 25: the map tutorial of a player whom the scoring tutorial left at step 14 tells him of
+    /// the map and gives the hub's buttons back (step 15); the first achievement reward he
+    /// collects is the success it waits for: at his next hub visit it tells of it (Tuto_67,
+    /// Tuto_68) and ends (step 17), and the boss of the day is his at the next pull.
+    /// </summary>
+    [Fact]
+    public void MapTutorialRunsToItsEndOnceAnAchievementIsCollected()
+    {
+        Account("Rookie", 3);
+        Online.Update(("tutorial_step", 14));
+        NetworkWrapper.Instance.UpdatePlayerMap(string.Empty, Online.Node("map_informations", "{\"1\":{\"difficulty\":1,\"items\":[]}}"));
+        LevelCreation hub = Hub();
+        PauseButtonValider valider = MetaJobTests.HandRoot();
+        UILabel text = GameObject.Find("TutoTxt").GetComponent<UILabel>();
+        TutoMacroManager tutoManager = TutoButtons();
+        foreach (string page in new[] { "Tuto_38", "Tuto_39", "Tuto_40", "Tuto_41", "Tuto_42", "Tuto_43", "Tuto_44" })
+        {
+            RunUntil(() => text.OriginalText == page, 30);
+            Assert.Equal(page, text.OriginalText);
+            EngineLoop.Run(90);
+            valider.OnClick();
+        }
+        RunUntil(() => GameTools.Player.TutorialStep == 15, 10);
+        Assert.Equal(15, Stored().TutorialStep);
+        RunUntil(() => tutoManager.AttackButton.collider.enabled, 5);
+        Assert.True(MacroLevelCommon.Instance.Areas[0].TrainingButton.GetComponent<UIButton>().isEnabled);
+
+        // The achievements button, as the scene wires it: the player opens the panel and collects
+        // the reward of an unlocked achievement.
+        tutoManager.SuccesButton.GetComponent<UIButton>().onClick.Add(new EventDelegate(hub, "ShowSucces"));
+        SuccesManagerUI succes = hub.PanelSucces.GetComponent<SuccesManagerUI>();
+        RunUntil(() => hub.AnimationEnded && hub.State == LevelCreation.LevelCreationState.Normal, 10);
+        tutoManager.SuccesButton.SendMessage("OnPress", true);
+        tutoManager.SuccesButton.SendMessage("OnPress", false);
+        SuccessUIContainer row = null;
+        RunUntil(() => (row = Array.Find(hub.PanelSucces.GetComponentsInChildren<SuccessUIContainer>(), r => r.RewardButton.gameObject.activeInHierarchy)) != null, 10);
+        Assert.NotNull(row);
+        row.RewardButton.SendMessage("OnPress", true);
+        row.RewardButton.SendMessage("OnPress", false);
+        RunUntil(() => m_server.Players.Find("Rookie")["tutorial_step"].GetValue<int>() == 16, 10);
+        Assert.Equal(16, Stored().TutorialStep);
+        succes.CloseButton.SendMessage("OnPress", true);
+        RunUntil(() => !LevelCreationSubMenus.MenuActivated && hub.AnimationEnded, 10);
+
+        // The player's next hub visit: a trip to the Colour War map and back.
+        LaunchColourWar(hub);
+        ColorWarScene colourWar = UnityEngine.Object.FindObjectOfType<ColorWarScene>();
+        GameObject back = Button(Child(colourWar.gameObject, "BackToCreation"), colourWar, "Back");
+        EngineLoop.Run(1);
+        back.SendMessage("OnPress", true);
+        RunUntil(() => Application.loadedLevelName == "Loading", 10);
+        new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
+        RunUntil(() => Application.loadedLevelName == "CreationMap", 10);
+        hub = Hub();
+        valider = MetaJobTests.HandRoot();
+        text = GameObject.Find("TutoTxt").GetComponent<UILabel>();
+        TutoButtons();
+        foreach (string page in new[] { "Tuto_67", "Tuto_68" })
+        {
+            RunUntil(() => text.OriginalText == page, 30);
+            Assert.Equal(page, text.OriginalText);
+            EngineLoop.Run(90);
+            valider.OnClick();
+        }
+        Assert.Equal(17, GameTools.Player.TutorialStep);
+        // The boss tutorial's step 1, from which the hub's daily boss button is unlocked.
+        NetworkPlayer next = Stored();
+        Assert.Equal(17, next.TutorialStep);
+        Assert.Equal(1, next.BossTutoStep);
+    }
+
     /// <summary>The hub's map tutorial with the buttons it locks and unlocks.</summary>
     private static TutoMacroManager TutoButtons()
     {
@@ -645,9 +717,9 @@ public class HubJobTests : EngineTest, IDisposable
     /// scene that it loads: its loader, the transition's hexagons, the season container and the six
     /// colour cards.
     /// </summary>
-    private static ColorWarButton[] LaunchColourWar()
+    private static ColorWarButton[] LaunchColourWar(LevelCreation hub = null)
     {
-        LevelCreation hub = Hub();
+        hub = hub ?? Hub();
         RunUntil(() => hub.AnimationEnded, 30);
         GameObject.Find("ButtonLaunchColorWar").SendMessage("OnPress", true);
         RunUntil(() => Application.loadedLevelName == "ColorWarSelection", 10);
@@ -660,10 +732,14 @@ public class HubJobTests : EngineTest, IDisposable
         ColorWarScene scene = root.AddComponent<ColorWarScene>();
         scene.TransitionHexaParent = Child(root, "TransitionHexa");
         scene.ContainerColorWar = container;
+        // The Colour War tutorial's popup, which a player new to the map is shown.
+        scene.PrefabTutorial = new GameObject("ColorWarTutorial");
+        scene.PrefabTutorial.SetActive(false);
         ColorwarContainer season = container.AddComponent<ColorwarContainer>();
         season.Couronne = Child(container, "Couronne");
         season.HomeRoot = Child(container, "Home");
         season.ScorePanel = Child(container, "Scores");
+        season.InfoPanel = Child(container, "Info");
         season.LabelDateColorWar = Child(Child(container, "Date"), "Label").AddComponent<UILabel>();
         season.LabelDateNextTurn = Child(container, "NextTurn").AddComponent<UILabel>();
         season.ColorWarPathRoots = new ColorWarPathRoot[0];
@@ -1189,12 +1265,7 @@ public class HubJobTests : EngineTest, IDisposable
         GameObject debugShop = Child(code, "DebugShopInfo");
         debugShop.SetActive(false);
         hub.DebugShopInfo = debugShop.AddComponent<ShopInfo>();
-        hub.PanelSucces = Child(uiRoot, "PanelSucces").AddComponent<UIPanel>();
-        SuccesManagerUI succesRows = hub.PanelSucces.gameObject.AddComponent<SuccesManagerUI>();
-        succesRows.SuccesBoard = Resources.Load<GameObject>("UI/CreationMap/SuccesBoard");
-        succesRows.MetaSuccesBoard = Resources.Load<GameObject>("UI/CreationMap/MetaSuccesBoard");
-        hub.PanelSucces.gameObject.AddComponent<SuccesGridManager>();
-        Child(Child(hub.PanelSucces.gameObject, "chgt"), "PanelDiary").AddComponent<UIGrid>();
+        hub.PanelSucces = Achievements(front, hub);
         hub.PanelRanking = Ranking(front, hub);
         hub.PanelWarDiary = Child(uiRoot, "PanelWarDiary").AddComponent<UIPanel>();
         hub.PanelDailyQuest = DailyQuests(front, hub);
@@ -1318,6 +1389,49 @@ public class HubJobTests : EngineTest, IDisposable
             plate.Plate5 = ranking.PlateLeague[4];
         }
         go.SetActive(true);
+        return panel;
+    }
+
+    /// <summary>
+    /// The hub's achievements panel: the rows' grid in its scrolled inner panel, the category tabs with their progress
+    /// bars, and the close button, as the scene wires them.
+    /// </summary>
+    private static UIPanel Achievements(GameObject front, LevelCreation hub)
+    {
+        GameObject go = Child(front, "PanelSucces");
+        UIPanel panel = go.AddComponent<UIPanel>();
+        SuccesManagerUI rows = go.AddComponent<SuccesManagerUI>();
+        rows.SuccesBoard = Resources.Load<GameObject>("UI/CreationMap/SuccesBoard");
+        rows.MetaSuccesBoard = Resources.Load<GameObject>("UI/CreationMap/MetaSuccesBoard");
+        rows.CloseButton = Button(Child(go, "Close"), hub, "HideSucces").GetComponent<UIButton>();
+        GameObject inner = Child(Child(go, "chgt"), "PanelDiary");
+        inner.AddComponent<UIPanel>();
+        inner.AddComponent<UIDraggablePanel>();
+        GameObject grid = Child(inner, "GridDiary");
+        grid.AddComponent<UIGrid>();
+        SuccesGridManager tabs = grid.AddComponent<SuccesGridManager>();
+        SuccesCatergoryButton[] buttons = new SuccesCatergoryButton[3];
+        string[] names = { "AttIcon", "DefIcon", "ProIcon" };
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject icon = Child(go, names[i]);
+            icon.SetActive(false);
+            SuccesCatergoryButton tab = buttons[i] = icon.AddComponent<SuccesCatergoryButton>();
+            tab.Category = (SuccesCat)i;
+            tab.Grid = tabs;
+            tab.IconSprite = Child(icon, "Icon").AddComponent<UISprite>();
+            tab.IconSpriteBorder = Child(icon, "IconBorder").AddComponent<UISprite>();
+            tab.Thumbnail = Child(icon, "Thumbnail").AddComponent<UISprite>();
+            tab.Outline = Child(icon, "Outline").AddComponent<UISprite>();
+            tab.ProgressBar_BG = Child(icon, "ProgressBG").AddComponent<UISprite>();
+            tab.ProgressBar_FG = Child(icon, "ProgressFG").AddComponent<UISprite>();
+            tab.UnlockedItemIndicator = Child(icon, "Unlocked");
+            Child(icon, "Progress").AddComponent<UISlider>();
+            icon.SetActive(true);
+        }
+        tabs.AttBtn = buttons[0];
+        tabs.DefBtn = buttons[1];
+        tabs.ProBtn = buttons[2];
         return panel;
     }
 
