@@ -106,7 +106,7 @@ public class BattleTests : EngineTest
     /// The battle scene's objects that the code looks up by name or type (the host's part), with a
     /// place "Tile" + index for each tile; the earlier scenes left the achievements manager.
     /// </summary>
-    private static void BuildBattleScene(Vector3 start, params Vector3[] tiles)
+    internal static void BuildBattleScene(Vector3 start, params Vector3[] tiles)
     {
         GameObject successes = new GameObject("SuccesManager");
         successes.SetActive(false);

@@ -336,20 +336,53 @@ public class HubJobTests : EngineTest, IDisposable
     [Fact]
     public void MapTutorialRunsToItsEndOnceAnAchievementIsCollected()
     {
+        // What the earlier scenes left: step 13, a key and his first area, whose training he lost;
+        // the scoring scene is loaded over the battle.
         Account("Rookie", 3);
-        Online.Update(("tutorial_step", 14));
+        Online.Update(("tutorial_step", 13));
+        Online.SetData("Keys", 1);
         NetworkWrapper.Instance.UpdatePlayerMap(string.Empty, Online.Node("map_informations", "{\"1\":{\"difficulty\":1,\"items\":[]}}"));
-        LevelCreation hub = Hub();
-        PauseButtonValider valider = MetaJobTests.HandRoot();
-        UILabel text = GameObject.Find("TutoTxt").GetComponent<UILabel>();
-        TutoMacroManager tutoManager = TutoButtons();
-        foreach (string page in new[] { "Tuto_38", "Tuto_39", "Tuto_40", "Tuto_41", "Tuto_42", "Tuto_43", "Tuto_44" })
+        NetworkWrapper.Instance.PullPlayer("Rookie", GameTools.GetPlayerHash(), (state, node) => GameTools.Player = new NetworkPlayer("Rookie", node));
+        RunUntil(() => GameTools.Player != null, 10);
+        LevelAttack.StartNewAttack();
+        ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
+        LevelAttack.PlayerToAttack = GameTools.Player;
+        LevelAttack.AttackedMapIDs.Add(0);
+        ScoringLevel.SetMaxAreaCount(1);
+        CommonLoader.ItemInfos = new ItemInfos[] { new ItemInfos { MicroItem = CommonLoader.SpecialItem.Turret, UpgradeIndex = 0 } };
+        BattleTests.BuildBattleScene(Vector3.zero, new Vector3(18f, 0f, 0f));
+        RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.GameOver && FireWorksManager.Instance == null, 60);
+        ScoringLevel scoring = BattleTests.BuildScoringScene();
+        scoring.Chest.AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
+        Child(scoring.Chest, "ChestSprite").AddComponent<UISprite>();
+        scoring.Recommendation.gameObject.AddComponent<SpriteAnimable>().Animations = new List<SpriteAnimableAnimation>();
+        scoring.QuitButton.AddComponent<UIButton>().onClick.Add(new EventDelegate(scoring, "OnScoringLevelOK"));
+        // The scoring scene's root with its camera, the rewards the tutorial's hand points at, and the tutorial.
+        GameObject scoringRoot = new GameObject("ScoringRoot");
+        Child(scoringRoot, "Camera").AddComponent<Camera>();
+        scoring.transform.parent = scoringRoot.transform;
+        foreach (string reward in new[] { "Medals/Medal", "XP/XP", "Elo/Elo" })
         {
-            RunUntil(() => text.OriginalText == page, 30);
-            Assert.Equal(page, text.OriginalText);
-            EngineLoop.Run(90);
-            valider.OnClick();
+            Child(Child(scoring.MedalsContainer, reward.Split('/')[0]), reward.Split('/')[1]);
         }
+        Child(scoringRoot, "Tuto").AddComponent<TutoMacroManagerScoring>();
+        PauseButtonValider valider = MetaJobTests.HandRoot();
+        ReadPages(valider, "Tuto_34", "Tuto_35", "Tuto_36", "Tuto_37");
+        RunUntil(() => GameTools.Player.TutorialStep == 14, 10);
+        Assert.Equal(14, Stored().TutorialStep);
+
+        // The chest, opened with the key, gives the quit button back, whose tap leads to the hub.
+        RunUntil(() => scoring.Chest.collider.enabled, 10);
+        scoring.Chest.SendMessage("OnPress", true);
+        RunUntil(() => scoring.QuitButton.activeSelf, 10);
+        scoring.QuitButton.SendMessage("OnPress", true);
+        RunUntil(() => Application.loadedLevelName == "Empty_Scene", 10);
+        new GameObject("EmptyScene").AddComponent<EmptySceneControler>();
+        RunUntil(() => Application.loadedLevelName == "CreationMap", 10);
+        LevelCreation hub = Hub();
+        valider = MetaJobTests.HandRoot();
+        TutoMacroManager tutoManager = TutoButtons();
+        ReadPages(valider, "Tuto_38", "Tuto_39", "Tuto_40", "Tuto_41", "Tuto_42", "Tuto_43", "Tuto_44");
         RunUntil(() => GameTools.Player.TutorialStep == 15, 10);
         Assert.Equal(15, Stored().TutorialStep);
         RunUntil(() => tutoManager.AttackButton.collider.enabled, 5);
@@ -383,20 +416,26 @@ public class HubJobTests : EngineTest, IDisposable
         RunUntil(() => Application.loadedLevelName == "CreationMap", 10);
         hub = Hub();
         valider = MetaJobTests.HandRoot();
-        text = GameObject.Find("TutoTxt").GetComponent<UILabel>();
         TutoButtons();
-        foreach (string page in new[] { "Tuto_67", "Tuto_68" })
+        ReadPages(valider, "Tuto_67", "Tuto_68");
+        Assert.Equal(17, GameTools.Player.TutorialStep);
+        // The boss tutorial's step 1, from which the hub's daily boss button is unlocked.
+        NetworkPlayer next = Stored();
+        Assert.Equal(17, next.TutorialStep);
+        Assert.Equal(1, next.BossTutoStep);
+    }
+
+    /// <summary>The player reads each page of the tutorial's text as it comes, then taps its validate button.</summary>
+    private static void ReadPages(PauseButtonValider valider, params string[] pages)
+    {
+        UILabel text = valider.transform.parent.Find("BG/TutoTxt").GetComponent<UILabel>();
+        foreach (string page in pages)
         {
             RunUntil(() => text.OriginalText == page, 30);
             Assert.Equal(page, text.OriginalText);
             EngineLoop.Run(90);
             valider.OnClick();
         }
-        Assert.Equal(17, GameTools.Player.TutorialStep);
-        // The boss tutorial's step 1, from which the hub's daily boss button is unlocked.
-        NetworkPlayer next = Stored();
-        Assert.Equal(17, next.TutorialStep);
-        Assert.Equal(1, next.BossTutoStep);
     }
 
     /// <summary>The hub's map tutorial with the buttons it locks and unlocks.</summary>
