@@ -398,6 +398,7 @@ public class UI : MonoBehaviour
             {
                 LastLine = drawnLine;
                 soldiers.MoveSquad(strokeSquad, drawnLine);
+                FirstMoveDone();
                 return;
             }
         }
@@ -423,6 +424,19 @@ public class UI : MonoBehaviour
         line.AddPoint(new LineNormal.LinePointNormal() { Position = end });
         LastLine = line;
         soldiers.MoveCurrentSquad(end);
+        FirstMoveDone();
+    }
+
+    /// <summary>
+    /// The player has moved a squad: the defences that wait for his first move (canons' warnings,
+    /// bunkers, snipers) wake up.
+    /// </summary>
+    private static void FirstMoveDone()
+    {
+        if (ClassicGameplay.Instance != null)
+        {
+            ClassicGameplay.Instance.FirstMoveDone = true;
+        }
     }
 
     /// <summary>

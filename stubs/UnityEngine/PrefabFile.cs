@@ -22,6 +22,9 @@ namespace UnityEngine
     {
         const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
+        /// <summary>How deep the serialized class being made lies in the one written.</summary>
+        static int s_depth;
+
         /// <summary>The prefab tree of the file, as an asset (no life cycle until it is instantiated).</summary>
         internal static GameObject Build(string name, string file)
         {
@@ -224,7 +227,8 @@ namespace UnityEngine
             }
             if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && value.StartsWith("{") && value.EndsWith("}"))
             {
-                // A serialized class: {field=value,field=value}; its lists and arrays not written start empty, as Unity's.
+                // A serialized class: {field=value,field=value}; its lists and arrays not written start empty, and its
+                // serialized classes not written are made (nested at most 7 deep), as Unity's.
                 // As Unity's serializer, a class without a parameterless constructor is made without running one.
                 object instance = type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
                 foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
@@ -232,6 +236,13 @@ namespace UnityEngine
                     if (f.GetValue(instance) == null && (f.FieldType.IsArray || typeof(IList).IsAssignableFrom(f.FieldType)))
                     {
                         f.SetValue(instance, Convert(root, objects, f.FieldType, "[]", where));
+                    }
+                    else if (f.GetValue(instance) == null && s_depth < 7 && f.FieldType.IsClass && f.FieldType != typeof(string) && !typeof(Object).IsAssignableFrom(f.FieldType)
+                        && f.FieldType.IsDefined(typeof(SerializableAttribute), false))
+                    {
+                        s_depth++;
+                        f.SetValue(instance, Convert(root, objects, f.FieldType, "{}", where));
+                        s_depth--;
                     }
                 }
                 foreach (string part in Split(value.Substring(1, value.Length - 2), ','))

@@ -791,35 +791,108 @@ public class BattleTests : EngineTest
     }
 
     /// <summary>
-    /// Job 10, mercenaries: the chosen mercenary joins the squad at the start and corks the
-    /// turret in its reach (its AI is reset and it waits, corked).
+    /// The scene's mercenaries (MercenariesManager), the anti-turret one at index 13.
     /// </summary>
-    [Fact]
-    public void ChosenMercenaryJoinsTheSquadAndCorksTheTurret()
+    private static void Mercenaries()
     {
-        ClassicGameplay.BossModeActive = ClassicGameplay.BossModeState.None;
-        CommonLoader.ItemInfos = new ItemInfos[] { new ItemInfos { MicroItem = CommonLoader.SpecialItem.Turret, UpgradeIndex = 0 } };
-        // The battle scene's mercenaries, the anti-turret one chosen on the attack map.
         GameObject mercenaries = new GameObject("MercenariesManager");
         mercenaries.SetActive(false);
         mercenaries.AddComponent<MercenariesManager>().Mercenaries = new List<MercenariesManager.MercenaryInfos>
         {
-            new MercenariesManager.MercenaryInfos { Index = 7, Name = "Crok", ScriptType = MercenaryType.AntiTurret, ShootRangePercentToAdd = 1f, ShootRate = 1f }
+            new MercenariesManager.MercenaryInfos { Index = 13, Name = "Crok", ScriptType = MercenaryType.AntiTurret, ShootRangePercentToAdd = 1f, ShootRate = 1f }
         };
         mercenaries.SetActive(true);
-        MercenariesManager.MercenarySelected = 7;
+    }
+
+    /// <summary>
+    /// Jobs 09 and 10, defences and mercenaries: the defender's area holds each kind of defence; on the attack map the
+    /// attacker taps the mercenary he owns, validates it and launches the attack. In the battle each defence is made at
+    /// its tile; the mercenary joins the squad and corks the turret (its AI is reset and it waits, corked); the
+    /// player's move wakes the canon, the bunker and the sniper, which fire on the squad with the hive's helicopters,
+    /// until it is lost.
+    /// </summary>
+    [Fact]
+    public void MercenaryChosenOnTheAttackMapCorksTheTurretAndEachDefenceFightsUntilDefeat()
+    {
+        using (Online server = new Online())
         try
         {
-            BuildBattleScene(Vector3.zero, new Vector3(16f, 0f, 0f));
+            // The defender's area 1: a turret, a canon, a bunker, a sniper, a hive, turtles and a post of soldiers.
+            server.Player("Defender", 2, () =>
+            {
+                Online.Update(("tutorial_step", 50));
+                NetworkWrapper.Instance.UpdatePlayerMap(string.Empty, Online.Node("map_informations", "{\"1\":{\"difficulty\":1,\"items\":[{\"id\":1},{\"id\":2},{\"id\":3},{\"id\":4},{\"id\":5},{\"id\":6},{\"id\":7},{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":0},{\"id\":0}]}}"));
+            });
+            // The attacker owns the mercenary 13 (its three cards).
+            server.Player("Attacker", 1, () =>
+            {
+                Online.Update(("tutorial_step", 50));
+                Online.SetData("ToolTipsId", 0);
+                for (int card = 0; card < 3; card++)
+                {
+                    NetworkWrapper.Instance.CollectCard("13", card);
+                }
+            });
+            new GameObject("ShopInfos").AddComponent<ShopInfo>();
+            server.RunUntil(() => ShopInfo.Instance.IsReady);
+            Application.LoadLevel("LevelAttack");
+            EngineLoop.Run(1);
+            Mercenaries();
+            LevelAttack attack = HubJobTests.AttackScene("Defender");
+            MetaJobTests.Collection().Initialise(GameTools.Player.CollectionRawData);
+            // The catalogue's other defences.
+            MacroItemInfos.Instance.Items.AddRange(new[]
+            {
+                new ItemInfos { Index = 2, DisplayName = "Canon", MicroItem = CommonLoader.SpecialItem.Canon, Type = ItemInfos.ItemType.Other },
+                new ItemInfos { Index = 3, DisplayName = "Bunker", MicroItem = CommonLoader.SpecialItem.Bunker, Type = ItemInfos.ItemType.Other },
+                new ItemInfos { Index = 4, DisplayName = "Sniper", MicroItem = CommonLoader.SpecialItem.Sniper, Type = ItemInfos.ItemType.Other },
+                new ItemInfos { Index = 5, DisplayName = "Hive", MicroItem = CommonLoader.SpecialItem.Ruche, Type = ItemInfos.ItemType.Other },
+                new ItemInfos { Index = 6, DisplayName = "Turtle", MicroItem = CommonLoader.SpecialItem.Turtle, Type = ItemInfos.ItemType.Other },
+                new ItemInfos { Index = 7, DisplayName = "Post", MicroItem = CommonLoader.SpecialItem.Soldiers, Type = ItemInfos.ItemType.Other },
+            });
+            server.RunUntil(() => attack.Started);
+            EngineLoop.RunSeconds(10);
+
+            // The mercenary's card tapped opens its window, whose validate button chooses him.
+            MercenarySelector card = System.Array.Find(attack.MercenaryGrid.GetComponentsInChildren<MercenarySelector>(), s => s.MercenaryInfos != null && s.MercenaryInfos.Index == 13);
+            card.SendMessage("OnClick");
+            EngineLoop.RunSeconds(1f);
+            Assert.Equal("Crok", attack.MercenaryRoot.LabelTitle.text);
+            attack.MercenaryRoot.ButtonValidate.SendMessage("OnClick");
+            Assert.Equal(13, MercenariesManager.MercenarySelected);
+            GameObject.Find("ButtonAttack").SendMessage("OnPress", true);
+            server.RunUntil(() => Application.loadedLevelName == "VersusScene");
+            Assert.Equal(new[] { CommonLoader.SpecialItem.Turret, CommonLoader.SpecialItem.Canon, CommonLoader.SpecialItem.Bunker, CommonLoader.SpecialItem.Sniper, CommonLoader.SpecialItem.Ruche, CommonLoader.SpecialItem.Turtle, CommonLoader.SpecialItem.Soldiers },
+                System.Array.ConvertAll(CommonLoader.ItemInfos, i => i == null ? CommonLoader.SpecialItem.None : i.MicroItem)[..7]);
+
+            // The battle: the squad starts at the origin, the turret 16 away, the other defences further.
+            Mercenaries();
+            BuildBattleScene(Vector3.zero, new Vector3(16f, 0f, 0f), new Vector3(-25f, 0f, 20f), new Vector3(25f, 0f, 40f), new Vector3(0f, 0f, 70f),
+                new Vector3(30f, 0f, 60f), new Vector3(-40f, 0f, 110f), new Vector3(-60f, 0f, 100f));
+            new GameObject("TargetCanon_1_0").transform.position = new Vector3(0f, 0f, 20f);
             EngineLoop.RunSeconds(0.5f);
             Squad squad = SoldiersManager.Instance.GetSquad(0, 0);
             Assert.Equal(9, squad.Count);
             Assert.Single(squad.Units.FindAll(u => u is MercenaryCrok));
-
             Turret turret = (Turret)SoldiersManager.Instance.GetSquad(0, 100).FirstUnit;
             EngineLoop.RunSeconds(4f);
             Assert.True(turret.MTurret.Cork.activeSelf);
             Assert.Equal("Disabled", turret.State);
+
+            // The player's move wakes the canon, which opens fire along its column, the bunker, which lets out a squad
+            // following him, and the sniper, whose lasers take aim at the squad; the hive's helicopters take off.
+            TouchGround(new Vector3(0f, 0f, 25f));
+            System.Func<List<Squad>> enemies = SoldiersManager.Instance.GetSquadEnemies;
+            server.RunUntil(() => !enemies().Find(s => s.FirstUnit is Canon).DisableShoot && enemies().Exists(s => s.FirstUnit is HeliPigment)
+                && System.Array.Exists(Object.FindObjectsOfType<SniperLaser>(), l => l.State == SniperLaser.SniperLaserState.Attack));
+            Assert.Contains(enemies(), s => s.FollowerSquad && s.MacroItemInformations.MacroTileIndex == 2);
+            Assert.Equal(2, enemies().FindAll(s => s.FirstUnit is HeliPigment).Count);
+            Assert.Equal(4, enemies().Find(s => s.FirstUnit is Turtle).Count);
+
+            // The squad is lost, the canon's balls among what killed it.
+            server.RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.GameOver);
+            Assert.Contains(GameHistoriesManager.Instance.GetCurentHistory().Actions, a => a.ActionType == GameAction.GameActionType.LoseSoldierFromItem && a.Value2 == 1);
+            Assert.False(ScoringLevel.Win);
         }
         finally
         {

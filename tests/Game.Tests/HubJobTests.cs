@@ -941,8 +941,27 @@ public class HubJobTests : EngineTest, IDisposable
         window.AddComponent<UIPanel>();
         attack.MercenaryRoot = window.AddComponent<WindowMercenary>();
         attack.MercenaryRoot.MercsWindow = Child(window, "Window");
-        attack.MercenaryGrid = Child(Child(Child(attack.MercenaryContainer, "Panel"), "Clip"), "Grid");
+        GameObject mercenaryPanel = Child(attack.MercenaryContainer, "Panel");
+        mercenaryPanel.AddComponent<UIPanel>().clipRange = new Vector4(0f, 0f, 1200f, 200f);
+        mercenaryPanel.AddComponent<UIDraggablePanel>();
+        attack.MercenaryGrid = Child(Child(mercenaryPanel, "Clip"), "Grid");
         attack.MercenaryGrid.AddComponent<UIGrid>();
+        attack.MercenarySelector = MercenaryCard(mercenaryPanel);
+        attack.BackgroundGrey = Child(front, "BackgroundGrey");
+        WindowMercenary mercenaryWindow = attack.MercenaryRoot;
+        mercenaryWindow.LabelTitle = Child(window, "Title").AddComponent<UILabel>();
+        mercenaryWindow.LabelDescription = Child(window, "Description").AddComponent<UILabel>();
+        mercenaryWindow.LabelPrice = Child(window, "Price").AddComponent<UILabel>();
+        mercenaryWindow.LabelPriceRent = Child(window, "PriceRent").AddComponent<UILabel>();
+        mercenaryWindow.SpriteMercenary = Child(window, "Mercenary").AddComponent<UITexture>();
+        mercenaryWindow.SpriteMercenary.material = new Material(Shader.Find("Diffuse"));
+        mercenaryWindow.SpriteMercenaryAvailable = Child(window, "Available");
+        mercenaryWindow.SpriteMercenaryAvailable.AddComponent<UISprite>();
+        mercenaryWindow.ButtonBuy = Child(window, "Buy");
+        mercenaryWindow.ButtonRent = Child(window, "Rent");
+        mercenaryWindow.ButtonValidate = Child(window, "Validate");
+        mercenaryWindow.ButtonValidate.AddComponent<BoxCollider>();
+        mercenaryWindow.ButtonValidate.AddComponent<MercenaryWindowValidate>();
         attack.PlayerFameRoot = Fame(front, "PlayerFame");
         attack.OpponentFameRoot = Fame(front, "OpponentFame");
         attack.LeftPlayerPanel = Panel(front, "Left");
@@ -965,6 +984,27 @@ public class HubJobTests : EngineTest, IDisposable
         }
         scene.SetActive(true);
         return attack;
+    }
+
+    /// <summary>
+    /// The card of a mercenary in the attack scene's list (the prefab its LevelAttack.MercenarySelector names): its
+    /// picture (tinted through its material), its visual with its shadow, its lock, its rent price and its collider.
+    /// </summary>
+    private static GameObject MercenaryCard(GameObject parent)
+    {
+        GameObject card = Child(parent, "MercenaryCard");
+        card.AddComponent<BoxCollider>();
+        card.AddComponent<UIDragPanelContents>();
+        card.AddComponent<CustomDraggableItem>();
+        MercenarySelector selector = card.AddComponent<MercenarySelector>();
+        selector.Texture = Child(card, "Texture").AddComponent<UITexture>();
+        selector.Texture.material = new Material(Shader.Find("Diffuse"));
+        selector.Visual = Child(card, "Visual");
+        Child(selector.Visual, "Shadow");
+        Child(card, "Lock").AddComponent<UISprite>();
+        selector.RentPrice = Child(card, "RentPrice");
+        selector.LabelRentPrice = Child(selector.RentPrice, "Label").AddComponent<UILabel>();
+        return card;
     }
 
     /// <summary>
