@@ -6,9 +6,10 @@
 // it holds spaces), x,y[,z[,w]] for vectors and colours, x,y,w,h for a Rect, or, for an object reference, the
 // path of an object of this prefab ("." is the root; the component of the field's type on it) or else a resource
 // path (Resources.Load). Array and List elements are separated by ';' ("[]" is empty). A [Serializable] class value
-// is {field=value,field=value} (its serialized fields, public or not; it may hold lists of such values). '#' starts a
-// comment line; a line that starts with a space or tab continues the line before it; blanks after '=', ';', ',' or '{'
-// are left out, so a value may go on over the next lines.
+// is {field=value,field=value} (its serialized fields, public or not; it may hold lists of such values; its lists and
+// serialized classes not written are made empty, as Unity makes them). '#' starts a comment line; a line that starts
+// with a space or tab continues the line before it; blanks after '=', ';', ',' or '{' are left out, so a value may go
+// on over the next lines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
