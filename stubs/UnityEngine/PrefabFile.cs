@@ -238,7 +238,7 @@ namespace UnityEngine
                     {
                         f.SetValue(instance, Convert(root, objects, f.FieldType, "[]", where));
                     }
-                    else if (f.GetValue(instance) == null && s_depth < 7 && f.FieldType.IsClass && f.FieldType != typeof(string) && !typeof(Object).IsAssignableFrom(f.FieldType)
+                    else if (f.GetValue(instance) == null && s_depth < 7 && f.FieldType.IsClass && !f.FieldType.IsAbstract && f.FieldType != typeof(string) && !typeof(Object).IsAssignableFrom(f.FieldType)
                         && f.FieldType.IsDefined(typeof(SerializableAttribute), false))
                     {
                         s_depth++;
