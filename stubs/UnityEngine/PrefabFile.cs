@@ -6,9 +6,10 @@
 // it holds spaces), x,y[,z[,w]] for vectors and colours, x,y,w,h for a Rect, or, for an object reference, the
 // path of an object of this prefab ("." is the root; the component of the field's type on it) or else a resource
 // path (Resources.Load). Array and List elements are separated by ';' ("[]" is empty). A [Serializable] class value
-// is {field=value,field=value} (its serialized fields, public or not; it may hold lists of such values). '#' starts a
-// comment line; a line that starts with a space or tab continues the line before it; blanks after '=', ';', ',' or '{'
-// are left out, so a value may go on over the next lines.
+// is {field=value,field=value} (its serialized fields, public or not; it may hold lists of such values; its lists and
+// serialized classes not written are made empty, as Unity makes them). '#' starts a comment line; a line that starts
+// with a space or tab continues the line before it; blanks after '=', ';', ',' or '{' are left out, so a value may go
+// on over the next lines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -21,6 +22,9 @@ namespace UnityEngine
     internal static class PrefabFile
     {
         const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+        /// <summary>How deep the serialized class being made lies in the one written.</summary>
+        static int s_depth;
 
         /// <summary>The prefab tree of the file, as an asset (no life cycle until it is instantiated).</summary>
         internal static GameObject Build(string name, string file)
@@ -224,7 +228,8 @@ namespace UnityEngine
             }
             if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && value.StartsWith("{") && value.EndsWith("}"))
             {
-                // A serialized class: {field=value,field=value}; its lists and arrays not written start empty, as Unity's.
+                // A serialized class: {field=value,field=value}; its lists and arrays not written start empty, and its
+                // serialized classes not written are made (nested at most 7 deep), as Unity's.
                 // As Unity's serializer, a class without a parameterless constructor is made without running one.
                 object instance = type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
                 foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
@@ -232,6 +237,13 @@ namespace UnityEngine
                     if (f.GetValue(instance) == null && (f.FieldType.IsArray || typeof(IList).IsAssignableFrom(f.FieldType)))
                     {
                         f.SetValue(instance, Convert(root, objects, f.FieldType, "[]", where));
+                    }
+                    else if (f.GetValue(instance) == null && s_depth < 7 && f.FieldType.IsClass && !f.FieldType.IsAbstract && f.FieldType != typeof(string) && !typeof(Object).IsAssignableFrom(f.FieldType)
+                        && f.FieldType.IsDefined(typeof(SerializableAttribute), false))
+                    {
+                        s_depth++;
+                        f.SetValue(instance, Convert(root, objects, f.FieldType, "{}", where));
+                        s_depth--;
                     }
                 }
                 foreach (string part in Split(value.Substring(1, value.Length - 2), ','))
