@@ -398,7 +398,7 @@ public class UI : MonoBehaviour
             {
                 LastLine = drawnLine;
                 soldiers.MoveSquad(strokeSquad, drawnLine);
-                FirstMoveDone();
+                ClassicGameplay.Instance.FirstMoveDone = true;
                 return;
             }
         }
@@ -424,19 +424,7 @@ public class UI : MonoBehaviour
         line.AddPoint(new LineNormal.LinePointNormal() { Position = end });
         LastLine = line;
         soldiers.MoveCurrentSquad(end);
-        FirstMoveDone();
-    }
-
-    /// <summary>
-    /// The player has moved a squad: the defences that wait for his first move (canons' warnings,
-    /// bunkers, snipers) wake up.
-    /// </summary>
-    private static void FirstMoveDone()
-    {
-        if (ClassicGameplay.Instance != null)
-        {
-            ClassicGameplay.Instance.FirstMoveDone = true;
-        }
+        ClassicGameplay.Instance.FirstMoveDone = true;
     }
 
     /// <summary>
