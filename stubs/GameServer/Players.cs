@@ -428,8 +428,9 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// The defender's boss is beaten: an active one is destroyed (until its owner repairs it) and its card came with the
-        /// attack; otherwise the victory drops a gold card into the collection.
+        /// The defender's boss is beaten: an active one is destroyed (until its owner repairs it) and the card it held since
+        /// the attack began (slot -1) enters the collection, with no drop in the answer since the client already shows it;
+        /// otherwise the victory drops a gold card into the collection.
         /// </summary>
         Reply BeatBoss(JsonObject q)
         {
@@ -438,10 +439,10 @@ namespace GameServerStandIn
                 return Reply.Status(403);
             JsonObject defender = FindById(Int(q, "defender"));
             BossTutoStep(player, 1);
-            // The client keys StartAttack's boss_drop -1, as it would this drop.
             if (defender != null && Int(defender, "boss_state") == 2)
             {
                 defender["boss_state"] = 3;
+                TakeDrop(player, -1);
                 return Reply.Ok(new JsonObject());
             }
             return Reply.Ok(new JsonObject { ["drop"] = new JsonArray(BossCard(player)) });

@@ -693,7 +693,7 @@ public class BattleTests : EngineTest
 
             server.RunUntil(() => GameObject.Find("CollectionCard(Clone)") != null);
             EngineLoop.RunSeconds(1f);
-            string card = DropConfig.DropInformations[-1].ItemId;
+            DropInformation card = DropConfig.DropInformations[-1];
             GameObject.Find("CollectionCard(Clone)").SendMessage("OnPress", true);
             server.RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.Victory);
             NetworkPlayer defender = null, attacker = null;
@@ -701,7 +701,7 @@ public class BattleTests : EngineTest
             NetworkWrapper.Instance.PullPlayer("Attacker", GameTools.GetPlayerHash(), (state, node) => attacker = new NetworkPlayer("Attacker", node));
             server.RunUntil(() => defender != null && attacker != null);
             Assert.Equal(NetworkPlayer.BossState.Destroyed, defender.BossStatus);
-            Assert.NotNull(SimpleJSON.JSON.Parse(attacker.CollectionRawData)[card]);
+            Assert.Contains(SimpleJSON.JSON.Parse(attacker.CollectionRawData)[card.ItemId]["unlocked"].Childs, c => c["id"].AsInt == card.CardID);
         }
     }
 
