@@ -85,7 +85,7 @@ namespace GameServerStandIn
             calls["Player/UpdateDailyQuest"] = q => Change(q, p => UpdateDailyQuest(p, q));
             calls["Player/Activateboost"] = ActivateBoost;
             // boss_state as the client reads it (NetworkPlayer.BossState): 0 never used, 1 inactive, 2 active, 3 destroyed.
-            calls["Player/UpdateBoss"] = q => Change(q, p => { p["boss"] = Parse(q["definition"]); p["boss_state"] = Math.Max(1, Int(p, "boss_state")); });
+            calls["Player/UpdateBoss"] = q => Change(q, p => { p["boss"] = Parse(q["definition"]); p["boss_state"] = Math.Max(1, Int(p, "boss_state")); TutorialModules(p); });
             calls["Player/ActivateBoss"] = q => Change(q, p => p["boss_state"] = 2);
             calls["Player/TryBossOfTheDay"] = TryBossOfTheDay;
             calls["Player/BeatBoss"] = BeatBoss;
@@ -213,17 +213,22 @@ namespace GameServerStandIn
             if (player == null)
                 return Reply.Status(403);
             Today(player);
-            JsonObject answer = Public(player);
+            JsonObject answer = Public(player, true);
             answer["time_server"] = new JsonObject { ["date"] = Date(DateTime.Now) };
             player["unviewed"] = new JsonArray();
             return Reply.Ok(answer);
         }
 
-        /// <summary>A copy of the player without its hash, with its ranks (global and in its league) from the Elo of all players.</summary>
-        JsonObject Public(JsonObject player)
+        /// <summary>
+        /// A copy of the player without its hash, with its ranks (global and in its league) from the Elo of all players; to
+        /// another player (not own), his boss only while it is active.
+        /// </summary>
+        JsonObject Public(JsonObject player, bool own = false)
         {
             JsonObject copy = player.DeepClone().AsObject();
             copy.Remove("security_hash");
+            if (!own && Int(player, "boss_state") != 2)
+                copy.Remove("boss");
             copy["free_booster_remaining_time"] = (int)Math.Max(0, Int(player, "free_booster_next") - DateTimeOffset.Now.ToUnixTimeSeconds());
             if (copy["boss_of_the_day"] is JsonObject day)
                 day["remaining_time"] = SecondsToMidnight();
@@ -457,6 +462,25 @@ namespace GameServerStandIn
             JsonObject data = Obj(player, "data");
             if (Int(data, "BossTutoStep") == from)
                 data["BossTutoStep"] = from + 1;
+        }
+
+        /// <summary>
+        /// The boss tutorial's walkthrough (steps 2 to 4) unlocks its modules on the device only (BossCollectionData.UnlockModule
+        /// sends nothing): the modules of the boss it stores enter the collection, collected, with their upgrades.
+        /// </summary>
+        static void TutorialModules(JsonObject player)
+        {
+            int step = Int(Obj(player, "data"), "BossTutoStep");
+            if (step < 2 || step > 4 || !(player["boss"] is JsonObject boss))
+                return;
+            foreach (JsonObject module in boss.Select(slot => slot.Value).OfType<JsonObject>().Where(m => Int(m, "ID") > 0))
+            {
+                string id = Int(module, "ID").ToString();
+                AddCard(player, id, 0, true);
+                JsonArray upgrades = Obj(Obj(player, "collection"), id)["upgrade"].AsArray();
+                if (Int(module, "Upgrade") > 0 && !upgrades.Any(u => u.GetValue<int>() == Int(module, "Upgrade")))
+                    upgrades.Add(Int(module, "Upgrade"));
+            }
         }
 
         /// <summary>A beaten boss's gold card, added to the collection at once (the client asks no GetCard for its first boss card).</summary>
