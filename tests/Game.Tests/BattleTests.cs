@@ -125,6 +125,8 @@ public class BattleTests : EngineTest
         }
         new GameObject("PrisonnersParent");
         new GameObject("WarningsParent");
+        // The level's decor, which gives way to a boss's zone.
+        new GameObject("Deco");
         new GameObject("DropConfig").AddComponent<DropConfig>();
         GameObject hudPanel = new GameObject("HudPanel");
         hudPanel.AddComponent<UIPanel>();
@@ -706,15 +708,20 @@ public class BattleTests : EngineTest
     }
 
     /// <summary>
-    /// The boss level: its crates' places and a trigger ahead (at z 30) whose script brings the boss,
+    /// The boss level: its boss zone with its crates' places and a trigger ahead (at z 30) whose script brings the boss,
     /// in the battle scene.
     /// </summary>
     internal static void BuildBossLevel()
     {
         new GameObject("SpawnPoints");
+        BossZone bossZone = new GameObject("BossZone").AddComponent<BossZone>();
+        bossZone.CratesRoot = new GameObject("Crates");
+        bossZone.CratesRoot.transform.parent = bossZone.transform;
         for (int i = 1; i < 12; i++)
         {
-            new GameObject("Crate" + i).transform.position = new Vector3(-40f, 0f, 4f * i);
+            GameObject crate = new GameObject("Crate" + i);
+            crate.transform.parent = bossZone.CratesRoot.transform;
+            crate.transform.position = new Vector3(-40f, 0f, 4f * i);
         }
         GameObject trigger = new GameObject("BossTrigger") { layer = LayerMask.NameToLayer("Triggerable") };
         trigger.transform.position = new Vector3(0f, 0f, 30f);
