@@ -607,7 +607,7 @@ public class BattleTests : EngineTest
             Assert.False(button.LockObject.activeSelf);
             Assert.True(tuto.WorkshopButton.GetComponent<BossWorkshopButton>().Lock.activeSelf);
 
-            button.ChallengeBoss();
+            button.SendMessage("OnPress", true);
             server.RunUntil(() => ClassicGameplay.BossModeActive == ClassicGameplay.BossModeState.Challenge);
             EngineLoop.Run(2);
             // The Loading scene's screen then loads the boss level.

@@ -230,7 +230,7 @@ public class HubJobTests : EngineTest, IDisposable
         LevelCreation hub = Hub(BossWorkshop());
         PauseButtonValider valider = MetaJobTests.HandRoot();
         TutoMacroManager tutoManager = TutoButtons();
-        BossTuto tuto = BossTutoButtons();
+        BossTuto tuto = BossTutoButtons(hub);
         GameObject workshopLock = tuto.WorkshopButton.GetComponent<BossWorkshopButton>().Lock;
         RunUntil(() => GameTools.Player != null && !workshopLock.activeSelf, 10);
         Assert.False(workshopLock.activeSelf);
@@ -259,7 +259,7 @@ public class HubJobTests : EngineTest, IDisposable
             GameObject opened = GameObject.Find("BossWorkshop(Clone)");
             if (opened == null)
             {
-                hub.ShowWorkShop();
+                tuto.WorkshopButton.SendMessage("OnPress", true);
                 continue;
             }
             workshop = opened.GetComponent<BossWorkShopRoot>();
@@ -364,24 +364,24 @@ public class HubJobTests : EngineTest, IDisposable
         return go;
     }
 
-    /// <summary>The hub's boss tutorial with the workshop and daily boss buttons it locks and unlocks.</summary>
-    internal static BossTuto BossTutoButtons()
+    /// <summary>
+    /// The hub's boss tutorial with the workshop and daily boss buttons it locks and unlocks; a tap on the workshop's
+    /// opens it in the hub.
+    /// </summary>
+    internal static BossTuto BossTutoButtons(LevelCreation hub = null)
     {
         GameObject go = new GameObject("BossTuto");
         go.SetActive(false);
         BossTuto tuto = go.AddComponent<BossTuto>();
-        tuto.WorkshopButton = Child(go, "ButtonWorkshop");
-        tuto.WorkshopButton.AddComponent<BoxCollider>();
-        tuto.WorkshopButton.AddComponent<UIButton>();
+        tuto.WorkshopButton = Button(Child(go, "ButtonWorkshop"), hub, "ShowWorkShop");
         BossWorkshopButton workshop = tuto.WorkshopButton.AddComponent<BossWorkshopButton>();
         workshop.InventoryPanel = Child(tuto.WorkshopButton, "Inventory").AddComponent<UIPanel>();
         workshop.ToneSprite = Child(tuto.WorkshopButton, "Tone").AddComponent<UISprite>();
         workshop.RightArrow = Child(tuto.WorkshopButton, "RightArrow");
         workshop.Lock = Child(tuto.WorkshopButton, "Lock");
         tuto.DailyBossButton = Child(go, "ButtonDailyBoss");
-        tuto.DailyBossButton.AddComponent<BoxCollider>();
-        tuto.DailyBossButton.AddComponent<UIButton>();
         BossChallengeButton challenge = tuto.DailyBossButton.AddComponent<BossChallengeButton>();
+        Button(tuto.DailyBossButton, challenge, "ChallengeBoss");
         challenge.PastilleRoot = Child(tuto.DailyBossButton, "Pastille");
         challenge.DailyBossNormalButton = Child(tuto.DailyBossButton, "Normal");
         challenge.DailyBossRetryButton = Child(tuto.DailyBossButton, "Retry");
