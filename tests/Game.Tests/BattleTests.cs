@@ -125,6 +125,8 @@ public class BattleTests : EngineTest
         }
         new GameObject("PrisonnersParent");
         new GameObject("WarningsParent");
+        // The level's decor, which gives way to a boss's zone.
+        new GameObject("Deco");
         new GameObject("DropConfig").AddComponent<DropConfig>();
         GameObject hudPanel = new GameObject("HudPanel");
         hudPanel.AddComponent<UIPanel>();
@@ -605,7 +607,7 @@ public class BattleTests : EngineTest
             Assert.False(button.LockObject.activeSelf);
             Assert.True(tuto.WorkshopButton.GetComponent<BossWorkshopButton>().Lock.activeSelf);
 
-            button.ChallengeBoss();
+            button.SendMessage("OnPress", true);
             server.RunUntil(() => ClassicGameplay.BossModeActive == ClassicGameplay.BossModeState.Challenge);
             EngineLoop.Run(2);
             // The Loading scene's screen then loads the boss level.
@@ -693,7 +695,7 @@ public class BattleTests : EngineTest
 
             server.RunUntil(() => GameObject.Find("CollectionCard(Clone)") != null);
             EngineLoop.RunSeconds(1f);
-            string card = DropConfig.DropInformations[-1].ItemId;
+            DropInformation card = DropConfig.DropInformations[-1];
             GameObject.Find("CollectionCard(Clone)").SendMessage("OnPress", true);
             server.RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.Victory);
             NetworkPlayer defender = null, attacker = null;
@@ -701,20 +703,25 @@ public class BattleTests : EngineTest
             NetworkWrapper.Instance.PullPlayer("Attacker", GameTools.GetPlayerHash(), (state, node) => attacker = new NetworkPlayer("Attacker", node));
             server.RunUntil(() => defender != null && attacker != null);
             Assert.Equal(NetworkPlayer.BossState.Destroyed, defender.BossStatus);
-            Assert.NotNull(SimpleJSON.JSON.Parse(attacker.CollectionRawData)[card]);
+            Assert.Contains(SimpleJSON.JSON.Parse(attacker.CollectionRawData)[card.ItemId]["unlocked"].Childs, c => c["id"].AsInt == card.CardID);
         }
     }
 
     /// <summary>
-    /// The boss level: its crates' places and a trigger ahead (at z 30) whose script brings the boss,
+    /// The boss level: its boss zone with its crates' places and a trigger ahead (at z 30) whose script brings the boss,
     /// in the battle scene.
     /// </summary>
     internal static void BuildBossLevel()
     {
         new GameObject("SpawnPoints");
+        BossZone bossZone = new GameObject("BossZone").AddComponent<BossZone>();
+        bossZone.CratesRoot = new GameObject("Crates");
+        bossZone.CratesRoot.transform.parent = bossZone.transform;
         for (int i = 1; i < 12; i++)
         {
-            new GameObject("Crate" + i).transform.position = new Vector3(-40f, 0f, 4f * i);
+            GameObject crate = new GameObject("Crate" + i);
+            crate.transform.parent = bossZone.CratesRoot.transform;
+            crate.transform.position = new Vector3(-40f, 0f, 4f * i);
         }
         GameObject trigger = new GameObject("BossTrigger") { layer = LayerMask.NameToLayer("Triggerable") };
         trigger.transform.position = new Vector3(0f, 0f, 30f);
