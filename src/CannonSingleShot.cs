@@ -253,7 +253,7 @@ public class CannonSingleShot : BossCannonMonoBehavior
 
         // UpgradeA fires a single shell like the basic cannon. The difference is in SpawnBullet:
         // it does not explode normally and it scatters mines.
-        if (CannonType == BossMonoBehavior.BossPartCannonType.None || CannonType == BossMonoBehavior.BossPartCannonType.UpgradeA)
+        if (CannonType == BossMonoBehavior.BossPartCannonType.Basic || CannonType == BossMonoBehavior.BossPartCannonType.None || CannonType == BossMonoBehavior.BossPartCannonType.UpgradeA)
         {
             SpawnBullet(m_shootTarget);
         }

@@ -632,10 +632,14 @@ public class BattleTests : EngineTest
     }
 
     /// <summary>
-    /// Job 18: a defender's boss, built (once with all its parts, once with no decoration) and
-    /// activated from his workshop, comes at the end of an attack on him at level 6, after the first
-    /// point's defence; the attacker's squads outlast it: the fight is won, the boss stored
-    /// destroyed, and the card it held, tapped, enters the attacker's collection.
+    /// Jobs 17 and 18: the player that the boss tutorial leaves (its walkthrough's boss stored through its calls, the
+    /// modules it fits given to him) opens his workshop from the hub at the next session, changes the left cannon for a
+    /// light cannon he has won since and
+    /// activates the boss (once with its decorations, once with none); it comes at the end of an attack on him at level 6,
+    /// after the first point's defence. It turns and fires each cannon at the attacker's squad, whose soldiers it kills;
+    /// at half its life it goes to phase 2 with its upgraded cannons, and the squad outlasts it: the fight is won, the
+    /// boss stored destroyed, and the card it held, tapped, enters the attacker's collection. A next attack on him comes
+    /// without the destroyed boss.
     /// </summary>
     [Theory]
     [InlineData(true)]
@@ -650,21 +654,33 @@ public class BattleTests : EngineTest
                 Online.Update(("tutorial_step", 50));
                 Online.SetData("ToolTipsId", 0);
                 NetworkWrapper.Instance.UpdatePlayerMap(string.Empty, Online.Node("map_informations", "{\"1\":{\"difficulty\":1,\"items\":[]}}"));
-                NetworkWrapper.Instance.UpdateBoss(Online.Node("definition", "{\"Leg\":{\"ID\":800},\"Long\":{\"ID\":850},\"Cannon0\":{\"ID\":821},\"Cannon1\":{\"ID\":851}" + decorations + "}"));
-                foreach (string card in new[] { "800", "821", "850", "851" })
-                {
-                    NetworkWrapper.Instance.CollectCard(card, 0);
-                }
+                // The boss tutorial's calls: the boss of the day beaten, the walkthrough's boss stored (the heavy
+                // cannon fitted on the right with its first upgrade), its end.
+                NetworkWrapper.Instance.BossVictory(null);
+                NetworkWrapper.Instance.UpdateBoss(Online.Node("definition", "{\"Leg\":{\"ID\":800},\"Long\":{\"ID\":841},\"Cannon0\":{\"ID\":821,\"Upgrade\":1},\"Cannon1\":{\"ID\":820}" + decorations + "}"));
+                Online.SetData("BossTutoStep", 5);
+                // A light cannon won since.
+                NetworkWrapper.Instance.CollectCard("851", 0);
             });
+            // The translations that the Splash scene left; the hub.
+            SplashTests.Localisation();
             MetaJobTests.Succes();
-            MetaJobTests.Collection().Initialise(GameTools.Player.CollectionRawData);
             new GameObject("ShopInfos").AddComponent<ShopInfo>();
             server.RunUntil(() => ShopInfo.Instance.IsReady);
-            BossWorkShopRoot workshop = MetaJobTests.Workshop();
-            workshop.OnOpenWorkshop();
-            EngineLoop.Run(2);
+            LevelCreation hub = HubJobTests.Hub(HubJobTests.BossWorkshop());
+            BossTuto tuto = HubJobTests.BossTutoButtons(hub);
+            // The player taps away the news the hub shows on entry.
+            HubJobTests.RunUntil(() => hub.AnimationEnded && !tuto.WorkshopButton.GetComponent<BossWorkshopButton>().Lock.activeSelf, 30);
+            tuto.WorkshopButton.SendMessage("OnPress", true);
+            server.RunUntil(() => GameObject.Find("BossWorkshop(Clone)") != null);
+            BossWorkShopRoot workshop = GameObject.Find("BossWorkshop(Clone)").GetComponent<BossWorkShopRoot>();
+            // The workshop slides in, then opens on the saved boss.
+            EngineLoop.RunSeconds(2f);
+            workshop.ModuleRoot.ShortModuleLeft.OnClic();
+            workshop.Inventory.GetModule(851, ModuleType.SHORT).GetComponent<ModuleSelector>().OnSingleClick();
+            server.RunUntil(() => (int)server.Stored("Defender")["boss"]["Cannon1"]["ID"] == 851);
             workshop.ButtonActivate.SendMessage("OnPress", true);
-            EngineLoop.RunSeconds(1f);
+            server.RunUntil(() => (int)server.Stored("Defender")["boss_state"] == (int)NetworkPlayer.BossState.Active);
             Assert.True(workshop.ActivatedButton.activeSelf);
 
             // The attacker, at level 6 (before the mercenaries' step), chooses him and launches the attack from the attack map.
@@ -689,11 +705,29 @@ public class BattleTests : EngineTest
             server.RunUntil(() => SoldiersManager.Instance.GetSquad(0, 100) != null);
             BossGenericMonoBehavior boss = SoldiersManager.Instance.GetSquad(0, 100).FirstUnit.GameObject.GetComponent<BossGenericMonoBehavior>();
             Assert.Equal("HeavyCannon(Clone)", boss.Cannons[0].name);
+            Assert.Equal("LightCannon(Clone)", boss.Cannons[1].name);
             Assert.Equal(decorated, boss.FrontDeco != null);
-            // The player takes his squad out from under the falling boss.
+            // The player takes his squad out from under the falling boss, out of his soldiers' reach: the boss turns and
+            // fires each cannon at it, and its shots kill soldiers.
+            TouchGround(second.transform.position - new Vector3(0f, 0f, 30f));
+            EngineLoop.RunSeconds(1f);
+            int soldiers = SoldiersManager.Instance.GetTeamSoldierCount(0);
+            Quaternion facing = boss.Body.transform.localRotation;
+            bool turned = false, shells = false, missiles = false;
+            HubJobTests.RunUntil(() =>
+            {
+                turned |= boss.Body.transform.localRotation != facing;
+                shells |= Object.FindObjectOfType<Shell>() != null;
+                missiles |= Object.FindObjectOfType<Missile>() != null;
+                return turned && shells && missiles && SoldiersManager.Instance.GetTeamSoldierCount(0) < soldiers;
+            }, 30);
+            Assert.Equal((true, true, true), (turned, shells, missiles));
+            Assert.True(SoldiersManager.Instance.GetTeamSoldierCount(0) < soldiers);
+            // He sends it back at the boss, which goes to phase 2 with its heavy cannon's upgrade, and is beaten.
             TouchGround(second.transform.position - new Vector3(0f, 0f, 16f));
-
-            server.RunUntil(() => GameObject.Find("CollectionCard(Clone)") != null);
+            HubJobTests.RunUntil(() => boss.Cannons[0].CannonType == BossMonoBehavior.BossPartCannonType.UpgradeA, 30);
+            Assert.Equal(BossMonoBehavior.BossPartCannonType.UpgradeA, boss.Cannons[0].CannonType);
+            HubJobTests.RunUntil(() => GameObject.Find("CollectionCard(Clone)") != null, 30);
             EngineLoop.RunSeconds(1f);
             DropInformation card = DropConfig.DropInformations[-1];
             GameObject.Find("CollectionCard(Clone)").SendMessage("OnPress", true);
@@ -704,6 +738,20 @@ public class BattleTests : EngineTest
             server.RunUntil(() => defender != null && attacker != null);
             Assert.Equal(NetworkPlayer.BossState.Destroyed, defender.BossStatus);
             Assert.Contains(SimpleJSON.JSON.Parse(attacker.CollectionRawData)[card.ItemId]["unlocked"].Childs, c => c["id"].AsInt == card.CardID);
+
+            // A next attack on him comes without the destroyed boss.
+            Application.LoadLevel("LevelAttack");
+            EngineLoop.Run(1);
+            attack = HubJobTests.AttackScene("Defender");
+            server.RunUntil(() => attack.Started);
+            Assert.Null(LevelAttack.PlayerToAttack.SaveBossData);
+            EngineLoop.RunSeconds(10);
+            GameObject.Find("ButtonAttack").SendMessage("OnPress", true);
+            server.RunUntil(() => Application.loadedLevelName == "VersusScene");
+            BuildCapturePoint(new Vector3(0f, 0f, 8f), "Def", new Vector3(0f, 0f, 50f));
+            BuildBattleScene(new Vector3(0f, 0f, -20f));
+            EngineLoop.RunSeconds(3f);
+            Assert.Equal(ClassicGameplay.BossModeState.None, ClassicGameplay.BossModeActive);
         }
     }
 

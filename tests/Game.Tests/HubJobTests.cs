@@ -344,7 +344,7 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>The hub's workshop prefab, with the parts its tutorial reads.</summary>
-    private static GameObject BossWorkshop()
+    internal static GameObject BossWorkshop()
     {
         BossWorkShopRoot workshop = MetaJobTests.Workshop();
         GameObject go = workshop.gameObject;
@@ -1052,7 +1052,7 @@ public class HubJobTests : EngineTest, IDisposable
     /// Runs frames, each followed by a short pause for the server's answers, until done (at most the given game seconds);
     /// the player taps away the news that the hub shows on entry.
     /// </summary>
-    private static void RunUntil(Func<bool> done, float seconds)
+    internal static void RunUntil(Func<bool> done, float seconds)
     {
         float end = Time.time + seconds;
         while (!done() && Time.time < end)
@@ -1098,7 +1098,7 @@ public class HubJobTests : EngineTest, IDisposable
     /// <summary>
     /// The hub scene (CreationMap) with the scenes it loads (MacroCommon, TechTree), as they wire it.
     /// </summary>
-    private static LevelCreation Hub(GameObject workshopPrefab = null)
+    internal static LevelCreation Hub(GameObject workshopPrefab = null)
     {
         // The calls that made the player's earlier state are answered (in order) before the scene opens.
         bool answered = false;
