@@ -445,10 +445,11 @@ public class MetaJobTests : EngineTest, System.IDisposable
     }
 
     /// <summary>
-    /// Job 17: the workshop opens on the player's saved boss, built from its part prefabs; a short
-    /// slot does not offer the cannon of the other one; an owned cannon swapped in is stored on the
-    /// server at once, an unowned decoration is priced and kept out of the saved boss; the boss comes
-    /// back from the server with its parts, and the test fight brings it down in the boss level.
+    /// Job 17: the workshop, opened from the hub's button, opens on the player's saved boss, built
+    /// from its part prefabs; a short slot does not offer the cannon of the other one; an owned
+    /// cannon swapped in is stored on the server at once, an unowned decoration is priced and kept
+    /// out of the saved boss; the boss comes back from the server with its parts (another player gets
+    /// none while it is not activated), and the test fight brings it down in the boss level.
     /// </summary>
     [Fact]
     public void WorkshopSavesOwnedModulesToTheServerAndKeepsUnownedOnesOut()
@@ -458,18 +459,28 @@ public class MetaJobTests : EngineTest, System.IDisposable
             Succes();
             server.Player("Builder", 1, () =>
             {
+                // Past the boss tutorial, through the game's calls.
+                Online.Update(("tutorial_step", 50));
+                Online.SetData("ToolTipsId", 0);
+                NetworkWrapper.Instance.BossVictory(null);
+                Online.SetData("BossTutoStep", 5);
                 NetworkWrapper.Instance.UpdateBoss(Online.Node("definition", "{\"Leg\":{\"ID\":800},\"Long\":{\"ID\":900},\"Cannon0\":{\"ID\":850},\"Cannon1\":{\"ID\":851},\"BackDeco\":{\"ID\":860}}"));
                 foreach (string card in new[] { "800", "821", "850", "851" })
                 {
                     NetworkWrapper.Instance.CollectCard(card, 0);
                 }
             });
-            Collection().Initialise(GameTools.Player.CollectionRawData);
+            // The translations that the Splash scene left; the hub, whose workshop button opens the workshop.
+            SplashTests.Localisation();
             new GameObject("ShopInfos").AddComponent<ShopInfo>();
             server.RunUntil(() => ShopInfo.Instance.IsReady);
-            BossWorkShopRoot workshop = Workshop();
-            workshop.OnOpenWorkshop();
-            EngineLoop.Run(2);
+            LevelCreation hub = HubJobTests.Hub(HubJobTests.BossWorkshop());
+            BossTuto tuto = HubJobTests.BossTutoButtons(hub);
+            HubJobTests.RunUntil(() => hub.AnimationEnded && !tuto.WorkshopButton.GetComponent<BossWorkshopButton>().Lock.activeSelf, 30);
+            tuto.WorkshopButton.SendMessage("OnPress", true);
+            server.RunUntil(() => GameObject.Find("BossWorkshop(Clone)") != null);
+            BossWorkShopRoot workshop = GameObject.Find("BossWorkshop(Clone)").GetComponent<BossWorkShopRoot>();
+            EngineLoop.RunSeconds(2f);
             Assert.Equal("5", workshop.ActivatePriceLabel.text);
             BossGenericMonoBehavior boss = GameObject.FindWithTag("BossRender").GetComponentInChildren<BossGenericMonoBehavior>();
             Assert.Equal("CaterpillarTracks(Clone)", boss.Legs.name);
@@ -499,6 +510,11 @@ public class MetaJobTests : EngineTest, System.IDisposable
             Assert.Equal("BossGeneric/Deco_back/BackDeco_01", stored.SaveBossData.BackDeco.PrefabPath);
             Assert.Equal(0, stored.SaveBossData.FrontDeco.Id);
             Assert.Equal(821, GameTools.Player.SaveBossData.Cannon1.Id);
+            // Another player's view of him, as an attack gets it, holds no boss while it is not activated.
+            NetworkPlayer opponent = null;
+            NetworkWrapper.Instance.GetPlayer("Builder", (state, node) => opponent = new NetworkPlayer(node));
+            server.RunUntil(() => opponent != null);
+            Assert.Null(opponent.SaveBossData);
 
             workshop.TestBoss();
             new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
