@@ -325,6 +325,22 @@ public class HubJobTests : EngineTest, IDisposable
         // Each tip is stored by its own request, sent together, so the server may keep either one last.
         Assert.True(GameTools.Player.ToolTipsNeeded[(int)NetworkPlayer.ToolTips.BossSkillButton]);
         Assert.True(GameTools.Player.ToolTipsNeeded[(int)NetworkPlayer.ToolTips.BossUltimateButton]);
+
+        // The next session: the workshop, opened from the hub's button, activates the walkthrough's boss, whose
+        // modules the player owns.
+        Application.LoadLevel("CreationMap");
+        EngineLoop.Run(1);
+        GameTools.Player = Stored();
+        hub = Hub(BossWorkshop());
+        tuto = BossTutoButtons(hub);
+        RunUntil(() => hub.AnimationEnded && !tuto.WorkshopButton.GetComponent<BossWorkshopButton>().Lock.activeSelf, 30);
+        tuto.WorkshopButton.SendMessage("OnPress", true);
+        RunUntil(() => GameObject.Find("BossWorkshop(Clone)") != null, 10);
+        workshop = GameObject.Find("BossWorkshop(Clone)").GetComponent<BossWorkShopRoot>();
+        RunUntil(() => false, 2);
+        workshop.ButtonActivate.SendMessage("OnPress", true);
+        RunUntil(() => Stored().BossStatus == NetworkPlayer.BossState.Active, 10);
+        Assert.Equal(NetworkPlayer.BossState.Active, Stored().BossStatus);
     }
 
     /// <summary>The hub's map tutorial with the buttons it locks and unlocks.</summary>
