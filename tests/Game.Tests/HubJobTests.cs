@@ -327,6 +327,22 @@ public class HubJobTests : EngineTest, IDisposable
         // Each tip is stored by its own request, sent together, so the server may keep either one last.
         Assert.True(GameTools.Player.ToolTipsNeeded[(int)NetworkPlayer.ToolTips.BossSkillButton]);
         Assert.True(GameTools.Player.ToolTipsNeeded[(int)NetworkPlayer.ToolTips.BossUltimateButton]);
+
+        // The next session: the workshop, opened from the hub's button, activates the walkthrough's boss, whose
+        // modules the player owns.
+        Application.LoadLevel("CreationMap");
+        EngineLoop.Run(1);
+        GameTools.Player = Stored();
+        hub = Hub(BossWorkshop());
+        tuto = BossTutoButtons(hub);
+        RunUntil(() => hub.AnimationEnded && !tuto.WorkshopButton.GetComponent<BossWorkshopButton>().Lock.activeSelf, 30);
+        tuto.WorkshopButton.SendMessage("OnPress", true);
+        RunUntil(() => GameObject.Find("BossWorkshop(Clone)") != null, 10);
+        workshop = GameObject.Find("BossWorkshop(Clone)").GetComponent<BossWorkShopRoot>();
+        RunUntil(() => false, 2);
+        workshop.ButtonActivate.SendMessage("OnPress", true);
+        RunUntil(() => Stored().BossStatus == NetworkPlayer.BossState.Active, 10);
+        Assert.Equal(NetworkPlayer.BossState.Active, Stored().BossStatus);
     }
 
     /// <summary>
@@ -457,7 +473,7 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>The hub's workshop prefab, with the parts its tutorial reads.</summary>
-    private static GameObject BossWorkshop()
+    internal static GameObject BossWorkshop()
     {
         BossWorkShopRoot workshop = MetaJobTests.Workshop();
         GameObject go = workshop.gameObject;
@@ -1257,7 +1273,7 @@ public class HubJobTests : EngineTest, IDisposable
     /// Runs frames, each followed by a short pause for the server's answers, until done (at most the given game seconds);
     /// the player taps away the news that the hub shows on entry.
     /// </summary>
-    private static void RunUntil(Func<bool> done, float seconds)
+    internal static void RunUntil(Func<bool> done, float seconds)
     {
         float end = Time.time + seconds;
         while (!done() && Time.time < end)
@@ -1305,7 +1321,7 @@ public class HubJobTests : EngineTest, IDisposable
     /// <summary>
     /// The hub scene (CreationMap) with the scenes it loads (MacroCommon, TechTree), as they wire it.
     /// </summary>
-    private static LevelCreation Hub(GameObject workshopPrefab = null)
+    internal static LevelCreation Hub(GameObject workshopPrefab = null)
     {
         // The calls that made the player's earlier state are answered (in order) before the scene opens.
         bool answered = false;
