@@ -4,6 +4,12 @@ using Xunit;
 
 public class PurchaseTests : EngineTest
 {
+    /// <summary>The shop opens from a hub with no menu open, whatever the menus of an earlier test's hub left.</summary>
+    public PurchaseTests()
+    {
+        LevelCreationSubMenus.MenuActivated = false;
+    }
+
     /// <summary>
     /// Job 14: the shop's catalogue read from the server and the shop opened from the hub (a second
     /// tap refused while it is open); a gold-priced pack's tile tapped, the pack is bought and its price
