@@ -152,6 +152,11 @@ public class BattleTests : EngineTest
         powerUps.SetActive(false);
         powerUps.AddComponent<PowerUpsManager>().PowerUps = new List<PowerUpsManager.PowerUpsInfos>();
         powerUps.SetActive(true);
+        // The units' events (animations and sounds played by name), none of which the jobs need.
+        GameObject unitEvents = new GameObject("UnitEventsManager");
+        unitEvents.SetActive(false);
+        unitEvents.AddComponent<UnitEventsManager>().Events = new List<UnitEventInfos>();
+        unitEvents.SetActive(true);
         new GameObject("SoldiersManager").AddComponent<SoldiersManager>();
         // The sprite indexes are cached statically per atlas; the new atlas starts empty.
         Soldier.s_textureIndexes = null;
@@ -814,9 +819,9 @@ public class BattleTests : EngineTest
     /// <summary>
     /// Jobs 09 and 10, defences and mercenaries: the defender's area holds each kind of defence; on the attack map the
     /// attacker taps the mercenary he owns, validates it and launches the attack. In the battle each defence is made at
-    /// its tile; the mercenary joins the squad and corks the turret (its AI is reset and it waits, corked); the
-    /// player's move wakes the canon, the bunker and the sniper, which fire on the squad with the hive's helicopters,
-    /// until it is lost.
+    /// its tile; the mercenary joins the squad and corks the turret (its AI is reset and it waits, corked); the hive's
+    /// helicopters and the turtles come at the squad; the player's move wakes the canon, the bunker and the sniper; the
+    /// turtles open their doors and fire, the helicopters' bombs land, until the squad is lost.
     /// </summary>
     [Fact]
     public void MercenaryChosenOnTheAttackMapCorksTheTurretAndEachDefenceFightsUntilDefeat()
@@ -872,10 +877,11 @@ public class BattleTests : EngineTest
             Assert.Equal(new[] { CommonLoader.SpecialItem.Turret, CommonLoader.SpecialItem.Canon, CommonLoader.SpecialItem.Bunker, CommonLoader.SpecialItem.Sniper, CommonLoader.SpecialItem.Ruche, CommonLoader.SpecialItem.Turtle, CommonLoader.SpecialItem.Soldiers },
                 System.Array.ConvertAll(CommonLoader.ItemInfos, i => i == null ? CommonLoader.SpecialItem.None : i.MicroItem)[..7]);
 
-            // The battle: the squad starts at the origin, the turret 16 away, the other defences further.
+            // The battle: the squad starts at the origin, the turret 16 away, the hive and the turtles behind, in reach of it,
+            // the other defences further.
             Mercenaries();
             BuildBattleScene(Vector3.zero, new Vector3(16f, 0f, 0f), new Vector3(-25f, 0f, 20f), new Vector3(25f, 0f, 40f), new Vector3(0f, 0f, 70f),
-                new Vector3(30f, 0f, 60f), new Vector3(-40f, 0f, 110f), new Vector3(-60f, 0f, 100f));
+                new Vector3(10f, 0f, -25f), new Vector3(-20f, 0f, -50f), new Vector3(-60f, 0f, 100f));
             new GameObject("TargetCanon_1_0").transform.position = new Vector3(0f, 0f, 20f);
             EngineLoop.RunSeconds(0.5f);
             Squad squad = SoldiersManager.Instance.GetSquad(0, 0);
@@ -887,8 +893,8 @@ public class BattleTests : EngineTest
             Assert.Equal("Disabled", turret.State);
 
             // The player's move wakes the canon, which opens fire along its column, the bunker, which lets out a squad
-            // following him, and the sniper, whose lasers take aim at the squad; the hive's helicopters take off.
-            TouchGround(new Vector3(0f, 0f, 25f));
+            // following him, and the sniper, whose lasers take aim at the squad; the hive's helicopters are out.
+            TouchGround(new Vector3(-20f, 0f, -20f));
             System.Func<List<Squad>> enemies = SoldiersManager.Instance.GetSquadEnemies;
             server.RunUntil(() => !enemies().Find(s => s.FirstUnit is Canon).DisableShoot && enemies().Exists(s => s.FirstUnit is HeliPigment)
                 && System.Array.Exists(Object.FindObjectsOfType<SniperLaser>(), l => l.State == SniperLaser.SniperLaserState.Attack));
@@ -896,9 +902,15 @@ public class BattleTests : EngineTest
             Assert.Equal(2, enemies().FindAll(s => s.FirstUnit is HeliPigment).Count);
             Assert.Equal(4, enemies().Find(s => s.FirstUnit is Turtle).Count);
 
-            // The squad is lost, the canon's balls among what killed it.
+            // The turtles come near it, stop, open their doors and fire (the shell bumps); the hive's bombs land (a bomb
+            // on the ground blinks).
+            Squad turtles = enemies().Find(s => s.FirstUnit is Turtle);
+            server.RunUntil(() => turtles.Units.Exists(u => ((Turtle)u).IsOpenDoor && u.GameObject.transform.Find("TW_Tortue").GetComponent<TweenScale>() != null)
+                && System.Array.Exists(Object.FindObjectsOfType<ShellFieldBehavior>(), b => b.enabled));
+
+            // The squad is lost, the turtles among what killed it.
             server.RunUntil(() => ClassicGameplay.Instance.State == ClassicGameplay.GameState.GameOver);
-            Assert.Contains(GameHistoriesManager.Instance.GetCurentHistory().Actions, a => a.ActionType == GameAction.GameActionType.LoseSoldierFromItem && a.Value2 == 1);
+            Assert.Contains(GameHistoriesManager.Instance.GetCurentHistory().Actions, a => a.ActionType == GameAction.GameActionType.LoseSoldierFromItem && a.Value2 == 5);
             Assert.False(ScoringLevel.Win);
         }
         finally
