@@ -900,11 +900,11 @@ public class BattleTests : EngineTest
                 && System.Array.Exists(Object.FindObjectsOfType<SniperLaser>(), l => l.State == SniperLaser.SniperLaserState.Attack));
             Assert.Contains(enemies(), s => s.FollowerSquad && s.MacroItemInformations.MacroTileIndex == 2);
             Assert.Equal(2, enemies().FindAll(s => s.FirstUnit is HeliPigment).Count);
-            Assert.Equal(4, enemies().Find(s => s.FirstUnit is Turtle).Count);
+            Squad turtles = enemies().Find(s => s.FirstUnit is Turtle);
+            Assert.Equal(4, turtles.Count);
 
             // The turtles come near it, stop, open their doors and fire (the shell bumps); the hive's bombs land (a bomb
             // on the ground blinks).
-            Squad turtles = enemies().Find(s => s.FirstUnit is Turtle);
             server.RunUntil(() => turtles.Units.Exists(u => ((Turtle)u).IsOpenDoor && u.GameObject.transform.Find("TW_Tortue").GetComponent<TweenScale>() != null)
                 && System.Array.Exists(Object.FindObjectsOfType<ShellFieldBehavior>(), b => b.enabled));
 
