@@ -1075,10 +1075,11 @@ public class HubJobTests : EngineTest, IDisposable
     {
         if (defender != null)
         {
-            NetworkPlayer opponent = null;
+            NetworkPlayer opponent = null, player = null;
             NetworkWrapper.Instance.GetPlayer(defender, (state, node) => opponent = new NetworkPlayer(node));
-            NetworkWrapper.Instance.PullPlayer(GameTools.GetPlayerPseudo(), GameTools.GetPlayerHash(), (state, node) => GameTools.Player = new NetworkPlayer(GameTools.GetPlayerPseudo(), node));
-            RunUntil(() => opponent != null && GameTools.Player != null, 10);
+            NetworkWrapper.Instance.PullPlayer(GameTools.GetPlayerPseudo(), GameTools.GetPlayerHash(), (state, node) => player = new NetworkPlayer(GameTools.GetPlayerPseudo(), node));
+            RunUntil(() => opponent != null && player != null, 10);
+            GameTools.Player = player;
             LevelAttack.PlayerToAttack = opponent;
             LevelAttack.StartNewAttack();
         }
