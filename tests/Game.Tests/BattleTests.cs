@@ -673,12 +673,8 @@ public class BattleTests : EngineTest
             new GameObject("ShopInfos").AddComponent<ShopInfo>();
             server.RunUntil(() => ShopInfo.Instance.IsReady);
             LevelCreation hub = HubJobTests.Hub(HubJobTests.BossWorkshop());
-            BossTuto tuto = HubJobTests.BossTutoButtons(hub);
-            // The player taps away the news the hub shows on entry.
-            HubJobTests.RunUntil(() => hub.AnimationEnded && !tuto.WorkshopButton.GetComponent<BossWorkshopButton>().Lock.activeSelf, 30);
-            tuto.WorkshopButton.SendMessage("OnPress", true);
-            server.RunUntil(() => GameObject.Find("BossWorkshop(Clone)") != null);
-            BossWorkShopRoot workshop = GameObject.Find("BossWorkshop(Clone)").GetComponent<BossWorkShopRoot>();
+            // The player taps away the news the hub shows on entry, then the workshop's button.
+            BossWorkShopRoot workshop = HubJobTests.OpenWorkshop(hub, HubJobTests.BossTutoButtons(hub));
             // The workshop slides in, then opens on the saved boss.
             EngineLoop.RunSeconds(2f);
             workshop.ModuleRoot.ShortModuleLeft.OnClic();

@@ -335,10 +335,7 @@ public class HubJobTests : EngineTest, IDisposable
         GameTools.Player = Stored();
         hub = Hub(BossWorkshop());
         tuto = BossTutoButtons(hub);
-        RunUntil(() => hub.AnimationEnded && !tuto.WorkshopButton.GetComponent<BossWorkshopButton>().Lock.activeSelf, 30);
-        tuto.WorkshopButton.SendMessage("OnPress", true);
-        RunUntil(() => GameObject.Find("BossWorkshop(Clone)") != null, 10);
-        workshop = GameObject.Find("BossWorkshop(Clone)").GetComponent<BossWorkShopRoot>();
+        workshop = OpenWorkshop(hub, tuto);
         RunUntil(() => false, 2);
         workshop.ButtonActivate.SendMessage("OnPress", true);
         RunUntil(() => Stored().BossStatus == NetworkPlayer.BossState.Active, 10);
@@ -491,6 +488,15 @@ public class HubJobTests : EngineTest, IDisposable
         buttons.TestButton = Child(workshop.ButtonRoot, "Test").AddComponent<UIButton>();
         buttons.ActiveButton = Child(workshop.ButtonRoot, "Active").AddComponent<UIButton>();
         return go;
+    }
+
+    /// <summary>The player taps the hub's workshop button once the hub is idle and the button unlocked: the workshop it opens.</summary>
+    internal static BossWorkShopRoot OpenWorkshop(LevelCreation hub, BossTuto tuto)
+    {
+        RunUntil(() => hub.AnimationEnded && !tuto.WorkshopButton.GetComponent<BossWorkshopButton>().Lock.activeSelf, 30);
+        tuto.WorkshopButton.SendMessage("OnPress", true);
+        RunUntil(() => GameObject.Find("BossWorkshop(Clone)") != null, 10);
+        return GameObject.Find("BossWorkshop(Clone)").GetComponent<BossWorkShopRoot>();
     }
 
     /// <summary>

@@ -529,11 +529,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
             new GameObject("ShopInfos").AddComponent<ShopInfo>();
             server.RunUntil(() => ShopInfo.Instance.IsReady);
             LevelCreation hub = HubJobTests.Hub(HubJobTests.BossWorkshop());
-            BossTuto tuto = HubJobTests.BossTutoButtons(hub);
-            HubJobTests.RunUntil(() => hub.AnimationEnded && !tuto.WorkshopButton.GetComponent<BossWorkshopButton>().Lock.activeSelf, 30);
-            tuto.WorkshopButton.SendMessage("OnPress", true);
-            server.RunUntil(() => GameObject.Find("BossWorkshop(Clone)") != null);
-            BossWorkShopRoot workshop = GameObject.Find("BossWorkshop(Clone)").GetComponent<BossWorkShopRoot>();
+            BossWorkShopRoot workshop = HubJobTests.OpenWorkshop(hub, HubJobTests.BossTutoButtons(hub));
             EngineLoop.RunSeconds(2f);
             Assert.Equal("5", workshop.ActivatePriceLabel.text);
             BossGenericMonoBehavior boss = GameObject.FindWithTag("BossRender").GetComponentInChildren<BossGenericMonoBehavior>();
