@@ -92,6 +92,11 @@ public class UIMercenaryDropable : MonoBehaviour
         {
             MercenariesManager.MercenarySelected = -1;
         }
+        // Dropped off the soldier, the picked card is given back, so it can be dragged again.
+        if (!onSoldier && MercenarySelector.CurrentSelected != null)
+        {
+            MercenarySelector.CurrentSelected.UnSelect();
+        }
         Destroy(gameObject);
     }
 

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine (engine core): Input - no touch, key or button unless a test sets one
-// (SetTouches, SetKey, SetMouseButton, mousePosition); "down"/"up" are worked out frame by frame by EngineLoop.
+// (SetTouches, SetKey, SetMouseButton, mousePosition); "down"/"up" are worked out frame by frame by EngineLoop; the first
+// touch moves mousePosition along, as a device's default mouse simulation does.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -94,6 +95,10 @@ namespace UnityEngine
         public static void SetTouches(params Touch[] touches)
         {
             s_touches = touches ?? new Touch[0];
+            if (s_touches.Length > 0)
+            {
+                mousePosition = s_touches[0].position;
+            }
         }
 
         // ---- read by scripts ----

@@ -861,11 +861,31 @@ public class BattleTests : EngineTest
     }
 
     /// <summary>
+    /// The player's finger pressed at from (on pressed, if any), held, moved up and on to to, and lifted there.
+    /// </summary>
+    private static void Drag(GameObject pressed, Vector2 from, Vector2 to)
+    {
+        Input.SetTouches(new Touch { position = from, phase = TouchPhase.Began });
+        pressed?.SendMessage("OnPress", true);
+        EngineLoop.RunSeconds(0.2f);
+        foreach (Vector2 at in new[] { from + new Vector2(0f, 100f), to })
+        {
+            Input.SetTouches(new Touch { position = at, phase = TouchPhase.Moved });
+            EngineLoop.RunSeconds(0.2f);
+        }
+        Input.SetTouches(new Touch { position = to, phase = TouchPhase.Ended });
+        pressed?.SendMessage("OnPress", false);
+        EngineLoop.Step();
+        Input.SetTouches();
+    }
+
+    /// <summary>
     /// Jobs 09 and 10, defences and mercenaries: the defender's area holds each kind of defence; on the attack map the
-    /// attacker taps the mercenary he owns, validates it and launches the attack. In the battle each defence is made at
-    /// its tile; the mercenary joins the squad and corks the turret (its AI is reset and it waits, corked); the hive's
-    /// helicopters and the turtles come at the squad; the player's move wakes the canon, the bunker and the sniper; the
-    /// turtles open their doors and fire, the helicopters' bombs land, until the squad is lost.
+    /// attacker taps the mercenary he owns and validates it; with touches, he drags it off the paratrooper (undone), drops
+    /// its card away from him (nothing chosen), drags the card onto him (chosen) and launches the attack. In the battle
+    /// each defence is made at its tile; the mercenary joins the squad and corks the turret (its AI is reset and it waits,
+    /// corked); the hive's helicopters and the turtles come at the squad; the player's move wakes the canon, the bunker
+    /// and the sniper; the turtles open their doors and fire, the helicopters' bombs land, until the squad is lost.
     /// </summary>
     [Fact]
     public void MercenaryChosenOnTheAttackMapCorksTheTurretAndEachDefenceFightsUntilDefeat()
@@ -915,6 +935,21 @@ public class BattleTests : EngineTest
             EngineLoop.RunSeconds(1f);
             Assert.Equal("Crok", attack.MercenaryRoot.LabelTitle.text);
             attack.MercenaryRoot.ButtonValidate.SendMessage("OnClick");
+            Assert.Equal(13, MercenariesManager.MercenarySelected);
+
+            // Through touches, on the map's camera: the paratrooper pressed and dropped on a tile away from him, the choice
+            // is undone; the card dropped there chooses nothing; dragged onto the paratrooper, it chooses him.
+            new GameObject("Inputs").AddComponent<InputsMonoBehaviour>();
+            new GameObject("MercsRemoveDestination");
+            Camera.main.orthographic = true;
+            Camera.main.transform.position += new Vector3(0f, 0f, -10f);
+            Vector2 paratrooper = Camera.main.WorldToScreenPoint(attack.Soldier.transform.Find("Soldier").position);
+            Vector2 tile = Camera.main.WorldToScreenPoint(MacroLevelCommon.Instance.Areas[LevelAttack.CurrentMapToAttackSelected].GetTileMacro(0).transform.position);
+            Drag(null, paratrooper, tile);
+            Assert.Equal(-1, MercenariesManager.MercenarySelected);
+            Drag(card.gameObject, new Vector2(640f, 60f), tile);
+            Assert.Equal(-1, MercenariesManager.MercenarySelected);
+            Drag(card.gameObject, new Vector2(640f, 60f), paratrooper);
             Assert.Equal(13, MercenariesManager.MercenarySelected);
             GameObject.Find("ButtonAttack").SendMessage("OnPress", true);
             server.RunUntil(() => Application.loadedLevelName == "VersusScene");
