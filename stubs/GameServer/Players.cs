@@ -659,19 +659,28 @@ namespace GameServerStandIn
             return counts;
         }
 
+        /// <summary>The colour bonuses and support bonuses, as the client's enums (ColorWarState) name them, None aside.</summary>
+        static readonly string[] s_colourBonuses = { "AddGatling", "SuperNono", "BoostLoot", "VictoryXP", "VictoryGold", "AllMercenary", "MoreSoldiers", "MorePillaging", "CheapRetry", "LootGoldPlat", "StartWithPowerUp", "VictorySGivePrisms" };
+        static readonly string[] s_supportBonuses = { "MercLifeDoubled", "VictoryMore", "MercenaryDeathBlast", "PowerUpMore", "PointCapturedInvincibility", "PointCapturedPowerUp", "VictoryCrownDouble" };
+
         /// <summary>
         /// The season of this week (the games stored since Monday; it ends next Monday) and the ladders and colour ranking
         /// of last week's; the award of last season, until taken, for a player who attacked in it: the better his colour's
-        /// rank, the more rewards its wheel holds (maxlevel), and it stops on the last of them (id).
+        /// rank, the more rewards its wheel holds (maxlevel), and it stops on the last of them (id); the day's bonus and
+        /// support bonus (each list in turn, one a day) for the colour last in the season's points, until the day's end.
         /// </summary>
         JsonObject ColorWar(JsonObject player)
         {
             DateTime monday = Monday();
             JsonObject current = Season(monday, monday.AddDays(7));
             JsonObject last = Season(monday.AddDays(-7), monday);
+            int day = (int)(DateTime.Today - DateTime.UnixEpoch).TotalDays;
+            JsonObject colour = new JsonObject { ["id"] = current["ranking"].AsArray().Last().GetValue<int>() };
+            JsonObject bonus = new JsonObject { ["color"] = colour, ["bonus"] = new JsonObject { ["name"] = s_colourBonuses[day % s_colourBonuses.Length] }, ["date_end"] = Date(DateTime.Today.AddDays(1)) };
+            JsonObject support = new JsonObject { ["color"] = colour.DeepClone(), ["bonus"] = new JsonObject { ["name"] = s_supportBonuses[day % s_supportBonuses.Length] } };
             current.Remove("ranking");
             current["endtime"] = Date(monday.AddDays(7));
-            JsonObject answer = new JsonObject { ["last"] = new JsonObject { ["ladders"] = last["ladders"].DeepClone(), ["ranking"] = last["ranking"].DeepClone() }, ["current"] = current };
+            JsonObject answer = new JsonObject { ["last"] = new JsonObject { ["ladders"] = last["ladders"].DeepClone(), ["ranking"] = last["ranking"].DeepClone() }, ["current"] = current, ["color_bonus"] = bonus, ["color_support_bonus"] = support };
             if (Text(player, "award_taken") != Date(monday.AddDays(-7)) && Games(monday.AddDays(-7), monday).Any(g => Int(g, "attacker") == Int(player, "id")))
             {
                 int rewards = Colours - last["ranking"].AsArray().Select(c => c.GetValue<int>()).ToList().IndexOf(Int(player, "color"));

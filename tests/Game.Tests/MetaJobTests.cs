@@ -24,6 +24,8 @@ public class MetaJobTests : EngineTest, System.IDisposable
         ScoringLevel.MedalToAdd = 0;
         ScoringLevel.PrismToAdd = 0;
         LevelCreation.KeysToAdd = 0;
+        // Nor is the Colour War's bonus, kept by the game for the session.
+        ColorWarState.InitializeBonus();
         ((List<string>)typeof(CollectionManager).GetField("s_justUnlockedPart", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null))?.Clear();
     }
 
@@ -395,11 +397,6 @@ public class MetaJobTests : EngineTest, System.IDisposable
             bool stored = false;
             NetworkWrapper.Instance.StoreGame(new GameStoreDatas(true, GameTools.Player.ID, blue, new JSONClass(), string.Empty, 10, -10, new JSONClass()), (state, node) => stored = true);
             server.RunUntil(() => stored);
-            GameObject panelButton = new GameObject("ColorWarPanelButton");
-            panelButton.SetActive(false);
-            panelButton.AddComponent<ColorWarPanelButton>().Grey = Child(panelButton, "Grey");
-            panelButton.GetComponent<ColorWarPanelButton>().InfoPanel = Child(panelButton, "Info");
-            panelButton.SetActive(true);
             ColorwarContainer season = ColourWar();
             server.RunUntil(() => season.TimeEnd != default(System.DateTime));
             EngineLoop.Run(5);
@@ -428,9 +425,89 @@ public class MetaJobTests : EngineTest, System.IDisposable
         }
     }
 
-    /// <summary>The Colour War screen: score boxes and the six colours' paths, as the scene wires them.</summary>
+    /// <summary>
+    /// Job 19: the day's colour bonus and support bonus go to the colour last in the season's points (after a win of
+    /// Green's, colour 1, the last of the five at 0): the Colour War screen's roll stops on that colour and shows the bonus with the time left
+    /// in the day to its player, whose attack map then offers both bonuses; a player of another colour gets neither.
+    /// </summary>
+    [Fact]
+    public void ColourWarBonusReachesThePlayerOfItsColourOnly()
+    {
+        using (Online server = new Online())
+        {
+            Succes();
+            Online.StoreGame("Green", "Blue", true, 10, -10, "{}", string.Empty, server.RunUntil);
+            ColorWarBonusRoll Roll(string name, int colour)
+            {
+                // The gatling bonus asks for the item 02 owned (its three cards).
+                server.Player(name, colour, () =>
+                {
+                    Online.SetData("TutoGDC", 1);
+                    Online.Update(("tutorial_step", 50));
+                    for (int card = 0; card < 3; card++)
+                    {
+                        NetworkWrapper.Instance.CollectCard("02", card);
+                    }
+                });
+                Collection().Initialise(GameTools.Player.CollectionRawData);
+                ColorwarContainer season = ColourWar();
+                server.RunUntil(() => season.BonusRoll.activeSelf);
+                EngineLoop.RunSeconds(20f);
+                return season.ColorWarBonusRoll;
+            }
+            LevelAttack AttackMap()
+            {
+                Application.LoadLevel("LevelAttack");
+                EngineLoop.Run(1);
+                // The scene's mercenaries: the gatling.
+                GameObject mercenaries = new GameObject("MercenariesManager");
+                mercenaries.SetActive(false);
+                mercenaries.AddComponent<MercenariesManager>().Mercenaries = new List<MercenariesManager.MercenaryInfos> { new MercenariesManager.MercenaryInfos { Index = 2, Name = "Gatling" } };
+                mercenaries.SetActive(true);
+                LevelAttack attack = HubJobTests.AttackScene("Green");
+                attack.BonusCWButton.SetActive(false);
+                GameObject parent = Child(attack.BonusCWButton, "Parent");
+                Child(parent, "BG_Color").AddComponent<UISprite>();
+                attack.Bonus1Button = Child(parent, "Bonus1").transform;
+                attack.Bonus2Button = Child(parent, "Bonus2").transform;
+                Child(attack.Bonus1Button.gameObject, "Bonus_Img").AddComponent<UISprite>();
+                Child(attack.Bonus2Button.gameObject, "Bonus_Img").AddComponent<UISprite>();
+                server.RunUntil(() => attack.Started);
+                EngineLoop.RunSeconds(5f);
+                return attack;
+            }
+
+            ColorWarBonusRoll roll = Roll("Last", 5);
+            ColorWarBonusInformations bonus = ColorWarState.CurrentBonus;
+            Assert.NotEqual(ColorWarState.ColorWarBonus.None, bonus.BonusType);
+            Assert.Equal(bonus.Description, roll.LabelDescription.text);
+            Assert.Equal(new[] { false, false, false, false, false, true }, System.Array.ConvertAll(roll.ColorOutlines, o => o.activeSelf));
+            System.TimeSpan left = System.DateTime.Today.AddDays(1) - System.DateTime.Now - System.TimeSpan.Parse(roll.LabelTimer.text);
+            Assert.InRange(left.TotalMinutes, 0, 2);
+            Assert.True(ColorWarState.HasSupportBonus());
+            LevelAttack attack = AttackMap();
+            Assert.True(attack.BonusCWButton.activeSelf);
+            Assert.Equal(bonus.SpriteName, attack.Bonus1Button.Find("Bonus_Img").GetComponent<UISprite>().spriteName);
+            Assert.Equal(ColorWarState.GetSupportBonus().SpriteName, attack.Bonus2Button.Find("Bonus_Img").GetComponent<UISprite>().spriteName);
+
+            Roll("Other", 2);
+            Assert.Equal(ColorWarState.ColorWarBonus.None, ColorWarState.CurrentBonus.BonusType);
+            Assert.False(ColorWarState.HasSupportBonus());
+            Assert.False(AttackMap().BonusCWButton.activeSelf);
+        }
+    }
+
+    /// <summary>
+    /// The Colour War screen, as the scene wires it: its panel button, score boxes, the six colours' paths and the bonus
+    /// roll, which holds each bonus's and support bonus's description and picture (named here after the bonus).
+    /// </summary>
     private static ColorwarContainer ColourWar()
     {
+        GameObject panelButton = new GameObject("ColorWarPanelButton");
+        panelButton.SetActive(false);
+        panelButton.AddComponent<ColorWarPanelButton>().Grey = Child(panelButton, "Grey");
+        panelButton.GetComponent<ColorWarPanelButton>().InfoPanel = Child(panelButton, "Info");
+        panelButton.SetActive(true);
         GameObject go = new GameObject("ColorWar");
         go.SetActive(false);
         ColorwarContainer season = go.AddComponent<ColorwarContainer>();
@@ -474,6 +551,34 @@ public class MetaJobTests : EngineTest, System.IDisposable
                 }
                 root.HexaProgression.Add(progression);
             }
+        }
+        season.BonusRoll = Child(go, "BonusRoll");
+        season.BonusRoll.AddComponent<UIPanel>();
+        season.BonusRoll.AddComponent<BoxCollider>();
+        ColorWarBonusRoll roll = season.ColorWarBonusRoll = season.BonusRoll.AddComponent<ColorWarBonusRoll>();
+        roll.ScreenCenter = Child(go, "Center").transform;
+        roll.WindowText = Child(season.BonusRoll, "Window");
+        roll.Counter = Child(season.BonusRoll, "Counter");
+        roll.ColorOutlines = new GameObject[6];
+        for (int colour = 0; colour < 6; colour++)
+        {
+            roll.ColorOutlines[colour] = Child(season.BonusRoll, "Outline" + colour);
+            roll.ColorOutlines[colour].SetActive(false);
+        }
+        roll.SpriteGift = Child(season.BonusRoll, "Gift").AddComponent<UISprite>();
+        roll.SpriteGiftColor = Child(season.BonusRoll, "GiftColor").AddComponent<UISprite>();
+        roll.LabelDescription = Child(season.BonusRoll, "Description").AddComponent<UILabel>();
+        roll.LabelTimer = Child(season.BonusRoll, "Timer").AddComponent<UILabel>();
+        roll.BackgroundGrey = Child(season.BonusRoll, "Grey").AddComponent<UISprite>();
+        roll.BonusInformations = new List<ColorWarBonusInformations>();
+        foreach (ColorWarState.ColorWarBonus bonus in System.Enum.GetValues(typeof(ColorWarState.ColorWarBonus)))
+        {
+            roll.BonusInformations.Add(new ColorWarBonusInformations { BonusType = bonus, Description = bonus + " description", SpriteName = bonus.ToString() });
+        }
+        roll.SupportBonusInformations = new List<ColorWarBonusSupportInformations>();
+        foreach (ColorWarState.ColorWarBonusSupport bonus in System.Enum.GetValues(typeof(ColorWarState.ColorWarBonusSupport)))
+        {
+            roll.SupportBonusInformations.Add(new ColorWarBonusSupportInformations { BonusType = bonus, Description = bonus + " description", SpriteName = bonus.ToString() });
         }
         go.SetActive(true);
         return season;
