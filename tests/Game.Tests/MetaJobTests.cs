@@ -427,8 +427,9 @@ public class MetaJobTests : EngineTest, System.IDisposable
 
     /// <summary>
     /// Job 19: the day's colour bonus and support bonus go to the colour last in the season's points (after a win of
-    /// Green's, colour 1, the last of the five at 0): the Colour War screen's roll stops on that colour and shows the bonus with the time left
-    /// in the day to its player, whose attack map then offers both bonuses; a player of another colour gets neither.
+    /// Green's, colour 1: colour 5, the last of the five still at 0): the Colour War screen's roll stops on that colour
+    /// and shows the bonus with the time left in the day to its player, whose attack map then offers both bonuses; a
+    /// player of another colour gets neither.
     /// </summary>
     [Fact]
     public void ColourWarBonusReachesThePlayerOfItsColourOnly()
