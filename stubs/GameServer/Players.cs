@@ -479,10 +479,16 @@ namespace GameServerStandIn
             {
                 string id = Int(module, "ID").ToString();
                 AddCard(player, id, 0, true);
-                JsonArray upgrades = Obj(Obj(player, "collection"), id)["upgrade"].AsArray();
-                if (Int(module, "Upgrade") > 0 && !upgrades.Any(u => u.GetValue<int>() == Int(module, "Upgrade")))
-                    upgrades.Add(Int(module, "Upgrade"));
+                AddUpgrade(player, id, Int(module, "Upgrade"));
             }
+        }
+
+        /// <summary>An upgrade of a boss module that the player holds, in the module's "upgrade" list (once).</summary>
+        public static void AddUpgrade(JsonObject player, string itemId, int upgrade)
+        {
+            JsonArray upgrades = Obj(Obj(player, "collection"), itemId)["upgrade"] as JsonArray;
+            if (upgrades != null && upgrade > 0 && !upgrades.Any(u => u.GetValue<int>() == upgrade))
+                upgrades.Add(upgrade);
         }
 
         /// <summary>A beaten boss's gold card, added to the collection at once (the client asks no GetCard for its first boss card).</summary>
@@ -500,7 +506,7 @@ namespace GameServerStandIn
             if (Int(player, "hard_currency") < price)
                 return Reply.Status(602, new JsonObject { ["reason"] = "PAIDFAILED" });
             player["hard_currency"] = Int(player, "hard_currency") - price;
-            cards.ForEach(c => AddCard(player, Text(c, "item_id"), Int(c, "card_id"), true));
+            Shop.Unlock(player, cards);
             return Reply.Ok(new JsonObject());
         }
 

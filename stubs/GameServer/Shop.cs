@@ -4,7 +4,10 @@
 // is paid only when billing's receipt comes back (Shop/MobileValidateOrder) and a test's own call
 // (TestOnlyMarkReceiptPaid) marked that receipt paid; every other receipt is refused. The cards that packs, the free
 // pack (catalogue.json's free_pack), attacks and bosses drop are catalogue.json's cards; a collection item bought
-// whole (Player/UnlockItem) costs the cards it gives at catalogue.json's card_prices.
+// whole (Player/UnlockItem) costs the cards it gives at catalogue.json's card_prices. The item cards' category lists an
+// article for each rarity of each item's cards, at that price, and for each upgrade of each boss module, at
+// catalogue.json's upgrade_prices; its keys and the articles' begin with the client's own prefix, taken from the
+// category key that the client asks for.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,6 +24,9 @@ namespace GameServerStandIn
         readonly List<JsonObject> m_cards;
         readonly JsonObject m_freePack;
         readonly JsonObject m_cardPrices;
+        /// <summary>The item cards' category key, after the client's prefix; the first id of its articles.</summary>
+        const string ItemCards = "ITEMCARDS";
+        const int FirstItemCardArticle = 1000;
         readonly HashSet<string> m_paidReceipts = new HashSet<string>();
         readonly Dictionary<string, JsonObject> m_keys = new Dictionary<string, JsonObject>();
         readonly List<JsonObject> m_orders = new List<JsonObject>();
@@ -34,6 +40,22 @@ namespace GameServerStandIn
             m_cards = catalogue["cards"].AsArray().Select(c => c.AsObject()).ToList();
             m_freePack = catalogue["free_pack"].AsObject();
             m_cardPrices = catalogue["card_prices"].AsObject();
+            JsonArray upgradePrices = catalogue["upgrade_prices"].AsArray();
+            foreach (IGrouping<string, JsonObject> rarity in m_cards.GroupBy(c => Players.Text(c, "item_id") + "_" + (Array.IndexOf(Rarities, Players.Text(c, "rarity")) + 1)))
+            {
+                JsonObject card = rarity.First();
+                string item = Players.Text(card, "item_id");
+                ItemCardArticle(rarity.Key, Price(new List<JsonObject> { card }), new JsonObject { ["type"] = "CARD", ["item_id"] = item, ["rarity"] = Players.Text(card, "rarity") });
+                for (int upgrade = 1; card["module"] != null && upgrade <= upgradePrices.Count; upgrade++)
+                    ItemCardArticle("UPGRADE_" + item + "_" + upgrade, upgradePrices[upgrade - 1].GetValue<int>(), new JsonObject { ["type"] = "UPGRADE", ["item_id"] = item, ["upgrade"] = upgrade });
+            }
+        }
+
+        /// <summary>An article of the item cards' category, in prisms, its key without the client's prefix.</summary>
+        void ItemCardArticle(string key, int price, JsonObject reference)
+        {
+            reference["quantity"] = 1;
+            m_articles.Add(new JsonObject { ["id"] = FirstItemCardArticle + m_articles.Count(a => Players.Text(a, "category_key") == ItemCards), ["category_key"] = ItemCards, ["key"] = key, ["currency"] = "PRI", ["price"] = price, ["references"] = new JsonArray(reference) });
         }
 
         /// <summary>The card rarities of the catalogue, from the lowest (the client's rarity order).</summary>
@@ -56,7 +78,7 @@ namespace GameServerStandIn
             calls["Player/CreateApiKey"] = CreateApiKey;
             calls["Shop/CategoriesList"] = q => Keyed(q, p => new Reply { Body = m_categories.DeepClone() });
             calls["Shop/ArticlesListByCategory"] = q => Keyed(q, p => List(a => Players.Int(a, "category_id") == Players.Int(q, "category_id")));
-            calls["Shop/ArticlesListByCategoryKey"] = q => Keyed(q, p => List(a => Players.Text(a, "category_key") == Players.Text(q, "key")));
+            calls["Shop/ArticlesListByCategoryKey"] = q => Keyed(q, p => ListByKey(Players.Text(q, "key")));
             calls["Shop/ArticlesListByIds"] = q => Keyed(q, p => List(a => Ids(q).Contains(Players.Int(a, "id"))));
             calls["Shop/Buy"] = q => Keyed(q, p => Buy(p, q));
             calls["Shop/MobileValidateOrder"] = q => Validate(q);
@@ -83,6 +105,16 @@ namespace GameServerStandIn
         Reply List(Func<JsonObject, bool> filter)
         {
             return new Reply { Body = new JsonArray(m_articles.Where(filter).Select(a => a.DeepClone()).ToArray()) };
+        }
+
+        /// <summary>The articles of a category key, which begins with the client's prefix: their keys listed under it.</summary>
+        Reply ListByKey(string key)
+        {
+            string prefix = key.Substring(0, key.LastIndexOf('_') + 1);
+            Reply reply = List(a => a["category_key"] != null && prefix + Players.Text(a, "category_key") == key);
+            foreach (JsonNode article in reply.Body.AsArray())
+                article["key"] = prefix + Players.Text(article.AsObject(), "key");
+            return reply;
         }
 
         static HashSet<int> Ids(JsonObject q)
@@ -178,6 +210,14 @@ namespace GameServerStandIn
                         for (int i = 0; i < amount; i++)
                             drop.Add(GiveCard(player, key));
                     }
+                    else if (type == "CARD")
+                    {
+                        Unlock(player, MissingCards(player, Players.Text(reference.AsObject(), "item_id")).Where(c => Players.Text(c, "rarity") == Players.Text(reference.AsObject(), "rarity")).Take(amount).ToList());
+                    }
+                    else if (type == "UPGRADE")
+                    {
+                        Players.AddUpgrade(player, Players.Text(reference.AsObject(), "item_id"), Players.Int(reference.AsObject(), "upgrade"));
+                    }
                     else if (type == "TACTILWARSXP")
                     {
                         player["xp"] = Players.Int(player, "xp") + amount * 200;
@@ -210,6 +250,12 @@ namespace GameServerStandIn
         public int Price(List<JsonObject> cards)
         {
             return cards.Sum(c => Players.Int(m_cardPrices, Players.Text(c, "rarity")));
+        }
+
+        /// <summary>Cards that the player lacks, his and collected: an item bought whole, or a card bought.</summary>
+        public static void Unlock(JsonObject player, List<JsonObject> cards)
+        {
+            cards.ForEach(c => Players.AddCard(player, Players.Text(c, "item_id"), Players.Int(c, "card_id"), true));
         }
 
         /// <summary>A card picked for the player, added to the collection as not collected.</summary>

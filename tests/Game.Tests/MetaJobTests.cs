@@ -246,7 +246,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
             Assert.True(GameTools.Player.Collection.GetPartState("13_1"));
 
             // With both silver gatling cards, the player buys the gatling for its platinum card's price.
-            NetworkPlayer pulled = BuyGatling(server, "25");
+            NetworkPlayer pulled = BuyWhole(server, "13", "25");
             Assert.Equal(5, pulled.HardCurrency);
             Assert.Contains("\"id\":2", server.Stored("Collector")["collection"]["13"]["unlocked"].ToJsonString());
         }
@@ -266,20 +266,49 @@ public class MetaJobTests : EngineTest, System.IDisposable
                 NetworkWrapper.Instance.CollectCard("13", 1);
             });
             Collection().Initialise(GameTools.Player.CollectionRawData);
-            NetworkPlayer pulled = BuyGatling(server, "25");
+            NetworkPlayer pulled = BuyWhole(server, "13", "25");
             Assert.Equal(20, pulled.HardCurrency);
             Assert.Equal("[{\"id\":0},{\"id\":1}]", server.Stored("Saver")["collection"]["13"]["unlocked"].ToJsonString());
         }
     }
 
     /// <summary>
-    /// The player taps the gatling board's buy button in the collection (its root holding the confirmation, as the
+    /// Job 16: item 02 bought whole at its board, its cards bought from the store for the price shown; refused by the
+    /// store while his prisms, spent elsewhere since his pull, fall short: his prisms and cards unchanged.
+    /// </summary>
+    [Fact]
+    public void ItemIsBoughtWholeFromTheStoreUnlessThePrismsFallShort()
+    {
+        using (Online server = new Online())
+        {
+            Succes();
+            Hub();
+            server.Player("Buyer", 2, () => Online.Update(("hard_currency", 20), ("tutorial_step", 50)));
+            Collection().Initialise(GameTools.Player.CollectionRawData);
+            new GameObject("ShopInfos").AddComponent<ShopInfo>();
+            server.RunUntil(() => ShopInfo.Instance.IsReady);
+            Online.Update(("hard_currency", 19));
+            NetworkPlayer pulled = BuyWhole(server, "02", "20");
+            Assert.Equal(19, pulled.HardCurrency);
+            Assert.Equal(20, GameTools.Player.HardCurrency);
+            Assert.DoesNotContain("\"02\"", pulled.CollectionRawData);
+
+            Online.Update(("hard_currency", 20));
+            pulled = BuyWhole(server, "02", "20");
+            Assert.Equal(0, pulled.HardCurrency);
+            Assert.Equal(0, GameTools.Player.HardCurrency);
+            Assert.Equal(3, SimpleJSON.JSON.Parse(pulled.CollectionRawData)["02"]["unlocked"].Count);
+        }
+    }
+
+    /// <summary>
+    /// The player taps the item's board's buy button in the collection (its root holding the confirmation, as the
     /// scene does), checks the price shown and confirms it; the player pulled at the next session.
     /// </summary>
-    private static NetworkPlayer BuyGatling(Online server, string price)
+    private static NetworkPlayer BuyWhole(Online server, string item, string price)
     {
         CollectionRoot root = GameObject.Find("Collection").GetComponent<CollectionRoot>();
-        CollectionBoard board = System.Array.Find(Object.FindObjectsOfType<CollectionBoard>(), b => b.Item != null && b.Item.ID == "13");
+        CollectionBoard board = System.Array.Find(Object.FindObjectsOfType<CollectionBoard>(), b => b.Item != null && b.Item.ID == item);
         board.CollectButton.SendMessage("OnPress", true);
         server.RunUntil(() => root.ValidationWindow.gameObject.activeSelf);
         Assert.Equal(price, root.ValidationWindow.YesButtonLabel.text);
