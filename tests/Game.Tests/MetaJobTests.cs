@@ -287,12 +287,14 @@ public class MetaJobTests : EngineTest, System.IDisposable
             Collection().Initialise(GameTools.Player.CollectionRawData);
             new GameObject("ShopInfos").AddComponent<ShopInfo>();
             server.RunUntil(() => ShopInfo.Instance.IsReady);
+            // His prisms, spent elsewhere since his pull, fall one short of the price that the board shows.
             Online.Update(("hard_currency", 19));
             NetworkPlayer pulled = BuyWhole(server, "02", "20");
             Assert.Equal(19, pulled.HardCurrency);
             Assert.Equal(20, GameTools.Player.HardCurrency);
             Assert.DoesNotContain("\"02\"", pulled.CollectionRawData);
 
+            // Back at the price, he buys the item: its two silver cards and its gold card, each at its price.
             Online.Update(("hard_currency", 20));
             pulled = BuyWhole(server, "02", "20");
             Assert.Equal(0, pulled.HardCurrency);
