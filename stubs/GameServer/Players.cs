@@ -485,7 +485,6 @@ namespace GameServerStandIn
             }
         }
 
-        /// <summary>A beaten boss's gold card, added to the collection at once (the client asks no GetCard for its first boss card).</summary>
         /// <summary>
         /// The whole collection item bought: its cards that the player lacks are his, paid from his prisms at their
         /// price (Shop.Price); refused (602), changing nothing, when he has too few.
@@ -504,6 +503,7 @@ namespace GameServerStandIn
             return Reply.Ok(new JsonObject());
         }
 
+        /// <summary>A beaten boss's gold card, added to the collection at once (the client asks no GetCard for its first boss card).</summary>
         JsonObject BossCard(JsonObject player)
         {
             JsonObject drop = Card(player, "Carte_or");

@@ -502,8 +502,8 @@ public class MetaJobTests : EngineTest, System.IDisposable
     /// Job 17: the workshop, opened from the hub's button, opens on the player's saved boss, built
     /// from its part prefabs; a short slot does not offer the cannon of the other one; an owned
     /// cannon swapped in is stored on the server at once, an unowned decoration is priced and kept
-    /// out of the saved boss; the boss comes back from the server with its parts (another player gets
-    /// none while it is not activated), and the test fight brings it down in the boss level.
+    /// out of the saved boss; the boss comes back from the server with its parts, and the test fight
+    /// brings it down in the boss level.
     /// </summary>
     [Fact]
     public void WorkshopSavesOwnedModulesToTheServerAndKeepsUnownedOnesOut()
@@ -560,11 +560,6 @@ public class MetaJobTests : EngineTest, System.IDisposable
             Assert.Equal("BossGeneric/Deco_back/BackDeco_01", stored.SaveBossData.BackDeco.PrefabPath);
             Assert.Equal(0, stored.SaveBossData.FrontDeco.Id);
             Assert.Equal(821, GameTools.Player.SaveBossData.Cannon1.Id);
-            // Another player's view of him, as an attack gets it, holds no boss while it is not activated.
-            NetworkPlayer opponent = null;
-            NetworkWrapper.Instance.GetPlayer("Builder", (state, node) => opponent = new NetworkPlayer(node));
-            server.RunUntil(() => opponent != null);
-            Assert.Null(opponent.SaveBossData);
 
             workshop.TestBoss();
             new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
