@@ -1134,7 +1134,7 @@ public class HubJobTests : EngineTest, IDisposable
         mercenaryPanel.AddComponent<UIDraggablePanel>();
         attack.MercenaryGrid = Child(Child(mercenaryPanel, "Clip"), "Grid");
         attack.MercenaryGrid.AddComponent<UIGrid>();
-        attack.MercenarySelector = MercenaryCard(mercenaryPanel);
+        attack.MercenarySelector = Resources.Load<GameObject>("Macro3/MercenarySelector");
         attack.BackgroundGrey = Child(front, "BackgroundGrey");
         WindowMercenary mercenaryWindow = attack.MercenaryRoot;
         mercenaryWindow.LabelTitle = Child(window, "Title").AddComponent<UILabel>();
@@ -1172,27 +1172,6 @@ public class HubJobTests : EngineTest, IDisposable
         }
         scene.SetActive(true);
         return attack;
-    }
-
-    /// <summary>
-    /// The card of a mercenary in the attack scene's list (the prefab its LevelAttack.MercenarySelector names): its
-    /// picture (tinted through its material), its visual with its shadow, its lock, its rent price and its collider.
-    /// </summary>
-    private static GameObject MercenaryCard(GameObject parent)
-    {
-        GameObject card = Child(parent, "MercenaryCard");
-        card.AddComponent<BoxCollider>();
-        card.AddComponent<UIDragPanelContents>();
-        card.AddComponent<CustomDraggableItem>();
-        MercenarySelector selector = card.AddComponent<MercenarySelector>();
-        selector.Texture = Child(card, "Texture").AddComponent<UITexture>();
-        selector.Texture.material = new Material(Shader.Find("Diffuse"));
-        selector.Visual = Child(card, "Visual");
-        Child(selector.Visual, "Shadow");
-        Child(card, "Lock").AddComponent<UISprite>();
-        selector.RentPrice = Child(card, "RentPrice");
-        selector.LabelRentPrice = Child(selector.RentPrice, "Label").AddComponent<UILabel>();
-        return card;
     }
 
     /// <summary>
