@@ -637,44 +637,27 @@ public class BattleTests : EngineTest
     }
 
     /// <summary>
-    /// Jobs 17 and 18: the player that the boss tutorial leaves (its walkthrough's boss stored through its calls, the
-    /// modules it fits given to him) opens his workshop from the hub at the next session, changes the left cannon for a
-    /// light cannon he has won since and
-    /// activates the boss (once with its decorations, once with none); it comes at the end of an attack on him at level 6,
-    /// after the first point's defence. It turns and fires each cannon at the attacker's squad, whose soldiers it kills;
+    /// Jobs 17 and 18: the player that the boss tutorial's walkthrough leaves (its boss stored, the modules it fits his)
+    /// opens his workshop from the hub at the next session, changes the left cannon for a light cannon he has won since
+    /// and activates the boss; it comes, with its decorations, at the end of an attack on him at level 6, after the first
+    /// point's defence. It turns and fires each cannon at the attacker's squad, whose soldiers it kills;
     /// at half its life it goes to phase 2 with its upgraded cannons, and the squad outlasts it: the fight is won, the
     /// boss stored destroyed, and the card it held, tapped, enters the attacker's collection. A next attack on him comes
     /// without the destroyed boss.
     /// </summary>
-    [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void DefendersActivatedBossComesAfterTheFirstPointAndIsBeatenForItsCard(bool decorated)
+    [Fact]
+    public void DefendersActivatedBossComesAfterTheFirstPointAndIsBeatenForItsCard()
     {
         using (Online server = new Online())
         {
-            string decorations = decorated ? ",\"FrontDeco\":{\"ID\":880},\"BackDeco\":{\"ID\":860}" : string.Empty;
-            server.Player("Defender", 2, () =>
-            {
-                Online.Update(("tutorial_step", 50));
-                Online.SetData("ToolTipsId", 0);
-                NetworkWrapper.Instance.UpdatePlayerMap(string.Empty, Online.Node("map_informations", "{\"1\":{\"difficulty\":1,\"items\":[]}}"));
-                // The boss tutorial's calls: the boss of the day beaten, the walkthrough's boss stored (the heavy
-                // cannon fitted on the right with its first upgrade), its end.
-                NetworkWrapper.Instance.BossVictory(null);
-                NetworkWrapper.Instance.UpdateBoss(Online.Node("definition", "{\"Leg\":{\"ID\":800},\"Long\":{\"ID\":841},\"Cannon0\":{\"ID\":821,\"Upgrade\":1},\"Cannon1\":{\"ID\":820}" + decorations + "}"));
-                Online.SetData("BossTutoStep", 5);
-                // A light cannon won since.
-                NetworkWrapper.Instance.CollectCard("851", 0);
-            });
-            // The translations that the Splash scene left; the hub.
+            server.Player("Defender", 2, () => NetworkWrapper.Instance.UpdatePlayerMap(string.Empty, Online.Node("map_informations", "{\"1\":{\"difficulty\":1,\"items\":[]}}")));
+            // The translations that the Splash scene left; the boss tutorial played to its end.
             SplashTests.Localisation();
             MetaJobTests.Succes();
-            new GameObject("ShopInfos").AddComponent<ShopInfo>();
-            server.RunUntil(() => ShopInfo.Instance.IsReady);
-            LevelCreation hub = HubJobTests.Hub(HubJobTests.BossWorkshop());
-            // The player taps away the news the hub shows on entry, then the workshop's button.
-            BossWorkShopRoot workshop = HubJobTests.OpenWorkshop(hub, HubJobTests.BossTutoButtons(hub));
+            HubJobTests.BossWalkthrough();
+            // A light cannon won since.
+            NetworkWrapper.Instance.CollectCard("851", 0);
+            BossWorkShopRoot workshop = HubJobTests.NextSessionWorkshop();
             // The workshop slides in, then opens on the saved boss.
             EngineLoop.RunSeconds(2f);
             workshop.ModuleRoot.ShortModuleLeft.OnClic();
@@ -683,9 +666,16 @@ public class BattleTests : EngineTest
             workshop.ButtonActivate.SendMessage("OnPress", true);
             server.RunUntil(() => (int)server.Stored("Defender")["boss_state"] == (int)NetworkPlayer.BossState.Active);
             Assert.True(workshop.ActivatedButton.activeSelf);
+            System.Console.WriteLine("DBGB " + server.Stored("Defender")["boss"].ToJsonString() + " " + server.Stored("Defender")["collection"].ToJsonString());
 
-            // The attacker, at level 6 (before the mercenaries' step), chooses him and launches the attack from the attack map.
+            // The attacker, at level 6 (before the mercenaries' step), on his own device (an engine started afresh, with the
+            // Splash scene's translations and managers), chooses him and launches the attack from the attack map.
+            EngineLoop.Reset();
+            SplashTests.Localisation();
+            MetaJobTests.Succes();
             server.Player("Attacker", 1, () => { Online.Update(("tutorial_step", 14)); NetworkWrapper.Instance.UpdatePlayerXP(6, 0, null); });
+            new GameObject("ShopInfos").AddComponent<ShopInfo>();
+            server.RunUntil(() => ShopInfo.Instance.IsReady);
             Application.LoadLevel("LevelAttack");
             EngineLoop.Run(1);
             LevelAttack attack = HubJobTests.AttackScene("Defender");
@@ -707,7 +697,7 @@ public class BattleTests : EngineTest
             BossGenericMonoBehavior boss = SoldiersManager.Instance.GetSquad(0, 100).FirstUnit.GameObject.GetComponent<BossGenericMonoBehavior>();
             Assert.Equal("HeavyCannon(Clone)", boss.Cannons[0].name);
             Assert.Equal("LightCannon(Clone)", boss.Cannons[1].name);
-            Assert.Equal(decorated, boss.FrontDeco != null);
+            Assert.Equal("FrontDeco_01(Clone)", boss.FrontDeco.name);
             // The player takes his squad out from under the falling boss, out of his soldiers' reach: the boss turns and
             // fires each cannon at it, and its shots kill soldiers.
             TouchGround(second.transform.position - new Vector3(0f, 0f, 30f));

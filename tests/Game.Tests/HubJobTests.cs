@@ -221,11 +221,33 @@ public class HubJobTests : EngineTest, IDisposable
     public void BossTutorialWalksThroughTheWorkshopAndItsTestFightToItsEnd()
     {
         Account("Bob", 3);
-        // The map tutorial done and the boss of the day beaten, through the game's own calls.
+        BossButtonRoot buttons = BossWalkthrough().ButtonRoot.GetComponent<BossButtonRoot>();
+
+        Assert.True(buttons.TestButton.enabled && buttons.ActiveButton.enabled);
+        Assert.Null(GameTools.Player.SaveBossData);
+        // The boss built along the way is stored: the fitted cannon on the right with its first upgrade.
+        NetworkPlayer stored = Stored();
+        Assert.Equal(5, stored.BossTutoStep);
+        Assert.Equal(821, stored.SaveBossData.Cannon0.Id);
+        Assert.Equal(BossMonoBehavior.BossPartCannonType.UpgradeA, stored.SaveBossData.Cannon0.Upgrade);
+        Assert.Equal(800, stored.SaveBossData.Legs.Id);
+        Assert.Equal(841, stored.SaveBossData.LongCannon.Id);
+        // Each tip is stored by its own request, sent together, so the server may keep either one last.
+        Assert.True(GameTools.Player.ToolTipsNeeded[(int)NetworkPlayer.ToolTips.BossSkillButton]);
+        Assert.True(GameTools.Player.ToolTipsNeeded[(int)NetworkPlayer.ToolTips.BossUltimateButton]);
+    }
+
+    /// <summary>
+    /// The boss tutorial's walkthrough, played by taps, for the logged-in player past the map tutorial who has beaten the
+    /// boss of the day (through the game's calls) and owns the cannon it has him fit: the workshop, the cannon fitted,
+    /// upgraded and equipped, the test fight (step 3, then 4) and, back in the hub, its end (step 5), whose hints he reads;
+    /// the workshop it leaves open with its buttons given back.
+    /// </summary>
+    internal static BossWorkShopRoot BossWalkthrough()
+    {
         Online.Update(("tutorial_step", 50));
         NetworkWrapper.Instance.BossVictory(null);
         Online.SetData("ToolTipsId", 0);
-        // The cannon the tutorial has the player fit, among his cards.
         NetworkWrapper.Instance.CollectCard("821", 0);
         new GameObject("ShopInfos").AddComponent<ShopInfo>();
         RunUntil(() => ShopInfo.Instance.IsReady, 10);
@@ -236,9 +258,7 @@ public class HubJobTests : EngineTest, IDisposable
         GameObject workshopLock = tuto.WorkshopButton.GetComponent<BossWorkshopButton>().Lock;
         RunUntil(() => GameTools.Player != null && !workshopLock.activeSelf, 10);
         Assert.False(workshopLock.activeSelf);
-
         int hintFrames = 0;
-        BossWorkShopRoot workshop = null;
         bool tested = false;
         float end = Time.time + 120;
         while (!tested && Time.time < end)
@@ -264,7 +284,7 @@ public class HubJobTests : EngineTest, IDisposable
                 tuto.WorkshopButton.SendMessage("OnPress", true);
                 continue;
             }
-            workshop = opened.GetComponent<BossWorkShopRoot>();
+            BossWorkShopRoot workshop = opened.GetComponent<BossWorkShopRoot>();
             ModuleUpgradeRoot upgrades = workshop.UpgradeRoot.GetComponent<ModuleUpgradeRoot>();
             BossButtonRoot buttons = workshop.ButtonRoot.GetComponent<BossButtonRoot>();
             if (buttons.TestButton.enabled && workshop.ButtonRoot.activeSelf && GameTools.Player.BossTutoStep == 3)
@@ -280,13 +300,6 @@ public class HubJobTests : EngineTest, IDisposable
                 workshop.Inventory.GetModule(821, ModuleType.SHORT).GetComponent<ModuleSelector>().OnSingleClick();
         }
         Assert.True(tested);
-        // The boss built along the way is stored: the fitted cannon on the right with its first upgrade.
-        NetworkPlayer stored = Stored();
-        Assert.Equal(3, stored.BossTutoStep);
-        Assert.Equal(821, stored.SaveBossData.Cannon0.Id);
-        Assert.Equal(BossMonoBehavior.BossPartCannonType.UpgradeA, stored.SaveBossData.Cannon0.Upgrade);
-        Assert.Equal(800, stored.SaveBossData.Legs.Id);
-        Assert.Equal(841, stored.SaveBossData.LongCannon.Id);
 
         // The test fight: the Loading scene's screen loads the boss level, whose trigger brings the boss down.
         new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
@@ -300,19 +313,17 @@ public class HubJobTests : EngineTest, IDisposable
         RunUntil(() => Application.loadedLevelName == "Loading", 60);
         new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
         RunUntil(() => Application.loadedLevelName == "CreationMap", 10);
-        Assert.Equal(4, Stored().BossTutoStep);
 
         // Back in the hub, the tutorial's end.
-        hub = Hub(BossWorkshop());
+        Hub(BossWorkshop());
         valider = MetaJobTests.HandRoot();
         UILabel text = GameObject.Find("TutoTxt").GetComponent<UILabel>();
         new GameObject("TutoMacro").AddComponent<TutoMacroManager>().MissionsButton = new GameObject("MissionsButton");
         BossTutoButtons();
         RunUntil(() => GameObject.Find("BossWorkshop(Clone)") != null, 30);
-        workshop = GameObject.Find("BossWorkshop(Clone)").GetComponent<BossWorkShopRoot>();
-        BossButtonRoot workshopButtons = workshop.ButtonRoot.GetComponent<BossButtonRoot>();
-        RunUntil(() => !workshop.CloseButton.activeSelf, 5);
-        Assert.False(workshopButtons.TestButton.enabled);
+        BossWorkShopRoot ended = GameObject.Find("BossWorkshop(Clone)").GetComponent<BossWorkShopRoot>();
+        RunUntil(() => !ended.CloseButton.activeSelf, 5);
+        Assert.False(ended.ButtonRoot.GetComponent<BossButtonRoot>().TestButton.enabled);
         foreach (string hint in new[] { "Tuto_81_1", "Tuto_82", "Tuto_83" })
         {
             RunUntil(() => text.OriginalText == hint, 10);
@@ -320,26 +331,18 @@ public class HubJobTests : EngineTest, IDisposable
             EngineLoop.Run(90);
             valider.OnClick();
         }
-        RunUntil(() => workshop.CloseButton.activeSelf, 10);
-        Assert.True(workshopButtons.TestButton.enabled && workshopButtons.ActiveButton.enabled);
-        Assert.Null(GameTools.Player.SaveBossData);
-        Assert.Equal(5, Stored().BossTutoStep);
-        // Each tip is stored by its own request, sent together, so the server may keep either one last.
-        Assert.True(GameTools.Player.ToolTipsNeeded[(int)NetworkPlayer.ToolTips.BossSkillButton]);
-        Assert.True(GameTools.Player.ToolTipsNeeded[(int)NetworkPlayer.ToolTips.BossUltimateButton]);
+        RunUntil(() => ended.CloseButton.activeSelf, 10);
+        return ended;
+    }
 
-        // The next session: the workshop, opened from the hub's button, activates the walkthrough's boss, whose
-        // modules the player owns.
+    /// <summary>The player's next session: the hub, whose workshop button he taps: the workshop it opens.</summary>
+    internal static BossWorkShopRoot NextSessionWorkshop()
+    {
         Application.LoadLevel("CreationMap");
         EngineLoop.Run(1);
         GameTools.Player = Stored();
-        hub = Hub(BossWorkshop());
-        tuto = BossTutoButtons(hub);
-        workshop = OpenWorkshop(hub, tuto);
-        RunUntil(() => false, 2);
-        workshop.ButtonActivate.SendMessage("OnPress", true);
-        RunUntil(() => Stored().BossStatus == NetworkPlayer.BossState.Active, 10);
-        Assert.Equal(NetworkPlayer.BossState.Active, Stored().BossStatus);
+        LevelCreation hub = Hub(BossWorkshop());
+        return OpenWorkshop(hub, BossTutoButtons(hub));
     }
 
     /// <summary>

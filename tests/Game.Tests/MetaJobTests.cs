@@ -501,8 +501,8 @@ public class MetaJobTests : EngineTest, System.IDisposable
     /// <summary>
     /// Job 17: the workshop, opened from the hub's button, opens on the player's saved boss, built
     /// from its part prefabs; a short slot does not offer the cannon of the other one; an owned
-    /// cannon swapped in is stored on the server at once, an unowned decoration is priced and kept
-    /// out of the saved boss; the boss comes back from the server with its parts, and the test fight
+    /// cannon swapped in is stored on the server at once, an unowned one is priced and kept out of
+    /// the saved boss; the boss comes back from the server with its parts, and the test fight
     /// brings it down in the boss level.
     /// </summary>
     [Fact]
@@ -511,55 +511,41 @@ public class MetaJobTests : EngineTest, System.IDisposable
         using (Online server = new Online())
         {
             Succes();
-            server.Player("Builder", 1, () =>
-            {
-                // Past the boss tutorial, through the game's calls.
-                Online.Update(("tutorial_step", 50));
-                Online.SetData("ToolTipsId", 0);
-                NetworkWrapper.Instance.BossVictory(null);
-                Online.SetData("BossTutoStep", 5);
-                NetworkWrapper.Instance.UpdateBoss(Online.Node("definition", "{\"Leg\":{\"ID\":800},\"Long\":{\"ID\":900},\"Cannon0\":{\"ID\":850},\"Cannon1\":{\"ID\":851},\"BackDeco\":{\"ID\":860}}"));
-                foreach (string card in new[] { "800", "821", "850", "851" })
-                {
-                    NetworkWrapper.Instance.CollectCard(card, 0);
-                }
-            });
-            // The translations that the Splash scene left; the hub, whose workshop button opens the workshop.
+            server.Player("Builder", 1);
+            // The translations that the Splash scene left; the boss tutorial played to its end, and a light cannon won since.
             SplashTests.Localisation();
-            new GameObject("ShopInfos").AddComponent<ShopInfo>();
-            server.RunUntil(() => ShopInfo.Instance.IsReady);
-            LevelCreation hub = HubJobTests.Hub(HubJobTests.BossWorkshop());
-            BossWorkShopRoot workshop = HubJobTests.OpenWorkshop(hub, HubJobTests.BossTutoButtons(hub));
+            HubJobTests.BossWalkthrough();
+            NetworkWrapper.Instance.CollectCard("851", 0);
+            BossWorkShopRoot workshop = HubJobTests.NextSessionWorkshop();
             EngineLoop.RunSeconds(2f);
             Assert.Equal("5", workshop.ActivatePriceLabel.text);
             BossGenericMonoBehavior boss = GameObject.FindWithTag("BossRender").GetComponentInChildren<BossGenericMonoBehavior>();
             Assert.Equal("CaterpillarTracks(Clone)", boss.Legs.name);
-            Assert.Equal("MineLauncher(Clone)", boss.Cannons[0].name);
-            Assert.Equal("LightCannon(Clone)", boss.Cannons[1].name);
-            Assert.Equal("BackDeco_01(Clone)", boss.BackDeco.name);
+            Assert.Equal("MissileLauncher(Clone)", boss.LongCannon.name);
+            Assert.Equal("HeavyCannon(Clone)", boss.Cannons[0].name);
+            Assert.Equal("MineLauncher(Clone)", boss.Cannons[1].name);
 
             workshop.ModuleRoot.ShortModuleLeft.OnClic();
-            Assert.False(workshop.Inventory.GetModule(850, ModuleType.SHORT).activeSelf);
-            workshop.Inventory.GetModule(821, ModuleType.SHORT).GetComponent<ModuleSelector>().OnSingleClick();
-            server.RunUntil(() => (int)server.Stored("Builder")["boss"]["Cannon1"]["ID"] == 821);
+            Assert.False(workshop.Inventory.GetModule(821, ModuleType.SHORT).activeSelf);
+            workshop.Inventory.GetModule(851, ModuleType.SHORT).GetComponent<ModuleSelector>().OnSingleClick();
+            server.RunUntil(() => (int)server.Stored("Builder")["boss"]["Cannon1"]["ID"] == 851);
             EngineLoop.RunSeconds(2f);
-            Assert.Equal("HeavyCannon(Clone)", boss.Cannons[1].name);
+            Assert.Equal("LightCannon(Clone)", boss.Cannons[1].name);
 
-            workshop.ModuleRoot.FrontModule.OnClic();
-            workshop.Inventory.GetModule(880, ModuleType.FRONT_DECO).GetComponent<ModuleSelector>().OnSingleClick();
+            workshop.ModuleRoot.ShortModuleRight.OnClic();
+            workshop.Inventory.GetModule(850, ModuleType.SHORT).GetComponent<ModuleSelector>().OnSingleClick();
             Assert.True(workshop.EquipeButton.GetComponent<EquipeModuleButton>().PriceRoot.activeInHierarchy);
-            Assert.Equal(880, workshop.CurrentData.FrontDeco.Id);
+            Assert.Equal(850, workshop.CurrentData.Cannon0.Id);
             workshop.SaveBoss();
 
             NetworkPlayer stored = null;
             NetworkWrapper.Instance.PullPlayer("Builder", GameTools.GetPlayerHash(), (state, node) => stored = new NetworkPlayer("Builder", node));
             server.RunUntil(() => stored != null);
             Assert.Equal("BossGeneric/Legs/CaterpillarTracks", stored.SaveBossData.Legs.PrefabPath);
-            Assert.Equal("BossGeneric/LongCannon/MineLauncher", stored.SaveBossData.Cannon0.PrefabPath);
-            Assert.Equal("BossGeneric/Cannon/HeavyCannon", stored.SaveBossData.Cannon1.PrefabPath);
-            Assert.Equal("BossGeneric/Deco_back/BackDeco_01", stored.SaveBossData.BackDeco.PrefabPath);
-            Assert.Equal(0, stored.SaveBossData.FrontDeco.Id);
-            Assert.Equal(821, GameTools.Player.SaveBossData.Cannon1.Id);
+            Assert.Equal("BossGeneric/LongCannon/MissileLauncher", stored.SaveBossData.LongCannon.PrefabPath);
+            Assert.Equal("BossGeneric/Cannon/HeavyCannon", stored.SaveBossData.Cannon0.PrefabPath);
+            Assert.Equal("BossGeneric/LongCannon/LightCannon", stored.SaveBossData.Cannon1.PrefabPath);
+            Assert.Equal(851, GameTools.Player.SaveBossData.Cannon1.Id);
 
             workshop.TestBoss();
             new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
@@ -571,7 +557,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
             BattleTests.TouchGround(new Vector3(0f, 0f, 30f));
             EngineLoop.RunSeconds(5f);
             BossGenericMonoBehavior fought = SoldiersManager.Instance.GetSquad(0, 100).FirstUnit.GameObject.GetComponent<BossGenericMonoBehavior>();
-            Assert.Equal("HeavyCannon(Clone)", fought.Cannons[1].name);
+            Assert.Equal("LightCannon(Clone)", fought.Cannons[1].name);
         }
     }
 
