@@ -666,7 +666,6 @@ public class BattleTests : EngineTest
             workshop.ButtonActivate.SendMessage("OnPress", true);
             server.RunUntil(() => (int)server.Stored("Defender")["boss_state"] == (int)NetworkPlayer.BossState.Active);
             Assert.True(workshop.ActivatedButton.activeSelf);
-            System.Console.WriteLine("DBGB " + server.Stored("Defender")["boss"].ToJsonString() + " " + server.Stored("Defender")["collection"].ToJsonString());
 
             // The attacker, at level 6 (before the mercenaries' step), on his own device (an engine started afresh, with the
             // Splash scene's translations and managers), chooses him and launches the attack from the attack map.
