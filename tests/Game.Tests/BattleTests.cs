@@ -880,11 +880,14 @@ public class BattleTests : EngineTest
             });
             new GameObject("ShopInfos").AddComponent<ShopInfo>();
             server.RunUntil(() => ShopInfo.Instance.IsReady);
+            // The translations that the Splash scene left; the hub, which reads his collection, then the attack map.
+            SplashTests.Localisation();
+            LevelCreation hub = HubJobTests.Hub();
+            HubJobTests.RunUntil(() => hub.AnimationEnded, 30);
             Application.LoadLevel("LevelAttack");
             EngineLoop.Run(1);
             Mercenaries();
             LevelAttack attack = HubJobTests.AttackScene("Defender");
-            MetaJobTests.Collection().Initialise(GameTools.Player.CollectionRawData);
             // The catalogue's other defences.
             MacroItemInfos.Instance.Items.AddRange(new[]
             {

@@ -1084,9 +1084,11 @@ public class HubJobTests : EngineTest, IDisposable
     {
         if (defender != null)
         {
-            NetworkPlayer opponent = null, player = null;
+            // The player that the hub left (with his collection), else as the server holds him.
+            NetworkPlayer opponent = null, player = GameTools.Player;
             NetworkWrapper.Instance.GetPlayer(defender, (state, node) => opponent = new NetworkPlayer(node));
-            NetworkWrapper.Instance.PullPlayer(GameTools.GetPlayerPseudo(), GameTools.GetPlayerHash(), (state, node) => player = new NetworkPlayer(GameTools.GetPlayerPseudo(), node));
+            if (player == null)
+                NetworkWrapper.Instance.PullPlayer(GameTools.GetPlayerPseudo(), GameTools.GetPlayerHash(), (state, node) => player = new NetworkPlayer(GameTools.GetPlayerPseudo(), node));
             RunUntil(() => opponent != null && player != null, 10);
             GameTools.Player = player;
             LevelAttack.PlayerToAttack = opponent;
@@ -1417,6 +1419,8 @@ public class HubJobTests : EngineTest, IDisposable
         collectionPanel.AddComponent<CollectionRoot>().ShopButton = Child(collectionPanel, "ShopButton");
         collectionPanel.GetComponent<CollectionRoot>().ShopButton.AddComponent<UIPanel>();
         collectionPanel.GetComponent<CollectionRoot>().HardCurrencyLabel = Child(collectionPanel, "HardCurrency").AddComponent<UILabel>();
+        collectionPanel.GetComponent<CollectionRoot>().Feedback = Child(collectionPanel, "Feedback");
+        collectionPanel.GetComponent<CollectionRoot>().Feedback.AddComponent<UILabel>();
         GameObject collectionList = Child(Child(collectionPanel, "chgt"), "PanelDiary");
         collectionList.AddComponent<UIPanel>();
         collectionList.AddComponent<UIDraggablePanel>().verticalScrollBar = Child(collectionList, "ScrollBar").AddComponent<UIScrollBar>();

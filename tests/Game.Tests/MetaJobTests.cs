@@ -197,25 +197,31 @@ public class MetaJobTests : EngineTest, System.IDisposable
     }
 
     /// <summary>
-    /// Job 16: the collection read from the shipped CSV; a silver card pack bought in the shop opens
-    /// in the booster area and its cards enter the collection, stored as new until collected; the
-    /// free pack is claimed, its countdown shown again, and opened its card enters the collection; with both silver
-    /// gatling cards, the gatling is bought at its board for the price shown, paid on the server.
+    /// Job 16: the hub reads the collection from the shipped CSV and offers the free pack; a silver card pack bought in
+    /// the shop opens in the booster area and its cards enter the collection, stored as new until the player taps them
+    /// there; the free pack is claimed, its countdown shown again, and opened its card enters the collection; with both
+    /// silver gatling cards, the gatling is bought at its board for the price shown, paid on the server.
     /// </summary>
     [Fact]
     public void BoughtPackCardsEnterTheCollectionAndTheFreePackRestartsItsCountdown()
     {
         using (Online server = new Online())
         {
-            SuccesManager succes = Succes();
-            Hub();
-            server.Player("Collector", 4, () => Online.Update(("money", 1000), ("hard_currency", 30), ("tutorial_step", 50)));
-            succes.ReadDescription();
-            CollectionManagerUI collection = Collection();
-            collection.Initialise(GameTools.Player.CollectionRawData);
-            BoosterArea area = Boosters();
+            // A player at level 3, from which the hub offers the free pack, who has seen the tips.
+            server.Player("Collector", 4, () =>
+            {
+                Online.Update(("money", 1000), ("hard_currency", 30), ("tutorial_step", 50));
+                Online.SetData("ToolTipsId", 0);
+                NetworkWrapper.Instance.UpdatePlayerXP(3, 0, null);
+            });
             new GameObject("ShopInfos").AddComponent<ShopInfo>();
             server.RunUntil(() => ShopInfo.Instance.IsReady);
+            // The translations that the Splash scene left; the hub with its free pack button and booster area.
+            SplashTests.Localisation();
+            FreeBoosterManager free = FreePack();
+            BoosterArea area = Boosters();
+            LevelCreation hub = HubJobTests.Hub();
+            HubJobTests.RunUntil(() => hub.AnimationEnded, 30);
 
             ShopRootUI shop = PurchaseTests.ShopRoot();
             PurchaseTests.ShopButton().OnOpenShop();
@@ -233,11 +239,15 @@ public class MetaJobTests : EngineTest, System.IDisposable
             Assert.False(GameTools.Player.Collection.GetPartState("13_1"));
             Assert.True(CollectionManager.GetCollectionItem(2).Parts[0].JustUnlocked);
             Assert.Equal("[{\"id\":0},{\"id\":1}]", server.Stored("Collector")["collection"]["02"]["not_collected"].ToJsonString());
-            GameTools.Player.Collection.CollectPart("02", 0);
+            // In the collection, the player taps the first new card of the pack's mercenary.
+            ShowCollection(hub);
+            NewCardInUI card = System.Array.Find(hub.MyCollection.GetComponentsInChildren<NewCardInUI>(), c => c.Part.Parent.ID == "02" && c.Part.ID == 0);
+            card.SendMessage("OnPress", true);
             server.RunUntil(() => server.Stored("Collector")["collection"]["02"]["not_collected"].AsArray().Count == 1);
 
-            FreeBoosterManager free = FreePack();
-            free.SetAvailable();
+            // Back on the hub, the player claims the free pack.
+            hub.HideCollection();
+            HubJobTests.RunUntil(() => !LevelCreationSubMenus.MenuActivated, 10);
             free.Click();
             server.RunUntil(() => free.LabelTime.text.StartsWith("07h59"));
             // Opened, the free pack brings the player the silver card still missing.
@@ -245,7 +255,8 @@ public class MetaJobTests : EngineTest, System.IDisposable
             server.RunUntil(() => !area.IsActive);
             Assert.True(GameTools.Player.Collection.GetPartState("13_1"));
 
-            // With both silver gatling cards, the player buys the gatling for its platinum card's price.
+            // With both silver gatling cards, the player buys the gatling in his collection for its platinum card's price.
+            ShowCollection(hub);
             NetworkPlayer pulled = BuyGatling(server, "25");
             Assert.Equal(5, pulled.HardCurrency);
             Assert.Contains("\"id\":2", server.Stored("Collector")["collection"]["13"]["unlocked"].ToJsonString());
@@ -258,18 +269,30 @@ public class MetaJobTests : EngineTest, System.IDisposable
     {
         using (Online server = new Online())
         {
-            Hub();
             server.Player("Saver", 2, () =>
             {
                 Online.Update(("hard_currency", 20), ("tutorial_step", 50));
+                Online.SetData("ToolTipsId", 0);
                 NetworkWrapper.Instance.CollectCard("13", 0);
                 NetworkWrapper.Instance.CollectCard("13", 1);
             });
-            Collection().Initialise(GameTools.Player.CollectionRawData);
+            // The translations that the Splash scene left; the hub, whose collection the player opens.
+            SplashTests.Localisation();
+            LevelCreation hub = HubJobTests.Hub();
+            HubJobTests.RunUntil(() => hub.AnimationEnded, 30);
+            ShowCollection(hub);
             NetworkPlayer pulled = BuyGatling(server, "25");
             Assert.Equal(20, pulled.HardCurrency);
             Assert.Equal("[{\"id\":0},{\"id\":1}]", server.Stored("Saver")["collection"]["13"]["unlocked"].ToJsonString());
         }
+    }
+
+    /// <summary>The player opens the idle hub's collection on its Attack tab, which lists the mercenaries.</summary>
+    private static void ShowCollection(LevelCreation hub)
+    {
+        hub.ShowCollection();
+        hub.MyCollection.BoardsGrid.GetComponent<GridCollection>().ShowCategory(CollectionCategory.Attack);
+        EngineLoop.RunSeconds(2);
     }
 
     /// <summary>
@@ -310,6 +333,10 @@ public class MetaJobTests : EngineTest, System.IDisposable
         row.CollectButton = Child(board, "Collect");
         BuyCardButton buy = row.CollectButton.AddComponent<BuyCardButton>();
         buy.BuySprites = Child(row.CollectButton, "BuySprites");
+        Child(buy.BuySprites, "Price").AddComponent<UILabel>();
+        buy.SpritePrism = Child(buy.BuySprites, "Prism").AddComponent<UISprite>();
+        buy.Feedback = Child(row.CollectButton, "Feedback");
+        buy.Feedback.AddComponent<UILabel>();
         buy.ItemParent = row;
         HubJobTests.Button(row.CollectButton, buy, "ButtonClic");
         row.ActivationButton = Child(board, "Activation");
@@ -326,7 +353,9 @@ public class MetaJobTests : EngineTest, System.IDisposable
         // The card shown on a board for each part not yet collected.
         collection.NewCardMenuPrefab = new GameObject("NewCard");
         collection.NewCardMenuPrefab.AddComponent<BoxCollider>();
-        collection.NewCardMenuPrefab.AddComponent<NewCardInUI>();
+        NewCardInUI newCard = collection.NewCardMenuPrefab.AddComponent<NewCardInUI>();
+        newCard.Animator = collection.NewCardMenuPrefab.AddComponent<SpriteAnimable>();
+        newCard.Animator.Animations = new List<SpriteAnimableAnimation>();
         Child(collection.NewCardMenuPrefab, "BG").AddComponent<UISprite>();
         // The root above the boards: the prisms counter and the confirmation of a purchase.
         CollectionRoot root = go.AddComponent<CollectionRoot>();
