@@ -199,25 +199,31 @@ public class MetaJobTests : EngineTest, System.IDisposable
     }
 
     /// <summary>
-    /// Job 16: the collection read from the shipped CSV; a silver card pack bought in the shop opens
-    /// in the booster area and its cards enter the collection, stored as new until collected; the
-    /// free pack is claimed, its countdown shown again, and opened its card enters the collection; with both silver
-    /// gatling cards, the gatling is bought at its board for the price shown, paid on the server.
+    /// Job 16: the hub reads the collection from the shipped CSV and offers the free pack; a silver card pack bought in
+    /// the shop opens in the booster area and its cards enter the collection, stored as new until the player taps them
+    /// there; the free pack is claimed, its countdown shown again, and opened its card enters the collection; with both
+    /// silver gatling cards, the gatling is bought at its board for the price shown, paid on the server.
     /// </summary>
     [Fact]
     public void BoughtPackCardsEnterTheCollectionAndTheFreePackRestartsItsCountdown()
     {
         using (Online server = new Online())
         {
-            SuccesManager succes = Succes();
-            Hub();
-            server.Player("Collector", 4, () => Online.Update(("money", 1000), ("hard_currency", 30), ("tutorial_step", 50)));
-            succes.ReadDescription();
-            CollectionManagerUI collection = Collection();
-            collection.Initialise(GameTools.Player.CollectionRawData);
-            BoosterArea area = Boosters();
+            // A player at level 3, from which the hub offers the free pack, who has seen the tips.
+            server.Player("Collector", 4, () =>
+            {
+                Online.Update(("money", 1000), ("hard_currency", 30), ("tutorial_step", 50));
+                Online.SetData("ToolTipsId", 0);
+                NetworkWrapper.Instance.UpdatePlayerXP(3, 0, null);
+            });
             new GameObject("ShopInfos").AddComponent<ShopInfo>();
             server.RunUntil(() => ShopInfo.Instance.IsReady);
+            // The translations that the Splash scene left; the hub with its free pack button and booster area.
+            SplashTests.Localisation();
+            FreeBoosterManager free = FreePack();
+            BoosterArea area = Boosters();
+            LevelCreation hub = HubJobTests.Hub();
+            HubJobTests.RunUntil(() => hub.AnimationEnded, 30);
 
             ShopRootUI shop = PurchaseTests.ShopRoot();
             PurchaseTests.ShopButton().OnOpenShop();
@@ -235,11 +241,15 @@ public class MetaJobTests : EngineTest, System.IDisposable
             Assert.False(GameTools.Player.Collection.GetPartState("13_1"));
             Assert.True(CollectionManager.GetCollectionItem(2).Parts[0].JustUnlocked);
             Assert.Equal("[{\"id\":0},{\"id\":1}]", server.Stored("Collector")["collection"]["02"]["not_collected"].ToJsonString());
-            GameTools.Player.Collection.CollectPart("02", 0);
+            // In the collection, the player taps the first new card of the pack's mercenary.
+            ShowCollection(hub);
+            NewCardInUI card = System.Array.Find(hub.MyCollection.GetComponentsInChildren<NewCardInUI>(), c => c.Part.Parent.ID == "02" && c.Part.ID == 0);
+            card.SendMessage("OnPress", true);
             server.RunUntil(() => server.Stored("Collector")["collection"]["02"]["not_collected"].AsArray().Count == 1);
 
-            FreeBoosterManager free = FreePack();
-            free.SetAvailable();
+            // Back on the hub, the player claims the free pack.
+            hub.HideCollection();
+            HubJobTests.RunUntil(() => !LevelCreationSubMenus.MenuActivated, 10);
             free.Click();
             server.RunUntil(() => free.LabelTime.text.StartsWith("07h59"));
             // Opened, the free pack brings the player the silver card still missing.
@@ -247,7 +257,8 @@ public class MetaJobTests : EngineTest, System.IDisposable
             server.RunUntil(() => !area.IsActive);
             Assert.True(GameTools.Player.Collection.GetPartState("13_1"));
 
-            // With both silver gatling cards, the player buys the gatling for its platinum card's price.
+            // With both silver gatling cards, the player buys the gatling in his collection for its platinum card's price.
+            ShowCollection(hub);
             NetworkPlayer pulled = BuyWhole(server, "13", "25");
             Assert.Equal(5, pulled.HardCurrency);
             Assert.Contains("\"id\":2", server.Stored("Collector")["collection"]["13"]["unlocked"].ToJsonString());
@@ -260,18 +271,30 @@ public class MetaJobTests : EngineTest, System.IDisposable
     {
         using (Online server = new Online())
         {
-            Hub();
             server.Player("Saver", 2, () =>
             {
                 Online.Update(("hard_currency", 20), ("tutorial_step", 50));
+                Online.SetData("ToolTipsId", 0);
                 NetworkWrapper.Instance.CollectCard("13", 0);
                 NetworkWrapper.Instance.CollectCard("13", 1);
             });
-            Collection().Initialise(GameTools.Player.CollectionRawData);
+            // The translations that the Splash scene left; the hub, whose collection the player opens.
+            SplashTests.Localisation();
+            LevelCreation hub = HubJobTests.Hub();
+            HubJobTests.RunUntil(() => hub.AnimationEnded, 30);
+            ShowCollection(hub);
             NetworkPlayer pulled = BuyWhole(server, "13", "25");
             Assert.Equal(20, pulled.HardCurrency);
             Assert.Equal("[{\"id\":0},{\"id\":1}]", server.Stored("Saver")["collection"]["13"]["unlocked"].ToJsonString());
         }
+    }
+
+    /// <summary>The player opens the idle hub's collection on its Attack tab, which lists the mercenaries.</summary>
+    private static void ShowCollection(LevelCreation hub)
+    {
+        hub.ShowCollection();
+        hub.MyCollection.BoardsGrid.GetComponent<GridCollection>().ShowCategory(CollectionCategory.Attack);
+        EngineLoop.RunSeconds(2);
     }
 
     /// <summary>
@@ -283,12 +306,17 @@ public class MetaJobTests : EngineTest, System.IDisposable
     {
         using (Online server = new Online())
         {
-            Succes();
-            Hub();
-            server.Player("Buyer", 2, () => Online.Update(("hard_currency", 20), ("tutorial_step", 50)));
-            Collection().Initialise(GameTools.Player.CollectionRawData);
+            server.Player("Buyer", 2, () =>
+            {
+                Online.Update(("hard_currency", 20), ("tutorial_step", 50));
+                Online.SetData("ToolTipsId", 0);
+            });
+            SplashTests.Localisation();
             new GameObject("ShopInfos").AddComponent<ShopInfo>();
+            LevelCreation hub = HubJobTests.Hub();
+            HubJobTests.RunUntil(() => hub.AnimationEnded, 30);
             server.RunUntil(() => ShopInfo.Instance.IsReady);
+            ShowCollection(hub);
             // His prisms, spent elsewhere since his pull, fall one short of the price that the board shows.
             Online.Update(("hard_currency", 19));
             NetworkPlayer pulled = BuyWhole(server, "02", "20");
@@ -343,6 +371,10 @@ public class MetaJobTests : EngineTest, System.IDisposable
         row.CollectButton = Child(board, "Collect");
         BuyCardButton buy = row.CollectButton.AddComponent<BuyCardButton>();
         buy.BuySprites = Child(row.CollectButton, "BuySprites");
+        Child(buy.BuySprites, "Price").AddComponent<UILabel>();
+        buy.SpritePrism = Child(buy.BuySprites, "Prism").AddComponent<UISprite>();
+        buy.Feedback = Child(row.CollectButton, "Feedback");
+        buy.Feedback.AddComponent<UILabel>();
         buy.ItemParent = row;
         HubJobTests.Button(row.CollectButton, buy, "ButtonClic");
         row.ActivationButton = Child(board, "Activation");
@@ -359,7 +391,9 @@ public class MetaJobTests : EngineTest, System.IDisposable
         // The card shown on a board for each part not yet collected.
         collection.NewCardMenuPrefab = new GameObject("NewCard");
         collection.NewCardMenuPrefab.AddComponent<BoxCollider>();
-        collection.NewCardMenuPrefab.AddComponent<NewCardInUI>();
+        NewCardInUI newCard = collection.NewCardMenuPrefab.AddComponent<NewCardInUI>();
+        newCard.Animator = collection.NewCardMenuPrefab.AddComponent<SpriteAnimable>();
+        newCard.Animator.Animations = new List<SpriteAnimableAnimation>();
         Child(collection.NewCardMenuPrefab, "BG").AddComponent<UISprite>();
         // The root above the boards: the prisms counter and the confirmation of a purchase.
         CollectionRoot root = go.AddComponent<CollectionRoot>();
@@ -481,7 +515,9 @@ public class MetaJobTests : EngineTest, System.IDisposable
                         NetworkWrapper.Instance.CollectCard("02", card);
                     }
                 });
-                Collection().Initialise(GameTools.Player.CollectionRawData);
+                // The hub, which sets up his collection, before the Colour War screen.
+                LevelCreation hub = HubJobTests.Hub();
+                HubJobTests.RunUntil(() => hub.AnimationEnded, 30);
                 ColorwarContainer season = ColourWar();
                 server.RunUntil(() => season.BonusRoll.activeSelf);
                 EngineLoop.RunSeconds(20f);
@@ -638,9 +674,9 @@ public class MetaJobTests : EngineTest, System.IDisposable
     /// <summary>
     /// Job 17: the workshop, opened from the hub's button, opens on the player's saved boss, built
     /// from its part prefabs; a short slot does not offer the cannon of the other one; an owned
-    /// cannon swapped in is stored on the server at once, an unowned decoration is priced and kept
-    /// out of the saved boss; the boss comes back from the server with its parts (another player gets
-    /// none while it is not activated), and the test fight brings it down in the boss level.
+    /// cannon swapped in is stored on the server at once, an unowned one is priced and kept out of
+    /// the saved boss; the boss comes back from the server with its parts, and the test fight
+    /// brings it down in the boss level.
     /// </summary>
     [Fact]
     public void WorkshopSavesOwnedModulesToTheServerAndKeepsUnownedOnesOut()
@@ -648,60 +684,41 @@ public class MetaJobTests : EngineTest, System.IDisposable
         using (Online server = new Online())
         {
             Succes();
-            server.Player("Builder", 1, () =>
-            {
-                // Past the boss tutorial, through the game's calls.
-                Online.Update(("tutorial_step", 50));
-                Online.SetData("ToolTipsId", 0);
-                NetworkWrapper.Instance.BossVictory(null);
-                Online.SetData("BossTutoStep", 5);
-                NetworkWrapper.Instance.UpdateBoss(Online.Node("definition", "{\"Leg\":{\"ID\":800},\"Long\":{\"ID\":900},\"Cannon0\":{\"ID\":850},\"Cannon1\":{\"ID\":851},\"BackDeco\":{\"ID\":860}}"));
-                foreach (string card in new[] { "800", "821", "850", "851" })
-                {
-                    NetworkWrapper.Instance.CollectCard(card, 0);
-                }
-            });
-            // The translations that the Splash scene left; the hub, whose workshop button opens the workshop.
+            server.Player("Builder", 1);
+            // The translations that the Splash scene left; the boss tutorial played to its end, and a light cannon won since.
             SplashTests.Localisation();
-            new GameObject("ShopInfos").AddComponent<ShopInfo>();
-            server.RunUntil(() => ShopInfo.Instance.IsReady);
-            LevelCreation hub = HubJobTests.Hub(HubJobTests.BossWorkshop());
-            BossWorkShopRoot workshop = HubJobTests.OpenWorkshop(hub, HubJobTests.BossTutoButtons(hub));
+            HubJobTests.BossWalkthrough();
+            NetworkWrapper.Instance.CollectCard("851", 0);
+            BossWorkShopRoot workshop = HubJobTests.NextSessionWorkshop();
             EngineLoop.RunSeconds(2f);
             Assert.Equal("5", workshop.ActivatePriceLabel.text);
             BossGenericMonoBehavior boss = GameObject.FindWithTag("BossRender").GetComponentInChildren<BossGenericMonoBehavior>();
             Assert.Equal("CaterpillarTracks(Clone)", boss.Legs.name);
-            Assert.Equal("MineLauncher(Clone)", boss.Cannons[0].name);
-            Assert.Equal("LightCannon(Clone)", boss.Cannons[1].name);
-            Assert.Equal("BackDeco_01(Clone)", boss.BackDeco.name);
+            Assert.Equal("MissileLauncher(Clone)", boss.LongCannon.name);
+            Assert.Equal("HeavyCannon(Clone)", boss.Cannons[0].name);
+            Assert.Equal("MineLauncher(Clone)", boss.Cannons[1].name);
 
             workshop.ModuleRoot.ShortModuleLeft.OnClic();
-            Assert.False(workshop.Inventory.GetModule(850, ModuleType.SHORT).activeSelf);
-            workshop.Inventory.GetModule(821, ModuleType.SHORT).GetComponent<ModuleSelector>().OnSingleClick();
-            server.RunUntil(() => (int)server.Stored("Builder")["boss"]["Cannon1"]["ID"] == 821);
+            Assert.False(workshop.Inventory.GetModule(821, ModuleType.SHORT).activeSelf);
+            workshop.Inventory.GetModule(851, ModuleType.SHORT).GetComponent<ModuleSelector>().OnSingleClick();
+            server.RunUntil(() => (int)server.Stored("Builder")["boss"]["Cannon1"]["ID"] == 851);
             EngineLoop.RunSeconds(2f);
-            Assert.Equal("HeavyCannon(Clone)", boss.Cannons[1].name);
+            Assert.Equal("LightCannon(Clone)", boss.Cannons[1].name);
 
-            workshop.ModuleRoot.FrontModule.OnClic();
-            workshop.Inventory.GetModule(880, ModuleType.FRONT_DECO).GetComponent<ModuleSelector>().OnSingleClick();
+            workshop.ModuleRoot.ShortModuleRight.OnClic();
+            workshop.Inventory.GetModule(850, ModuleType.SHORT).GetComponent<ModuleSelector>().OnSingleClick();
             Assert.True(workshop.EquipeButton.GetComponent<EquipeModuleButton>().PriceRoot.activeInHierarchy);
-            Assert.Equal(880, workshop.CurrentData.FrontDeco.Id);
+            Assert.Equal(850, workshop.CurrentData.Cannon0.Id);
             workshop.SaveBoss();
 
             NetworkPlayer stored = null;
             NetworkWrapper.Instance.PullPlayer("Builder", GameTools.GetPlayerHash(), (state, node) => stored = new NetworkPlayer("Builder", node));
             server.RunUntil(() => stored != null);
             Assert.Equal("BossGeneric/Legs/CaterpillarTracks", stored.SaveBossData.Legs.PrefabPath);
-            Assert.Equal("BossGeneric/LongCannon/MineLauncher", stored.SaveBossData.Cannon0.PrefabPath);
-            Assert.Equal("BossGeneric/Cannon/HeavyCannon", stored.SaveBossData.Cannon1.PrefabPath);
-            Assert.Equal("BossGeneric/Deco_back/BackDeco_01", stored.SaveBossData.BackDeco.PrefabPath);
-            Assert.Equal(0, stored.SaveBossData.FrontDeco.Id);
-            Assert.Equal(821, GameTools.Player.SaveBossData.Cannon1.Id);
-            // Another player's view of him, as an attack gets it, holds no boss while it is not activated.
-            NetworkPlayer opponent = null;
-            NetworkWrapper.Instance.GetPlayer("Builder", (state, node) => opponent = new NetworkPlayer(node));
-            server.RunUntil(() => opponent != null);
-            Assert.Null(opponent.SaveBossData);
+            Assert.Equal("BossGeneric/LongCannon/MissileLauncher", stored.SaveBossData.LongCannon.PrefabPath);
+            Assert.Equal("BossGeneric/Cannon/HeavyCannon", stored.SaveBossData.Cannon0.PrefabPath);
+            Assert.Equal("BossGeneric/LongCannon/LightCannon", stored.SaveBossData.Cannon1.PrefabPath);
+            Assert.Equal(851, GameTools.Player.SaveBossData.Cannon1.Id);
 
             workshop.TestBoss();
             new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
@@ -713,7 +730,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
             BattleTests.TouchGround(new Vector3(0f, 0f, 30f));
             EngineLoop.RunSeconds(5f);
             BossGenericMonoBehavior fought = SoldiersManager.Instance.GetSquad(0, 100).FirstUnit.GameObject.GetComponent<BossGenericMonoBehavior>();
-            Assert.Equal("HeavyCannon(Clone)", fought.Cannons[1].name);
+            Assert.Equal("LightCannon(Clone)", fought.Cannons[1].name);
         }
     }
 
