@@ -697,8 +697,8 @@ public class BattleTests : EngineTest
             Assert.Equal("HeavyCannon(Clone)", boss.Cannons[0].name);
             Assert.Equal("LightCannon(Clone)", boss.Cannons[1].name);
             Assert.Equal("FrontDeco_01(Clone)", boss.FrontDeco.name);
-            // The player takes his squad out from under the falling boss, out of his soldiers' reach: the boss turns and
-            // fires each cannon at it, and its shots kill soldiers.
+            // The player takes his squad out from under the falling boss, out of his soldiers' reach, for 15 seconds: the
+            // boss turns and fires at it, and its shots kill soldiers.
             TouchGround(second.transform.position - new Vector3(0f, 0f, 30f));
             EngineLoop.RunSeconds(1f);
             int soldiers = SoldiersManager.Instance.GetTeamSoldierCount(0);
@@ -708,8 +708,8 @@ public class BattleTests : EngineTest
             {
                 turned |= boss.Body.transform.localRotation != facing;
                 fired |= Object.FindObjectOfType<Shell>() != null || Object.FindObjectOfType<Missile>() != null;
-                return turned && fired && SoldiersManager.Instance.GetTeamSoldierCount(0) < soldiers;
-            }, 30);
+                return false;
+            }, 15);
             Assert.Equal((true, true), (turned, fired));
             Assert.True(SoldiersManager.Instance.GetTeamSoldierCount(0) < soldiers);
             // He sends it back at the boss, which goes to phase 2 with its heavy cannon's upgrade, and is beaten.
