@@ -278,11 +278,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
                 NetworkWrapper.Instance.CollectCard("13", 0);
                 NetworkWrapper.Instance.CollectCard("13", 1);
             });
-            // The translations that the Splash scene left; the hub, whose collection the player opens.
-            SplashTests.Localisation();
-            LevelCreation hub = HubJobTests.Hub();
-            HubJobTests.RunUntil(() => hub.AnimationEnded, 30);
-            ShowCollection(hub);
+            HubCollection();
             NetworkPlayer pulled = BuyWhole(server, "13", "25");
             Assert.Equal(20, pulled.HardCurrency);
             Assert.Equal("[{\"id\":0},{\"id\":1}]", server.Stored("Saver")["collection"]["13"]["unlocked"].ToJsonString());
@@ -295,6 +291,15 @@ public class MetaJobTests : EngineTest, System.IDisposable
         hub.ShowCollection();
         hub.MyCollection.BoardsGrid.GetComponent<GridCollection>().ShowCategory(CollectionCategory.Attack);
         EngineLoop.RunSeconds(2);
+    }
+
+    /// <summary>The translations that the Splash scene left; the hub, whose collection the player opens once it is idle.</summary>
+    private static void HubCollection()
+    {
+        SplashTests.Localisation();
+        LevelCreation hub = HubJobTests.Hub();
+        HubJobTests.RunUntil(() => hub.AnimationEnded, 30);
+        ShowCollection(hub);
     }
 
     /// <summary>
@@ -311,12 +316,9 @@ public class MetaJobTests : EngineTest, System.IDisposable
                 Online.Update(("hard_currency", 20), ("tutorial_step", 50));
                 Online.SetData("ToolTipsId", 0);
             });
-            SplashTests.Localisation();
             new GameObject("ShopInfos").AddComponent<ShopInfo>();
-            LevelCreation hub = HubJobTests.Hub();
-            HubJobTests.RunUntil(() => hub.AnimationEnded, 30);
+            HubCollection();
             server.RunUntil(() => ShopInfo.Instance.IsReady);
-            ShowCollection(hub);
             // His prisms, spent elsewhere since his pull, fall one short of the price that the board shows.
             Online.Update(("hard_currency", 19));
             NetworkPlayer pulled = BuyWhole(server, "02", "20");
