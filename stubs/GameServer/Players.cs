@@ -834,13 +834,15 @@ namespace GameServerStandIn
             return node?.DeepClone() ?? new JsonObject();
         }
 
-        /// <summary>A card in the collection as the client reads it: {item: {unlocked: [{id}], not_collected: [{id}], upgrade: []}}; a new card is not collected until the player collects it.</summary>
+        /// <summary>A card in the collection as the client reads it: {item: {unlocked: [{id}], not_collected: [{id}], upgrade: []}}; a new card is not collected until the player collects it, a card that he holds given again stays as it is.</summary>
         public static void AddCard(JsonObject player, string itemId, int cardId, bool collected)
         {
             JsonObject item = Obj(Obj(player, "collection"), itemId);
             foreach (string list in new[] { "unlocked", "not_collected", "upgrade" })
                 if (!(item[list] is JsonArray))
                     item[list] = new JsonArray();
+            if (!collected && item["unlocked"].AsArray().Any(c => Int(c.AsObject(), "id") == cardId))
+                return;
             JsonArray notCollected = item["not_collected"].AsArray();
             notCollected.Where(c => Int(c.AsObject(), "id") == cardId).ToList().ForEach(c => notCollected.Remove(c));
             if (!collected)

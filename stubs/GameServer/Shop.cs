@@ -4,7 +4,8 @@
 // is paid only when billing's receipt comes back (Shop/MobileValidateOrder) and a test's own call
 // (TestOnlyMarkReceiptPaid) marked that receipt paid; every other receipt is refused. The cards that packs, the free
 // pack (catalogue.json's free_pack), attacks and bosses drop are catalogue.json's cards; a collection item bought
-// whole (Player/UnlockItem) costs the cards it gives at catalogue.json's card_prices. The item cards' category lists an
+// whole (Player/UnlockItem) costs the cards it gives at catalogue.json's card_prices; a card that the player already
+// holds, given again, is a duplicate, paid in prisms at catalogue.json's duplicate_prisms. The item cards' category lists an
 // article for each rarity of each item's cards, at that price, and for each upgrade of each boss module, at
 // catalogue.json's upgrade_prices; its keys and the articles' begin with the client's own prefix, taken from the
 // category key that the client asks for.
@@ -24,6 +25,7 @@ namespace GameServerStandIn
         readonly List<JsonObject> m_cards;
         readonly JsonObject m_freePack;
         readonly JsonObject m_cardPrices;
+        readonly JsonObject m_duplicatePrisms;
         /// <summary>The item cards' category key, after the client's prefix; the first id of its articles.</summary>
         const string ItemCards = "ITEMCARDS";
         const int FirstItemCardArticle = 1000;
@@ -40,6 +42,7 @@ namespace GameServerStandIn
             m_cards = catalogue["cards"].AsArray().Select(c => c.AsObject()).ToList();
             m_freePack = catalogue["free_pack"].AsObject();
             m_cardPrices = catalogue["card_prices"].AsObject();
+            m_duplicatePrisms = catalogue["duplicate_prisms"].AsObject();
             JsonArray upgradePrices = catalogue["upgrade_prices"].AsArray();
             foreach (IGrouping<string, JsonObject> rarity in m_cards.GroupBy(c => Players.Text(c, "item_id") + "_" + (Array.IndexOf(Rarities, Players.Text(c, "rarity")) + 1)))
             {
@@ -199,7 +202,7 @@ namespace GameServerStandIn
                         player["money"] = Players.Int(player, "money") + amount;
                         drop.Add(new JsonObject { ["SC"] = amount });
                     }
-                    else if (type == "TACTILWARSKEY")
+                    else if (type.EndsWith("KEY"))
                     {
                         JsonObject data = Players.Obj(player, "data");
                         data["Keys"] = Players.Int(data, "Keys") + amount;
@@ -218,7 +221,7 @@ namespace GameServerStandIn
                     {
                         Players.AddUpgrade(player, Players.Text(reference.AsObject(), "item_id"), Players.Int(reference.AsObject(), "upgrade"));
                     }
-                    else if (type == "TACTILWARSXP")
+                    else if (type.EndsWith("XP"))
                     {
                         player["xp"] = Players.Int(player, "xp") + amount * 200;
                     }
@@ -258,12 +261,17 @@ namespace GameServerStandIn
             cards.ForEach(c => Players.AddCard(player, Players.Text(c, "item_id"), Players.Int(c, "card_id"), true));
         }
 
-        /// <summary>A card picked for the player, added to the collection as not collected.</summary>
+        /// <summary>
+        /// A card picked for the player, added to the collection as not collected; one that he already holds is a duplicate,
+        /// its prisms (duplicate_prisms) added to his and listed in the drop, which the client adds on the device only.
+        /// </summary>
         JsonObject GiveCard(JsonObject player, string rarity)
         {
             JsonObject card = PickCard(player, rarity);
+            int prisms = Owns(player, card) ? Players.Int(m_duplicatePrisms, rarity) : 0;
+            player["hard_currency"] = Players.Int(player, "hard_currency") + prisms;
             Players.AddCard(player, Players.Text(card, "item_id"), Players.Int(card, "card_id"), false);
-            return new JsonObject { ["item_id"] = Players.Text(card, "item_id"), ["card_id"] = Players.Int(card, "card_id"), ["prisms_given"] = 0, ["gold_given"] = 0 };
+            return new JsonObject { ["item_id"] = Players.Text(card, "item_id"), ["card_id"] = Players.Int(card, "card_id"), ["prisms_given"] = prisms, ["gold_given"] = 0 };
         }
     }
 }

@@ -201,20 +201,24 @@ public class MetaJobTests : EngineTest, System.IDisposable
     /// <summary>
     /// Job 16: the hub reads the collection from the shipped CSV and offers the free pack; a silver card pack bought in
     /// the shop opens in the booster area and its cards enter the collection, stored as new until the player taps them
-    /// there; the free pack is claimed, its countdown shown again, and opened its card enters the collection; with both
-    /// silver gatling cards, the gatling is bought at its board for the price shown, paid on the server.
+    /// there; the free pack is claimed, its countdown shown again, and opened its new card enters the collection beside
+    /// a duplicate, which stays collected and pays its prisms; with both silver gatling cards, the gatling is bought at
+    /// its board for the price shown, paid on the server.
     /// </summary>
     [Fact]
     public void BoughtPackCardsEnterTheCollectionAndTheFreePackRestartsItsCountdown()
     {
         using (Online server = new Online())
         {
-            // A player at level 3, from which the hub offers the free pack, who has seen the tips.
+            // A player at level 3, from which the hub offers the free pack, who has seen the tips and holds the silver
+            // cards of every item but 02 and 13.
             server.Player("Collector", 4, () =>
             {
                 Online.Update(("money", 1000), ("hard_currency", 30), ("tutorial_step", 50));
                 Online.SetData("ToolTipsId", 0);
                 NetworkWrapper.Instance.UpdatePlayerXP(3, 0, null);
+                foreach (string item in new[] { "100", "101", "102", "600", "800", "820", "821", "822", "841", "850", "851", "860", "880", "900" })
+                    NetworkWrapper.Instance.CollectCard(item, 0);
             });
             new GameObject("ShopInfos").AddComponent<ShopInfo>();
             server.RunUntil(() => ShopInfo.Instance.IsReady);
@@ -252,15 +256,20 @@ public class MetaJobTests : EngineTest, System.IDisposable
             HubJobTests.RunUntil(() => !LevelCreationSubMenus.MenuActivated, 10);
             free.Click();
             server.RunUntil(() => free.LabelTime.text.StartsWith("07h59"));
-            // Opened, the free pack brings the player the silver card still missing.
+            // Opened, the free pack brings the player the silver card still missing, and a duplicate of the card he
+            // collected, which stays collected, for its prism.
             area.CenterAnchor.GetComponentInChildren<MacroBooster>().OnClic();
             server.RunUntil(() => !area.IsActive);
             Assert.True(GameTools.Player.Collection.GetPartState("13_1"));
+            Assert.Equal("Card_Double", area.DoubleLabel.GetComponent<UILabel>().text);
+            HubJobTests.RunUntil(() => hub.HardCurrencyLabel.text == "31", 10);
+            Assert.Equal("31", hub.HardCurrencyLabel.text);
+            Assert.Equal("[{\"id\":1}]", server.Stored("Collector")["collection"]["02"]["not_collected"].ToJsonString());
 
             // With both silver gatling cards, the player buys the gatling in his collection for its platinum card's price.
             ShowCollection(hub);
             NetworkPlayer pulled = BuyWhole(server, "13", "25");
-            Assert.Equal(5, pulled.HardCurrency);
+            Assert.Equal(6, pulled.HardCurrency);
             Assert.Contains("\"id\":2", server.Stored("Collector")["collection"]["13"]["unlocked"].ToJsonString());
         }
     }
