@@ -572,7 +572,8 @@ public class HubJobTests : EngineTest, IDisposable
     /// <summary>
     /// Job 07: in the difficulty picker of an area, a locked difficulty is bought (money taken,
     /// difficulty owned on the server), the next one refused while the prisms do not cover it,
-    /// and the bought one validated: the area is rebuilt at that difficulty and the map saved.
+    /// and the bought one validated: the area is rebuilt at that difficulty and the map saved; the
+    /// currency shop offered for the prisms is declined by its No, and taken by its Yes.
     /// </summary>
     [Fact]
     public void DifficultyIsBoughtTheNextRefusedWithoutThePrismsAndTheAreaRebuiltAtTheBoughtOne()
@@ -600,7 +601,7 @@ public class HubJobTests : EngineTest, IDisposable
         Assert.Equal(50, (int)GameTools.Player.Money);
         Assert.True(GameTools.Player.OwnTerritoryDifficulty(1, 2));
 
-        // The next one costs 5 prisms, which the player does not have: refused; the currency shop offered is declined.
+        // The next one costs 5 prisms, which the player does not have: refused; the currency shop offered is declined by its No.
         picker.transform.Find("Star3").SendMessage("OnClick");
         EngineLoop.RunSeconds(1);
         Assert.Equal("5", price.transform.Find("text").GetComponent<UILabel>().text);
@@ -608,7 +609,7 @@ public class HubJobTests : EngineTest, IDisposable
         Assert.True(price.collider.enabled);
         Assert.False(GameTools.Player.OwnTerritoryDifficulty(1, 3));
         EngineLoop.Run(1);
-        GameObject.Find("Popup").GetComponent<ShopValidationWindow>().Deny();
+        GameObject.Find("Popup").transform.Find("No").SendMessage("OnPress", true);
         EngineLoop.Run(1);
         Assert.Null(GameObject.Find("OpenShopCurrencyPack"));
 
@@ -622,6 +623,19 @@ public class HubJobTests : EngineTest, IDisposable
         Assert.Equal(50, (int)stored.Money);
         Assert.True(stored.OwnTerritoryDifficulty(1, 2));
         Assert.Equal(2, new MapDescription(stored.LevelDescription).GetArea(1).Difficulty);
+
+        // Short of the prisms again, the player takes the offer: the shop opens.
+        ShopRootUI shop = PurchaseTests.ShopRoot();
+        picker.transform.Find("Opener").SendMessage("OnClick");
+        EngineLoop.RunSeconds(1);
+        picker.transform.Find("Star3").SendMessage("OnClick");
+        EngineLoop.RunSeconds(1);
+        price.SendMessage("OnClick");
+        EngineLoop.Run(1);
+        GameObject.Find("Popup").transform.Find("Yes").SendMessage("OnPress", true);
+        EngineLoop.RunSeconds(1);
+        Assert.True(shop.Grey.GetComponent<UISprite>().enabled);
+        Assert.Null(GameObject.Find("OpenShopCurrencyPack"));
     }
 
     /// <summary>
