@@ -712,7 +712,8 @@ namespace GameServerStandIn
         }
 
         /// <summary>
-        /// A season's stats, ladders, colour ranking (by points) and states: after each game a state holds, per colour, its
+        /// A season's stats, ladders, colour ranking (by points) and states: its opening state, dated at its start, holds
+        /// each colour with no piece and 0 points; after each game a state holds, per colour, its
         /// pieces and points (victories). A victory takes a piece from the beaten colour when it has one; the client animates
         /// each piece of another colour than its owner's as won from that colour, so the piece won carries the beaten
         /// colour in that game's state only, and its owner's colour in the later ones.
@@ -720,9 +721,10 @@ namespace GameServerStandIn
         JsonObject Season(DateTime from, DateTime to)
         {
             List<JsonObject> season = Games(from, to);
-            JsonArray states = new JsonArray();
             int[] pieces = new int[Colours];
             int[] points = new int[Colours];
+            JsonArray opening = new JsonArray(Enumerable.Range(0, Colours).Select(c => (JsonNode)new JsonArray()).ToArray());
+            JsonArray states = new JsonArray { new JsonObject { ["pieces"] = opening, ["points"] = new JsonArray(points.Select(p => (JsonNode)p).ToArray()), ["date"] = Date(from) } };
             foreach (JsonObject game in season)
             {
                 int winner = Int(game, "victory_attacker") == 1 ? Int(game, "attacker_color") : -1;

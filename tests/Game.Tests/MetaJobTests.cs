@@ -449,8 +449,9 @@ public class MetaJobTests : EngineTest, System.IDisposable
     }
 
     /// <summary>
-    /// Job 19: the Colour War screen reads the season from the server after a won attack: the
-    /// winner's colour leads the scores with its crown, its path takes the conquered hexagon, and
+    /// Job 19: the Colour War screen reads the season from the server: before any game of the
+    /// season, every colour stands at 0; after a won attack, it plays the season from its opening
+    /// state: the winner's colour scores with its crown, its path takes the conquered hexagon, and
     /// the season's countdown runs; after a second win the screen plays it and the path holds two.
     /// </summary>
     [Fact]
@@ -461,34 +462,32 @@ public class MetaJobTests : EngineTest, System.IDisposable
             Succes();
             server.Player("Warrior", 2, () => { Online.SetData("TutoGDC", 1); Online.Update(("tutorial_step", 50)); });
             int blue = (int)server.Stored("Blue")["id"];
-            bool stored = false;
-            NetworkWrapper.Instance.StoreGame(new GameStoreDatas(true, GameTools.Player.ID, blue, new JSONClass(), string.Empty, 10, -10, new JSONClass()), (state, node) => stored = true);
-            server.RunUntil(() => stored);
             ColorwarContainer season = ColourWar();
             server.RunUntil(() => season.TimeEnd != default(System.DateTime));
             EngineLoop.Run(5);
-
-            Assert.Same(season.Scores[0], System.Array.Find(season.Scores, s => s.ColorIndex == 2));
-            Assert.Equal("1", season.Scores[0].LabelScore.text);
-            Assert.True(season.Scores[0].BigCrown.activeSelf);
-            Assert.Equal("0", season.Scores[1].LabelScore.text);
-            Assert.Equal(1, season.ColorWarPathRoots[2].HexaProgression[0].SubHexaActivated);
-            Assert.True(season.ColorWarPathRoots[2].HexaProgression[0].Hexagons[0].gameObject.activeSelf);
-            Assert.Equal(0, season.ColorWarPathRoots[0].HexaProgression[0].SubHexaActivated);
+            Assert.All(season.Scores, s => Assert.Equal("0", s.LabelScore.text));
             Assert.Matches(@"^\d+:\d\d:\d\d:\d\d$", season.LabelDateColorWar.text);
 
-            // A second win: shown again, the season plays it from the first one and the path holds two hexagons.
-            stored = false;
-            NetworkWrapper.Instance.StoreGame(new GameStoreDatas(true, GameTools.Player.ID, blue, new JSONClass(), string.Empty, 10, -10, new JSONClass()), (state, node) => stored = true);
-            server.RunUntil(() => stored);
-            Object.Destroy(season.gameObject);
-            EngineLoop.Run(1);
-            season = ColourWar();
-            server.RunUntil(() => season.TimeEnd != default(System.DateTime));
-            EngineLoop.RunSeconds(20f);
-            int hexagons = 0;
-            season.ColorWarPathRoots[2].HexaProgression.ForEach(h => hexagons += System.Array.FindAll(h.Hexagons, x => x.gameObject.activeSelf).Length);
-            Assert.Equal(2, hexagons);
+            // A win: shown again, the season plays it from its opening state.
+            for (int win = 1; win <= 2; win++)
+            {
+                bool stored = false;
+                NetworkWrapper.Instance.StoreGame(new GameStoreDatas(true, GameTools.Player.ID, blue, new JSONClass(), string.Empty, 10, -10, new JSONClass()), (state, node) => stored = true);
+                server.RunUntil(() => stored);
+                Object.Destroy(season.gameObject);
+                EngineLoop.Run(1);
+                season = ColourWar();
+                server.RunUntil(() => season.TimeEnd != default(System.DateTime));
+                EngineLoop.RunSeconds(20f);
+                ColorScoreUI own = System.Array.Find(season.Scores, s => s.SortingColorIndex == 2);
+                Assert.Equal(win.ToString(), own.LabelScore.text);
+                Assert.True(own.BigCrown.activeSelf);
+                Assert.Equal("0", System.Array.Find(season.Scores, s => s.SortingColorIndex == 0).LabelScore.text);
+                int hexagons = 0;
+                season.ColorWarPathRoots[2].HexaProgression.ForEach(h => hexagons += System.Array.FindAll(h.Hexagons, x => x.gameObject.activeSelf).Length);
+                Assert.Equal(win, hexagons);
+                Assert.Equal(0, season.ColorWarPathRoots[0].HexaProgression[0].SubHexaActivated);
+            }
         }
     }
 
