@@ -468,7 +468,8 @@ public class MetaJobTests : EngineTest, System.IDisposable
             Assert.All(season.Scores, s => Assert.Equal("0", s.LabelScore.text));
             Assert.Matches(@"^\d+:\d\d:\d\d:\d\d$", season.LabelDateColorWar.text);
 
-            // A win: shown again, the season plays it from its opening state.
+            // A win: shown again, the screen starts from the season's opening state and plays the win; a second win
+            // is played from the first, whose colour then leads the scores.
             for (int win = 1; win <= 2; win++)
             {
                 bool stored = false;
@@ -478,8 +479,9 @@ public class MetaJobTests : EngineTest, System.IDisposable
                 EngineLoop.Run(1);
                 season = ColourWar();
                 server.RunUntil(() => season.TimeEnd != default(System.DateTime));
-                EngineLoop.RunSeconds(20f);
                 ColorScoreUI own = System.Array.Find(season.Scores, s => s.SortingColorIndex == 2);
+                Assert.Equal((win - 1).ToString(), own.LabelScore.text);
+                EngineLoop.RunSeconds(20f);
                 Assert.Equal(win.ToString(), own.LabelScore.text);
                 Assert.True(own.BigCrown.activeSelf);
                 Assert.Equal("0", System.Array.Find(season.Scores, s => s.SortingColorIndex == 0).LabelScore.text);
@@ -488,6 +490,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
                 Assert.Equal(win, hexagons);
                 Assert.Equal(0, season.ColorWarPathRoots[0].HexaProgression[0].SubHexaActivated);
             }
+            Assert.Equal(2, season.Scores[0].SortingColorIndex);
         }
     }
 
