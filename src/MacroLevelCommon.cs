@@ -122,7 +122,7 @@ public class MacroLevelCommon : MonoBehaviour
 
         area.AreaId = areaId;
         area.SubId = difficulty;
-        areaObject.transform.parent = place != null ? place.transform.parent : transform;
+        areaObject.SetParentNGUI(place != null ? place.transform.parent.gameObject : gameObject);
         areaObject.transform.position = position;
         if (place != null && place != areaObject)
         {

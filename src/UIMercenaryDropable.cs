@@ -46,6 +46,7 @@ public class UIMercenaryDropable : MonoBehaviour
         }
 
         m_dragging = true;
+        MenusManager.Instance.IsUsed = true;
         SetPosition();
     }
 
@@ -98,6 +99,8 @@ public class UIMercenaryDropable : MonoBehaviour
             MercenarySelector.CurrentSelected.UnSelect();
         }
         Destroy(gameObject);
+
+        MenusManager.Instance.IsUsed = false;
     }
 
     /// <summary>

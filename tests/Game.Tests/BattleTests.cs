@@ -870,10 +870,11 @@ public class BattleTests : EngineTest
     /// <summary>
     /// Jobs 09 and 10, defences and mercenaries: the defender's area holds each kind of defence; on the attack map the
     /// attacker taps the mercenary he owns and validates it; with touches, he drags it off the paratrooper (undone), drops
-    /// its card away from him (nothing chosen), drags the card onto him (chosen) and launches the attack. In the battle
-    /// each defence is made at its tile; the mercenary joins the squad and corks the turret (its AI is reset and it waits,
-    /// corked); the hive's helicopters and the turtles come at the squad; the player's move wakes the canon, the bunker
-    /// and the sniper; the turtles open their doors and fire, the helicopters' bombs land, until the squad is lost.
+    /// its card away from him (nothing chosen), drags the card onto him (chosen), the map panning after each, and launches
+    /// the attack. In the battle each defence is made at its tile; the mercenary joins the squad and corks the turret (its
+    /// AI is reset and it waits, corked); the hive's helicopters and the turtles come at the squad; the player's move wakes
+    /// the canon, the bunker and the sniper; the turtles open their doors and fire, the helicopters' bombs land, until the
+    /// squad is lost.
     /// </summary>
     [Fact]
     public void MercenaryChosenOnTheAttackMapCorksTheTurretAndEachDefenceFightsUntilDefeat()
@@ -928,19 +929,31 @@ public class BattleTests : EngineTest
             attack.MercenaryRoot.ButtonValidate.SendMessage("OnClick");
             Assert.Equal(13, MercenariesManager.MercenarySelected);
 
-            // Through touches, on the map's camera: the paratrooper pressed and dropped on a tile away from him, the choice
-            // is undone; the card dropped there chooses nothing; dragged onto the paratrooper, it chooses him.
+            // Through touches on points inside the map camera's view (at the game's zoom): the paratrooper dragged off and
+            // lifted away from him, the choice is undone; the card dropped away from him chooses nothing; dropped on him, it
+            // chooses him; after each drag, a finger on the map away from him pans it (and leaves the choice as it is).
             new GameObject("Inputs").AddComponent<InputsMonoBehaviour>();
             new GameObject("MercsRemoveDestination");
             Camera.main.orthographic = true;
             Camera.main.transform.position += new Vector3(0f, 0f, -10f);
-            Vector2 paratrooper = Camera.main.WorldToScreenPoint(attack.Soldier.transform.Find("Soldier").position);
-            Vector2 tile = Camera.main.WorldToScreenPoint(MacroLevelCommon.Instance.Areas[LevelAttack.CurrentMapToAttackSelected].GetTileMacro(0).transform.position);
-            Drag(null, paratrooper, tile);
+            Transform soldier = attack.Soldier.transform.Find("Soldier");
+            System.Func<Vector2> paratrooper = () => Camera.main.WorldToScreenPoint(soldier.position);
+            Vector2 away = new Vector2(300f, 0f);
+            System.Action pans = () =>
+            {
+                Vector3 camera = Camera.main.transform.position;
+                Drag(null, paratrooper() + away, paratrooper() + away - new Vector2(100f, 100f));
+                Assert.NotEqual(camera, Camera.main.transform.position);
+            };
+            Drag(null, paratrooper(), paratrooper() + away);
             Assert.Equal(-1, MercenariesManager.MercenarySelected);
-            Drag(card.gameObject, new Vector2(640f, 60f), tile);
+            pans();
+            Drag(card.gameObject, new Vector2(640f, 60f), paratrooper() + away);
             Assert.Equal(-1, MercenariesManager.MercenarySelected);
-            Drag(card.gameObject, new Vector2(640f, 60f), paratrooper);
+            pans();
+            Drag(card.gameObject, new Vector2(640f, 60f), paratrooper());
+            Assert.Equal(13, MercenariesManager.MercenarySelected);
+            pans();
             Assert.Equal(13, MercenariesManager.MercenarySelected);
             GameObject.Find("ButtonAttack").SendMessage("OnPress", true);
             server.RunUntil(() => Application.loadedLevelName == "VersusScene");
