@@ -723,8 +723,19 @@ namespace GameServerStandIn
             List<JsonObject> season = Games(from, to);
             int[] pieces = new int[Colours];
             int[] points = new int[Colours];
-            JsonArray opening = new JsonArray(Enumerable.Range(0, Colours).Select(c => (JsonNode)new JsonArray()).ToArray());
-            JsonArray states = new JsonArray { new JsonObject { ["pieces"] = opening, ["points"] = new JsonArray(points.Select(p => (JsonNode)p).ToArray()), ["date"] = Date(from) } };
+            JsonObject State(int winner, int beaten, string date)
+            {
+                JsonArray colours = new JsonArray();
+                for (int c = 0; c < Colours; c++)
+                {
+                    List<int> owned = Enumerable.Repeat(c, pieces[c]).ToList();
+                    if (c == winner)
+                        owned[owned.Count - 1] = beaten;
+                    colours.Add(new JsonArray(owned.Select(x => (JsonNode)x).ToArray()));
+                }
+                return new JsonObject { ["pieces"] = colours, ["points"] = new JsonArray(points.Select(p => (JsonNode)p).ToArray()), ["date"] = date };
+            }
+            JsonArray states = new JsonArray { State(-1, 0, Date(from)) };
             foreach (JsonObject game in season)
             {
                 int winner = Int(game, "victory_attacker") == 1 ? Int(game, "attacker_color") : -1;
@@ -736,15 +747,7 @@ namespace GameServerStandIn
                     if (beaten != winner && pieces[beaten] > 0)
                         pieces[beaten]--;
                 }
-                JsonArray colours = new JsonArray();
-                for (int c = 0; c < Colours; c++)
-                {
-                    List<int> owned = Enumerable.Repeat(c, pieces[c]).ToList();
-                    if (c == winner)
-                        owned[owned.Count - 1] = beaten;
-                    colours.Add(new JsonArray(owned.Select(x => (JsonNode)x).ToArray()));
-                }
-                states.Add(new JsonObject { ["pieces"] = colours, ["points"] = new JsonArray(points.Select(p => (JsonNode)p).ToArray()), ["date"] = Text(game, "date") });
+                states.Add(State(winner, beaten, Text(game, "date")));
             }
             JsonObject ladders = new JsonObject
             {
@@ -836,6 +839,12 @@ namespace GameServerStandIn
             return node?.DeepClone() ?? new JsonObject();
         }
 
+        /// <summary>Whether the card is among the player's unlocked cards of the item.</summary>
+        public static bool Holds(JsonObject player, string itemId, int cardId)
+        {
+            return Obj(player, "collection")[itemId]?["unlocked"] is JsonArray unlocked && unlocked.Any(u => Int(u.AsObject(), "id") == cardId);
+        }
+
         /// <summary>A card in the collection as the client reads it: {item: {unlocked: [{id}], not_collected: [{id}], upgrade: []}}; a new card is not collected until the player collects it, a card that he holds given again stays as it is.</summary>
         public static void AddCard(JsonObject player, string itemId, int cardId, bool collected)
         {
@@ -843,7 +852,7 @@ namespace GameServerStandIn
             foreach (string list in new[] { "unlocked", "not_collected", "upgrade" })
                 if (!(item[list] is JsonArray))
                     item[list] = new JsonArray();
-            if (!collected && item["unlocked"].AsArray().Any(c => Int(c.AsObject(), "id") == cardId))
+            if (!collected && Holds(player, itemId, cardId))
                 return;
             JsonArray notCollected = item["not_collected"].AsArray();
             notCollected.Where(c => Int(c.AsObject(), "id") == cardId).ToList().ForEach(c => notCollected.Remove(c));

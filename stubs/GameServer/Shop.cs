@@ -239,8 +239,7 @@ namespace GameServerStandIn
 
         static bool Owns(JsonObject player, JsonObject card)
         {
-            JsonObject owned = Players.Obj(player, "collection");
-            return owned[Players.Text(card, "item_id")]?["unlocked"] is JsonArray unlocked && unlocked.Any(u => Players.Int(u.AsObject(), "id") == Players.Int(card, "card_id"));
+            return Players.Holds(player, Players.Text(card, "item_id"), Players.Int(card, "card_id"));
         }
 
         /// <summary>The item's cards that the player doesn't own yet, which unlocking the whole item gives him.</summary>
