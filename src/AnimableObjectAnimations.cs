@@ -44,6 +44,10 @@ public class AnimableObjectAnimations : MonoBehaviour
             RunningAnimation anim = m_currentAnimations[i];
 
             GameObject go = anim.GameObject;
+            if (go == null)
+            {
+                continue;
+            }
 
             go.transform.localPosition = InitialTransformByGo[go].localPosition;
             go.transform.localRotation = InitialTransformByGo[go].localRotation;
