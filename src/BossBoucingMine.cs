@@ -28,8 +28,8 @@ public class BossBoucingMine : MonoBehaviour
 
         float heightFactor = Mathf.Max(0, Mathf.Sin(m_timer / m_duration * Mathf.PI));
 
-        // Arc peaks 5 units up at the halfway point. The horizontal travel is scaled by raw
-        // seconds, so it covers half of EndPosition - start by the end.
-        transform.position = _startPosition + Vector3.up * 5.0f * heightFactor + (EndPosition - _startPosition) * m_timer;
+        // Arc peaks 5 units up at the halfway point. The horizontal travel is scaled by normalized
+        // time, so it covers all of EndPosition - start by the end.
+        transform.position = _startPosition + Vector3.up * 5.0f * heightFactor + (EndPosition - _startPosition) * Mathf.Clamp01(m_timer / m_duration);
     }
 }
