@@ -165,8 +165,8 @@ public class BossCollectionData
         // base upgrade
         if (upgradeIndex == 0)
         {
-            // Index 0 is the base module: any stored value of 0 or more counts as owned.
-            return GetUpgrades(id) >= 0;
+            // Index 0 is the base module: any stored value, negative included, counts as owned.
+            return m_unlockedUpgrades.ContainsKey(id);
         }
 
 
