@@ -226,7 +226,7 @@ public class BossLaserBeam : MonoBehaviour {
 
             // The previous height is checked before it is overwritten, so the burn effect starts
             // when a point was below ground.
-            if (heights[j] < 0 && m_state != LaserState.COOLDOWN)
+            if (heights[j] < 0 && m_state != LaserState.COOLDOWN && !m_killing)
             {
                 PlayFX(true);
             }
@@ -760,6 +760,9 @@ public class BossLaserBeam : MonoBehaviour {
             if (index != -1 && deadByTower > 0)
             {
                 GameHistoriesManager.Instance.AddLoseSoldierFromItemAction(deadByTower, GetComponent<MacroItemInformation>());
+            }
+            if (index != -1)
+            {
                 GameHistoriesManager.Instance.DisableLoseSoldier = false;
             }
         }

@@ -104,7 +104,7 @@ public class CanonBullet : Projectile
 
 
         // Normal soldier-loss tracking is turned off while this damage is applied and turned back
-        // on only when a kill is recorded. If no one dies, it stays off.
+        // on afterwards, whether or not a kill is recorded.
         if (indexTile != -1)
             GameHistoriesManager.Instance.DisableLoseSoldier = true;
          
@@ -126,6 +126,9 @@ public class CanonBullet : Projectile
         if (indexTile != -1 && killCount > 0)
         {
             GameHistoriesManager.Instance.AddLoseSoldierFromItemAction(killCount, GetComponent<MacroItemInformation>());
+        }
+        if (indexTile != -1)
+        {
             GameHistoriesManager.Instance.DisableLoseSoldier = false;
         }
 	}
