@@ -87,6 +87,10 @@ public class BossRealView : MonoBehaviour
         if (m_bossAutoRotate == null)
         {
             m_bossAutoRotate = BossRenderer.GetComponentInChildren<AutoRotate>();
+            if (m_bossAutoRotate == null)
+            {
+                return;
+            }
         }
 
         // Accumulates signed rotation; every full 360 degrees in either direction adds one to the
