@@ -11,6 +11,7 @@ public class BossWarning : MonoBehaviour
     private UISprite m_bgSprite;
     private Color m_initialColor;
     private Vector3 m_initialScale;
+    private Vector3 m_containerInitialPos;
 
     public float m_labelOscillationSpeed = 20f;
     public float m_labelOscillationAmplitude = 0.01f;
@@ -25,6 +26,7 @@ public class BossWarning : MonoBehaviour
         // The base scale is 1.5× the scale at Awake and the pulse works on that. The container
         // shows larger than its authored size.
         m_initialScale = m_container.transform.localScale * 1.5f;
+        m_containerInitialPos = m_container.transform.localPosition;
     }
 
     // Update is called once per frame
@@ -54,6 +56,7 @@ public class BossWarning : MonoBehaviour
 
         m_background.SetActive(true);
         m_container.SetActive(true);
+        m_container.transform.localPosition = m_containerInitialPos;
 
         var localPos = this.transform.localPosition;
 
