@@ -316,8 +316,9 @@ public class CannonCircularShot : BossCannonMonoBehavior
             yield return new WaitForSeconds(0.05f);
         }
 
-        // Reset so the next volley's first ShootAt starts the move loop again; this runs before
-        // any delayed ShootAt here, so the loop starts on the first shell.
+        // Waits LoadTime so every shell has fired, then resets so the next volley's first ShootAt
+        // starts the move loop again.
+        yield return new WaitForSeconds(this.LoadTime);
         this.m_firstShot = true;
         AudioController.Stop("Fol_Boss_Gen_Cannon_Move_Lp");
     }
