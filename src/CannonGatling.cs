@@ -477,6 +477,7 @@ public class CannonGatling : BossCannonMonoBehavior
     private void ShootEnd()
     {
         AudioController.Play("Fol_Boss_Gateling_Rotate_Stop");
+        AudioController.Stop("Fol_Boss_Gateling_Rotate_Lp");
         AudioController.Stop("Fight_Boss_Gateling_Shoot_Lp");
         m_animationState = AnimationState.None;
         EndCannonsRotation();
@@ -498,10 +499,10 @@ public class CannonGatling : BossCannonMonoBehavior
         while (sequence < SourcesCount)
         {
             // Odd sequences start a full line-width away. They are offset by ShootCount *
-            // DistanceBetweenShots times the sideways source step, so that when they sweep back
+            // DistanceBetweenShots times the sideways unit direction, so that when they sweep back
             // with a negated direction they cover the same band. Each sequence also starts 0.5
             // closer to the boss.
-            var shootPosition = even ? sourcePosition + direction * (maxDistance - 0.5f * sequence) : sourcePosition + direction * (maxDistance - 0.5f * sequence) + sourceDistance * (ShootCount * DistanceBetweenShots); 
+            var shootPosition = even ? sourcePosition + direction * (maxDistance - 0.5f * sequence) : sourcePosition + direction * (maxDistance - 0.5f * sequence) + Quaternion.Euler(0, 90, 0) * direction * (ShootCount * DistanceBetweenShots); 
 
             StartCoroutine(ShootAction(direction, shootPosition, even));
 
