@@ -181,9 +181,9 @@ public class CannonMineLauncher : BossCannonMonoBehavior
         var lookRotation = Quaternion.LookRotation(delta).eulerAngles;
         lookRotation.y -= offsetAngle;
 
-        // The difference is taken modulo 360 before the 5-degree test, so a body at 359 degrees
-        // facing a look angle of 1 degree gives 358 and keeps turning rather than firing.
-        if (Mathf.Abs( lookRotation.y - m_bossMonoBehavior.Body.transform.localRotation.eulerAngles.y) % 360 > 5)
+        // The shortest signed angle is used for the 5-degree test, so a body at 359 degrees
+        // facing a look angle of 1 degree gives 2 and fires.
+        if (Mathf.Abs(Mathf.DeltaAngle(lookRotation.y, m_bossMonoBehavior.Body.transform.localRotation.eulerAngles.y)) > 5)
         {
             m_bossMonoBehavior.Body.transform.localRotation = Quaternion.RotateTowards(m_bossMonoBehavior.Body.transform.localRotation, Quaternion.Euler(lookRotation), Time.deltaTime * RotationSpeed);
         }
