@@ -124,7 +124,7 @@ public class CannonSingleShot : BossCannonMonoBehavior
 
         // The turn keeps going until the body is within 5 degrees of the goal yaw. Only then do
         // the load, the targets and the path feedback start, and all of it happens once per aim.
-        if (Mathf.Abs(euler.y - m_bossMonoBehavior.Body.transform.localRotation.eulerAngles.y) % 360 > 5)
+        if (Mathf.Abs(Mathf.DeltaAngle(euler.y, m_bossMonoBehavior.Body.transform.localRotation.eulerAngles.y)) > 5)
         {
             // RotationSpeed is in degrees per second here, because RotateTowards takes a maximum
             // angle and it is scaled by deltaTime.

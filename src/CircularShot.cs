@@ -156,7 +156,7 @@ public class CircularShot : IShoot
 
         // Within 5 degrees counts as aimed; the turret turns at RotationSpeed degrees per second
         // until then.
-        if (Mathf.Abs((eulers2.y - this.m_bossMonoBehavior.Turret.transform.localRotation.eulerAngles.y))%360 > 5)
+        if (Mathf.Abs(Mathf.DeltaAngle(eulers2.y, this.m_bossMonoBehavior.Turret.transform.localRotation.eulerAngles.y)) > 5)
         {
             this.m_bossMonoBehavior.Turret.transform.localRotation = Quaternion.RotateTowards(this.m_bossMonoBehavior.Turret.transform.localRotation, Quaternion.Euler(eulers2), Time.deltaTime * this.m_bossMonoBehavior.RotationSpeed);
         }

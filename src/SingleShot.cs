@@ -140,7 +140,7 @@ public class SingleShot : IShoot
 
         // The turret counts as aimed within 5 degrees; until then it turns at RotationSpeed
         // degrees per second.
-        if (Mathf.Abs((eulers2.y - this.m_bossMonoBehavior.Turret.transform.localRotation.eulerAngles.y) % 360) > 5)
+        if (Mathf.Abs(Mathf.DeltaAngle(eulers2.y, this.m_bossMonoBehavior.Turret.transform.localRotation.eulerAngles.y)) > 5)
         {
             this.m_bossMonoBehavior.Turret.transform.localRotation = Quaternion.RotateTowards(this.m_bossMonoBehavior.Turret.transform.localRotation, Quaternion.Euler(eulers2), Time.deltaTime * this.m_bossMonoBehavior.RotationSpeed);
         }
