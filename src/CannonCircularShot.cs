@@ -475,7 +475,11 @@ public class CannonCircularShot : BossCannonMonoBehavior
 
         if (this.m_unit.Squad.MacroItemInformations != null)
         {
-            MacroItemInformation macroItemInformation = go.AddComponent<MacroItemInformation>();
+            MacroItemInformation macroItemInformation = go.GetComponent<MacroItemInformation>();
+            if (macroItemInformation == null)
+            {
+                macroItemInformation = go.AddComponent<MacroItemInformation>();
+            }
             macroItemInformation.MacroTileIndex = this.m_unit.Squad.MacroItemInformations.MacroTileIndex;
         }
 
@@ -601,7 +605,11 @@ public class CannonCircularShot : BossCannonMonoBehavior
 
         if (this.m_unit.Squad.MacroItemInformations != null)
         {
-            MacroItemInformation macroItemInformation = go.AddComponent<MacroItemInformation>();
+            MacroItemInformation macroItemInformation = go.GetComponent<MacroItemInformation>();
+            if (macroItemInformation == null)
+            {
+                macroItemInformation = go.AddComponent<MacroItemInformation>();
+            }
             macroItemInformation.MacroTileIndex = this.m_unit.Squad.MacroItemInformations.MacroTileIndex;
         }
 

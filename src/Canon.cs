@@ -155,9 +155,9 @@ public class Canon : Unit {
         GameObject.transform.position = position;
         this.Position = position;
 
-        // Column -1 means the column/line overload was not used, so no marker is looked up and no
-        // warning object is created.
-        if(m_columnToDefend == -1) {
+        // Column -1 with no direction means neither overload set an aim, so no marker is looked up
+        // and no warning object is created.
+        if(m_columnToDefend == -1 && m_direction == null) {
             return;
         }
 
@@ -191,7 +191,7 @@ public class Canon : Unit {
         m_canonFeedback.InitializePosition(Position);
 
         // warning position
-        Vector3 positionToShootAt = m_targetTransform.position - Position;
+        Vector3 positionToShootAt = m_direction == null ? m_targetTransform.position - Position : m_direction.Value;
         positionToShootAt.y = 0;
         positionToShootAt.Normalize();
 
@@ -206,22 +206,18 @@ public class Canon : Unit {
     }
 
     /// <summary>
-    /// Returns the distance from a point to the aim line through the target, using the line z =
-    /// alpha*x + beta; a point too far from the unit or from the range end, or a dead cannon, gives
+    /// Returns the distance from a point to the aim line through the target, measured on the ground
+    /// plane; a point too far from the unit or from the range end, or a dead cannon, gives
     /// float.MaxValue.
     /// </summary>
     public float GetDistanceToLine(Vector3 pointPosition) {
         Vector3 direction = m_targetTransform.position - Position;
         direction.y = 0;
-        // If the target and cannon share the same x, direction.x is zero and alpha becomes
-        // infinite.
-        float alpha = direction.z / direction.x;
-
-        float beta = m_targetTransform.position.z - alpha * m_targetTransform.position.x;
-        // Distance of the point to z = alpha*x + beta: |alpha*x - z + beta| / sqrt(alpha^2 + 1).
-        // For alpha 1, beta 0 and point (2,0,0): 2/1.414 ≈ 1.41.
-        float up = Mathf.Abs(alpha * pointPosition.x - pointPosition.z + beta);
-        float down = Mathf.Sqrt(alpha * alpha + 1);
+        // Distance of the point to the line through the target along direction: |d x v| / |d|.
+        // For direction (1,0,1), target at the origin and point (2,0,0): 2/1.414 ≈ 1.41.
+        Vector3 toPoint = pointPosition - m_targetTransform.position;
+        float up = Mathf.Abs(direction.x * toPoint.z - direction.z * toPoint.x);
+        float down = direction.magnitude;
 
         direction.Normalize();
 
@@ -412,9 +408,12 @@ public class Canon : Unit {
         bullet.GetComponent<CanonBullet>().LifeTime = lifeTime;
         bullet.GetComponent<CanonBullet>().ExplosionOffset = new Vector3(-0.5f, 0, -0.45f);
         bullet.GetComponent<CanonBullet>().Initialize();
-        // Each shot adds a new MacroItemInformation, so a reused pooled bullet can end up with
-        // several.
-        bullet.AddComponent<MacroItemInformation>().MacroTileIndex = this.Squad.MacroItemInformations.MacroTileIndex;
+        // A reused pooled bullet keeps its MacroItemInformation, which is only added once.
+        MacroItemInformation macroInfo = bullet.GetComponent<MacroItemInformation>();
+        if(macroInfo == null) {
+            macroInfo = bullet.AddComponent<MacroItemInformation>();
+        }
+        macroInfo.MacroTileIndex = this.Squad.MacroItemInformations.MacroTileIndex;
     }
 
     List<Unit> m_unitsToShoot = new List<Unit>();
