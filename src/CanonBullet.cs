@@ -208,8 +208,8 @@ public class CanonBullet : Projectile
                 }
 
                 // Contact range is 3 units widened by the shield range, combined as squares.
-                // Blocked shells explode without doing damage. The method still returns false, so
-                // the contact check in FixedUpdate also runs that frame.
+                // Blocked shells explode without doing damage. The method then returns true, so
+                // the contact check in FixedUpdate is skipped that frame.
                 if(GenericTool.GetDistanceWithoutYSq(psychoUnit.Position, transform.position) < 9f + psychoUnit.Infos.ShieldRange * psychoUnit.Infos.ShieldRange)
                 {
                     psychoUnit.PlayShield();
@@ -220,6 +220,8 @@ public class CanonBullet : Projectile
                         m_targetPosition = WarningObject.transform.position;
                     }
                     Destroy(gameObject);
+                    m_destroyed = true;
+                    return true;
                 }
             }
         }
