@@ -197,10 +197,10 @@ public class CanonFeedback {
     }
 
     /// <summary>
-    /// Uses x and y only; z is ignored, and on a flat line it is the x distance.
+    /// Uses x, y and z.
     /// </summary>
     private float CalculateDistanceBetweenTwoPoints(Vector3 p1, Vector3 p2) {
-        return (float)Mathf.Sqrt(Mathf.Pow((p2.x - p1.x), 2) + Mathf.Pow((p2.y - p1.y), 2));
+        return Vector3.Distance(p1, p2);
     }
 
     private GameObject m_canonCoroutine;
@@ -222,5 +222,6 @@ public class CanonFeedback {
         WarningObject.GetComponentInChildren<SpriteAnimable>().PlayAnimation("Disappear");
         WarningObject.AddComponent<DestroyDelay>();
         WarningObject.GetComponent<DestroyDelay>().TimeToLive_s = 2;
+        GameObject.Destroy(m_canonCoroutine);
     }
 }
