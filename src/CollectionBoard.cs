@@ -131,7 +131,10 @@ public class CollectionBoard : MonoBehaviour
                     // A just-unlocked part still counts toward the displayed price so the cost
                     // label can count down as each new card is collected.
                     num2 += GetPartPrice(this.Item.Parts[i]);
-                    this.CreateNewCardMenu(num, i, this.Item.Parts[i], false);
+                    if (!this.HasCardMenu(this.Item.Parts[i]))
+                    {
+                        this.CreateNewCardMenu(num, i, this.Item.Parts[i], false);
+                    }
                 }
                 // An unlocked part ends the current locked run, so its right border is placed and
                 // the shared background reference is reset before the next locked part starts a
@@ -780,6 +783,18 @@ public class CollectionBoard : MonoBehaviour
         item.GetComponent<NewCardInUI>().Part = part;
         item.GetComponent<NewCardInUI>().Parent = this;
         CollectionManager.JustUnlockedPart(part.Parent.ID + "_" + part.ID, part.Rarity, UpdateSucces);
+    }
+
+    private bool HasCardMenu(CollectionPart part)
+    {
+        foreach (GameObject card in this.m_UICardList)
+        {
+            if ((card != null) && (card.GetComponent<NewCardInUI>().Part == part))
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     private int GetRarityToInt(CollectionPart part)
