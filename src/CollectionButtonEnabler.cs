@@ -14,7 +14,7 @@ public class CollectionButtonEnabler : MonoBehaviour {
 			yield return new WaitForSeconds(0.1f);
 		}
 		if (GameTools.Player.Collection != null) {
-			GetComponent<UIButton>().enabled = (GameTools.Player.Collection.UnlockedPartCount() > 0);
+			GetComponent<UIButton>().enabled = (GameTools.Player.Collection.UnlockedPartCount() > 0 && AllowEnable);
 		} else {
 			GetComponent<UIButton>().enabled = false;
 		}
