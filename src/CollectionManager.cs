@@ -243,7 +243,7 @@ public class CollectionManager
 		}
 		if (m_collectionPastille != null) {
             // Badge visibility follows the uncollected list, so collecting the last card hides it.
-            m_collectionPastille.SetActive(s_justUnlockedPart.Count > 0);
+            m_collectionPastille.SetActive(s_justUnlockedPart != null && s_justUnlockedPart.Count > 0);
 		}
 
 		if (m_needSave) {
