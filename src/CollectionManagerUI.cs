@@ -54,10 +54,9 @@ public class CollectionManagerUI : MonoBehaviour{
 		string[] lines = CSVFile.text.Split( '\n');
 		m_cells = new string[lines.Length][];
 		for( int i = 0; i < lines.Length; i++ ) {
-				// Each row is sized by the line count, not the column count, so a sheet with fewer
-				// lines than columns per row throws on assignment.
-				m_cells[i] = new string[lines.Length];
+				// Each row is sized by its column count, with at least the 13 columns BuildCollection reads.
 				string[] elements = lines[i].Split( ';');
+				m_cells[i] = new string[Mathf.Max(elements.Length, 13)];
 				for( int j = 0; j < elements.Length; j++ ) {
 					string value = elements[j];
 					m_cells[i][j]=value;
