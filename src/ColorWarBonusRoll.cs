@@ -50,6 +50,14 @@ public class ColorWarBonusRoll : MonoBehaviour
     private void Awake() 
     {
     }
+    private void OnEnable()
+    {
+        if (m_hasFocus)
+        {
+            StopCoroutine("UpdateTimer");
+            StartCoroutine("UpdateTimer");
+        }
+    }
     /// <summary>
     /// A negative remaining time shows as 00:00. TimeSpan.Hours excludes whole days, so 26 hours
     /// left displays as 02:00.
@@ -317,9 +325,9 @@ public class ColorWarBonusRoll : MonoBehaviour
             Vector3.zero, 
             1.22f);
 
-        // Runs on NetworkWrapper.Instance rather than this component, so it is not tied to this
-        // object's coroutines.
-        NetworkWrapper.Instance.StartCoroutine(UpdateTimer());
+        // Runs on this component, so it ends with this object; only one timer runs at a time.
+        StopCoroutine("UpdateTimer");
+        StartCoroutine("UpdateTimer");
 
         yield return new WaitForSeconds(0.3f);
 
