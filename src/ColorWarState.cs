@@ -61,7 +61,7 @@ public class ColorWarState
         // One state per colour, six in all.
         for (int i = 0; i < 6; i++)
         {
-            ColorStates.Add(new ColorWarColorState());
+            ColorStates.Add(new ColorWarColorState { ColorIndex = i });
         }
     }
 
