@@ -182,6 +182,8 @@ public class ColorWarTester : MonoBehaviour
 						for(int k =0;k<LoopCount*2;k++){//2 Points;
 
 							TileParameter tileToclear = FindTileToFreed(CloneList[j],false);
+							if(tileToclear==null)
+								break;
 					
 
 								ColorsArea[CloneList[j]].Remove(tileToclear);
@@ -418,6 +420,7 @@ public class ColorWarTester : MonoBehaviour
 		this.FillingPercent = Mathf.Clamp(this.FillingPercent, 0, 100);
 		if (this.reset)
 		{
+			this.reset = false;
 			this.Start();
 		}
 		this.reset = false;
@@ -462,12 +465,15 @@ public class ColorWarTester : MonoBehaviour
 			int tileIndex = GetTileColorIndex(Manager.m_tiles[j]);
 			int tileSaveIndex = GetTileColorIndex(ManagerSave.m_tiles[j]);
 
-			this.ColorsArea[tileIndex].Remove(Manager.m_tiles[j]);
-			this.ColorsArea[tileSaveIndex].Add(Manager.m_tiles[j]);
+			if (tileIndex >= 0)
+				this.ColorsArea[tileIndex].Remove(Manager.m_tiles[j]);
+			if (tileSaveIndex >= 0)
+				this.ColorsArea[tileSaveIndex].Add(Manager.m_tiles[j]);
 			
 			this.Manager.m_tiles[j].m_color = this.ManagerSave.m_tiles[j].m_color;
 
-			this.colorDomination[GetTileColorIndex(this.ManagerSave.m_tiles[j])]++;
+			if (tileSaveIndex >= 0)
+				this.colorDomination[GetTileColorIndex(this.ManagerSave.m_tiles[j])]++;
 		}
 
 		 RefreshManagers();
