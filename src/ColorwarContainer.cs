@@ -490,10 +490,11 @@ public class ColorwarContainer : MonoBehaviour
 			if (position != tmpScorePositionsByColorIndex[i].gameObject.transform.position)
 			{
 				var scoreUI = GetFromPosition(position);
+				Vector3 oldPosition = tmpScorePositionsByColorIndex[i].gameObject.transform.position;
 				tmpScorePositionsByColorIndex[i].gameObject.transform.position = position;
 				if (scoreUI != null)
 				{
-					scoreUI.gameObject.transform.position = tmpScorePositionsByColorIndex[i].gameObject.transform.position;
+					scoreUI.gameObject.transform.position = oldPosition;
 				}
 			}
 			// From here on, Scores is in display order, and SortingColorIndex is what still
