@@ -17,6 +17,10 @@ public class DebriefMedal : MonoBehaviour
 	/// </summary>
 	public void OnClick()
 	{
+		if (Clicked)
+		{
+			return;
+		}
 		NetworkWrapper.Instance.StartCoroutine(ProcessClick());
 		DebriefMedal[] areaMedals = Area.transform.GetComponentsInChildren<DebriefMedal>();
 		foreach (DebriefMedal medal in areaMedals)
