@@ -66,10 +66,11 @@ public class DefenderScore
 				// Added before the try block, so destructions stay listed even when parsing the
 				// game below throws.
 				destructions.Add(array[i]["destructions"]);
+				GamePlayedInformation info = null;
 				try
 				{
 
-					GamePlayedInformation info = new GamePlayedInformation(informations, date, intEloDefender);
+					info = new GamePlayedInformation(informations, date, intEloDefender);
 
 					info.Version = array[i]["version"];
 
@@ -139,6 +140,11 @@ public class DefenderScore
 				}
 				catch (System.Exception)
 				{
+					if (info != null)
+					{
+						GamePlayedInformation.GamePlayedInformations.Remove(info);
+						NewInfos.Remove(info);
+					}
 				}
 			}
 			foreach (string destruction in destructions)
@@ -292,10 +298,9 @@ public class DefenderScore
 			if (areaID >= MacroLevelCommon.Instance.Areas.Count)
 				areaID = 0;
 			int areaIndex = 0;
-			// This test is true only when Count < areaID, which the clamp above prevents, so
-			// areaIndex stays 0.
-			if (MacroLevelCommon.Instance.Areas.Count < areaID)
-				areaIndex = MacroLevelCommon.Instance.Areas[areaID].AreaId;
+			// Looks up the area's own index once areaID is known to be in range.
+			if (areaID < MacroLevelCommon.Instance.Areas.Count)
+				areaIndex = MacroLevelCommon.Instance.Areas[areaID].AreaId - 1;
 			debriefItem.ColoredArea.transform.position = debriefItem.AreaPositions[areaIndex].transform.position;
 			debriefItem.ColoredArea.color = GameTools.PlayerColor;
 			
