@@ -65,6 +65,7 @@ class Flying : HeliPigmetState
         HeliTower ruche,
         HeliPigmentMonoBehavior helicopterBehavior) : base(helicopter, ruche, helicopterBehavior)
     {
+        Initialize(helicopterBehavior);
     }
 
     public void Reset()
