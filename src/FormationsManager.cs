@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using UnityEngine;
 
@@ -95,8 +96,8 @@ public static class FormationsManager
         for (int i = 0; i < count; ++i)
         {
             Vector2 position;
-            position.x = float.Parse(lines[1 + i * 2]);
-            position.y = float.Parse(lines[1 + i * 2 + 1]);
+            position.x = float.Parse(lines[1 + i * 2], CultureInfo.InvariantCulture);
+            position.y = float.Parse(lines[1 + i * 2 + 1], CultureInfo.InvariantCulture);
 
             f.Offsets.Add(position);
         }
