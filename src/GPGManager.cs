@@ -42,6 +42,9 @@ internal static class GPGManager
     {
         PlayGamesClientConfiguration.Builder builder = new PlayGamesClientConfiguration.Builder();
 
+        // The linked-account lookup needs the ID token
+        builder = builder.RequestIdToken();
+
         // Do we need save games ?
         if (withSaveGames)
         {

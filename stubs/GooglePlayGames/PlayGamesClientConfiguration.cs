@@ -22,6 +22,11 @@ namespace GooglePlayGames.BasicApi
                 return this;
             }
 
+            public Builder RequestIdToken()
+            {
+                return this;
+            }
+
             public PlayGamesClientConfiguration Build()
             {
                 return new PlayGamesClientConfiguration(m_enableSavedGames);
