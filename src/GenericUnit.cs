@@ -256,6 +256,11 @@ public class GenericUnit : Unit
                 rs.Item = a;
                 rs.RestoredVolume = a.volume;
                 m_RunningSounds.Add( id, rs );
+
+                if( !OnScreen )
+                {
+                    a.volume = 0f;
+                }
             }
         }
     }
