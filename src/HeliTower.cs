@@ -279,7 +279,7 @@ public class HeliTower : Unit
             return false;
         }
 
-        // Assigned but not read in the shown code.
+        // Smallest squared distance from any player squad to the tower this frame.
         m_minDistanceFromPlayer = float.PositiveInfinity;
 
         List<Squad> squads = SoldiersManager.Instance.GetSquads(TeamsEnum.Player);
@@ -287,14 +287,18 @@ public class HeliTower : Unit
         {
             Squad squad = squads[i];
             m_distanceFromPlayer = (squad.CenterOfMass - Position).sqrMagnitude;
-            // Any single player squad farther than the targeting range makes the tower idle this
-            // frame and flags a come-back, so helicopters are spawned only once every squad is in
-            // range.
-            if (m_distanceFromPlayer > DistanceMaxTargetingPlayerSqr)
+            if (m_distanceFromPlayer < m_minDistanceFromPlayer)
             {
-                ComeBack = true;
-                return false;
+                m_minDistanceFromPlayer = m_distanceFromPlayer;
             }
+        }
+
+        // When even the nearest player squad is farther than the targeting range the tower idles
+        // this frame and flags a come-back, so helicopters are spawned once any squad is in range.
+        if (squads.Count > 0 && m_minDistanceFromPlayer > DistanceMaxTargetingPlayerSqr)
+        {
+            ComeBack = true;
+            return false;
         }
 
         if (!m_squadsCreated)
@@ -478,13 +482,13 @@ public class HeliTower : Unit
     }
 
     /// <summary>
-    /// Wraps to 0 after passing 1 so the helicopter keeps going round the closed loop.
+    /// Wraps to 0 on reaching 1 so the helicopter keeps going round the closed loop.
     /// </summary>
     public void IncrementCurvePercent(HeliPigment helico)
     {
         helico.CurvePercent += CurveIncrement;
 
-        if (helico.CurvePercent > 1.0f)
+        if (helico.CurvePercent >= 1.0f)
             helico.CurvePercent = 0.0f;
     }
 
@@ -497,7 +501,7 @@ public class HeliTower : Unit
     {
         // Maps the 0..1 percent to a curve index; for a 100-point curve, 0.37 gives index 37. A
         // percent of exactly 1 would index past the end, which IncrementCurvePercent avoids by
-        // wrapping only above 1.
+        // wrapping on reaching 1.
         int curvePosition = Mathf.FloorToInt(helico.CurvePercent * m_curvePositionsArray.Length);
 
         Vector3 closestPoint = m_curvePositionsArray[curvePosition];
