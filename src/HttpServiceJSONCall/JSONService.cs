@@ -99,8 +99,7 @@ public class JSONService
             // without an exception can be resent until TryIndex reaches 10, which is up to eleven
             // sends in all.
             if (request.TryIndex < 10 && m_errorsCount < 3)
-                HTTPSendRequest(action, methodUrl, request.ValuePost, CallCallback, request.AddAPIKey,
-                    request.ForceGetMethod, request.Crypted, request.TryIndex + 1);
+                ResendRequest(request);
             else
             {
                 // The shared count is reset on give-up, so the next failing request gets three
@@ -200,7 +199,7 @@ public class JSONService
             // HTTP error codes are resent until TryIndex reaches 10, without the shared error
             // count used for timeouts.
             if (request.TryIndex < 10)
-                HTTPSendRequest(action, methodUrl, request.ValuePost, CallCallback, request.AddAPIKey, request.ForceGetMethod, request.Crypted, request.TryIndex + 1);
+                ResendRequest(request);
             else
                 UnityEngine.Logger.LogError("GIVE UP send request " + methodUrl, LogLevel.Warning, "NONE");
             return;
@@ -314,6 +313,8 @@ public class JSONService
         {
             addAPIKey = true;
             forceGetMethode = true;
+            HTTPSendRequest(action, methodUrl, CallCallback, addAPIKey, forceGetMethode, parameters);
+            return;
         }
 
         HTTPSendRequest(action, methodUrl, valuePost, CallCallback, addAPIKey, forceGetMethode, jsonRequest.Crypted);
@@ -458,6 +459,7 @@ public class JSONService
         request.MethodUrl = completeMethodUrl;
         request.AddAPIKey = addAPIKey;
         request.ForceGetMethod = forceGetMethode;
+        request.FormParameters = parameters;
 
         request.SetHeader("Content-Type", "application/x-www-form-urlencoded");
         // Tell the server wa are ok with gzip, it is transparent on the response
@@ -478,15 +480,17 @@ public class JSONService
         // holding a JSON object string.
         foreach (KeyValuePair<string, object> parameter in parameters)
         {
-            if (parameter.Value.GetType() == typeof(KeyValuePair<string, object>[]))
+            if (parameter.Value == null)
+                request.AddField( parameter.Key.ToString(), "NULL" );
+            else if (parameter.Value.GetType() == typeof(KeyValuePair<string, object>[]))
             {
                 JSONClass JSONRoot = new JSONClass();
                 KeyValuePair<string, object>[] data = (KeyValuePair<string, object>[])parameter.Value;
                 JSONClass tmp = new JSONClass();
                 foreach (var d in data)
                 {
-                    if (parameter.Value == null)
-                        JSONRoot[parameter.Key] = "NULL";
+                    if (d.Value == null)
+                        tmp[d.Key] = "NULL";
                     else if (d.Value.GetType() == typeof (int))
                         tmp[d.Key].AsInt = (int) d.Value;
                     else if (d.Value is JSONNode)
@@ -578,8 +582,8 @@ public class JSONService
                 JSONClass tmp = new JSONClass();
                 foreach (var d in data)
                 {
-                    if (p.Value == null)
-                        param[p.Key] = "NULL";
+                    if (d.Value == null)
+                        tmp[d.Key] = "NULL";
                     else if (d.Value.GetType() == typeof (int))
                         tmp[d.Key].AsInt = (int) d.Value;
                     else if (d.Value is JSONNode)
@@ -643,6 +647,14 @@ public class JSONService
         CameraFade.Instance.enabled = false;
     }
 
+    private void ResendRequest(HTTPRequestContainer request)
+    {
+        if (request.FormParameters != null)
+            HTTPSendRequest(request.Action, request.MethodUrl, CallCallback, request.AddAPIKey, request.ForceGetMethod, request.FormParameters).TryIndex = request.TryIndex + 1;
+        else
+            HTTPSendRequest(request.Action, request.MethodUrl, request.ValuePost, CallCallback, request.AddAPIKey, request.ForceGetMethod, request.Crypted, request.TryIndex + 1);
+    }
+
     /// <summary>
     /// Shop/Buy responses are treated as plain text even on encrypted requests.
     /// </summary>
@@ -665,6 +677,7 @@ public class JSONService
         public bool ForceGetMethod;
         public int TryIndex;
         public bool Crypted = true;
+        public KeyValuePair<string, object>[] FormParameters;
 
         public HTTPRequestContainer(Uri uri, HTTPMethods methodType, OnRequestFinishedDelegate callback)
             : base(uri, methodType, callback)
