@@ -235,6 +235,7 @@ public class ItemSelector : MonoBehaviour, ICustomDraggable
 
         // Real time is used so the fade still runs when Time.timeScale is 0.
         float deltaTime = UnityEngine.Time.realtimeSinceStartup - m_lastTime.Value;
+        m_lastTime = UnityEngine.Time.realtimeSinceStartup;
         
         const float shownTime = 2f;
         UpdateAlpha(m_maxAplha, deltaTime, shownTime);
