@@ -400,6 +400,7 @@ public class LevelCreationSubMenus
         m_rankingController.OutOfListPersoContainer.SetActive(false);
         m_rankingController.InitializePlates();
         _panelDic.SetActive(true);
+        _panelDic.GetComponent<UIPanel>().alpha = 1;
         m_rankingController.CallAwake();
         // AskLeagueRanking is a coroutine that this call does not start: the list stays on the
         // league that CallAwake selected (the player's).
