@@ -174,6 +174,8 @@ public class LevelCreation_Menu : MonoBehaviour
         {
             GameObject itemSelectorObject = ChooseItemGrid.transform.GetChild(i).gameObject;
             ItemSelector itemSelector = itemSelectorObject.GetComponent<ItemSelector>();
+            if (itemSelector.ItemInfos == null)
+                continue;
             itemSelector.Sprite.spriteName = itemSelector.ItemInfos.TextureName;
             UIAtlas.Sprite atlasSprite = itemSelector.Sprite.atlas.GetSprite(itemSelector.ItemInfos.TextureName);
         }
