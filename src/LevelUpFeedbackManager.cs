@@ -70,7 +70,7 @@ public class LevelUpFeedbackManager : MonoBehaviour
 
         for (int i = 0; i < newNodes.Count; i++)
         {
-            if (i == parent.childCount)
+            if (parent == NewNodesParent && i + toRemove == parent.childCount)
             {
                 // toRemove converts the node index to a slot index: it subtracts slots already
                 // used in the first parent plus nodes skipped.
