@@ -190,6 +190,7 @@ public class MacroBooster : MonoBehaviour {
 		reward.transform.localPosition = Vector3.zero;
 		reward.transform.localScale = Vector3.one;
 		reward.RewardType = type;
+		reward.RewardCount = quantity;
 		reward.bottomLeftAnchor = m_bottomLeftAnchor;
 		reward.CollectionButton = m_collectionButton;
 		reward.Build();
