@@ -87,9 +87,9 @@ public class MacroSoldierAttack : MonoBehaviour
     {
         Ray ray = Camera.main.ScreenPointToRay(InputsManager.Instance.InputScreen0.Position);
         RaycastHit hit;
-        // True only when the first collider hit carries this component, so a press on anything
+        // True only when the first collider hit carries this very component, so a press on anything
         // else starts no drag.
-        return Physics.Raycast(ray, out hit) && hit.collider.gameObject.GetComponent<MacroSoldierAttack>() != null;
+        return Physics.Raycast(ray, out hit) && hit.collider.gameObject.GetComponent<MacroSoldierAttack>() == this;
     }
 
     private void CreateItem()
