@@ -127,13 +127,13 @@ public abstract class Mercenary : Soldier
                 // move outly soldiers
                 foreach(Unit u in unitsOutOfSquad)
                 {
-                    Vector3 bestPosition = Vector3.zero;
-                    // With fewer than three units the loop does not run and the unit is sent to
-                    // the origin.
+                    Vector3 bestPosition = u.Destination;
+                    // With a single unit the loop does not run and the unit keeps its
+                    // destination.
                     float bestDistance = float.MinValue;
 
                     // get the position furdest away in the squad.
-                    for (int i = 0; i < s.Units.Count - 2; i++)
+                    for (int i = 0; i < s.Units.Count - 1; i++)
                     {
                         Vector3 dir = s.Units[i].Destination - s.Units[i + 1].Destination;
                         dir.Normalize();
