@@ -58,6 +58,8 @@ public class MercenaryBoomer : Mercenary
             if (isTurtle && distanceSqr < shootRange * Infos.RangeModifierSpecialWeapon * (shootRange * Infos.RangeModifierSpecialWeapon))
             {
                 Target = currentUnit;
+                distance = currentDistance;
+                distanceMinSqr = distanceSqr;
                 break;
             }
             if (distanceSqr < shootRange * shootRange)
@@ -74,8 +76,8 @@ public class MercenaryBoomer : Mercenary
 
         if(Target != null)
         {
-            // When a turtle breaks the loop, distance and distanceMinSqr still hold the nearest
-            // ordinary unit's values, so this wall check is not aimed at the turtle.
+            // When a turtle breaks the loop, distance and distanceMinSqr hold the turtle's values,
+            // so this wall check is aimed at the chosen target.
             Ray sight = new Ray(Position, distance);
             // Distances are flattened to the ground plane, so the ray length is the horizontal
             // distance to the target.
