@@ -72,6 +72,8 @@ public class MercenaryCrok : Mercenary
                 {
                     continue;
                 }
+                distance = currentDistance;
+                distanceMinSqr = distanceSqr;
                 Target = currentUnit;
                 break;
             }
@@ -90,8 +92,8 @@ public class MercenaryCrok : Mercenary
         this.TimeNextTargetCheck = Time.time + 0.1F;
         if (Target != null)
         {
-            // If a turret was picked, distance still holds the nearest ordinary unit's offset, not
-            // the turret's.
+            // distance holds the offset to the picked target, whether a turret or an ordinary
+            // unit.
             Ray sight = new Ray(this.Position, distance);
             bool hasHitWall = Physics.Raycast(sight, Mathf.Sqrt(distanceMinSqr), 1 << LayerMask.NameToLayer("Not Walkable"));
             if (hasHitWall == true)
