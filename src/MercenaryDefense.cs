@@ -125,10 +125,10 @@ public class MercenaryDefense : Soldier
                 // edge from the next unit. The point farthest from our destination is chosen.
                 foreach (Unit u in furthestUnits)
                 {
-                    Vector3 bestDest = Vector3.zero;
+                    Vector3 bestDest = u.Destination;
                     float maxDistance = float.MinValue;
                     // find new destination
-                    for (int i = 0; i < currentSquad.Units.Count - 2; ++i)
+                    for (int i = 0; i < currentSquad.Units.Count - 1; ++i)
                     {
                         Vector3 edgeDirection = currentSquad.Units[i].Destination - currentSquad.Units[i + 1].Destination;
                         edgeDirection.Normalize();
