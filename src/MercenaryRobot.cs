@@ -41,6 +41,8 @@ public class MercenaryRobot : Mercenary
             // within half range.
             if (IsTank(enemy) == true && magnitude < range * Infos.RangeModifierSpecialWeapon * (range * Infos.RangeModifierSpecialWeapon))
             {
+                minDistance = magnitude;
+                direction = offset;
                 Target = enemy;
                 break;
             }
@@ -56,7 +58,7 @@ public class MercenaryRobot : Mercenary
         TimeNextTargetCheck = Time.time + 0.1f;
 
         // A line-of-sight check against the "Not Walkable" layer drops the target and delays the
-        // next check by 0.3 s; direction stays zero when a tank was picked.
+        // next check by 0.3 s; the ray follows the chosen target's offset and distance.
         if (Target != null)
         {
 			Ray ray = new Ray(Position, direction);
