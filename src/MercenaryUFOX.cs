@@ -36,6 +36,7 @@ public class MercenaryUFOX : Mercenary
 	private float m_deminingTimer;
 	private float m_teslaRemovingTimer;
 	private AntiMineState m_state;
+	private int m_shootersRunning;
 
 	private float m_flyingTimer;
 
@@ -188,11 +189,11 @@ public class MercenaryUFOX : Mercenary
 
 		Sprite.SetPosition(Position + DrawingOffset + blockingTeslaPosition, false);
 
-		// Both coroutines start together, and either one setting ShootDone ends demining, even if
-		// the other is still firing.
+		// Both coroutines start together, and ShootDone is set only once both have finished.
 		if (m_deminingTimer > 0.5f && m_state == AntiMineState.None)
 		{
 			m_state = AntiMineState.Shooting;
+			m_shootersRunning = 2;
 			CommonLoader.Instance.StartCoroutine(ShootEnumerator());
 			CommonLoader.Instance.StartCoroutine(ShootTeslaEnumerator());
 
@@ -320,10 +321,13 @@ public class MercenaryUFOX : Mercenary
 		}
 		
 		yield return new WaitForSeconds(0.5f);
-		AudioController.Stop("Fight_Merc_UFO_X_Beam_Lp");
+		if (--m_shootersRunning == 0)
+		{
+			AudioController.Stop("Fight_Merc_UFO_X_Beam_Lp");
 
-		m_state = AntiMineState.ShootDone;
-		TweenAlpha.Begin(m_shadow, 0.3f, 1);
+			m_state = AntiMineState.ShootDone;
+			TweenAlpha.Begin(m_shadow, 0.3f, 1);
+		}
 	}
 
 	private IEnumerator ShootTeslaEnumerator()
@@ -358,10 +362,13 @@ public class MercenaryUFOX : Mercenary
 		}
 		
 		yield return new WaitForSeconds(0.5f);
-		AudioController.Stop("Fight_Merc_UFO_X_Beam_Lp");
+		if (--m_shootersRunning == 0)
+		{
+			AudioController.Stop("Fight_Merc_UFO_X_Beam_Lp");
 
-		m_state = AntiMineState.ShootDone;
-		TweenAlpha.Begin(m_shadow, 0.3f, 1);
+			m_state = AntiMineState.ShootDone;
+			TweenAlpha.Begin(m_shadow, 0.3f, 1);
+		}
 	}
 	
 	/// <summary>
