@@ -120,6 +120,8 @@ public class MercenayTommy : Mercenary
             // if a closer ordinary unit exists.
             if (IsVannon(obj) && squareDistance < (range * Infos.RangeModifierSpecialWeapon) * (range * Infos.RangeModifierSpecialWeapon))
             {
+                shortestDistance = squareDistance;
+                shortestDirection = direction;
                 Target = obj;
                 break;
             }
@@ -139,9 +141,8 @@ public class MercenayTommy : Mercenary
 
         if (Target != null)
         {
-            // When the loop broke on an AntiVannon unit, shortestDirection and shortestDistance
-            // still belong to the previous nearest unit (or are zero), so this ray tests that
-            // distance rather than the chosen target.
+            // shortestDirection and shortestDistance always belong to the chosen target, so this
+            // ray tests the line of sight to it.
             Ray ray = new Ray(Position, shortestDirection);
             if (Physics.Raycast(ray, Mathf.Sqrt(shortestDistance), 1 << LayerMask.NameToLayer("Not Walkable")))
             {
