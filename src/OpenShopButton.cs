@@ -29,6 +29,7 @@ public class OpenShopButton : MonoBehaviour
         if (LevelCreationSubMenus.MenuActivated) return;
         if(LevelCreation.Instance.State!=LevelCreation.LevelCreationState.Normal) return;
         ShopInfo infos = GameObject.Find("ShopInfos").GetComponent<ShopInfo>();
+        if (GameObject.Find(GameObjectName) == null) return;
 
         LevelCreationSubMenus.MenuActivated = true;
 
@@ -51,8 +52,8 @@ public class OpenShopButton : MonoBehaviour
             }
         }
 
-        // This line throws when the GameObject is missing, even though the loop above checks for
-        // null.
+        // The GameObject was confirmed present before opening began, even though the loop above
+        // checks for null.
         ShopRootUI rootUI = go.GetComponent<ShopRootUI>();
         
         if (rootUI != null)
