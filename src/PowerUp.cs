@@ -381,6 +381,7 @@ public class PowerUp : MonoBehaviour
             // being used.
             if (parent == null)
             {
+                ResetIcons();
                 Destroy(gameObject);
                 return;
             }
