@@ -25,12 +25,15 @@ public class PowerUpConsumption : MonoBehaviour
 	}
 
     /// <summary>
-    /// Called once per squad, so the name list and animation list grow with each squad and hold
-    /// duplicates.
+    /// Called once per squad; the name list and animation list are filled on the first call only,
+    /// since each animation plays on every unit of every squad.
     /// </summary>
     public void AddAnimations(Squad squad)
 	{
         squad.PowerUpConsumed = true;
+		if (m_powerUpsAnimationsName.Count > 0) {
+			return;
+		}
 		
 		m_powerUpsAnimationsName.Add("Bump");
 		m_powerUpsAnimationsName.Add("Flash");
