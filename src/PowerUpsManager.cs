@@ -101,6 +101,7 @@ public class PowerUpsManager : MonoBehaviour
     void OnDestroy()
     {
         Instance = null;
+        PlayingPowerUpMusic = 0;
     }
 
     void Awake()
