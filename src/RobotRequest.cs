@@ -12,7 +12,7 @@ public class ButtonRevenge : MonoBehaviour
 {
 	/// <summary>
 	/// Static lock shared with the replay button and the front menu, so only one scene change can
-	/// start; nothing in these files sets it back to false.
+	/// start; in these files only a failed revenge request sets it back to false.
 	/// </summary>
 	public static bool LockRevengeStarted;
 	public string PlayerName;
@@ -20,6 +20,7 @@ public class ButtonRevenge : MonoBehaviour
 	public string PlayerVersion;
 
 	private NetworkPlayer m_player;
+	private bool m_requestFailed;
 	
 	public void ClickRevenge()
 	{
@@ -36,6 +37,7 @@ public class ButtonRevenge : MonoBehaviour
 			return;
 		}
 		LockRevengeStarted = true;
+		m_requestFailed = false;
 		// The fade starts in parallel with the player request; StartRevenge waits until
 		// PlayerReceived fills m_player.
 		StartCoroutine(StartRevenge());
@@ -48,6 +50,11 @@ public class ButtonRevenge : MonoBehaviour
 		if (state.Status == HttpServiceJSONCall.Status.Success)
 		{
 			m_player = new NetworkPlayer(result);
+		}
+		else
+		{
+			m_requestFailed = true;
+			state.CancelRetry = true;
 		}
 	}
 
@@ -63,10 +70,18 @@ public class ButtonRevenge : MonoBehaviour
         ScoringLevel.MapScoringData = null;
         ScoringLevel.IsRevenge = true;
 		
-		// Polls every 0.1 s with no limit; when the request fails m_player stays null and the
-		// screen stays faded with the lock held.
+		// Polls every 0.1 s; when the request fails the screen fades back, the lock is released
+		// and the button is enabled again.
 		while (m_player == null)
 		{
+			if (m_requestFailed)
+			{
+				ScoringLevel.IsRevenge = false;
+				CameraFade.StartAlphaFade(Color.black, true, 1.3f, 0);
+				LockRevengeStarted = false;
+				collider.enabled = true;
+				yield break;
+			}
 			yield return new WaitForSeconds(0.1f);
 		}
 
