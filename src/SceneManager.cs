@@ -57,12 +57,11 @@ public class SceneManager : MonoBehaviour, ISceneManager {
             throw new ArgumentException("Unable to load scene " + sceneName + ": already loading");
         }
 
-        StartCoroutine(LoadSceneCoroutine(sceneName));
-
-        // Set after the coroutine starts; it still takes effect because the coroutine only reads
-        // it after the first yield. Only one callback is kept, so overlapping loads share the last
-        // one given.
+        // Set before the coroutine starts; the coroutine keeps its own copy, so overlapping loads
+        // each run their own callback.
         LoadingCallback = callback;
+
+        StartCoroutine(LoadSceneCoroutine(sceneName));
     }
 
     public void ActiveLoadedScene(string sceneName) {
@@ -110,6 +109,7 @@ public class SceneManager : MonoBehaviour, ISceneManager {
     /// <summary>Load a scene</summary>
     /// <param name="sceneName">Scene name</param>
     private IEnumerator LoadSceneCoroutine(string sceneName) {
+        LoadingEndAction callback = LoadingCallback;
         m_loadingScenes.Add(sceneName);
 
         Application.backgroundLoadingPriority = ThreadPriority.Low;
@@ -129,8 +129,8 @@ public class SceneManager : MonoBehaviour, ISceneManager {
             throw new SceneLoadException("Scene root not found", sceneName);
         } else {
             m_loadingScenes.Remove(sceneName);
-            if (LoadingCallback != null) {
-                LoadingCallback();
+            if (callback != null) {
+                callback();
             }
         }
     }
@@ -145,8 +145,8 @@ public class SceneManager : MonoBehaviour, ISceneManager {
         loading.priority = 0;
         loading.allowSceneActivation = false;
 
-        // Adding the same name twice throws, and the entry is never removed, so a name can be
-        // preloaded only once per manager.
+        // Adding the same name twice throws; the entry is removed by the finish call, so a name can
+        // be preloaded again once finished.
         m_loadingScenesDico.Add(sceneName, loading);
     }
 
@@ -154,6 +154,7 @@ public class SceneManager : MonoBehaviour, ISceneManager {
 
         // Throws if the scene was not first passed to the preload call.
         AsyncOperation loading = m_loadingScenesDico[sceneName];
+        m_loadingScenesDico.Remove(sceneName);
         loading.allowSceneActivation = true;
         yield return loading;
 
