@@ -228,6 +228,7 @@ public class ScoringRecommendation : MonoBehaviour
     {
         GameObject page = Instantiate(Resources.Load("Shop/OpenShopCurrencyPack")) as GameObject;
         page.name = "OpenShopCurrencyPack";
+        m_openShopObject = page;
         // Passes zero money and XP and no store data, with the short navigation ribbon.
         page.GetComponent<OpenShopCurencyPage>().Initialise(0, 0, null, true);
         page.GetComponent<OpenShopCurencyPage>().RefuseAction = DestroyShopPopup;
@@ -242,8 +243,7 @@ public class ScoringRecommendation : MonoBehaviour
 
     public void OnShopCall()
     {
-        // m_openShopObject is never assigned in this class, so this call needs it set from
-        // elsewhere.
+        // m_openShopObject is assigned when the currency store popup is opened.
         m_openShopObject.GetComponent<OpenShopCurencyPage>().OnOpenShop(null);
         StartCoroutine(DestroyPopupCoroutine());
     }
