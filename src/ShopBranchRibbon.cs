@@ -81,6 +81,7 @@ public class ShopBranchRibbon : MonoBehaviour
 	
 	public void SetPromoDisable()
 	{
+		m_promotion = null;
 		PromoLabel.gameObject.SetActive(false);
 	}
 }
