@@ -75,9 +75,9 @@ public class ShopInfo : MonoBehaviour
     {
         IsReady = false;
         float start = Time.realtimeSinceStartup;
-        // Waits only while the elapsed time is already past the timeout, so on entry the loop body
-        // never runs and control falls straight through to the check below.
-        while (!(UniBillManager.IsReady) && Time.realtimeSinceStartup > start + LookForUnibillTimer)
+        // Waits until the payment layer is ready or the timeout has elapsed, checking once per
+        // frame, before the check below.
+        while (!(UniBillManager.IsReady) && Time.realtimeSinceStartup < start + LookForUnibillTimer)
         {
             yield return new WaitForEndOfFrame();
         }
@@ -343,10 +343,15 @@ public class ShopInfo : MonoBehaviour
         }
         else
         {
-            // On failure the id is not dequeued and loading goes no further, so
-            // OnAllCategoryLoaded never runs and IsReady stays false.
+            // On failure the id is dequeued and loading carries on with the next category, so
+            // OnAllCategoryLoaded still runs once the queue is empty.
             int catID = m_categorieToLoad[0];
             UnityEngine.Logger.LogError("categorie can't be loaded " + catID + " : " + GetCateagoryKey(catID));
+            m_categorieToLoad.RemoveAt(0);
+            if (m_categorieToLoad.Count > 0)
+                PreloadCategorie(m_categorieToLoad[0]);
+            else
+                OnAllCategoryLoaded();
         }
     }
 
@@ -487,11 +492,10 @@ public class ShopInfo : MonoBehaviour
         if (metasJSON != null && metasJSON.Count > 0)
         {
             toAdd.metas = new Dictionary<int, BoosterMeta>();
-            // One BoosterMeta instance is shared by every entry, so all ids map to the same object
-            // and its metadata keeps adding up across entries.
-            BoosterMeta meta = new BoosterMeta();
+            // Each entry gets its own BoosterMeta instance, keyed by its id.
             for (int i = 0; i < metasJSON.Count; i++)
             {
+                BoosterMeta meta = new BoosterMeta();
                 var currentMeta = metasJSON[i];
                 var Items = currentMeta["metas"] as JSONArray;
                 for (int j = 0; j < Items.Count; j++)
