@@ -139,9 +139,8 @@ public class ShopRootUI : MonoBehaviour
 		bool nextEnable = false;
 		if (obj.collider != null)
 		{
-			// Assigning the collider to a bool yields true when it exists, so the saved state is
-			// "has collider" and not its previous enabled flag.
-			nextEnable = obj.collider;
+			// The saved state is the collider's previous enabled flag.
+			nextEnable = obj.collider.enabled;
 		}
 		if (obj.collider != null)
 		{
@@ -149,7 +148,11 @@ public class ShopRootUI : MonoBehaviour
 		}
 		// Input is blocked for 0.4 s, the tween's 0.2 s delay plus 0.2 s duration, so a grid
 		// cannot be tapped mid-animation.
-		yield return new WaitForSeconds(0.4f);
+		float unlockTime = Time.realtimeSinceStartup + 0.4f;
+		while (Time.realtimeSinceStartup < unlockTime)
+		{
+			yield return null;
+		}
 		if (obj.collider != null)
 		{
 			obj.collider.enabled = nextEnable;
@@ -254,8 +257,8 @@ public class ShopRootUI : MonoBehaviour
 		Vector4 clipRange = DragPanel.GetComponent<UIPanel>().clipRange;
 		clipRange.x = 0f;
 		DragPanel.GetComponent<UIPanel>().clipRange = clipRange;
-		Vector3 position = DragPanel.transform.position;
-		// Reads the world position but writes localPosition; only x is forced to zero.
+		Vector3 position = DragPanel.transform.localPosition;
+		// Reads and writes localPosition; only x is forced to zero.
 		position.x = 0f;
 		DragPanel.transform.localPosition = position;
 	}
