@@ -75,7 +75,7 @@ public class SmokeAntiFlyer : MonoBehaviour
         if (Target != null)
         {
             m_speed -= Time.deltaTime;
-            Mathf.Clamp(m_speed,0, m_speed);
+            m_speed = Mathf.Clamp(m_speed,0, m_speed);
             var newDir = (Target.Position - transform.position);
             int ratio = 10;
             // Blends one tenth of the direction to the target into the heading each frame, giving
