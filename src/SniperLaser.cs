@@ -403,6 +403,19 @@ public class SniperLaser : MonoBehaviour
         // ground plane.
         Vector3 shootPosition = position + shootOffset * shootDirection;
 
+        int macroTile = -1;
+        if (GetComponent<MacroItemInformation>() != null)
+        {
+            macroTile = GetComponent<MacroItemInformation>().MacroTileIndex;
+        }
+
+        if (macroTile != -1)
+        {
+            // Suppresses the default soldier-loss record so the kills can be attributed to this
+            // item below. The flag is cleared once the shot is resolved.
+            GameHistoriesManager.Instance.DisableLoseSoldier = true;
+        }
+
         bool targetIsSideShoot = false;
         bool targetIsStillShoot = false;
         int killCount = 0;
@@ -434,7 +447,7 @@ public class SniperLaser : MonoBehaviour
             {
                 if (targetIsSideShoot)
                     break;
-                if (GenericTool.GetDistanceWithoutYSq(squad.Units[i].Position, shootPosition) < 3 * 3)
+                if (GenericTool.GetDistanceWithoutYSq(squad.Units[i].Position, shootPosition) < 3 * 3 && !(targetIsStillShoot && squad.Units[i] == m_target))
                 {
                     if (mercenary != null && !mercenary.IsDead)
                     {
@@ -454,18 +467,6 @@ public class SniperLaser : MonoBehaviour
                     }
                 }
             }
-        }
-        int macroTile = -1;
-        if (GetComponent<MacroItemInformation>() != null)
-        {
-            macroTile = GetComponent<MacroItemInformation>().MacroTileIndex;
-        }
-
-        if (macroTile != -1)
-        {
-            // Suppresses the default soldier-loss record so the kills can be attributed to this
-            // item below. The flag is only cleared when the shot lands and kills.
-            GameHistoriesManager.Instance.DisableLoseSoldier = true;
         }
         
         // The first shot fixes the origin and outward direction. Follow-up shots step 3 units
@@ -494,8 +495,11 @@ public class SniperLaser : MonoBehaviour
             if (macroTile != -1 && killCount > 0)
             {
                 GameHistoriesManager.Instance.AddLoseSoldierFromItemAction(killCount, GetComponent<MacroItemInformation>());
-                GameHistoriesManager.Instance.DisableLoseSoldier = false;
             }
+        }
+        if (macroTile != -1)
+        {
+            GameHistoriesManager.Instance.DisableLoseSoldier = false;
         }
 
         m_curentTimer = 0;
