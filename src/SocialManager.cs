@@ -16,7 +16,8 @@ public class SocialManager : MonoBehaviour
     public void Awake()
     {
         DontDestroyOnLoad(this.gameObject);
-        m_socialProvider = new List<ISocialFeaturProvider>();
+        if (m_socialProvider == null)
+            m_socialProvider = new List<ISocialFeaturProvider>();
     }
     public void RegisterProvider(ISocialFeaturProvider provider)
     {
