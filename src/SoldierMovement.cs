@@ -71,7 +71,7 @@ public class SoldierMovement
                 randomPosition = new Vector3(randomSquare.x, 0, randomSquare.y) * unitRandomPositionRadius;
             }
 
-            Vector3 newUnitDestination = unit.Destination - centerOfMass;
+            Vector3 newUnitDestination = unit.Position - centerOfMass;
             Vector3 newPosition = destination + newUnitDestination + unit.OffsetFromWantedPosition + randomPosition;
             unit.SetDestination(ref newPosition);
         }
