@@ -687,6 +687,8 @@ public class SoldiersManager : MonoBehaviour
         if (newList.Count == 0)
         {
             newList.OnDestroy();
+            if (savedSpecialUnit != null)
+                squad.SpecialUnit = savedSpecialUnit;
             return;
         }
 
