@@ -145,17 +145,17 @@ public class SpawnAction : BehaviorNode, IOutableBehavior
         // The integer overload gives 0 to 99. With a percent of 5, only rolls of 95 and up (above
         // 94) pick the black squad, which is 5 in 100.
         float RandomPourcent = UnityEngine.Random.Range(0, 100);
+        bool hasLeader = LeaderPosition != -1;
         if (GlobalsVariables.BlackSquadPercent > 0 && RandomPourcent > 99 - GlobalsVariables.BlackSquadPercent && !IsFlying)
         {
-            // A black squad gets no leader, and this change persists in this node for later runs
-            // and copies.
-            LeaderPosition = -1;
+            // A black squad gets no leader, for this run only.
+            hasLeader = false;
             TeamInformations.Instance.CurrentEnemyTeam = TeamInformations.Instance.GetEnemyIndex("BlackSquad");
         }
 
     
 
-        Squad squad = SoldiersManager.Instance.CreateASquadOf(null, TeamInformations.Instance.CurrentEnemyTeam, m_position, listPositions, 0, LeaderPosition != -1, NameLeader);
+        Squad squad = SoldiersManager.Instance.CreateASquadOf(null, TeamInformations.Instance.CurrentEnemyTeam, m_position, listPositions, 0, hasLeader, NameLeader);
 
         // The enemy team is restored straight after creation, so the black-squad swap affects only
         // this squad.
@@ -204,10 +204,13 @@ public class SpawnAction : BehaviorNode, IOutableBehavior
         {
             node = m_node.Copy();
         }
-        // m_position is not copied, so a copy made from the position constructor spawns at the
-        // origin.
+        // Position state is copied too, so a copy made from the position constructor spawns at the
+        // same point.
         var spawn = new SpawnAction(m_quantity, WorldTagName, Formation, LeaderPosition, DestinationStr, node) { Script = Script, NodeDestinationGuid = NodeDestinationGuid,};
         spawn.NameLeader = NameLeader;
+        spawn.m_position = m_position;
+        spawn.m_destination = m_destination;
+        spawn.m_positionInitialized = m_positionInitialized;
         return spawn;
     }
 }
