@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Orders by matching factor only; it never returns 0, so equal factors still get a fixed order,
-/// and comparing an item with itself reports -1.
+/// Orders by matching factor only; equal factors compare as 0,
+/// and comparing an item with itself reports 0.
 /// </summary>
 public class SplitCandidate : IComparable<SplitCandidate>
 {
@@ -21,6 +21,6 @@ public class SplitCandidate : IComparable<SplitCandidate>
         if (this.m_matchingFactor > other.m_matchingFactor)
             return 1;
         else
-            return -1;
+            return this.m_matchingFactor.CompareTo(other.m_matchingFactor);
     }
 }
