@@ -76,6 +76,7 @@ public class SpritePartAnimable
 
     private exSprite m_spriteEx2D;
     private Vector3 m_spriteInitialLocalRotation;
+    private bool m_spriteInitialLocalRotationSet;
     private UIWidget[] m_sprites;
     private UIWidget m_spriteRoot;
 
@@ -124,9 +125,10 @@ public class SpritePartAnimable
             }
             else if (RotationAxis != Vector3.zero)
             {
-                if (m_spriteInitialLocalRotation == Vector3.zero)
+                if (!m_spriteInitialLocalRotationSet)
                 {
                     m_spriteInitialLocalRotation = GameObject.transform.localRotation.eulerAngles;
+                    m_spriteInitialLocalRotationSet = true;
                 }
 
                 // Each axis component scales the angle, e.g. axis (0,1,0) and angle 30 add 30
@@ -135,7 +137,7 @@ public class SpritePartAnimable
             }
             else
             {
-                GameObject.transform.rotation = Quaternion.Euler(GameObject.transform.rotation.eulerAngles.x, GameObject.transform.rotation.eulerAngles.z, angle);
+                GameObject.transform.rotation = Quaternion.Euler(GameObject.transform.rotation.eulerAngles.x, GameObject.transform.rotation.eulerAngles.y, angle);
             }
         }
 
