@@ -52,8 +52,8 @@ public class SpriteAnimableAnimation
             if (part.AnimDelay > 0.0f)
             {
                 m_hasDelay = true;
-                // The last part with a positive delay sets RealDuration, not the largest delay.
-                RealDuration = AnimDuration + part.AnimDelay;
+                // The largest positive delay sets RealDuration.
+                RealDuration = Mathf.Max(RealDuration, AnimDuration + part.AnimDelay);
             }
         }
     }
