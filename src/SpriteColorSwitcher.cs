@@ -41,7 +41,7 @@ public class SpriteColorSwitcher : MonoBehaviour
 
     public void Reset()
     {
-        for (int i = 0; i < newSpriteNames.Count; i++)
+        for (int i = 0; i < previousSpriteNames.Count; i++)
         {
             ReplaceTexture(newSpriteNames[i], previousSpriteNames[i]);
         }
