@@ -564,14 +564,14 @@ public class Squad : IScriptOwner
                             if (!enemyUnit.IsDead || !enemyUnit.IsLeader)
                             {
                                 var macroItem = enemyUnit.Squad.MacroItemInformations;
-                                if (macroItem != null)
+                                if (macroItem.MacroTileIndex != -1)
                                 {
                                     GameHistoriesManager.Instance.AddLoseSoldierFromItemAction(1, macroItem.MacroTileIndex);
                                     GameHistoriesManager.Instance.DisableLoseSoldier = true;
                                 }
-                                // This only ever fires when macroItem is null, but the getter
-                                // never returns null, so this path does not run here.
-                                if (macroItem == null && !(enemyUnit is BossGeneric) && PowerUpsManager.Instance.PowerUpActual == PowerUpsManager.PowerUpsType.Invincibility)
+                                // This only fires when the enemy squad has no macro tile
+                                // (the getter's default index of -1).
+                                if (macroItem.MacroTileIndex == -1 && !(enemyUnit is BossGeneric) && PowerUpsManager.Instance.PowerUpActual == PowerUpsManager.PowerUpsType.Invincibility)
                                 {
                                     enemyUnit.Kill(true, 0f);
                                     enemyUnit.HardDeath = true;
