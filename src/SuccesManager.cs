@@ -137,10 +137,9 @@ public class SuccesManager : MonoBehaviour
 		m_cells = new string[lines.Length][];
 		for (int i = 0; i < lines.Length; i++)
 		{
-			// Each row is allocated as wide as the file has lines, not as wide as its columns.
-			// BuildSucces relies on m_cells[0].Length for its row bound, which is therefore the
-			// line count.
-			m_cells[i] = new string[lines.Length];
+			// Each row is allocated at least as wide as the file has lines and as wide as its own
+			// columns. BuildSucces uses m_cells.Length, the line count, for its row bound.
+			m_cells[i] = new string[Math.Max(lines.Length, lines[i].Split(new char[] {';'}).Length)];
 			for (int j = 0; j < lines[i].Split(new char[] {';'}).Length; j++)
 			{
 				string content = lines[i].Split(new char[] {';'})[j];
@@ -158,7 +157,7 @@ public class SuccesManager : MonoBehaviour
 	/// </summary>
 	private void	BuildSucces()
 	{
-		for (int i = 1; i < m_cells[0].Length; i++)
+		for (int i = 1; i < m_cells.Length; i++)
 		{
 			if (string.IsNullOrEmpty(m_cells[i][0]))
 				continue ;
@@ -181,9 +180,12 @@ public class SuccesManager : MonoBehaviour
 				string[] rewardsamounts = m_cells[i+j][6].Split(new char[] {'/'}) ;
 				
 				// Names and amounts are paired by position, so a step whose two cells split into
-				// different counts gets no reward entries at all.
+				// different counts gets no rewards, only one default entry.
 				if (rewardsTable.Length != rewardsamounts.Length)
-					continue ;
+				{
+					rewardsTable = new string[] {""};
+					rewardsamounts = new string[] {""};
+				}
 				
 				// One default entry is added to every reward list per reward token, before any
 				// value is written, so indexing by j below has somewhere to land.
@@ -513,8 +515,7 @@ public class SuccesManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Precondition: ID must be in Successes, because the result of GetSuccesByID is used without a
-	/// null check.
+	/// An ID that is not in Successes is skipped once GetSuccesByID has logged it.
 	/// </summary>
 	private void TryUnlockSucces(string ID, int succesVar, bool needDatabaseSave)
 	{
@@ -522,6 +523,8 @@ public class SuccesManager : MonoBehaviour
 		m_lastTimeSave = Time.realtimeSinceStartup;
 		
 		Success i_curSucces = GetSuccesByID(ID);
+		if (i_curSucces == null)
+			return ;
 		
 		i_curSucces.NeedRefreshVisual = true;
 
@@ -919,11 +922,10 @@ public class SuccesManager : MonoBehaviour
 		// No string to parse
 		if (succesDoc == null)
 		{
-			// SaveSucces does nothing when no player is set, and pushes nothing when no values are
-			// pending.
-			SaveSucces();
+			// A forced push regenerates the description from the current state.
+			PushToDataBase(true);
 			successString = GameTools.Player.UnlockedSuccesDescription;
-			succesDoc = JSON.Parse(successString) as JSONClass;
+			succesDoc = JSON.Parse(successString);
 		}
 		
 		Success currentSucces = null;
@@ -1285,7 +1287,7 @@ public class SuccesManager : MonoBehaviour
 		}
 		
 		// If the other color has a number equal or lower to 9, add one to this color. Max value should be 10.
-		if (OtherColor > 0 && bytesDecomposed[OtherColor] < 10)
+		if (OtherColor >= 0 && bytesDecomposed[OtherColor] < 10)
 		{
 			bytesDecomposed[OtherColor] += 1;
 		}
@@ -1315,7 +1317,7 @@ public class SuccesManager : MonoBehaviour
 		
 		// The value is written back only when a color was counted, so calls without a color only
 		// test the unlock.
-		if (OtherColor > 0)
+		if (OtherColor >= 0)
 		{
 			Instance.SetVarData("AD017", BitConverter.ToInt32(data, 0));
 		}
