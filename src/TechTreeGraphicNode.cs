@@ -138,6 +138,7 @@ public class TechTreeGraphicNode : MonoBehaviour
         Transform logo = transform.FindChild("Logo");
         UISprite BranchSprite = transform.FindChild("Bg").FindChild("Sprite").GetComponent<UISprite>();
         BranchSprite.color = Node.Unlocked ? BranchColor : new Color(0.81f, 0.81f, 0.81f, 1);
+        BranchSprite.GetComponent<TweenColor>().from = BranchSprite.color;
 
         TweenScale logoTweener = logo.GetComponent<TweenScale>();
         logoTweener.from = Node.Unlocked ? new Vector3(0.85f, 0.85f, 0.85f) : new Vector3(0.75f, 0.75f, 0.75f);
