@@ -349,6 +349,16 @@ public class TeslaFieldBehavior : MonoBehaviour , ITrapDestroyabe{
 
         GetComponent<SpriteAnimable>().PlayAnimation("Burst");
         yield return new WaitForSeconds(UpdateDelay);
+        if (OnScreen)
+        {
+            OnScreen = false;
+            TeslaOnScreen--;
+            if (TeslaOnScreen <= 0)
+            {
+                AudioController.Stop("Fol_Veh_Tesla_Static_Lp");
+                TeslaOnScreen = 0;
+            }
+        }
         Destroy(this.gameObject);
     }
 
