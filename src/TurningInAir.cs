@@ -27,8 +27,9 @@ public class TurningInAir : HeliPigmetState
 
     public void Reset()
     {
-        // Only the start angle is recomputed on the next update; m_turningTimer keeps its value.
+        // The start angle is recomputed on the next update and m_turningTimer restarts from zero.
         m_initialized = false;
+        m_turningTimer = 0f;
     }
 
     public bool UpdateInternal()
