@@ -824,7 +824,7 @@ public class Turtle : Unit
 
         // Sauvegarde de la
         // derniere position pour verification à l'appel suivant
-        m_oldDestination = Destination;
+        m_oldDestination = destination;
 
         Destination = destination;
         State = AnimationState.Moving;
