@@ -173,7 +173,7 @@ public class TurtleSquad : MonoBehaviour
 		}
 
 		//Look to first target
-		if (State == TurtleSquadState.DoorOpen && m_stopToShoot)
+		if (State == TurtleSquadState.DoorOpen && m_stopToShoot && SoldiersManager.Instance.GetSquad(0, 0).FirstUnit != null)
 		{
 			diff = SoldiersManager.Instance.GetSquad(0, 0).FirstUnit.Position - transform.position;
 			diff.y = 0;

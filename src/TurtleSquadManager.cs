@@ -62,7 +62,7 @@ public class TurtleSquadManager : MonoBehaviour
 		m_sortedSquads.Clear();
 		foreach (TurtleSquad squad in m_squads)
 		{
-			if (squad != null && squad.Squad.FirstUnit != null && soldierSquad != null)
+			if (squad != null && squad.Squad.FirstUnit != null && soldierSquad != null && soldierSquad.FirstUnit != null)
 			{
 				// Uses the squared distance because it is only compared and keeps the same order.
 				float distToPlayer = (squad.Squad.FirstUnit.Position - soldierSquad.FirstUnit.Position).sqrMagnitude;
