@@ -1735,10 +1735,11 @@ public class TutoMacroManager : MonoBehaviour
 		CreationCameraUpdater.DisableCamera = true;
 		foreach(AreaBehavior area in MacroLevelCommon.Instance.Areas)
 		{
-			// Only the first area keeps a training button for this sequence. DifficultySelector is
-			// used without a null check here.
+			// Only the first area keeps a training button for this sequence. Areas without a
+			// DifficultySelector are skipped for that part.
 			area.TrainingButton.SetActive(area == MacroLevelCommon.Instance.Areas[0]);
-			area.DifficultySelector.SetActive(false);
+			if (area.DifficultySelector != null)
+				area.DifficultySelector.SetActive(false);
 		}
 
 		MenusManager.Instance.IsUsed = true;
