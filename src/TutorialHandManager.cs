@@ -189,7 +189,7 @@ public class TutorialHandManager : MonoBehaviour
 
         UpdateScreenTarget();
 
-        if (!PointPrisonnerEnable)
+        if (!PointPrisonnerEnable || m_prisonnersParent == null)
             return;
 
         m_checkFrequency -= Time.deltaTime;
