@@ -100,7 +100,7 @@ class UnitBumpSaucerAnimation : UnitAnimation
 		
 		float displacementVerticale = m_bumpCurve.Evaluate(percentProgression);
 
-		m_mercenary.RescaleRay(displacementVerticale);
+		m_mercenary.RescaleRay(1.0f + displacementVerticale);
 
 		unit.Position = m_defaultPosition + new Vector3(0.0f, displacementVerticale, 0.0f);
 
