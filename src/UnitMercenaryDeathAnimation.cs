@@ -87,8 +87,8 @@ class UnitMercenaryDeathAnimation : UnitAnimation
 		
 		m_timer += Time.deltaTime;
 		
-		// After 2.6 s the height is restored and ReviveCallBack runs every frame from then on,
-		// since this still returns true.
+		// After 2.6 s the height is restored, ReviveCallBack runs once
+		// and the animation ends.
 		if (m_timer > m_timeEnd)
 		{
 			soldier.Sprite.SetSizeXY(unit.UnitSizeX, YDefaultSize);
@@ -97,7 +97,7 @@ class UnitMercenaryDeathAnimation : UnitAnimation
 			{
 				merc.ReviveCallBack();
 			}
-			return true;
+			return false;
 		}
 		
 		return true;
