@@ -89,12 +89,12 @@ public class ValidateDifficulty : MonoBehaviour
             
             MacroLevelCommon.Instance.ReplaceArea(currentArea, areaBehaviorComponent);
 
-            // Only the AreaBehavior component is destroyed here, not its GameObject, so the
-            // replaced previews keep existing in the scene.
+            // The GameObject of every other preview is destroyed, so the replaced previews
+            // leave the scene.
             foreach (AreaBehavior b in TerritoryDifficultySelector.CurrentEditedArea.Values)
             {
                 if (b != areaBehaviorComponent)
-                    Destroy(b);
+                    Destroy(b.gameObject);
             }
 
             // Saves after the replace so the stored map holds the new area.
