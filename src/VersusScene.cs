@@ -58,8 +58,8 @@ public class VersusScene : MonoBehaviour
         // Each texture needs a matching mask under Mask/ with the same name.
         m_textureMask = Resources.Load<Texture2D>("Mask/" + textureName);
 
-        // Player is read here before the null check below.
-        Color playerColor = GameTools.Player.Color;
+        // Player may be null here; the colour chosen without a player is used then.
+        Color playerColor = GameTools.PlayerColor;
         Color ennemyColor = PlayerPrefsX.GetColor("EnemyColor");
         LoadingScreen.material.SetColor("_MyColor", playerColor);
         LoadingScreen.material.SetColor("_TheirColor", ennemyColor);
