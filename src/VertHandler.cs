@@ -19,6 +19,8 @@ public class VertHandler : MonoBehaviour
 		ClearAll();
 		mesh = GetComponent<MeshFilter>().mesh;
 		verts = mesh.vertices;
+		handles = new GameObject[verts.Length];
+		int n = 0;
 
 		// One handle GameObject is created on each vertex
 		foreach(Vector3 v in verts)
@@ -28,6 +30,7 @@ public class VertHandler : MonoBehaviour
 			handle.transform.position = vertPos;
 			handle.transform.parent = transform;
 			handle.tag = "handle";
+			handles[n++] = handle;
 			
 			print (vertPos);
 		}
@@ -39,13 +42,12 @@ public class VertHandler : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Handles are matched to vertices by index, so this relies on the tag search returning exactly
-	/// one handle per vertex in creation order; fewer handles throws.
+	/// Handles are matched to vertices by index, using the handles this object created in
+	/// OnEnable, one per vertex in vertex order.
 	/// </summary>
 	void Update ()
 	{
-		// gets handles from the vert
-		handles = GameObject.FindGameObjectsWithTag("handle");
+		// handles were stored per vertex in OnEnable
 
 		// adjust mesh verticies to handles
 		for(int i = 0; i < verts.Length; i++)
