@@ -29,7 +29,7 @@ public class VunglePlayVideo : MonoBehaviour
 
 	private void OnAdAvailable()
 	{
-		if (gameObject == null)
+		if (this == null)
 		{
 			AdManager.Instance.CancelPrepareAd ();
 				return;
