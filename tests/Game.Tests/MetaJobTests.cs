@@ -268,6 +268,8 @@ public class MetaJobTests : EngineTest, System.IDisposable
 
             // With both silver gatling cards, the player buys the gatling in his collection for its platinum card's price.
             ShowCollection(hub);
+            // The gatling's two new cards, the pack's and the free pack's, show once each on its board.
+            Assert.Equal(2, System.Array.FindAll(hub.MyCollection.GetComponentsInChildren<NewCardInUI>(), c => c.Part.Parent.ID == "13").Length);
             NetworkPlayer pulled = BuyWhole(server, "13", "25");
             Assert.Equal(6, pulled.HardCurrency);
             Assert.Contains("\"id\":2", server.Stored("Collector")["collection"]["13"]["unlocked"].ToJsonString());
