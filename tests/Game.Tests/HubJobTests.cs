@@ -922,6 +922,8 @@ public class HubJobTests : EngineTest, IDisposable
             Assert.Equal(new[] { "Bea", "Ann", "Bob", null }, Names(ranking, 4));
             Assert.Equal("1800", ranking.Grid.transform.Find("Entry_001").GetComponent<RankingUIEntryContainer>().EloLabel.text);
             Assert.False(ranking.OutOfListPersoContainer.activeSelf);
+            // The list's panel, faded out while the menu opened, is shown.
+            Assert.Equal(1f, ranking.ListPanel.transform.parent.GetComponent<UIPanel>().alpha);
         }
         finally
         {
