@@ -30,8 +30,11 @@ public class PurchaseTests : EngineTest
 
             // The hub's shop button opens the shop on the player's purses; a category with no pack is disabled.
             MetaJobTests.Hub();
-            ShopRootUI shop = ShopRoot();
             OpenShopButton button = ShopButton();
+            // A tap before the shop's scene has come opens nothing and leaves the hub's menus free.
+            button.OnOpenShop();
+            Assert.False(LevelCreationSubMenus.MenuActivated);
+            ShopRootUI shop = ShopRoot();
             button.OnOpenShop();
             EngineLoop.Run(30);
             Assert.Equal("700", shop.SoftCurrencyLabel.text);
