@@ -101,6 +101,22 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
+    /// Job 21, in the hub: a defeat by Blue, colour 0, counts in the achievement of being attacked
+    /// by every colour (AD017, four bits per colour, colour 0 the lowest).
+    /// </summary>
+    [Fact]
+    public void DefeatByColourZeroCountsForTheAttackedByEveryColourAchievement()
+    {
+        Account("Bob", 3);
+        AttackedWithItsMap("No_Destruction", attacker: "Blue", attackerId: 1, attackerColor: 0);
+
+        LevelCreation hub = Hub();
+        RunUntil(() => hub.AnimationEnded, 30);
+
+        Assert.Equal(1, SuccesManager.Instance.GetVarData("AD017") & 0xF);
+    }
+
+    /// <summary>
     /// Job 06: in the map editor two turrets are dragged from the picker onto tiles of the area, and
     /// one of them, held down, is moved to another tile; the map is stored on the server each time.
     /// </summary>
@@ -1225,16 +1241,16 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// The player past the tutorial with his map (Map) and a stock of three turrets, whom Green (id 2, colour 1) then
-    /// attacked on it while he was away, as Green's game stores it.
+    /// The player past the tutorial with his map (Map) and a stock of three turrets, whom Green (id 2, colour 1), or the
+    /// stored player named, then attacked on it while he was away, as the attacker's game stores it.
     /// </summary>
-    private static void AttackedWithItsMap(string destructions, bool attackerWon = true, string history = "0@#")
+    private static void AttackedWithItsMap(string destructions, bool attackerWon = true, string history = "0@#", string attacker = "Green", int attackerId = 2, int attackerColor = 1)
     {
         Online.Update(("tutorial_step", 50));
         NetworkWrapper.Instance.UpdatePlayerMap(string.Empty, Online.Node("map_informations", Map));
         NetworkWrapper.Instance.UpdatePlayerInventory(Online.Node("items", "{\"id0\":{\"count\":0},\"id1\":{\"count\":3}}"));
-        string informations = "{\"name\":\"Green\",\"id\":2,\"color\":1,\"win\":\"" + (attackerWon ? "true" : "false") + "\",\"defender_score\":\"D\",\"attacker_step\":0,\"maps\":" + Map + ",\"map_attacked\":0,\"history\":\"" + history + "\"}";
-        Online.StoreGame("Green", "Bob", attackerWon, 10, -10, informations, destructions, done => RunUntil(done, 10));
+        string informations = "{\"name\":\"" + attacker + "\",\"id\":" + attackerId + ",\"color\":" + attackerColor + ",\"win\":\"" + (attackerWon ? "true" : "false") + "\",\"defender_score\":\"D\",\"attacker_step\":0,\"maps\":" + Map + ",\"map_attacked\":0,\"history\":\"" + history + "\"}";
+        Online.StoreGame(attacker, "Bob", attackerWon, 10, -10, informations, destructions, done => RunUntil(done, 10));
     }
 
     /// <summary>
