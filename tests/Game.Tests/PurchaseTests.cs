@@ -84,6 +84,29 @@ public class PurchaseTests : EngineTest
     }
 
     /// <summary>
+    /// Job 14: a player still in the tutorial (step 10 or lower) opens the shop: only the defence category is usable, and
+    /// the others stay locked once the opening animation is over.
+    /// </summary>
+    [Fact]
+    public void ShopOpenedDuringTheTutorialKeepsItsOtherCategoriesLocked()
+    {
+        using (Online server = new Online())
+        {
+            MetaJobTests.Succes();
+            server.Player("Learner", 1, () => Online.Update(("tutorial_step", 5)));
+            Unibiller.TestOnlyReset();
+            new GameObject("ShopInfos").AddComponent<ShopInfo>();
+            server.RunUntil(() => ShopInfo.Instance.IsReady);
+            MetaJobTests.Hub();
+            ShopRootUI shop = ShopRoot();
+            ShopButton().OnOpenShop();
+            EngineLoop.Run(30);
+            Assert.True(shop.DefenseGrid.collider.enabled);
+            Assert.False(shop.BoosterGrid.collider.enabled);
+        }
+    }
+
+    /// <summary>
     /// The hub's shop screen ("ShopRoot"): its main page of category grids, each category's button opening the category's
     /// page under the scrolled panel, the purse labels with their feedback, the purchase confirmation, the navigation
     /// buttons; and the hub objects the shop button turns on.
