@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 04, 05 and 23: account creation screen, profile delete and logout, sign-in services.
+/// Account creation screen, profile delete and logout, sign-in services.
 /// </summary>
 public class AccountJobTests : EngineTest
 {
@@ -166,7 +166,7 @@ public class AccountJobTests : EngineTest
     }
 
     /// <summary>
-    /// Job 05: a player links his account to Facebook (he accepts the link offered at his sign-in)
+    /// A player links his account to Facebook (he accepts the link offered at his sign-in)
     /// and to Play Games (linked at the next launch's sign-in); on another device, each service's
     /// sign-in finds his account and gives it back.
     /// </summary>

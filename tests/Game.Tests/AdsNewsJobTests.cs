@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 26: the rate popup, the news popups, ads and keys.
+/// The rate popup, the news popups, ads and keys.
 /// </summary>
 public class AdsNewsJobTests : EngineTest
 {

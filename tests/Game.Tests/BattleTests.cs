@@ -186,7 +186,7 @@ public class BattleTests : EngineTest
     }
 
     /// <summary>
-    /// Job 10: the battle starts from what the attack map leaves; each item of the attacked area is
+    /// The battle starts from what the attack map leaves; each item of the attacked area is
     /// made at its tile and tied to it; the turret shoots by its AI tree, the post lets out its
     /// trackers in their formation; the squad shoots back and, all its soldiers lost, the battle
     /// ends in defeat.
@@ -332,7 +332,7 @@ public class BattleTests : EngineTest
     }
 
     /// <summary>
-    /// Job 11: a lost attack opens the scoring; a retry the player cannot pay is refused (the
+    /// A lost attack opens the scoring; a retry the player cannot pay is refused (the
     /// currency shop is offered, nothing bought); quitting stores the lost game on the server for
     /// the defender, with the Elo it moves.
     /// </summary>
@@ -361,7 +361,7 @@ public class BattleTests : EngineTest
     }
 
     /// <summary>
-    /// Job 10 in the tutorial: the first training attack (tutorial step 8), lost, ends on the
+    /// In the tutorial: the first training attack (tutorial step 8), lost, ends on the
     /// tutorial's text in the hand's panel; the player's tap on its button moves the tutorial on to
     /// step 9, stored on the server, and the hub loads.
     /// </summary>
@@ -390,7 +390,7 @@ public class BattleTests : EngineTest
     }
 
     /// <summary>
-    /// Job 11: a retry the player can pay is bought on the server, its prisms taken, and the
+    /// A retry the player can pay is bought on the server, its prisms taken, and the
     /// attack starts again from the versus screen.
     /// </summary>
     [Fact]
@@ -446,7 +446,7 @@ public class BattleTests : EngineTest
     }
 
     /// <summary>
-    /// Jobs 10 and 11 to victory: the squad beats the post guarding the capture point, takes the
+    /// To victory: the squad beats the post guarding the capture point, takes the
     /// point and beats the wave of its defence script; the defence ended, a player below level 5
     /// (here 3) wins. The won game is stored for the defender; the chest, opened with a key, holds the XP
     /// and money of the battle's grade, which the continue tap grants on the server before the
@@ -506,7 +506,7 @@ public class BattleTests : EngineTest
     }
 
     /// <summary>
-    /// Job 10 from level 5 on: the defence of the level's first capture point beaten, the battle
+    /// From level 5 on: the defence of the level's first capture point beaten, the battle
     /// goes on; the defence of the second beaten, it is won.
     /// </summary>
     [Fact]
@@ -536,7 +536,7 @@ public class BattleTests : EngineTest
     }
 
     /// <summary>
-    /// Job 03: the intro video plays and loads the tutorial battle; there the squad walks into the
+    /// The intro video plays and loads the tutorial battle; there the squad walks into the
     /// start trigger, whose script shows the first text, puts the battle under way and sends the
     /// first fight, which the squad wins; then it takes the capture point and beats the wave that
     /// the point's script sends: the tutorial is won and the attack map loads.
@@ -586,7 +586,7 @@ public class BattleTests : EngineTest
     }
 
     /// <summary>
-    /// Job 18: the boss of the day, unlocked on the hub for a player past the map tutorial (the
+    /// The boss of the day, unlocked on the hub for a player past the map tutorial (the
     /// workshop not yet); a tap
     /// tells the server a try is made (the boss then waits for a retry) and loads the boss level in
     /// challenge mode. There the squad's way into a trigger brings the boss of the
@@ -637,7 +637,7 @@ public class BattleTests : EngineTest
     }
 
     /// <summary>
-    /// Jobs 17 and 18: the player that the boss tutorial's walkthrough leaves (its boss stored, the modules it fits his)
+    /// The player that the boss tutorial's walkthrough leaves (its boss stored, the modules it fits his)
     /// opens his workshop from the hub at the next session, changes the left cannon for a light cannon he has won since
     /// and activates the boss; it comes, with its decorations, at the end of an attack on him at level 6, after the first
     /// point's defence. It turns and fires its cannons at the attacker's squad, whose soldiers it kills;
@@ -774,7 +774,7 @@ public class BattleTests : EngineTest
     }
 
     /// <summary>
-    /// Job 13: the training button of one of the player's areas launches an attack on his own
+    /// The training button of one of the player's areas launches an attack on his own
     /// area (a second tap is ignored): its level loads with the area's items by tile and the player
     /// himself, in the training colour, as the defender; there his own turret fights his squad.
     /// </summary>
@@ -868,7 +868,7 @@ public class BattleTests : EngineTest
     }
 
     /// <summary>
-    /// Jobs 09 and 10, defences and mercenaries: the defender's area holds each kind of defence; on the attack map the
+    /// Defences and mercenaries: the defender's area holds each kind of defence; on the attack map the
     /// attacker taps the mercenary he owns and validates it; with touches, he drags it off the paratrooper (undone), drops
     /// its card away from him (nothing chosen), drags the card onto him (chosen), the map panning after each, and launches
     /// the attack. In the battle each defence is made at its tile; the mercenary joins the squad and corks the turret (its

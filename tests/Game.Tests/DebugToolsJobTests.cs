@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 27: the debug tools (the option menu's cheat panel, log in as a listed player, the scoring simulator, the micro level loader).
+/// The debug tools (the option menu's cheat panel, log in as a listed player, the scoring simulator, the micro level loader).
 /// </summary>
 public class DebugToolsJobTests : EngineTest
 {

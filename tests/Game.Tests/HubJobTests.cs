@@ -70,7 +70,7 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// Job 06: the hub loads the player's stored map and, as while-away feedback, takes the defences
+    /// The hub loads the player's stored map and, as while-away feedback, takes the defences
     /// that an attack destroyed out of the stock and puts back those the stock still covers.
     /// </summary>
     [Fact]
@@ -101,7 +101,7 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// Job 21, in the hub: a defeat by Blue, colour 0, counts in the achievement of being attacked
+    /// In the hub, a defeat by Blue, colour 0, counts in the achievement of being attacked
     /// by every colour (AD017, four bits per colour, colour 0 the lowest).
     /// </summary>
     [Fact]
@@ -117,7 +117,7 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// Job 06: in the map editor two turrets are dragged from the picker onto tiles of the area, and
+    /// In the map editor two turrets are dragged from the picker onto tiles of the area, and
     /// one of them, held down, is moved to another tile; the map is stored on the server each time.
     /// </summary>
     [Fact]
@@ -190,7 +190,7 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// Job 21: the hub shows the player's league from his Elo and the title he wears, named by the
+    /// The hub shows the player's league from his Elo and the title he wears, named by the
     /// collection sheet; the title's board takes it off and puts it back on, stored on the server.
     /// </summary>
     [Fact]
@@ -226,7 +226,7 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// Jobs 25 and 17: a player past the map tutorial who has beaten the boss of the day finds the
+    /// A player past the map tutorial who has beaten the boss of the day finds the
     /// workshop unlocked in the hub, which walks him through it: the workshop button, a cannon
     /// fitted, its upgrade and equip buttons, then the test fight (step 3 stored before it, with the
     /// boss built along the way). There his boss falls (step 4) and is beaten; back in the hub the
@@ -362,7 +362,7 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// Job 25: the map tutorial of a player whom the scoring tutorial left at step 14 tells him of
+    /// The map tutorial of a player whom the scoring tutorial left at step 14 tells him of
     /// the map and gives the hub's buttons back (step 15); the first achievement reward he
     /// collects is the success it waits for: at his next hub visit it tells of it (Tuto_67,
     /// Tuto_68) and ends (step 17), and the boss of the day is his at the next pull.
@@ -548,7 +548,7 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// Job 07: a level reached with a territory bonus makes the hub wait for a territory; a tap on
+    /// A level reached with a territory bonus makes the hub wait for a territory; a tap on
     /// a free territory's lock builds it at its lowest difficulty and, once confirmed, the map is
     /// saved with it.
     /// </summary>
@@ -586,7 +586,7 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// Job 07: in the difficulty picker of an area, a locked difficulty is bought (money taken,
+    /// In the difficulty picker of an area, a locked difficulty is bought (money taken,
     /// difficulty owned on the server), the next one refused while the prisms do not cover it,
     /// and the bought one validated: the area is rebuilt at that difficulty and the map saved; the
     /// currency shop offered for the prisms is declined by its No, and taken by its Yes.
@@ -655,7 +655,7 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// Job 09: the attack scene shows the defender's map, picks the area to attack and drops the
+    /// The attack scene shows the defender's map, picks the area to attack and drops the
     /// paratrooper; the attack button (pressed, not on release) hands the area's defences, tile by
     /// tile, to the battle and asks for its scene.
     /// </summary>
@@ -685,7 +685,7 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// Job 12: the war diary's replay button opens the stored attack in the attack scene, which
+    /// The war diary's replay button opens the stored attack in the attack scene, which
     /// plays it on the map as it was attacked (the bonus soldiers, a soldier lost to an enemy, the
     /// turret on tile 5 destroyed, the turret on tile 3's shots, after which it goes back to its
     /// tile), to the defender's victory; a revenge tap meanwhile is refused.
@@ -728,7 +728,7 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// Job 12: the replay of an attack that took the area past its boss shows the boss fight, the
+    /// The replay of an attack that took the area past its boss shows the boss fight, the
     /// boss destroyed by the attacker and his allies, then the area taken.
     /// </summary>
     [Fact]
@@ -747,7 +747,7 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// Job 12: the war diary's revenge button fetches the attacker and starts an attack on him,
+    /// The war diary's revenge button fetches the attacker and starts an attack on him,
     /// after which no second revenge on him is offered.
     /// </summary>
     [Fact]
@@ -797,7 +797,7 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// Job 08, online: the hub's Colour War button opens the colour cards, which show one stored
+    /// Online: the hub's Colour War button opens the colour cards, which show one stored
     /// player of each other colour; the player's own colour offers none, and a tap on another
     /// colour's card starts the attack on its player.
     /// </summary>
@@ -825,7 +825,7 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// Job 08, offline: the colour cards show the offline opponents, none of the player's own
+    /// Offline: the colour cards show the offline opponents, none of the player's own
     /// colour; a level 1 player meets the first three at level 1.
     /// </summary>
     [Fact]
@@ -915,7 +915,7 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// Job 22, offline: wins stored by three accounts go to the scores file; the hub's ranking
+    /// Offline: wins stored by three accounts go to the scores file; the hub's ranking
     /// button opens the panel on the player's league, which lists them in score order, the
     /// player's own row among them.
     /// </summary>
@@ -949,7 +949,7 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// Job 22, online: the hub preloads each league's top list and rank curve through the Ladder
+    /// Online: the hub preloads each league's top list and rank curve through the Ladder
     /// calls; its ranking button opens the panel on the player's league, which lists its stored
     /// players in Elo order, the player's own row among them; the plate of a league with no
     /// players shows its (empty) list rather than waiting for it.
@@ -980,7 +980,7 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// Job 25, the map's tips: a new player opening the ranking is shown the league tips page by
+    /// The map's tips: a new player opening the ranking is shown the league tips page by
     /// page as he validates, their pastille removed and the tips stored as seen; opened again, the
     /// ranking shows none.
     /// </summary>
@@ -1049,7 +1049,7 @@ public class HubJobTests : EngineTest, IDisposable
     }
 
     /// <summary>
-    /// Job 20: at level 5 the tree's daily quests node shows the daily quests button, whose panel
+    /// At level 5 the tree's daily quests node shows the daily quests button, whose panel
     /// lists the day's quests with their progress: a tech node bought on the hub's tree completes
     /// its quest; the reward buttons of the quests done pay a key each, and the money and prisms,
     /// added once the panel is closed, are the player's once, at the next session too.

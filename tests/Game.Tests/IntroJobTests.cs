@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 02: the title screen, its preload of the hub, and the first run's demo attack.
+/// The title screen, its preload of the hub, and the first run's demo attack.
 /// </summary>
 public class IntroJobTests : EngineTest
 {

@@ -30,7 +30,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
     }
 
     /// <summary>
-    /// Job 21: the achievements read from the shipped CSV; progress pushed on an attack achievement
+    /// The achievements read from the shipped CSV; progress pushed on an attack achievement
     /// unlocks it on a later frame, collecting it pays the first step's reward and moves it to the
     /// next step, whose higher threshold the same progress does not reach.
     /// </summary>
@@ -74,7 +74,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
     }
 
     /// <summary>
-    /// Job 15: the tech tree opened from the hub; a node above the player's level is refused, a node
+    /// The tech tree opened from the hub; a node above the player's level is refused, a node
     /// of the player's level is bought: unlocked, its price taken, and the tree and money stored.
     /// </summary>
     [Fact]
@@ -199,7 +199,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
     }
 
     /// <summary>
-    /// Job 16: the hub reads the collection from the shipped CSV and offers the free pack; a silver card pack bought in
+    /// The hub reads the collection from the shipped CSV and offers the free pack; a silver card pack bought in
     /// the shop opens in the booster area and its cards enter the collection, stored as new until the player taps them
     /// there; the free pack is claimed, its countdown shown again, and opened its new card enters the collection beside
     /// a duplicate, which stays collected and pays its prisms; with both silver gatling cards, the gatling is bought at
@@ -276,7 +276,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
         }
     }
 
-    /// <summary>Job 16: a player with both silver gatling cards but too few prisms doesn't get the gatling when he confirms its price.</summary>
+    /// <summary>A player with both silver gatling cards but too few prisms doesn't get the gatling when he confirms its price.</summary>
     [Fact]
     public void GatlingIsNotGivenForTooFewPrisms()
     {
@@ -314,7 +314,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
     }
 
     /// <summary>
-    /// Job 16: item 02 bought whole at its board, its cards bought from the store for the price shown; refused by the
+    /// Item 02 bought whole at its board, its cards bought from the store for the price shown; refused by the
     /// store while his prisms, spent elsewhere since his pull, fall short: his prisms and cards unchanged.
     /// </summary>
     [Fact]
@@ -460,7 +460,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
     }
 
     /// <summary>
-    /// Job 19: the Colour War screen reads the season from the server: before any game of the
+    /// The Colour War screen reads the season from the server: before any game of the
     /// season, every colour stands at 0; after a won attack, it plays the season from its opening
     /// state: the winner's colour scores with its crown, its path takes the conquered hexagon, and
     /// the season's countdown runs; after a second win the screen plays it and the path holds two.
@@ -506,7 +506,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
     }
 
     /// <summary>
-    /// Job 19: the day's colour bonus and support bonus go to the colour last in the season's points (after a win of
+    /// The day's colour bonus and support bonus go to the colour last in the season's points (after a win of
     /// Green's, colour 1: colour 5, the last of the five still at 0): the Colour War screen's roll stops on that colour
     /// and shows the bonus with the time left in the day to its player, whose attack map then offers both bonuses; a
     /// player of another colour gets neither.
@@ -687,7 +687,7 @@ public class MetaJobTests : EngineTest, System.IDisposable
     }
 
     /// <summary>
-    /// Job 17: the workshop, opened from the hub's button, opens on the player's saved boss, built
+    /// The workshop, opened from the hub's button, opens on the player's saved boss, built
     /// from its part prefabs; a short slot does not offer the cannon of the other one; an owned
     /// cannon swapped in is stored on the server at once, an unowned one is priced and kept out of
     /// the saved boss; the boss comes back from the server with its parts, and the test fight

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 24: the options menu (sound, music) and the language choice.
+/// The options menu (sound, music) and the language choice.
 /// </summary>
 public class OptionsJobTests : EngineTest
 {

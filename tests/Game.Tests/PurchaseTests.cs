@@ -11,7 +11,7 @@ public class PurchaseTests : EngineTest
     }
 
     /// <summary>
-    /// Job 14: the shop's catalogue read from the server and the shop opened from the hub (a second
+    /// The shop's catalogue read from the server and the shop opened from the hub (a second
     /// tap refused while it is open); a gold-priced pack's tile tapped, the pack is bought and its price
     /// taken on both sides, the same tile then refused for want of gold, and a real-money pack's tile
     /// refused since billing answers unpaid, then given once the test marks it paid.
@@ -84,7 +84,7 @@ public class PurchaseTests : EngineTest
     }
 
     /// <summary>
-    /// Job 14: a player still in the tutorial (step 10 or lower) opens the shop: only the defence category is usable, and
+    /// A player still in the tutorial (step 10 or lower) opens the shop: only the defence category is usable, and
     /// the others stay locked once the opening animation is over.
     /// </summary>
     [Fact]
