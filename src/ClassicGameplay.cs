@@ -160,7 +160,7 @@ public class ClassicGameplay : MonoBehaviour
 
   private void OnDestroy()
   {
-    ClassicGameplay.Instance = (ClassicGameplay) null;
+    ClassicGameplay.Instance = null;
   }
 
   private void Awake()
@@ -189,7 +189,7 @@ public class ClassicGameplay : MonoBehaviour
     ScoringLevel.setSteps(this.ScoringData.Steps);
     ClassicGameplay.Instance = this;
     this.State = ClassicGameplay.GameState.Cinematic;
-    if ((UnityEngine.Object) GameObject.Find("RootVersus") == (UnityEngine.Object) null)
+    if (GameObject.Find("RootVersus") == null)
       CameraFade.SetBlackScreen();
     if (Application.loadedLevelName == "scene_tuto_micro" || GameTools.Player != null && GameTools.Player.TutorialStep <= 17)
     {
@@ -253,11 +253,11 @@ public class ClassicGameplay : MonoBehaviour
     this.m_medalsParent = this.MedalsParent;
     this.m_prisonnersParent = GameObject.Find("PrisonnersParent");
     GameObject gameObject = GameObject.Find("Start");
-    if ((UnityEngine.Object) gameObject == (UnityEngine.Object) null)
-      UnityEngine.Logger.LogError((object) "Can't find the 'Start' position", LogLevel.Error, "NONE");
+    if (gameObject == null)
+      UnityEngine.Logger.LogError("Can't find the 'Start' position", LogLevel.Error, "NONE");
     Vector3 position = gameObject.transform.position;
-    Squad squad1 = (Squad) null;
-    if ((UnityEngine.Object) MercenariesManager.Instance != (UnityEngine.Object) null)
+    Squad squad1 = null;
+    if (MercenariesManager.Instance != null)
       MercenariesManager.Instance.Initialize();
     int num1 = 9;
     // Boss levels start with a squad of 27 instead of 9. With a mercenary selected, one slot is
@@ -267,7 +267,7 @@ public class ClassicGameplay : MonoBehaviour
     Soldier.ResetNavMesh();
     if (MercenariesManager.MercenarySelected != -1)
     {
-      squad1 = SoldiersManager.Instance.CreateASquadOf((GameObject) null, 0, position, FormationsManager.QuadFormation(num1 - 1, 2f), 1, true, string.Empty, false, false, true, true);
+      squad1 = SoldiersManager.Instance.CreateASquadOf(null, 0, position, FormationsManager.QuadFormation(num1 - 1, 2f), 1, true, string.Empty, false, false, true, true);
       MercenariesManager.MercenaryInfos currentMercenary = MercenariesManager.GetCurrentMercenary();
       GameObject gameObject1 = UnityEngine.Object.Instantiate(Resources.Load("Mercenaries/Mercenary"), position + new Vector3(0.0f, 0.0f, -2f), Quaternion.identity) as GameObject;
       gameObject1.GetComponent<MercenaryMonoBehavior>().Infos = currentMercenary;
@@ -276,7 +276,7 @@ public class ClassicGameplay : MonoBehaviour
       SoldiersManager.Instance.MergeSquads(squad2, squad1, true);
     }
     else
-      squad1 = SoldiersManager.Instance.CreateASquadOf((GameObject) null, 0, position, FormationsManager.QuadFormation(num1, 2f), 1, true, string.Empty, false, false, true, true);
+      squad1 = SoldiersManager.Instance.CreateASquadOf(null, 0, position, FormationsManager.QuadFormation(num1, 2f), 1, true, string.Empty, false, false, true, true);
     if (ColorWarState.CurrentBonus != null && ColorWarState.CurrentBonus.BonusType == ColorWarState.ColorWarBonus.AddGatling && CollectionManager.HasItem(2, true))
     {
       MercenariesManager.MercenaryInfos mercenary = MercenariesManager.GetMercenary(2);
@@ -316,7 +316,7 @@ public class ClassicGameplay : MonoBehaviour
     UI.Instance.SetCamSize(35f);
     if (GameTools.Player != null && GameTools.Player.TutorialStep == 8)
       UI.Instance.ForceCameraPosition = false;
-    if ((UnityEngine.Object) rootVersus != (UnityEngine.Object) null)
+    if (rootVersus != null)
       CameraFade.StartAlphaFade(Color.black, false, 1f, 0.0f, null);
     yield return new WaitForSeconds(1f);
     this.StartCoroutine(CameraFade.ShowFadeE(CommonLoader.Instance.TransitionType));
@@ -328,8 +328,8 @@ public class ClassicGameplay : MonoBehaviour
     if (Application.loadedLevelName != "scene_tuto_micro" && (ColorWarState.CurrentBonus == null || ColorWarState.CurrentBonus.BonusType != ColorWarState.ColorWarBonus.MoreSoldiers))
       this.State = ClassicGameplay.GameState.Playing;
     CameraFade.StartAlphaFade(Color.black, true, 0.05f, 0.0f, null);
-    if ((UnityEngine.Object) rootVersus != (UnityEngine.Object) null)
-      UnityEngine.Object.Destroy((UnityEngine.Object) rootVersus);
+    if (rootVersus != null)
+      UnityEngine.Object.Destroy(rootVersus);
     // The divide tutorial runs while the state is Cinematic and returns to Playing when it ends.
     if (GameTools.Player != null && GameTools.Player.TutorialStep == 17 && GlobalsVariables.DividEnable)
     {
@@ -346,7 +346,7 @@ public class ClassicGameplay : MonoBehaviour
       formation.Add(new Vector3(0.0f, 0.0f, -4f));
       formation.Add(new Vector3(-2f, 0.0f, -4f));
       Squad squad = SoldiersManager.Instance.GetSquad(0);
-      Squad bonusSquad = SoldiersManager.Instance.CreateASquadOf((GameObject) null, 0, squad.CenterOfMass, formation, 1, false, string.Empty, false, false, true, true);
+      Squad bonusSquad = SoldiersManager.Instance.CreateASquadOf(null, 0, squad.CenterOfMass, formation, 1, false, string.Empty, false, false, true, true);
       SoldiersManager.Instance.MergeSquads(bonusSquad, squad, false);
       squad.ComputeCenterOfMass();
       AudioController.Play("Gui_Bonus_AddSoldiers_Spawn");
@@ -382,7 +382,7 @@ public class ClassicGameplay : MonoBehaviour
     Vector3 bombPosition = Vector3.zero;
     GameObject terrainsParent = GameObject.Find("terrainsParent");
     Transform bomb = terrainsParent.transform.FindChild("Bomb(Clone)");
-    if ((UnityEngine.Object) bomb != (UnityEngine.Object) null)
+    if (bomb != null)
       bombPosition = bomb.position;
     UI.Instance.MoveDuration = 0.01f;
     UI.Instance.InitialiseCameraMovement();
@@ -408,7 +408,7 @@ public class ClassicGameplay : MonoBehaviour
     panel.SetActive(true);
     yield return new WaitForSeconds(1f);
     GameObject reserve = GameObject.Find("Reserve2");
-    if ((UnityEngine.Object) reserve != (UnityEngine.Object) null)
+    if (reserve != null)
     {
       UISprite sprite = reserve.GetComponent<UISprite>();
       string spriteName = sprite.spriteName;
@@ -422,19 +422,19 @@ public class ClassicGameplay : MonoBehaviour
   private void Update()
   {
     // Once the soldier count drops below 4, the flag is set only once.
-    if ((double) ScoringLevel.LocalCurrentSolidier < 4.0 && !this.m_playingLooseMusic)
+    if (ScoringLevel.LocalCurrentSolidier < 4.0 && !this.m_playingLooseMusic)
       this.m_playingLooseMusic = true;
     if (Application.loadedLevelName == "scene_tuto_micro" || GameTools.Player != null && GameTools.Player.TutorialStep < 13)
     {
       GameObject gameObject = GameObject.Find("Pause");
-      if ((UnityEngine.Object) gameObject != (UnityEngine.Object) null)
+      if (gameObject != null)
         gameObject.SetActive(false);
     }
     if (this.State != ClassicGameplay.GameState.Playing)
       return;
     if (this.m_tmpSoldierKillCount > 0)
       this.m_sendSuccesInfoTimer -= Time.deltaTime;
-    if ((double) this.m_sendSuccesInfoTimer < 0.0)
+    if (this.m_sendSuccesInfoTimer < 0.0)
       this.PushLocalInfoToSucces();
     if (this.m_needRefreshReserve)
     {
@@ -500,7 +500,7 @@ public class ClassicGameplay : MonoBehaviour
     this.TutoPause = true;
     yield return new WaitForSeconds(1f);
     GameObject quitPinch = GameObject.Find("QuitPinch");
-    if ((UnityEngine.Object) quitPinch != (UnityEngine.Object) null && (UnityEngine.Object) quitPinch.collider != (UnityEngine.Object) null)
+    if (quitPinch != null && quitPinch.collider != null)
       quitPinch.collider.enabled = !this.TutoPause;
     yield return this.StartCoroutine(this.WaitForPinch());
   }
@@ -508,7 +508,7 @@ public class ClassicGameplay : MonoBehaviour
   private IEnumerator WaitForPinch()
   {
     GameObject pinchRoot = GameObject.Find("PinchRoot");
-    while ((UnityEngine.Object) pinchRoot != (UnityEngine.Object) null && pinchRoot.activeInHierarchy)
+    while (pinchRoot != null && pinchRoot.activeInHierarchy)
       yield return new WaitForSeconds(0.1f);
   }
 
@@ -551,13 +551,13 @@ public class ClassicGameplay : MonoBehaviour
     if (ClassicGameplay.BossModeActive == ClassicGameplay.BossModeState.Fight || ClassicGameplay.BossModeActive == ClassicGameplay.BossModeState.Challenge)
     {
       GameObject gameObjectWithTag = GameObject.FindGameObjectWithTag("BossRender");
-      if ((UnityEngine.Object) gameObjectWithTag != (UnityEngine.Object) null)
+      if (gameObjectWithTag != null)
       {
         BossGenericMonoBehavior component = gameObjectWithTag.GetComponent<BossGenericMonoBehavior>();
-        if ((UnityEngine.Object) component != (UnityEngine.Object) null)
+        if (component != null)
         {
           float remainingLifePercent = component.GetRemainingLifePercent();
-          UnityEngine.Debug.Log((object) ("life Percent: " + (object) remainingLifePercent));
+          UnityEngine.Debug.Log("life Percent: " + remainingLifePercent);
           // Achievements for ending with the boss at 90 percent life or more, or at 10 percent or
           // less.
           if ((double) remainingLifePercent >= 0.899999976158142)
@@ -576,7 +576,7 @@ public class ClassicGameplay : MonoBehaviour
     // end-of-game work runs at most once.
     if (this.State != ClassicGameplay.GameState.Playing)
       return;
-    ScoringLevel.AssaultDuration = (int) ((double) Time.time - (double) this.m_timeStartAssault);
+    ScoringLevel.AssaultDuration = (int) ((double) Time.time - this.m_timeStartAssault);
     ScoringLevel.SetRank(true);
     CommonLoader.Instance.SetEndFade();
     Medal.DestroyMedals();
@@ -638,7 +638,7 @@ public class ClassicGameplay : MonoBehaviour
     PowerUpsManager.PlayingPowerUpMusic = 0;
     PowerUpsManager.LockLogistic = true;
     AudioController.Stop("Misc_Special_PowerUp_End");
-    if ((UnityEngine.Object) Rain.Instance != (UnityEngine.Object) null)
+    if (Rain.Instance != null)
       Rain.Instance.StopRain();
     CommonLoader.Instance.PlayFireworks();
     Medal.DestroyMedals();
@@ -660,7 +660,7 @@ public class ClassicGameplay : MonoBehaviour
       if (num == 1)
         SuccesManager.Instance.CallVerifySucces("AA009", 1, false);
     }
-    ScoringLevel.AssaultDuration = (int) ((double) Time.time - (double) this.m_timeStartAssault);
+    ScoringLevel.AssaultDuration = (int) ((double) Time.time - this.m_timeStartAssault);
     ScoringLevel.SetRank(true);
     AttackState.Instance.Victory = true;
     Mercenary currentMercenary = SoldiersManager.Instance.GetCurrentMercenary();
@@ -690,7 +690,7 @@ public class ClassicGameplay : MonoBehaviour
   {
     UI.Instance.AnchorTopLeft.SetActive(false);
     UI.Instance.AnchorTopRight.SetActive(false);
-    if ((UnityEngine.Object) obj == (UnityEngine.Object) null)
+    if (obj == null)
       yield break;
     yield return new WaitForSeconds(3f);
     TweenAlpha.Begin(obj, 0.5f, 0.0f);
@@ -805,7 +805,7 @@ public class ClassicGameplay : MonoBehaviour
     float num3 = (float) ((double) quantity * (1.0 + (double) num1));
     this.m_nbKills = this.m_nbKills + num3;
     if (isSoldier)
-      this.m_tmpSoldierKillCount += (int) ((double) quantity / (double) this.ReservePerKill);
+      this.m_tmpSoldierKillCount += (int) ((double) quantity / this.ReservePerKill);
     this.m_needRefreshReserve = true;
   }
 
@@ -834,7 +834,7 @@ public class ClassicGameplay : MonoBehaviour
     // soldiers to gather around. While gameplay is paused the call is always refused.
     if (this.GetCurrentGauge() < 10 || currentSquad == null || currentSquad.Count == 0)
       return false;
-    if ((double) ScoringLevel.LocalCurrentSolidier < 4.0)
+    if (ScoringLevel.LocalCurrentSolidier < 4.0)
       this.m_playingLooseMusic = false;
     // The history, the score totals and the spawned squad all use the same count of 10 plus
     // SoldierSupportBoost. These must stay equal.
@@ -852,16 +852,16 @@ public class ClassicGameplay : MonoBehaviour
     int count = 10 + GlobalsVariables.SoldierSupportBoost;
     ScoringLevel.LocalTotalSoldier = ScoringLevel.LocalTotalSoldier + count;
     ScoringLevel.LocalCurrentSolidier = ScoringLevel.LocalCurrentSolidier + count;
-    Squad squad = SoldiersManager.Instance.CreateSquadOfAroundAnotherSquad(count, (GameObject) null, 0, currentSquad);
+    Squad squad = SoldiersManager.Instance.CreateSquadOfAroundAnotherSquad(count, null, 0, currentSquad);
     // The flag decides between two outcomes: start a fresh shoot-rate boost, or copy the enlarged
     // unit size of the squad that is already boosted. The flag is false only when a power-up other
     // than Logistic still has ShootRateDuration or more time left.
     bool flag = true;
     GameObject gameObject = GameObject.Find("PowerUpConsumption");
-    if ((UnityEngine.Object) gameObject != (UnityEngine.Object) null && GlobalsVariables.ShootRateBoost)
+    if (gameObject != null && GlobalsVariables.ShootRateBoost)
     {
       float timeLeft = gameObject.GetComponent<PowerUpConsumption>().GetTimeLeft();
-      flag = (double) timeLeft < (double) GlobalsVariables.ShootRateDuration && gameObject.GetComponent<PowerUpConsumption>().GetPowerUpType() != PowerUpsManager.PowerUpsType.Logistic;
+      flag = (double) timeLeft < GlobalsVariables.ShootRateDuration && gameObject.GetComponent<PowerUpConsumption>().GetPowerUpType() != PowerUpsManager.PowerUpsType.Logistic;
     }
     if (!flag)
     {
@@ -885,7 +885,7 @@ public class ClassicGameplay : MonoBehaviour
     if (currentSquad.IsMoving())
       SoldiersManager.Instance.MoveSquad(currentSquad, UI.Instance.LastLine, false);
     if (flag && GlobalsVariables.ShootRateBoost)
-      PowerUpsManager.Instance.PowerUpConsumption(PowerUpsManager.PowerUpsType.ShootFrequency, (float) GlobalsVariables.ShootRateDuration, PowerUpsManager.PowerUpsType.ShootFrequency, false);
+      PowerUpsManager.Instance.PowerUpConsumption(PowerUpsManager.PowerUpsType.ShootFrequency, GlobalsVariables.ShootRateDuration, PowerUpsManager.PowerUpsType.ShootFrequency, false);
     return true;
   }
 
@@ -898,13 +898,13 @@ public class ClassicGameplay : MonoBehaviour
     GameHistoriesManager.Instance.AddGainSoldierAction(count);
     ScoringLevel.LocalTotalSoldier = ScoringLevel.LocalTotalSoldier + count;
     ScoringLevel.LocalCurrentSolidier = ScoringLevel.LocalCurrentSolidier + count;
-    Squad squad1 = SoldiersManager.Instance.CreateSquadOfAroundAnotherSquad(count, (GameObject) null, 0, squad);
+    Squad squad1 = SoldiersManager.Instance.CreateSquadOfAroundAnotherSquad(count, null, 0, squad);
     bool flag = true;
     GameObject gameObject = GameObject.Find("PowerUpConsumption");
-    if ((UnityEngine.Object) gameObject != (UnityEngine.Object) null && GlobalsVariables.ShootRateBoost)
+    if (gameObject != null && GlobalsVariables.ShootRateBoost)
     {
       float timeLeft = gameObject.GetComponent<PowerUpConsumption>().GetTimeLeft();
-      flag = (double) timeLeft < (double) GlobalsVariables.ShootRateDuration && gameObject.GetComponent<PowerUpConsumption>().GetPowerUpType() != PowerUpsManager.PowerUpsType.Logistic;
+      flag = (double) timeLeft < GlobalsVariables.ShootRateDuration && gameObject.GetComponent<PowerUpConsumption>().GetPowerUpType() != PowerUpsManager.PowerUpsType.Logistic;
     }
     if (!flag)
     {
@@ -927,7 +927,7 @@ public class ClassicGameplay : MonoBehaviour
     // already running.
     if (!flag || !GlobalsVariables.ShootRateBoost)
       return;
-    PowerUpsManager.Instance.PowerUpConsumption(PowerUpsManager.PowerUpsType.ShootFrequency, (float) GlobalsVariables.ShootRateDuration, PowerUpsManager.PowerUpsType.ShootFrequency, false);
+    PowerUpsManager.Instance.PowerUpConsumption(PowerUpsManager.PowerUpsType.ShootFrequency, GlobalsVariables.ShootRateDuration, PowerUpsManager.PowerUpsType.ShootFrequency, false);
   }
 
   public int CurrentComboChain()
@@ -939,14 +939,14 @@ public class ClassicGameplay : MonoBehaviour
   {
     // A kill counts as part of a combo only within TimeToCombo seconds of the previous squad kill.
     // Otherwise the chain goes back to 0, and the timestamp is updated in both cases.
-    if ((double) Time.time - (double) this.m_lastKilledSquadTime <= (double) this.TimeToCombo)
+    if ((double) Time.time - this.m_lastKilledSquadTime <= this.TimeToCombo)
     {
       Vector3 worldPoint = Camera.main.WorldToViewportPoint(leaderPosition + new Vector3(6f, 0.0f, 6f));
       worldPoint.z = 0.0f;
       Vector3 vector3 = UI.Instance.CameraUI.ViewportToWorldPoint(worldPoint);
       ++ScoringLevel.LocalComboCount;
       ++this.m_currentChain;
-      if ((long) this.m_currentChain >= 3L)
+      if (this.m_currentChain >= 3L)
         AudioController.Play("Mus_Jingle_MegaCombo");
       // The stored best chain is one more than m_currentChain, because the first kill of a chain
       // leaves m_currentChain at 0. For example, three kills in quick succession give a chain of 2
@@ -955,7 +955,7 @@ public class ClassicGameplay : MonoBehaviour
       GameObject gameObject1 = GameObject.Find("AnchorTopLeft");
       // With no top-left anchor, the method returns before the medal drops and before the
       // timestamp is updated. The next kill is then still timed from the earlier kill.
-      if ((UnityEngine.Object) gameObject1 == (UnityEngine.Object) null)
+      if (gameObject1 == null)
         return;
       // The combo array has 10 slots. Chains of 10 or more still count and drop rewards, but they
       // show no feedback label.
@@ -991,9 +991,9 @@ public class ClassicGameplay : MonoBehaviour
         tweenAlpha.animationCurve.AddKey(1f, 0.0f);
         tweenAlpha.ignoreTimeScale = false;
         GameObject gameObject2 = this.m_currentCombo[this.m_currentChain].transform.FindChild("LeadComboNumber").gameObject;
-        if ((UnityEngine.Object) gameObject2 != (UnityEngine.Object) null && (UnityEngine.Object) gameObject2.GetComponentInChildren<UISprite>() != (UnityEngine.Object) null)
+        if (gameObject2 != null && gameObject2.GetComponentInChildren<UISprite>() != null)
         {
-          gameObject2.GetComponentInChildren<UISprite>().spriteName = "Combo_Number_" + (object) this.m_currentChain;
+          gameObject2.GetComponentInChildren<UISprite>().spriteName = "Combo_Number_" + this.m_currentChain;
           gameObject2.transform.localPosition = new Vector3(20f, 0.0f, 0.0f);
         }
         // Every visible combo label has its removal timer reset to TimeToCombo, so all of them
@@ -1010,7 +1010,7 @@ public class ClassicGameplay : MonoBehaviour
       // halves the roll range, which doubles the chance.
       for (int index = 0; index < Mathf.Min(this.m_currentChain + 1, 5); ++index)
       {
-        if ((double) UnityEngine.Random.Range(0, num) < (double) PowerUpsManager.Instance.DropChance * (double) GlobalsVariables.PowerUpDropChanceUpgrade && this.CanSpawnPowerUp())
+        if (UnityEngine.Random.Range(0, num) < PowerUpsManager.Instance.DropChance * (double) GlobalsVariables.PowerUpDropChanceUpgrade && this.CanSpawnPowerUp())
           this.SpawnPowerUp(leaderPosition, false);
         else
           this.SpawnMedal(leaderPosition);
@@ -1070,7 +1070,7 @@ public class ClassicGameplay : MonoBehaviour
   {
     // Whole gauge steps earned, from 0 to 10. Ten steps mean a full gauge, which UseReserve
     // requires, so the value is capped at 10 even when NbKills runs above a full gauge.
-    return Mathf.Min(10, (int) ((double) ClassicGameplay.Instance.NbKills / (double) ClassicGameplay.Instance.KillToNextStep));
+    return Mathf.Min(10, (int) ((double) ClassicGameplay.Instance.NbKills / ClassicGameplay.Instance.KillToNextStep));
   }
 
   private void UpdateGaugeSprite()
@@ -1080,16 +1080,16 @@ public class ClassicGameplay : MonoBehaviour
     // Truncates the kill total to a whole number and caps it at ReservePercentMaxValue times a
     // full gauge. With KillToNextStep 1 and the cap at 1.2, a full gauge is 10 and the total stops
     // at 12, so kills past a full gauge only carry over up to 20 percent.
-    this.m_nbKills = (float) (int) Mathf.Clamp(ClassicGameplay.Instance.NbKills, 0.0f, this.ReservePercentMaxValue * ((float) ClassicGameplay.Instance.KillToNextStep * 10f));
+    this.m_nbKills = (int) Mathf.Clamp(ClassicGameplay.Instance.NbKills, 0.0f, this.ReservePercentMaxValue * (ClassicGameplay.Instance.KillToNextStep * 10f));
     // The fill fraction is measured against ten steps. For example, 7 kills with KillToNextStep 1
     // gives 0.7, and 12 gives 1.2, which the next clamp keeps as it is.
-    float num1 = this.m_nbKills / ((float) ClassicGameplay.Instance.KillToNextStep * 10f);
+    float num1 = this.m_nbKills / (ClassicGameplay.Instance.KillToNextStep * 10f);
     float num2 = Mathf.Clamp(num1, 0.0f, this.ReservePercentMaxValue);
     // GetCurrentGauge tops out at 10, so this value only reaches 11 when the gauge is full. That
     // is the sole case that starts the bump tween and shows the "filled" overlay.
     int num3 = ClassicGameplay.Instance.GetCurrentGauge() + 1;
     GameObject gameObject = GameObject.Find("Reserve2");
-    if ((UnityEngine.Object) gameObject == (UnityEngine.Object) null)
+    if (gameObject == null)
       return;
     UISprite component = gameObject.GetComponent<UISprite>();
     component.fillAmount = num2;
