@@ -256,40 +256,40 @@ public class ClassicGameplay : MonoBehaviour
     if (gameObject == null)
       UnityEngine.Logger.LogError("Can't find the 'Start' position", LogLevel.Error, "NONE");
     Vector3 position = gameObject.transform.position;
-    Squad squad1 = null;
+    Squad playerSquad = null;
     if (MercenariesManager.Instance != null)
       MercenariesManager.Instance.Initialize();
-    int num1 = 9;
+    int soldierCount = 9;
     // Boss levels start with a squad of 27 instead of 9. With a mercenary selected, one slot is
     // taken off the soldier formation so the mercenary fills it.
     if (Application.loadedLevelName.Contains("Boss"))
-      num1 = 27;
+      soldierCount = 27;
     Soldier.ResetNavMesh();
     if (MercenariesManager.MercenarySelected != -1)
     {
-      squad1 = SoldiersManager.Instance.CreateASquadOf(null, 0, position, FormationsManager.QuadFormation(num1 - 1, 2f), 1, true, string.Empty, false, false, true, true);
+      playerSquad = SoldiersManager.Instance.CreateASquadOf(null, 0, position, FormationsManager.QuadFormation(soldierCount - 1, 2f), 1, true, string.Empty, false, false, true, true);
       MercenariesManager.MercenaryInfos currentMercenary = MercenariesManager.GetCurrentMercenary();
-      GameObject gameObject1 = UnityEngine.Object.Instantiate(Resources.Load("Mercenaries/Mercenary"), position + new Vector3(0.0f, 0.0f, -2f), Quaternion.identity) as GameObject;
-      gameObject1.GetComponent<MercenaryMonoBehavior>().Infos = currentMercenary;
-      gameObject1.GetComponent<MercenaryMonoBehavior>().Initialize();
-      Squad squad2 = SoldiersManager.Instance.CreateASquadOf(gameObject1, 0, position + new Vector3(0.0f, 0.0f, -2f), FormationsManager.QuadFormation(1, 2f), 1, false, string.Empty, false, false, true, false);
-      SoldiersManager.Instance.MergeSquads(squad2, squad1, true);
+      GameObject mercenaryObject = UnityEngine.Object.Instantiate(Resources.Load("Mercenaries/Mercenary"), position + new Vector3(0.0f, 0.0f, -2f), Quaternion.identity) as GameObject;
+      mercenaryObject.GetComponent<MercenaryMonoBehavior>().Infos = currentMercenary;
+      mercenaryObject.GetComponent<MercenaryMonoBehavior>().Initialize();
+      Squad mercenarySquad = SoldiersManager.Instance.CreateASquadOf(mercenaryObject, 0, position + new Vector3(0.0f, 0.0f, -2f), FormationsManager.QuadFormation(1, 2f), 1, false, string.Empty, false, false, true, false);
+      SoldiersManager.Instance.MergeSquads(mercenarySquad, playerSquad, true);
     }
     else
-      squad1 = SoldiersManager.Instance.CreateASquadOf(null, 0, position, FormationsManager.QuadFormation(num1, 2f), 1, true, string.Empty, false, false, true, true);
+      playerSquad = SoldiersManager.Instance.CreateASquadOf(null, 0, position, FormationsManager.QuadFormation(soldierCount, 2f), 1, true, string.Empty, false, false, true, true);
     if (ColorWarState.CurrentBonus != null && ColorWarState.CurrentBonus.BonusType == ColorWarState.ColorWarBonus.AddGatling && CollectionManager.HasItem(2, true))
     {
       MercenariesManager.MercenaryInfos mercenary = MercenariesManager.GetMercenary(2);
-      GameObject gameObject1 = UnityEngine.Object.Instantiate(Resources.Load("Mercenaries/Mercenary"), position + new Vector3(0.0f, 0.0f, -2f), Quaternion.identity) as GameObject;
-      gameObject1.GetComponent<MercenaryMonoBehavior>().Infos = mercenary;
-      gameObject1.GetComponent<MercenaryMonoBehavior>().Initialize();
-      Squad squad2 = SoldiersManager.Instance.CreateASquadOf(gameObject1, 0, position + new Vector3(0.0f, 0.0f, -2f), FormationsManager.QuadFormation(1, 2f), 1, false, string.Empty, false, false, true, false);
-      SoldiersManager.Instance.MergeSquads(squad2, squad1, true);
+      GameObject mercenaryObject = UnityEngine.Object.Instantiate(Resources.Load("Mercenaries/Mercenary"), position + new Vector3(0.0f, 0.0f, -2f), Quaternion.identity) as GameObject;
+      mercenaryObject.GetComponent<MercenaryMonoBehavior>().Infos = mercenary;
+      mercenaryObject.GetComponent<MercenaryMonoBehavior>().Initialize();
+      Squad mercenarySquad = SoldiersManager.Instance.CreateASquadOf(mercenaryObject, 0, position + new Vector3(0.0f, 0.0f, -2f), FormationsManager.QuadFormation(1, 2f), 1, false, string.Empty, false, false, true, false);
+      SoldiersManager.Instance.MergeSquads(mercenarySquad, playerSquad, true);
     }
     // The score totals always add 9, whatever the squad size is.
     ScoringLevel.LocalTotalSoldier = ScoringLevel.LocalTotalSoldier + 9;
     ScoringLevel.LocalCurrentSolidier = ScoringLevel.LocalCurrentSolidier + 9;
-    SoldiersManager.Instance.SelectSquad(squad1);
+    SoldiersManager.Instance.SelectSquad(playerSquad);
     SoldiersManager.Instance.MoveCurrentSquad(position);
     this.FirstMoveDone = false;
     this.GameEnded = false;
@@ -619,14 +619,14 @@ public class ClassicGameplay : MonoBehaviour
     if (GameTools.Player == null || GameTools.Player.TutorialStep != 8)
       return;
     string playerRank = "Z";
-    int num1 = -1;
+    int totalPoints = -1;
     if (ScoringLevel.MapScoringData != null)
     {
       int numStars = 0;
       playerRank = ScoringLevel.ComputeFinalRank(ScoringLevel.MapScoringData.TotalPoints, ref numStars);
-      num1 = ScoringLevel.MapScoringData.TotalPoints;
+      totalPoints = ScoringLevel.MapScoringData.TotalPoints;
     }
-    Analytics.Instance.FirstTrainingAttackEnd(false, LevelAttack.CurrentMapToAttackSelected, CommonLoader.Instance.DifficultyIndex, MercenariesManager.MercenarySelected, LevelAttack.PlayerToAttack.ColorID, win, 0, ScoringLevel.LocalMedalCount, 0, playerRank, LevelAttack.PlayerToAttack.Level, LevelAttack.PlayerToAttack.Elo, num1, ScoringLevel.LocalMedalCount, ScoringLevel.AssaultDuration, ScoringLevel.LocalComboCount, ScoringLevel.LocalCurrentSolidier, ScoringLevel.LocalTotalSoldier);
+    Analytics.Instance.FirstTrainingAttackEnd(false, LevelAttack.CurrentMapToAttackSelected, CommonLoader.Instance.DifficultyIndex, MercenariesManager.MercenarySelected, LevelAttack.PlayerToAttack.ColorID, win, 0, ScoringLevel.LocalMedalCount, 0, playerRank, LevelAttack.PlayerToAttack.Level, LevelAttack.PlayerToAttack.Elo, totalPoints, ScoringLevel.LocalMedalCount, ScoringLevel.AssaultDuration, ScoringLevel.LocalComboCount, ScoringLevel.LocalCurrentSolidier, ScoringLevel.LocalTotalSoldier);
   }
 
   public void SetVictory()
@@ -654,10 +654,10 @@ public class ClassicGameplay : MonoBehaviour
     // soldier counts toward AA009.
     if (ScoringLevel.Win)
     {
-      int num = 0;
+      int survivors = 0;
       foreach (Squad squad in SoldiersManager.Instance.GetSquads(0))
-        num += squad.Count;
-      if (num == 1)
+        survivors += squad.Count;
+      if (survivors == 1)
         SuccesManager.Instance.CallVerifySucces("AA009", 1, false);
     }
     ScoringLevel.AssaultDuration = (int) ((double) Time.time - this.m_timeStartAssault);
@@ -794,16 +794,16 @@ public class ClassicGameplay : MonoBehaviour
 
   public void AddGauge(float quantity, bool isSoldier = false)
   {
-    float num1 = 0.0f;
-    int num2 = SoldiersManager.Instance.GetTeamSoldierCount(0);
-    if (num2 <= GlobalsVariables.SoldierEmergencyTreshold)
-      num1 += GlobalsVariables.SupportBoostOnEmergency / 100f;
+    float boost = 0.0f;
+    int soldierCount = SoldiersManager.Instance.GetTeamSoldierCount(0);
+    if (soldierCount <= GlobalsVariables.SoldierEmergencyTreshold)
+      boost += GlobalsVariables.SupportBoostOnEmergency / 100f;
     if (this.IsDefendingCircle())
-      num1 += GlobalsVariables.DefenseSupportBoost / 100f;
+      boost += GlobalsVariables.DefenseSupportBoost / 100f;
     // Both boosts are percentages added together before they scale the quantity. For example, a 20
     // percent emergency boost plus a 10 percent defense boost turn a quantity of 2 into 2.2.
-    float num3 = (float) ((double) quantity * (1.0 + (double) num1));
-    this.m_nbKills = this.m_nbKills + num3;
+    float gain = (float) ((double) quantity * (1.0 + (double) boost));
+    this.m_nbKills = this.m_nbKills + gain;
     if (isSoldier)
       this.m_tmpSoldierKillCount += (int) ((double) quantity / this.ReservePerKill);
     this.m_needRefreshReserve = true;
@@ -811,18 +811,18 @@ public class ClassicGameplay : MonoBehaviour
 
   public bool IsDefendingCircle()
   {
-    int num1 = 0;
-    int num2 = 0;
+    int capturesStarted = 0;
+    int capturesEnded = 0;
     foreach (GameAction action in GameHistoriesManager.Instance.GetCurentHistory().Actions)
     {
       if (action.ActionType == GameAction.GameActionType.CapturePointStart)
-        ++num1;
+        ++capturesStarted;
       if (action.ActionType == GameAction.GameActionType.CapturePointEnd)
-        ++num2;
+        ++capturesEnded;
     }
     // A capture point is being defended while more captures have started than ended in the current
     // history.
-    return num1 > num2;
+    return capturesStarted > capturesEnded;
   }
 
   public bool UseReserve()
@@ -856,14 +856,14 @@ public class ClassicGameplay : MonoBehaviour
     // The flag decides between two outcomes: start a fresh shoot-rate boost, or copy the enlarged
     // unit size of the squad that is already boosted. The flag is false only when a power-up other
     // than Logistic still has ShootRateDuration or more time left.
-    bool flag = true;
+    bool startShootRateBoost = true;
     GameObject gameObject = GameObject.Find("PowerUpConsumption");
     if (gameObject != null && GlobalsVariables.ShootRateBoost)
     {
       float timeLeft = gameObject.GetComponent<PowerUpConsumption>().GetTimeLeft();
-      flag = (double) timeLeft < GlobalsVariables.ShootRateDuration && gameObject.GetComponent<PowerUpConsumption>().GetPowerUpType() != PowerUpsManager.PowerUpsType.Logistic;
+      startShootRateBoost = (double) timeLeft < GlobalsVariables.ShootRateDuration && gameObject.GetComponent<PowerUpConsumption>().GetPowerUpType() != PowerUpsManager.PowerUpsType.Logistic;
     }
-    if (!flag)
+    if (!startShootRateBoost)
     {
       float unitSizeX = currentSquad.FirstUnit.UnitSizeX;
       float unitSizeY = currentSquad.FirstUnit.UnitSizeY;
@@ -884,7 +884,7 @@ public class ClassicGameplay : MonoBehaviour
     // follow the same path.
     if (currentSquad.IsMoving())
       SoldiersManager.Instance.MoveSquad(currentSquad, UI.Instance.LastLine, false);
-    if (flag && GlobalsVariables.ShootRateBoost)
+    if (startShootRateBoost && GlobalsVariables.ShootRateBoost)
       PowerUpsManager.Instance.PowerUpConsumption(PowerUpsManager.PowerUpsType.ShootFrequency, GlobalsVariables.ShootRateDuration, PowerUpsManager.PowerUpsType.ShootFrequency, false);
     return true;
   }
@@ -898,34 +898,34 @@ public class ClassicGameplay : MonoBehaviour
     GameHistoriesManager.Instance.AddGainSoldierAction(count);
     ScoringLevel.LocalTotalSoldier = ScoringLevel.LocalTotalSoldier + count;
     ScoringLevel.LocalCurrentSolidier = ScoringLevel.LocalCurrentSolidier + count;
-    Squad squad1 = SoldiersManager.Instance.CreateSquadOfAroundAnotherSquad(count, null, 0, squad);
-    bool flag = true;
+    Squad addedSquad = SoldiersManager.Instance.CreateSquadOfAroundAnotherSquad(count, null, 0, squad);
+    bool startShootRateBoost = true;
     GameObject gameObject = GameObject.Find("PowerUpConsumption");
     if (gameObject != null && GlobalsVariables.ShootRateBoost)
     {
       float timeLeft = gameObject.GetComponent<PowerUpConsumption>().GetTimeLeft();
-      flag = (double) timeLeft < GlobalsVariables.ShootRateDuration && gameObject.GetComponent<PowerUpConsumption>().GetPowerUpType() != PowerUpsManager.PowerUpsType.Logistic;
+      startShootRateBoost = (double) timeLeft < GlobalsVariables.ShootRateDuration && gameObject.GetComponent<PowerUpConsumption>().GetPowerUpType() != PowerUpsManager.PowerUpsType.Logistic;
     }
-    if (!flag)
+    if (!startShootRateBoost)
     {
       float unitSizeX = squad.FirstUnit.UnitSizeX;
       float unitSizeY = squad.FirstUnit.UnitSizeY;
-      foreach (Unit unit in squad1.Units)
+      foreach (Unit unit in addedSquad.Units)
       {
         unit.UnitSizeX = unitSizeX;
         unit.UnitSizeY = unitSizeY;
       }
-      PowerUpsManager.Instance.AddAnimations(squad1);
+      PowerUpsManager.Instance.AddAnimations(addedSquad);
     }
-    squad1.Invulnerable = squad.Invulnerable;
-    squad1.InvulnerableTuto = squad.InvulnerableTuto;
-    SoldiersManager.Instance.MergeSquads(squad1, squad, false);
+    addedSquad.Invulnerable = squad.Invulnerable;
+    addedSquad.InvulnerableTuto = squad.InvulnerableTuto;
+    SoldiersManager.Instance.MergeSquads(addedSquad, squad, false);
     squad.ComputeCenterOfMass();
     if (squad.IsMoving())
       SoldiersManager.Instance.MoveSquad(squad, UI.Instance.LastLine, false);
     // A fresh shoot-rate boost is started only when no other power-up with enough time left is
     // already running.
-    if (!flag || !GlobalsVariables.ShootRateBoost)
+    if (!startShootRateBoost || !GlobalsVariables.ShootRateBoost)
       return;
     PowerUpsManager.Instance.PowerUpConsumption(PowerUpsManager.PowerUpsType.ShootFrequency, GlobalsVariables.ShootRateDuration, PowerUpsManager.PowerUpsType.ShootFrequency, false);
   }
@@ -943,7 +943,7 @@ public class ClassicGameplay : MonoBehaviour
     {
       Vector3 worldPoint = Camera.main.WorldToViewportPoint(leaderPosition + new Vector3(6f, 0.0f, 6f));
       worldPoint.z = 0.0f;
-      Vector3 vector3 = UI.Instance.CameraUI.ViewportToWorldPoint(worldPoint);
+      Vector3 comboPosition = UI.Instance.CameraUI.ViewportToWorldPoint(worldPoint);
       ++ScoringLevel.LocalComboCount;
       ++this.m_currentChain;
       if (this.m_currentChain >= 3L)
@@ -952,10 +952,10 @@ public class ClassicGameplay : MonoBehaviour
       // leaves m_currentChain at 0. For example, three kills in quick succession give a chain of 2
       // and a stored value of 3.
       SuccesManager.Instance.SetVarData("AA005", System.Math.Max(SuccesManager.Instance.GetVarData("AA005"), this.m_currentChain + 1), false, true);
-      GameObject gameObject1 = GameObject.Find("AnchorTopLeft");
+      GameObject anchorTopLeft = GameObject.Find("AnchorTopLeft");
       // With no top-left anchor, the method returns before the medal drops and before the
       // timestamp is updated. The next kill is then still timed from the earlier kill.
-      if (gameObject1 == null)
+      if (anchorTopLeft == null)
         return;
       // The combo array has 10 slots. Chains of 10 or more still count and drop rewards, but they
       // show no feedback label.
@@ -963,7 +963,7 @@ public class ClassicGameplay : MonoBehaviour
       {
         this.m_currentCombo[this.m_currentChain] = UnityEngine.Object.Instantiate(Resources.Load("Feedbacks/LeadCombo")) as GameObject;
         this.m_currentCombo[this.m_currentChain].transform.parent = this.m_medalsParent.transform;
-        this.m_currentCombo[this.m_currentChain].transform.position = vector3;
+        this.m_currentCombo[this.m_currentChain].transform.position = comboPosition;
         this.m_currentCombo[this.m_currentChain].transform.localScale = (Vector3) Vector2.one;
         Vector3 localPosition = this.m_currentCombo[this.m_currentChain].transform.localPosition;
         TweenPosition tweenPosition = TweenPosition.Begin(this.m_currentCombo[this.m_currentChain], 1.5f, localPosition);
@@ -990,11 +990,11 @@ public class ClassicGameplay : MonoBehaviour
         tweenAlpha.animationCurve.AddKey(0.4f, 1f);
         tweenAlpha.animationCurve.AddKey(1f, 0.0f);
         tweenAlpha.ignoreTimeScale = false;
-        GameObject gameObject2 = this.m_currentCombo[this.m_currentChain].transform.FindChild("LeadComboNumber").gameObject;
-        if (gameObject2 != null && gameObject2.GetComponentInChildren<UISprite>() != null)
+        GameObject comboNumber = this.m_currentCombo[this.m_currentChain].transform.FindChild("LeadComboNumber").gameObject;
+        if (comboNumber != null && comboNumber.GetComponentInChildren<UISprite>() != null)
         {
-          gameObject2.GetComponentInChildren<UISprite>().spriteName = "Combo_Number_" + this.m_currentChain;
-          gameObject2.transform.localPosition = new Vector3(20f, 0.0f, 0.0f);
+          comboNumber.GetComponentInChildren<UISprite>().spriteName = "Combo_Number_" + this.m_currentChain;
+          comboNumber.transform.localPosition = new Vector3(20f, 0.0f, 0.0f);
         }
         // Every visible combo label has its removal timer reset to TimeToCombo, so all of them
         // stay on screen while the chain is still alive. Slot 0 is never filled, so the loop
@@ -1002,15 +1002,15 @@ public class ClassicGameplay : MonoBehaviour
         for (int index = 1; index <= this.m_currentChain; ++index)
           this.m_currentCombo[index].GetComponent<RemoveTimer>().Timer = this.TimeToCombo;
       }
-      int num = 100;
+      int rollRange = 100;
       if (ColorWarState.HasSupportBonus(ColorWarState.ColorWarBonusSupport.PowerUpMore))
-        num = 50;
+        rollRange = 50;
       // The number of drops is the chain plus one, capped at 5. Each drop is a power-up when the
       // roll passes and CanSpawnPowerUp allows it, and a medal otherwise. The PowerUpMore bonus
       // halves the roll range, which doubles the chance.
       for (int index = 0; index < Mathf.Min(this.m_currentChain + 1, 5); ++index)
       {
-        if (UnityEngine.Random.Range(0, num) < PowerUpsManager.Instance.DropChance * (double) GlobalsVariables.PowerUpDropChanceUpgrade && this.CanSpawnPowerUp())
+        if (UnityEngine.Random.Range(0, rollRange) < PowerUpsManager.Instance.DropChance * (double) GlobalsVariables.PowerUpDropChanceUpgrade && this.CanSpawnPowerUp())
           this.SpawnPowerUp(leaderPosition, false);
         else
           this.SpawnMedal(leaderPosition);
@@ -1083,25 +1083,25 @@ public class ClassicGameplay : MonoBehaviour
     this.m_nbKills = (int) Mathf.Clamp(ClassicGameplay.Instance.NbKills, 0.0f, this.ReservePercentMaxValue * (ClassicGameplay.Instance.KillToNextStep * 10f));
     // The fill fraction is measured against ten steps. For example, 7 kills with KillToNextStep 1
     // gives 0.7, and 12 gives 1.2, which the next clamp keeps as it is.
-    float num1 = this.m_nbKills / (ClassicGameplay.Instance.KillToNextStep * 10f);
-    float num2 = Mathf.Clamp(num1, 0.0f, this.ReservePercentMaxValue);
+    float fill = this.m_nbKills / (ClassicGameplay.Instance.KillToNextStep * 10f);
+    float clampedFill = Mathf.Clamp(fill, 0.0f, this.ReservePercentMaxValue);
     // GetCurrentGauge tops out at 10, so this value only reaches 11 when the gauge is full. That
     // is the sole case that starts the bump tween and shows the "filled" overlay.
-    int num3 = ClassicGameplay.Instance.GetCurrentGauge() + 1;
+    int gauge = ClassicGameplay.Instance.GetCurrentGauge() + 1;
     GameObject gameObject = GameObject.Find("Reserve2");
     if (gameObject == null)
       return;
     UISprite component = gameObject.GetComponent<UISprite>();
-    component.fillAmount = num2;
+    component.fillAmount = clampedFill;
     // Only a full gauge shows the ready state. Any other value resets the scale to 1.5 and stops
     // the bump.
-    if (num3 == 11)
+    if (gauge == 11)
     {
       gameObject.GetComponent<TweenScale>().enabled = true;
       gameObject.transform.Find("filled").gameObject.SetActive(true);
       // m_lastGauge stops the ready sound from replaying on every refresh while the gauge stays
       // full. It plays once each time the gauge moves from a lower step up to 11.
-      if (this.m_lastGauge != num3)
+      if (this.m_lastGauge != gauge)
         AudioController.Play("Gui_Bonus_Ready");
     }
     else
@@ -1109,20 +1109,20 @@ public class ClassicGameplay : MonoBehaviour
       gameObject.transform.localScale = new Vector3(1.5f, 1.5f, 1f);
       gameObject.GetComponent<TweenScale>().enabled = false;
     }
-    this.m_lastGauge = num3;
+    this.m_lastGauge = gauge;
   }
 
   public void SpawnPieces(Vector3 position, bool pillagingPiece, string animationName = "Spawn", bool StraightFall = false)
   {
     Vector3 worldPoint = Camera.main.WorldToViewportPoint(position + new Vector3(6f, 0.0f, 6f));
     worldPoint.z = 0.0f;
-    Vector3 position1 = UI.Instance.CameraUI.ViewportToWorldPoint(worldPoint);
-    GameObject gameObject1 = GameObject.Find("MedalsParent");
-    GameObject gameObject2 = GameObjectExtension.Instantiate("MicroPiece", position1, Quaternion.identity);
-    gameObject2.GetComponent<SpriteAnimable>().DefaultAnimation = animationName;
-    gameObject2.GetComponent<Piece>().StraightFall = StraightFall;
-    gameObject2.GetComponent<Piece>().IsPillagingPiece = pillagingPiece;
-    GenericTool.SetParentNGUI(gameObject2, gameObject1);
+    Vector3 piecePosition = UI.Instance.CameraUI.ViewportToWorldPoint(worldPoint);
+    GameObject medalsParent = GameObject.Find("MedalsParent");
+    GameObject piece = GameObjectExtension.Instantiate("MicroPiece", piecePosition, Quaternion.identity);
+    piece.GetComponent<SpriteAnimable>().DefaultAnimation = animationName;
+    piece.GetComponent<Piece>().StraightFall = StraightFall;
+    piece.GetComponent<Piece>().IsPillagingPiece = pillagingPiece;
+    GenericTool.SetParentNGUI(piece, medalsParent);
   }
 
   public enum GameState
