@@ -113,18 +113,18 @@ public class BossGeneric : Unit
 		{
 			data = BossSaveData.EmptyData;
 		}
-		string text = "BossGeneric/Legs/CaterpillarTracks";
-		string text3 = "BossGeneric/LongCannon/MissileLauncher";
-		string text4 = "BossGeneric/Cannon/LightCannon";
-		string text5 = "BossGeneric/Cannon/HeavyCannon";
-		string text6 = "BossGeneric/Deco_front/FrontDeco_01";
-		string text7 = "BossGeneric/Deco_back/BackDeco_01";
-		text = data.Legs.PrefabPath;
-		text3 = data.LongCannon.PrefabPath;
-		text4 = data.Cannon0.PrefabPath;
-		text5 = data.Cannon1.PrefabPath;
-		text6 = data.FrontDeco.PrefabPath;
-		text7 = data.BackDeco.PrefabPath;
+		string legsPath = "BossGeneric/Legs/CaterpillarTracks";
+		string longCannonPath = "BossGeneric/LongCannon/MissileLauncher";
+		string cannon0Path = "BossGeneric/Cannon/LightCannon";
+		string cannon1Path = "BossGeneric/Cannon/HeavyCannon";
+		string frontDecoPath = "BossGeneric/Deco_front/FrontDeco_01";
+		string backDecoPath = "BossGeneric/Deco_back/BackDeco_01";
+		legsPath = data.Legs.PrefabPath;
+		longCannonPath = data.LongCannon.PrefabPath;
+		cannon0Path = data.Cannon0.PrefabPath;
+		cannon1Path = data.Cannon1.PrefabPath;
+		frontDecoPath = data.FrontDeco.PrefabPath;
+		backDecoPath = data.BackDeco.PrefabPath;
 		UnityEngine.Object legsPrefab = null;
 		UnityEngine.Object cannon0 = null;
 		UnityEngine.Object cannon1 = null;
@@ -133,27 +133,27 @@ public class BossGeneric : Unit
 		UnityEngine.Object backdeco = null;
 		if (legsPrefab == null)
 		{
-			legsPrefab = Resources.Load(text);
+			legsPrefab = Resources.Load(legsPath);
 		}
 		if (longcannon == null)
 		{
-			longcannon = Resources.Load(text3);
+			longcannon = Resources.Load(longCannonPath);
 		}
 		if (cannon0 == null)
 		{
-			cannon0 = Resources.Load(text4);
+			cannon0 = Resources.Load(cannon0Path);
 		}
 		if (cannon1 == null)
 		{
-			cannon1 = Resources.Load(text5);
+			cannon1 = Resources.Load(cannon1Path);
 		}
 		if (frontdeco == null)
 		{
-			frontdeco = Resources.Load(text6);
+			frontdeco = Resources.Load(frontDecoPath);
 		}
 		if (backdeco == null)
 		{
-			backdeco = Resources.Load(text7);
+			backdeco = Resources.Load(backDecoPath);
 		}
 		GameObject legsGo = null;
 		GameObject bodyGo = null;
@@ -683,13 +683,13 @@ public class BossGeneric : Unit
 			// Every part is pushed from a point 5 units along +X from the boss, with zero radius.
 			// A part without a BoxCollider in its children would throw here, so SetBoxCollider
 			// must run first.
-			Vector3 vector = GameObject.transform.position + new Vector3(5f, 0f, 0f);
-			float num = 12000f;
-			float num2 = 0f;
+			Vector3 origin = GameObject.transform.position + new Vector3(5f, 0f, 0f);
+			float force = 12000f;
+			float radius = 0f;
 			BoxCollider componentInChildren = go.GetComponentInChildren<BoxCollider>();
 			Rigidbody rigidbody = componentInChildren.gameObject.AddComponent<Rigidbody>();
 			rigidbody.mass = 10f;
-			rigidbody.AddExplosionForce(num, vector, num2);
+			rigidbody.AddExplosionForce(force, origin, radius);
 		}
 	}
 
@@ -713,10 +713,10 @@ public class BossGeneric : Unit
 	{
 		if (m_waypoints != null && m_animationState != AnimationState.Dead && m_animationState != AnimationState.Death)
 		{
-			Vector3 vector = m_waypoints[m_currentWaypoint];
-			Vector3 vector2 = vector - Position;
-			vector2.y = 0f;
-			m_bossMonoBehavior.Legs.UpdatePrepareMoving(this, vector, vector2);
+			Vector3 waypoint = m_waypoints[m_currentWaypoint];
+			Vector3 direction = waypoint - Position;
+			direction.y = 0f;
+			m_bossMonoBehavior.Legs.UpdatePrepareMoving(this, waypoint, direction);
 		}
 	}
 
@@ -727,22 +727,22 @@ public class BossGeneric : Unit
 			return false;
 		}
 		float distanceMaxFromCenter = m_bossMonoBehavior.Legs.DistanceMaxFromCenter;
-		float num = distanceMaxFromCenter * distanceMaxFromCenter;
+		float maxSqrDistance = distanceMaxFromCenter * distanceMaxFromCenter;
 		// A destination farther than DistanceMaxFromCenter from the spawn point is replaced by a
 		// random point in a ring from 5 units out to that maximum, measured on the XZ plane.
-		if ((destination - m_initialPosition).sqrMagnitude > num)
+		if ((destination - m_initialPosition).sqrMagnitude > maxSqrDistance)
 		{
-			float num2 = UnityEngine.Random.Range(0f, 6.28318548f);
-			float num3 = UnityEngine.Random.Range(5f, distanceMaxFromCenter);
-			destination = m_initialPosition + new Vector3(Mathf.Cos(num2) * num3, 0f, Mathf.Sin(num2) * num3);
+			float angle = UnityEngine.Random.Range(0f, 6.28318548f);
+			float distance = UnityEngine.Random.Range(5f, distanceMaxFromCenter);
+			destination = m_initialPosition + new Vector3(Mathf.Cos(angle) * distance, 0f, Mathf.Sin(angle) * distance);
 		}
 		// 144 is 12 squared. A destination closer than 12 units is pushed to a random point 12 to
 		// 24 units away. The int overload of Range excludes 25.
 		if ((destination - Position).sqrMagnitude < 144f)
 		{
-			float num4 = UnityEngine.Random.Range(0f, 6.28318548f);
-			float num5 = UnityEngine.Random.Range(12, 25);
-			destination = Position + new Vector3(Mathf.Cos(num4) * num5, 0f, Mathf.Sin(num4) * num5);
+			float awayAngle = UnityEngine.Random.Range(0f, 6.28318548f);
+			float awayDistance = UnityEngine.Random.Range(12, 25);
+			destination = Position + new Vector3(Mathf.Cos(awayAngle) * awayDistance, 0f, Mathf.Sin(awayAngle) * awayDistance);
 		}
 		bool result = ChangeDestination(ref destination);
 		m_animationState = AnimationState.PrepareMoving;
@@ -757,19 +757,19 @@ public class BossGeneric : Unit
 		}
 		m_currentWaypoint = 0;
 		m_path.ClearCorners();
-		bool flag = false;
+		bool pathFound = false;
 		// While the boss fight is running the navmesh is skipped, and the path is a straight
 		// two-point line to the destination.
 		if (!IsBossFighting)
 		{
-			flag = NavMesh.CalculatePath(Position, destination, SoldiersManager.NavmeshPassableMask, m_path.NavPath);
+			pathFound = NavMesh.CalculatePath(Position, destination, SoldiersManager.NavmeshPassableMask, m_path.NavPath);
 		}
 		else
 		{
-			flag = true;
+			pathFound = true;
 			m_path = new NavMeshPathWrapper(new Vector3[2] { Position, destination }, NavMeshPathStatus.PathComplete);
 		}
-		if (flag)
+		if (pathFound)
 		{
 			// Corner 0 is the current position, so it is dropped. A path with fewer than two
 			// corners means there is nowhere to go, and it is treated as a failure.
@@ -784,7 +784,7 @@ public class BossGeneric : Unit
 			else
 			{
 				m_waypoints = null;
-				flag = false;
+				pathFound = false;
 			}
 		}
 		else
@@ -792,7 +792,7 @@ public class BossGeneric : Unit
 			m_waypoints = null;
 		}
 		Destination = destination;
-		return flag;
+		return pathFound;
 	}
 
 	public override void FindTarget(List<Squad> squadsInRange)
@@ -806,9 +806,9 @@ public class BossGeneric : Unit
 		// be set.
 		if (Target != null && (Target.IsLeader || !Target.IsDead))
 		{
-			Vector3 vector = Target.Position - Position;
-			vector.y = 0f;
-			if (vector.sqrMagnitude < m_currentCannon.Range * m_currentCannon.Range)
+			Vector3 toTarget = Target.Position - Position;
+			toTarget.y = 0f;
+			if (toTarget.sqrMagnitude < m_currentCannon.Range * m_currentCannon.Range)
 			{
 				return;
 			}
@@ -823,7 +823,7 @@ public class BossGeneric : Unit
 		Target = null;
 		Vector3 zero = Vector3.zero;
 		Vector3 zero2 = Vector3.zero;
-		float num = float.MaxValue;
+		float closestSqrDistance = float.MaxValue;
 		for (int j = 0; j < m_unitsToShoot.Count; j++)
 		{
 			Unit unit = m_unitsToShoot[j];
@@ -834,9 +834,9 @@ public class BossGeneric : Unit
 			zero = unit.Position - Position;
 			zero.y = 0f;
 			float sqrMagnitude = zero.sqrMagnitude;
-			if (sqrMagnitude < m_currentCannon.Range * m_currentCannon.Range && sqrMagnitude < num)
+			if (sqrMagnitude < m_currentCannon.Range * m_currentCannon.Range && sqrMagnitude < closestSqrDistance)
 			{
-				num = sqrMagnitude;
+				closestSqrDistance = sqrMagnitude;
 				zero2 = zero;
 				Target = unit;
 			}
@@ -847,7 +847,7 @@ public class BossGeneric : Unit
 			Ray ray = new Ray(Position, zero2);
 			// If a "Not Walkable" collider lies on the line to the target, the target is dropped
 			// and the next search waits 0.3 s instead of 0.1 s.
-			if (Physics.Raycast(ray, Mathf.Sqrt(num), 1 << LayerMask.NameToLayer("Not Walkable")))
+			if (Physics.Raycast(ray, Mathf.Sqrt(closestSqrDistance), 1 << LayerMask.NameToLayer("Not Walkable")))
 			{
 				Target = null;
 				m_timeNextTargetCheck = Time.time + 0.3f;
@@ -988,7 +988,7 @@ public class BossGeneric : Unit
 		JSONArray asArray = node["drop"].AsArray;
 		if (asArray != null)
 		{
-			int num = 1;
+			int dropIndex = 1;
 			foreach (JSONNode item in asArray)
 			{
 				DropInformation dropInformation = new DropInformation();
@@ -1001,8 +1001,8 @@ public class BossGeneric : Unit
 				dropInformation.TileIndex = -1;
 				// Drops are stored under negative keys -1, -2 and so on. Adding a key that already
 				// exists throws.
-				DropConfig.DropInformations.Add(-num, dropInformation);
-				num++;
+				DropConfig.DropInformations.Add(-dropIndex, dropInformation);
+				dropIndex++;
 			}
 		}
 		m_canSpawn = true;
@@ -1014,7 +1014,7 @@ public class BossGeneric : Unit
 		{
 			return;
 		}
-		int num = m_lastLife - Life;
+		int lifeLost = m_lastLife - Life;
 		int teamSoldierCount = SoldiersManager.Instance.GetTeamSoldierCount(0);
 		float minSoldierPercentDamage = m_bossMonoBehavior.MinSoldierPercentDamage;
 		float maxSoldierPercentDamage = m_bossMonoBehavior.MaxSoldierPercentDamage;
@@ -1022,20 +1022,20 @@ public class BossGeneric : Unit
 		// the end factor. Example: refs 10 and 30 with 20 soldiers give t = 0.5, and with factors
 		// 0.2 and 0.6 the result is 0.4.
 		float t = Mathf.InverseLerp(m_bossMonoBehavior.MinSoldierRef, m_bossMonoBehavior.MaxSoldierRef, teamSoldierCount);
-		float num2 = Mathf.Lerp(minSoldierPercentDamage, maxSoldierPercentDamage, t);
+		float damageFactor = Mathf.Lerp(minSoldierPercentDamage, maxSoldierPercentDamage, t);
 		// The clamp bounds are ordered so the range stays valid whichever of the two percentages
 		// is larger.
-		num2 = Mathf.Clamp(num2, (!(minSoldierPercentDamage < maxSoldierPercentDamage)) ? maxSoldierPercentDamage : minSoldierPercentDamage, (!(minSoldierPercentDamage < maxSoldierPercentDamage)) ? minSoldierPercentDamage : maxSoldierPercentDamage);
+		damageFactor = Mathf.Clamp(damageFactor, (!(minSoldierPercentDamage < maxSoldierPercentDamage)) ? maxSoldierPercentDamage : minSoldierPercentDamage, (!(minSoldierPercentDamage < maxSoldierPercentDamage)) ? minSoldierPercentDamage : maxSoldierPercentDamage);
 		// A single hit larger than 99 points ignores the scaling and is applied in full.
-		if (num > 99)
+		if (lifeLost > 99)
 		{
-			num2 = 1f;
+			damageFactor = 1f;
 		}
 		// Life is kept as a float in m_realLifeFloat so that fractional damage builds up across
 		// hits. Example: ten hits of 1 point at a factor of 0.3 remove 3 life, where truncating
 		// each hit to an int would remove none.
-		float num3 = (float)num * num2;
-		m_realLifeFloat -= num3;
+		float damage = (float)lifeLost * damageFactor;
+		m_realLifeFloat -= damage;
 		Life = (int)m_realLifeFloat;
 		// This divides by the mono behaviour's InitialLife, not the unit's InitialLife that
 		// SetTeamInformation scaled by the resistance bonus.
@@ -1329,33 +1329,33 @@ public class BossGeneric : Unit
 		{
 			return;
 		}
-		float num = (float)Life / (float)InitialLife;
-		float num2 = 0.15f;
-		float num3 = 0f;
-		// The pulse only runs at or below 75% life. num3 is the pause between pulses and num2 is
+		float lifePercent = (float)Life / (float)InitialLife;
+		float pulseLength = 0.15f;
+		float pulsePause = 0f;
+		// The pulse only runs at or below 75% life. pulsePause is the pause between pulses and pulseLength is
 		// the pulse length. At or below 10% life the defaults apply: a 0.15 s pulse with no pause.
-		if (!(num > 0.75f))
+		if (!(lifePercent > 0.75f))
 		{
-			if (num > 0.6f)
+			if (lifePercent > 0.6f)
 			{
-				num2 = 0.25f;
-				num3 = 1f;
+				pulseLength = 0.25f;
+				pulsePause = 1f;
 			}
-			else if (num > 0.4f)
+			else if (lifePercent > 0.4f)
 			{
-				num2 = 0.25f;
-				num3 = 0.5f;
+				pulseLength = 0.25f;
+				pulsePause = 0.5f;
 			}
-			else if (num > 0.1f)
+			else if (lifePercent > 0.1f)
 			{
-				num2 = 0.15f;
-				num3 = 0.25f;
+				pulseLength = 0.15f;
+				pulsePause = 0.25f;
 			}
 			m_timeBetweenLifeColor += Time.deltaTime;
-			if (!(m_timeBetweenLifeColor < num3))
+			if (!(m_timeBetweenLifeColor < pulsePause))
 			{
 				m_lifeColorTimer += Time.deltaTime;
-				float f = (Mathf.Sin(m_lifeColorTimer * (float)Math.PI / num2) * 2f - 1f) * 0.5f;
+				float f = (Mathf.Sin(m_lifeColorTimer * (float)Math.PI / pulseLength) * 2f - 1f) * 0.5f;
 				// The add colour stays in roughly the 0 to 0.45 range.
 				f = f % 0.25f + 0.2f;
 				m_lifeColor = new Color(f, f, f, 1f);
@@ -1367,7 +1367,7 @@ public class BossGeneric : Unit
 					meshRenderer.material.SetColor("_AddColor", m_lifeColor);
 				}
 				// After each pulse the add colour is reset to black and the pause starts again.
-				if (m_lifeColorTimer > num2)
+				if (m_lifeColorTimer > pulseLength)
 				{
 					m_lifeColorTimer = 0f;
 					m_timeBetweenLifeColor = 0f;
