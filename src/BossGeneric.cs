@@ -1034,7 +1034,7 @@ public class BossGeneric : Unit
 		// Life is kept as a float in m_realLifeFloat so that fractional damage builds up across
 		// hits. Example: ten hits of 1 point at a factor of 0.3 remove 3 life, where truncating
 		// each hit to an int would remove none.
-		float damage = (float)lifeLost * damageFactor;
+		float damage = lifeLost * damageFactor;
 		m_realLifeFloat -= damage;
 		Life = (int)m_realLifeFloat;
 		// This divides by the mono behaviour's InitialLife, not the unit's InitialLife that

@@ -77,7 +77,7 @@ public class BossTuto : MonoBehaviour {
 				// again next frame.
 				while (LevelCreation.Instance.InitLevelFinished == false)
 					return ;
-				if ((int)LevelCreation.Instance.State != (int)LevelCreation.LevelCreationState.Normal)
+				if (LevelCreation.Instance.State != LevelCreation.LevelCreationState.Normal)
 					return ;
 
 				// FindHandRoot is started but not awaited; PlayTutorial uses the hand and text
@@ -101,7 +101,7 @@ public class BossTuto : MonoBehaviour {
 		while (LevelCreation.Instance.InitLevelFinished == false)
 			yield return new WaitForSeconds(0.1f);
 		
-		while ((int)LevelCreation.Instance.State != (int)LevelCreation.LevelCreationState.Normal)
+		while (LevelCreation.Instance.State != LevelCreation.LevelCreationState.Normal)
 			yield return new WaitForSeconds(0.1f);
 		
 		// Tutorial state holds the editor while scripted steps run; the code switches back to

@@ -33,7 +33,7 @@ public class BulletAntiGeyser : MonoBehaviour
 
         yield return new WaitForSeconds(0.2f);
 
-        Owner.Animations.Add(new UnitAnimationExpulse("PrepareShoot", 0.2f, 0.6f, 10.0f, 0f, 1.0f) as UnitAnimation);
+        Owner.Animations.Add(new UnitAnimationExpulse("PrepareShoot", 0.2f, 0.6f, 10.0f, 0f, 1.0f));
 
         yield return new WaitForSeconds(0.05f);
 

@@ -201,7 +201,7 @@ public class CircularShot : IShoot
         var vehicleInstance = GameObjectExtension.Instantiate("TankLoad", this.m_bossMonoBehavior.CanonPosition.position, Quaternion.Euler(30, 45, 0));
         vehicleInstance.transform.localScale = vehicleInstance.transform.localScale * this.m_circularShotMonoBehavior.TankLoadScale;
         vehicleInstance.transform.parent = this.m_bossMonoBehavior.CanonPosition;
-        vehicleInstance.transform.localPosition = vehicleInstance.transform.localPosition + (Vector3)this.m_bossMonoBehavior.TankLoadOffset;
+        vehicleInstance.transform.localPosition = vehicleInstance.transform.localPosition + this.m_bossMonoBehavior.TankLoadOffset;
 
         Shell.ShellPathInfos shellPathInfos2;
         shellPathInfos2.PositionStart = this.m_unit.Position + direction * 6 + new Vector3(0, 3 + this.m_bossMonoBehavior.HeightShoot, 0);

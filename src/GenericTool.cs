@@ -377,7 +377,7 @@ public static class GenericTool {
     {
         // Unity's GetComponentsInChildren includes the parent and only active objects, so the
         // parent can match its own name and inactive children are never found.
-        Transform[] children = parent.GetComponentsInChildren<Transform>() as Transform[];
+        Transform[] children = parent.GetComponentsInChildren<Transform>();
         for (int i = 0; i < children.Length; i++)
         {
             if (children[i].name == name)

@@ -238,7 +238,7 @@ public class MacroDropableItem : TileItem
 		// Setting false never calls StartDragging, so this only clears the flag.
 		IsDragging = false;
 		
-		UISprite sprite =  GetComponentInChildren<UISprite>() as UISprite;
+		UISprite sprite =  GetComponentInChildren<UISprite>();
 		sprite.depth = 14;
 		
 		bool destructionRequested = true;

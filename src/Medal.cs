@@ -44,7 +44,7 @@ public class Medal : MonoBehaviour
         float randAngle = Random.Range(0.0f, 2.0f * 3.1415927f);
         // Integer Range excludes the max, so power is 20..49 * 0.025 = 0.5..1.225 world units per
         // second.
-        float power = Random.Range((int)20, (int)50) * 0.025f;
+        float power = Random.Range(20, 50) * 0.025f;
 
         // Vitesse initiale aléatoire
         m_speed = new Vector3(Mathf.Cos(randAngle) * power, Mathf.Sin(randAngle) * power, 0.0f);

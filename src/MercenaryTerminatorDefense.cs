@@ -85,7 +85,7 @@ public class MercenaryTerminatorDefense : MercenaryDefense
     {
         Vector3 pos = GameObject.Find(worldTagName).transform.position;
 
-        var squad = SoldiersManager.Instance.CreateASquadOf(Resources.Load("Mercenaries/MercenaryDefense"), 101, pos, null, (int)Squad.Player, true, string.Empty, false, false, true, true);
+        var squad = SoldiersManager.Instance.CreateASquadOf(Resources.Load("Mercenaries/MercenaryDefense"), 101, pos, null, Squad.Player, true, string.Empty, false, false, true, true);
         squad.FirstUnit.InitializePosition(pos);
         squad.FirstUnit.AreaToDefend = worldTagName;
         squad.AddAI("MercenaryTerminatorAI", 0.2f);
@@ -180,7 +180,7 @@ public class MercenaryTerminatorDefense : MercenaryDefense
     public void SpecialShootClassic()
     {
         // Aims at the first unit of the player's squad; that squad must have at least one unit.
-        Vector3 direction = SoldiersManager.Instance.GetSquad((int)Squad.Player).Units[0].Position - Position;
+        Vector3 direction = SoldiersManager.Instance.GetSquad(Squad.Player).Units[0].Position - Position;
         LookAt(direction, true);
 
         GameObject.GetComponent<MercenaryDefenseMonoBehavior>().StartCoroutine(ShootClassic(direction));
@@ -249,7 +249,7 @@ public class MercenaryTerminatorDefense : MercenaryDefense
         fx.GetComponent<SpriteColorSwitcher>().enabled = true;
 
             // dégats collatéraux
-        foreach (var squad in SoldiersManager.Instance.GetSquads((int)Squad.Player))
+        foreach (var squad in SoldiersManager.Instance.GetSquads(Squad.Player))
         {
             // Iterates backwards so a unit can leave the list when hit without skipping the next
             // one.

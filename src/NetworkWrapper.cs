@@ -570,7 +570,7 @@ public class NetworkWrapper : MonoBehaviour
 			new KeyValuePair<string, object>("informations", infos),
 			new KeyValuePair<string, object>("stats", stats),
 			new KeyValuePair<string, object>("destructions", destructions),
-			new KeyValuePair<string, object>("victory_attacker", (int)(win == true ? 1 : 0)),
+			new KeyValuePair<string, object>("victory_attacker", (win == true ? 1 : 0)),
 			new KeyValuePair<string, object>("hash", GameTools.GetPlayerHash()),
 			new KeyValuePair<string, object>("elo_offset_attacker", offsetEloAttaquer),
 			new KeyValuePair<string, object>("elo_offset_defender", offsetEloDefender),

@@ -34,7 +34,7 @@ public class Piece : MonoBehaviour
         float randAngle = Random.Range(0.0f, 2.0f * 3.1415927f);
         // 40..59 * 0.025 gives 1.0..1.475 for x; y comes from the MinPower..MaxPower range scaled
         // the same way.
-        float power = Random.Range((int)40, (int)60) * 0.025f;
+        float power = Random.Range(40, 60) * 0.025f;
 
 		// Vitesse initiale aléatoire
 		m_speed = new Vector3(Mathf.Cos(randAngle) * power, Random.Range(MinPower, MaxPower) * 0.025f, 0.0f);

@@ -50,7 +50,7 @@ public class RandomSmokeBehavior : MonoBehaviour
             // roughly even without looking regular.
             angle += m_delta + Random.Range(-Mathf.PI / 10f, Mathf.PI / 10f);
             Vector3 direction = new Vector3(x, z);
-            TweenPosition tp = TweenPosition.Begin(go, AlphaTime, Vector3.one) as TweenPosition;
+            TweenPosition tp = TweenPosition.Begin(go, AlphaTime, Vector3.one);
             tp.from = go.transform.localPosition;
             tp.to = go.transform.localPosition + direction;
             // Both default keys are removed before the custom ones are added, so the curve holds

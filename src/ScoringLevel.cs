@@ -447,7 +447,7 @@ public class ScoringLevel : MonoBehaviour
                 XPToAdd += (int)(m_xp * 0.1f);
 
             if (ColorWarState.CurrentBonus.BonusType == ColorWarState.ColorWarBonus.VictoryGold)
-                MedalToAdd += (int)10;
+                MedalToAdd += 10;
         }
     }
 
@@ -1182,12 +1182,12 @@ public class ScoringLevel : MonoBehaviour
     {
         if (indexMission == 3 && Win && m_currentFillAmount - i > 0.25f && m_ejected == false)
         {
-            SpriteAnimable to_be_started = SoldierDef.transform.Find("SoldierDefRoot").GetComponent<SpriteAnimable>() as SpriteAnimable;
+            SpriteAnimable to_be_started = SoldierDef.transform.Find("SoldierDefRoot").GetComponent<SpriteAnimable>();
             AudioController.Play("Gui_Macro_Scoring_Anim_Win_End");
             to_be_started.PlayAnimation("Eject");
             m_ejected = true;
             
-            to_be_started = Soldier.transform.Find("SoldierRoot").GetComponent<SpriteAnimable>() as SpriteAnimable;
+            to_be_started = Soldier.transform.Find("SoldierRoot").GetComponent<SpriteAnimable>();
             to_be_started.PlayAnimation("Idle");
             
         }
@@ -1199,7 +1199,7 @@ public class ScoringLevel : MonoBehaviour
 		
 		if (Win)
         {
-		    to_be_started = Soldier.transform.Find("SoldierRoot").GetComponent<SpriteAnimable>() as SpriteAnimable;
+		    to_be_started = Soldier.transform.Find("SoldierRoot").GetComponent<SpriteAnimable>();
             
 		    to_be_started.PlayAnimation("Idle");
 		    
@@ -1220,7 +1220,7 @@ public class ScoringLevel : MonoBehaviour
             AudioController.Play("Gui_Macro_Scoring_Anim_Loose_End");
 		    to_be_started.PlayAnimation("defeat");
 		    
-		    to_be_started = SoldierDef.transform.Find("SoldierDefRoot").GetComponent<SpriteAnimable>() as SpriteAnimable;
+		    to_be_started = SoldierDef.transform.Find("SoldierDefRoot").GetComponent<SpriteAnimable>();
 		    to_be_started.PlayAnimation("Idle");
 		    
 			if (!m_skipAnimation)

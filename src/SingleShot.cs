@@ -167,7 +167,7 @@ public class SingleShot : IShoot
             var vehicleInstance = GameObjectExtension.Instantiate("TankLoad", this.m_bossMonoBehavior.CanonPosition.position, Quaternion.Euler(30, 45, 0));
             vehicleInstance.transform.localScale = vehicleInstance.transform.localScale * this.m_singleShotMonoBehavior.TankLoadScale;
             vehicleInstance.transform.parent = this.m_bossMonoBehavior.CanonPosition;
-            vehicleInstance.transform.localPosition = vehicleInstance.transform.localPosition + (Vector3)this.m_bossMonoBehavior.TankLoadOffset;
+            vehicleInstance.transform.localPosition = vehicleInstance.transform.localPosition + this.m_bossMonoBehavior.TankLoadOffset;
 
             // The path is kept in a field because the flight path markers now and the shell fired
             // later must follow the same curve.

@@ -35,7 +35,7 @@ public class SquadTruckFollowRotate : BehaviorNode
 		m_unit.Speed = MoveSpeed;
 
 		Vector3 forward = m_unit.GameObject.transform.forward;
-		Vector3 targetPoint = (m_unit as GenericUnit).TargetPoint;
+		Vector3 targetPoint = m_unit.TargetPoint;
 
 		// Moving the formation updates Destination, which the heading below is measured against.
 		SoldiersManager.Instance.MoveSquadLastFormation(m_squad, targetPoint);
@@ -126,7 +126,7 @@ public class SquadTruckFollowRotate : BehaviorNode
 	{
 		m_squad = BehaviorNode.CurrentOwner as Squad;
 		m_unit = m_squad.FirstUnit as GenericUnit;
-		m_direction = (m_unit as GenericUnit).TargetPoint;
+		m_direction = m_unit.TargetPoint;
 		m_isInitialized = true;
 	}
 

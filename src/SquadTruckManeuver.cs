@@ -186,7 +186,7 @@ public class SquadTruckManeuver : BehaviorNode
 	{
 		m_squad = BehaviorNode.CurrentOwner as Squad;
 		m_unit = m_squad.FirstUnit as GenericUnit;
-		m_direction = (m_unit as GenericUnit).TargetPoint;
+		m_direction = m_unit.TargetPoint;
 		m_isInitialized = true;
 	}
 

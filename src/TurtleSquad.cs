@@ -57,10 +57,10 @@ public class TurtleSquad : MonoBehaviour
 		foreach (Turtle unit in m_squad.Units)
 		{
 			// A TurtleSpeedupPercent of 20 turns a SpeedSlow of 50 into a speed of 60.
-			m_speed = ((Turtle)unit).TurtleMono.SpeedSlow * (1f + GlobalsVariables.TurtleSpeedupPercent / 100f);
-			m_timeToCloseDoor = ((Turtle)unit).TurtleMono.TimeToCloseDoor;
-			m_canBackToDefense = ((Turtle)unit).TurtleMono.CanBackToDefense;
-			m_stopToShoot = ((Turtle)unit).TurtleMono.StopToShoot;
+			m_speed = unit.TurtleMono.SpeedSlow * (1f + GlobalsVariables.TurtleSpeedupPercent / 100f);
+			m_timeToCloseDoor = unit.TurtleMono.TimeToCloseDoor;
+			m_canBackToDefense = unit.TurtleMono.CanBackToDefense;
+			m_stopToShoot = unit.TurtleMono.StopToShoot;
 
 			GameObject fakeTurtle = GameObjectExtension.Instantiate("FakeTurtle", squad.SquadContainer.transform.position + positions[index++], Quaternion.identity);
 			fakeTurtle.transform.parent = squad.SquadContainer.transform;
