@@ -236,7 +236,7 @@ public class CannonCircularShot : BossCannonMonoBehavior
         // Converts the flat direction to a yaw in degrees (57.29578 per radian); -z is used
         // because Unity's yaw turns clockwise seen from above while Atan2 measures
         // counter-clockwise.
-        var num = Mathf.Atan2(-distance.z, distance.x) * 57.29578f;
+        var num = Mathf.Atan2(-distance.z, distance.x) * Mathf.Rad2Deg;
 
         // UpgradeB and UpgradeC aim by turning the whole body with a -90 offset; other types add
         // 180 and subtract the parent's yaw, because the tween sets a local rotation under that
@@ -336,14 +336,14 @@ public class CannonCircularShot : BossCannonMonoBehavior
         var list = new List<Vector3>(this.BulletCount);
         // Start offset of half the fan, in radians; for BulletCount 8 and 10 degrees this is -40
         // degrees, so shots run from -40 to +30 around the target direction.
-        float num3 = -((this.BulletCount * this.AngleBetweenBullet) * 0.0174532924f) / 2f;
+        float num3 = -((this.BulletCount * this.AngleBetweenBullet) * Mathf.Deg2Rad) / 2f;
 
         switch (this.CannonType)
         {
             case BossMonoBehavior.BossPartCannonType.Basic:
                 for (int k = 0; k < this.BulletCount; k++)
                 {
-                    float num4 = num + num3 + (k * this.AngleBetweenBullet * 0.0174532924f);
+                    float num4 = num + num3 + (k * this.AngleBetweenBullet * Mathf.Deg2Rad);
                     Vector3 item = this.m_unit.Position + (new Vector3(Mathf.Sin(num4), 0f, Mathf.Cos(num4)) * distanceNormalized);
                     list.Add(item);
                 }
@@ -353,7 +353,7 @@ public class CannonCircularShot : BossCannonMonoBehavior
                 {
                     for (int m = 0; m < this.BulletCount; m++)
                     {
-                        float num5 = num + num3 + (m * this.AngleBetweenBullet * 0.0174532924f);
+                        float num5 = num + num3 + (m * this.AngleBetweenBullet * Mathf.Deg2Rad);
                         Vector3 item = this.m_unit.Position + (new Vector3(Mathf.Sin(num5), 0f, Mathf.Cos(num5)) * distanceNormalized);
                         // Line 0 is pulled 10 units toward the unit, line 1 stays on the circle
                         // and line 2 is pushed 10 out, so three lines center on the target ring.
@@ -366,7 +366,7 @@ public class CannonCircularShot : BossCannonMonoBehavior
                 float num6 = 0f;
                 for (int n = 0; n < this.BulletCount; n++)
                 {
-                    float num7 = num + num3 + (n * this.AngleBetweenBullet * 0.0174532924f);
+                    float num7 = num + num3 + (n * this.AngleBetweenBullet * Mathf.Deg2Rad);
                     Vector3 vector7 = this.m_unit.Position + (new Vector3(Mathf.Sin(num7), 0f, Mathf.Cos(num7)) * distanceNormalized);
                     // Each shot moves SpiralDistance further from the ring, inward by default and
                     // outward when OutwardsSpiral is set; with SpiralDistance 2 the offsets are 0,
@@ -382,7 +382,7 @@ public class CannonCircularShot : BossCannonMonoBehavior
                 float num8 = this.SpiralDistance * this.BulletCount;
                 for (int num9 = 0; num9 < this.BulletCount; num9++)
                 {
-                    float num10 = num + num3 + (num9 * this.AngleBetweenBullet * 0.0174532924f);
+                    float num10 = num + num3 + (num9 * this.AngleBetweenBullet * Mathf.Deg2Rad);
                     Vector3 vector8 = this.m_unit.Position + (new Vector3(Mathf.Sin(num10), 0f, Mathf.Cos(num10)) * distanceNormalized);
                     vector8 += (vector8 - this.m_unit.Position).normalized * num8;
                     num8 -= this.SpiralDistance;
@@ -423,7 +423,7 @@ public class CannonCircularShot : BossCannonMonoBehavior
     {
         Vector3 distance = target - this.m_cannonHole.position;
         distance.y = 0f;
-        float num = Mathf.Atan2(-distance.z, distance.x) * 57.29578f;
+        float num = Mathf.Atan2(-distance.z, distance.x) * Mathf.Rad2Deg;
 
         // Only the first shell of a volley starts the looping move sound; ShowTargetsAndShoot
         // stops it.

@@ -124,7 +124,7 @@ public class InGameCollectionCard : MonoBehaviour
 		// preceding two seconds (cos(t·5π)); negative values show as transparent.
 		if (this.m_timeCreation > this.TimeAlive + 2f)
 		{
-			float time = Mathf.Cos((this.m_timeCreation - this.TimeAlive) * 3.14159274f * 10f);
+			float time = Mathf.Cos((this.m_timeCreation - this.TimeAlive) * Mathf.PI * 10f);
 			UISprite[] sprites = this.m_sprites;
 			for (int i = 0; i < sprites.Length; i++)
 			{
@@ -135,7 +135,7 @@ public class InGameCollectionCard : MonoBehaviour
 		}
 		else if (this.m_timeCreation > this.TimeAlive)
 		{
-			float time2 = Mathf.Cos((this.m_timeCreation - this.TimeAlive) * 3.14159274f * 5f);
+			float time2 = Mathf.Cos((this.m_timeCreation - this.TimeAlive) * Mathf.PI * 5f);
 			UISprite[] sprites2 = this.m_sprites;
 			for (int j = 0; j < sprites2.Length; j++)
 			{

@@ -41,7 +41,7 @@ public class Medal : MonoBehaviour
 
     public void Start()
     {
-        float randAngle = Random.Range(0.0f, 2.0f * 3.1415927f);
+        float randAngle = Random.Range(0.0f, 2.0f * Mathf.PI);
         // Integer Range excludes the max, so power is 20..49 * 0.025 = 0.5..1.225 world units per
         // second.
         float power = Random.Range(20, 50) * 0.025f;
@@ -106,14 +106,14 @@ public class Medal : MonoBehaviour
             // After TimeAlive + 2 the cosine runs at 5 Hz instead of 2.5 Hz, giving a faster
             // blink. Alpha swings between -1 and 1, so the sprite is hidden for half of each
             // cycle.
-            float curAlpha = Mathf.Cos((m_timeCreation - TimeAlive) * 3.1415927f * 10.0f);
+            float curAlpha = Mathf.Cos((m_timeCreation - TimeAlive) * Mathf.PI * 10.0f);
 
             foreach(UISprite sprite in m_sprites)
                 sprite.color = new Color(sprite.color.r, sprite.color.g, sprite.color.b, curAlpha);
         }
         else if(m_timeCreation > TimeAlive)
         {
-            float curAlpha = Mathf.Cos((m_timeCreation - TimeAlive) * 3.1415927f * 5.0f);
+            float curAlpha = Mathf.Cos((m_timeCreation - TimeAlive) * Mathf.PI * 5.0f);
 
             foreach(UISprite sprite in m_sprites)
                 sprite.color = new Color(sprite.color.r, sprite.color.g, sprite.color.b, curAlpha);

@@ -31,7 +31,7 @@ public class Piece : MonoBehaviour
 
     public void Start()
     {
-        float randAngle = Random.Range(0.0f, 2.0f * 3.1415927f);
+        float randAngle = Random.Range(0.0f, 2.0f * Mathf.PI);
         // 40..59 * 0.025 gives 1.0..1.475 for x; y comes from the MinPower..MaxPower range scaled
         // the same way.
         float power = Random.Range(40, 60) * 0.025f;
@@ -86,14 +86,14 @@ public class Piece : MonoBehaviour
         // Alpha
         if(m_timeCreation > TimeAlive + 2.0f)
         {
-            float curAlpha = Mathf.Cos((m_timeCreation - TimeAlive) * 3.1415927f * 10.0f);
+            float curAlpha = Mathf.Cos((m_timeCreation - TimeAlive) * Mathf.PI * 10.0f);
 
             foreach(UISprite sprite in m_sprites)
                 sprite.color = new Color(sprite.color.r, sprite.color.g, sprite.color.b, curAlpha);
         }
         else if(m_timeCreation > TimeAlive)
         {
-            float curAlpha = Mathf.Cos((m_timeCreation - TimeAlive) * 3.1415927f * 5.0f);
+            float curAlpha = Mathf.Cos((m_timeCreation - TimeAlive) * Mathf.PI * 5.0f);
 
             foreach(UISprite sprite in m_sprites)
                 sprite.color = new Color(sprite.color.r, sprite.color.g, sprite.color.b, curAlpha);

@@ -292,12 +292,12 @@ public class PowerUp : MonoBehaviour
         {
             // From 9 s on, the alpha oscillates at 5 Hz, twice the 2.5 Hz rate used from 7 s.
             // Negative cosine values make the sprites invisible for part of each cycle.
-            float value = Mathf.Cos((this.m_timeCreation - 7f) * 3.14159274f * 10f);
+            float value = Mathf.Cos((this.m_timeCreation - 7f) * Mathf.PI * 10f);
             foreach (UISprite sprite in m_sprites) sprite.color = new Color(sprite.color.r, sprite.color.g, sprite.color.b, value);
         }
         else if (this.m_timeCreation > 7f)
         {
-            float value2 = Mathf.Cos((this.m_timeCreation - 7f) * 3.14159274f * 5f);
+            float value2 = Mathf.Cos((this.m_timeCreation - 7f) * Mathf.PI * 5f);
             foreach (UISprite sprite in m_sprites) sprite.color = new Color(sprite.color.r, sprite.color.g, sprite.color.b, value2);
         }
         // After 10 s the medal despawns. The flag set here sends every later frame into the fade

@@ -189,7 +189,7 @@ public class Soldier : Unit
         this.m_yDefaultSpriteSize = this.UnitSizeY;
         // float.MaxValue means no facing has been set yet. With this value SetDirection falls
         // through to direction 4.
-        this.m_lastAngle = 3.40282347E+38f;
+        this.m_lastAngle = float.MaxValue;
         // A random phase in [0, 2π) keeps the wave and glide animations of neighbouring soldiers
         // out of sync.
         this.m_randomMoveOffset = UnityEngine.Random.Range(0f, 6.28318548f);
@@ -800,8 +800,8 @@ public class Soldier : Unit
     {
         // The facing angle is measured from +Z toward +X and then rotated by CameraRotationOffset
         // (a quarter of pi). Anything that falls below -pi is wrapped back by a full turn.
-        float num = Mathf.Atan2(direction.x, direction.z) + -0.7853982f;
-        if (num < -3.14159274f)
+        float num = Mathf.Atan2(direction.x, direction.z) + Soldier.CameraRotationOffset;
+        if (num < -Mathf.PI)
         {
             num += 6.28318548f;
         }
@@ -1153,7 +1153,7 @@ public class Soldier : Unit
             this.Target = null;
             Vector3 vector3;
             Vector3 vector4 = Vector3.zero;
-            float num = 3.40282347E+38f;
+            float num = float.MaxValue;
             int j = Soldier.s_unitsToShoot.Count;
             for (int k = 0; k < j; k++)
             {
@@ -1212,7 +1212,7 @@ public class Soldier : Unit
 
     private Unit GetBestLeader(List<Unit> Leader)
     {
-        float num = 3.40282347E+38f;
+        float num = float.MaxValue;
         Vector3 vector;
         Unit result = null;
         for (int i = 0; i < Leader.Count; i++)
