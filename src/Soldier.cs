@@ -220,32 +220,32 @@ public class Soldier : Unit
                 {
                     for (int l = 0; l < 8; l++)
                     {
-                        string text = Soldier.s_textureNames[l];
+                        string textureName = Soldier.s_textureNames[l];
                         if (k == 1)
                         {
-                            text += "_d";
+                            textureName += "_d";
                         }
                         else if (k == 2)
                         {
-                            text += "_b";
+                            textureName += "_b";
                         }
                         else
                         {
-                            text += "_a";
+                            textureName += "_a";
                         }
                         if (j == 1)
                         {
-                            text += "_s";
+                            textureName += "_s";
                         }
                         if (i == 1)
                         {
-                            text += "_r";
+                            textureName += "_r";
                         }
                         else if (i == 2)
                         {
-                            text += "_black";
+                            textureName += "_black";
                         }
-                        int indexByName = SoldiersManager.Instance.SpriteBatchInfos.GetIndexByName(text);
+                        int indexByName = SoldiersManager.Instance.SpriteBatchInfos.GetIndexByName(textureName);
                         if (indexByName != -1)
                         {
                             Soldier.TextureInfos textureInfos = default(Soldier.TextureInfos);
@@ -373,18 +373,18 @@ public class Soldier : Unit
         {
             this.UpdatePushForce();
         }
-        float num = 0f;
+        float targetSqrDistance = 0f;
         if (this.Target != null)
         {
-            num = (this.Position - this.Target.Position).sqrMagnitude;
+            targetSqrDistance = (this.Position - this.Target.Position).sqrMagnitude;
         }
         // Compares squared distances: (R / 2) * R / 2 is R² / 4, so this means within half the
         // shoot range. With R = 20 the limit is 100, which is 10 units.
-        if (this.Squad.TargetSquad != null && this.Target != null && this.Target.Squad == this.Squad.TargetSquad && num <= this.TeamInformation.ShootRange / 2f * this.TeamInformation.ShootRange / 2f && !this.Target.Squad.KillSquad)
+        if (this.Squad.TargetSquad != null && this.Target != null && this.Target.Squad == this.Squad.TargetSquad && targetSqrDistance <= this.TeamInformation.ShootRange / 2f * this.TeamInformation.ShootRange / 2f && !this.Target.Squad.KillSquad)
         {
             this.Stop();
         }
-        if (this.TeamInformation.StopToFire && this.Target != null && num <= this.TeamInformation.ShootRange / 2f * this.TeamInformation.ShootRange / 2f)
+        if (this.TeamInformation.StopToFire && this.Target != null && targetSqrDistance <= this.TeamInformation.ShootRange / 2f * this.TeamInformation.ShootRange / 2f)
         {
             if (this.m_glidingPigment && !this.IsSpecialUnit && this.m_moveAnimationEnabled)
             {
@@ -443,44 +443,44 @@ public class Soldier : Unit
                         }
                     }
                 }
-                Vector3 vector = this.m_waypoints[this.m_currentWaypoint];
-                Vector3 vector2 = vector - this.Position;
-                vector2.y = 0f;
-                float num2 = vector2.sqrMagnitude;
+                Vector3 waypoint = this.m_waypoints[this.m_currentWaypoint];
+                Vector3 toWaypoint = waypoint - this.Position;
+                toWaypoint.y = 0f;
+                float sqrDistance = toWaypoint.sqrMagnitude;
                 // The step length is speed times frame time times the detour boost. A waypoint
                 // closer than one step is snapped to instead of overshot.
-                float num3 = this.TeamInformation.SoldierSpeed * Time.deltaTime * this.m_speedBoost;
-                if (num2 > num3 * num3)
+                float step = this.TeamInformation.SoldierSpeed * Time.deltaTime * this.m_speedBoost;
+                if (sqrDistance > step * step)
                 {
-                    float d = num3 / Mathf.Sqrt(num2);
-                    this.Position.x = this.Position.x + d * vector2.x;
+                    float stepScale = step / Mathf.Sqrt(sqrDistance);
+                    this.Position.x = this.Position.x + stepScale * toWaypoint.x;
                     // Movement is kept on the ground plane, so Y is forced to 0 whatever the
                     // waypoint holds.
                     this.Position.y = 0f;
-                    this.Position.z = this.Position.z + d * vector2.z;
-                    this.LookAt(vector2, false);
+                    this.Position.z = this.Position.z + stepScale * toWaypoint.z;
+                    this.LookAt(toWaypoint, false);
                 }
                 else
                 {
-                    this.Position.x = vector.x;
+                    this.Position.x = waypoint.x;
                     this.Position.y = 0f;
-                    this.Position.z = vector.z;
+                    this.Position.z = waypoint.z;
                 }
                 // m_targetPosition advances toward the waypoint at the same speed, independently
                 // of Position. The waypoint index only moves on when this anchor arrives.
                 // UpdatePushForce then pulls Position back toward the anchor.
-                vector2 = vector - this.m_targetPosition;
-                vector2.y = 0f;
-                num2 = vector2.sqrMagnitude;
-                num3 = this.TeamInformation.SoldierSpeed * Time.deltaTime * this.m_speedBoost;
-                if (num2 > num3 * num3)
+                toWaypoint = waypoint - this.m_targetPosition;
+                toWaypoint.y = 0f;
+                sqrDistance = toWaypoint.sqrMagnitude;
+                step = this.TeamInformation.SoldierSpeed * Time.deltaTime * this.m_speedBoost;
+                if (sqrDistance > step * step)
                 {
-                    float d2 = num3 / Mathf.Sqrt(num2);
-                    this.m_targetPosition = new Vector3(this.m_targetPosition.x + d2 * vector2.x, this.Position.y, this.m_targetPosition.z + d2 * vector2.z);
+                    float anchorStepScale = step / Mathf.Sqrt(sqrDistance);
+                    this.m_targetPosition = new Vector3(this.m_targetPosition.x + anchorStepScale * toWaypoint.x, this.Position.y, this.m_targetPosition.z + anchorStepScale * toWaypoint.z);
                 }
                 else
                 {
-                    this.m_targetPosition = vector;
+                    this.m_targetPosition = waypoint;
                     this.m_currentWaypoint++;
                     // m_boostIndex goes negative on ordinary paths. The reset only fires after
                     // UpdateWallAvoidance sets it to 2, which means once both inserted detour
@@ -553,30 +553,30 @@ public class Soldier : Unit
         // Rechecked only every 0.3–0.6 s, at a random interval, so soldiers do not all cast rays
         // on the same frame.
         this.m_avoidanceTimer = UnityEngine.Random.Range(0.3f, 0.6f);
-        Vector3 vector = this.m_waypoints[this.m_currentWaypoint];
-        Vector3 position = vector - this.Position;
-        position.y = 0f;
-        position.Normalize();
+        Vector3 waypoint = this.m_waypoints[this.m_currentWaypoint];
+        Vector3 heading = waypoint - this.Position;
+        heading.y = 0f;
+        heading.Normalize();
         RaycastHit raycastHit;
-        Ray ray = new Ray(this.Position, position);
+        Ray ray = new Ray(this.Position, heading);
         if (Physics.Raycast(ray, out raycastHit, 10f, 1 << LayerMask.NameToLayer("Avoid")))
         {
-            Debug.DrawLine(this.Position, this.Position + position * 10f, Color.red, 0.5f);
+            Debug.DrawLine(this.Position, this.Position + heading * 10f, Color.red, 0.5f);
             CapsuleCollider capsuleCollider = raycastHit.collider as CapsuleCollider;
             List<Vector3> list = new List<Vector3>(this.m_waypoints);
             // The first detour point is pushed sideways, perpendicular to the heading, by three
             // collider radii. The second sits three radii past the hit point along the heading.
-            list.Insert(this.m_currentWaypoint, raycastHit.point + new Vector3(-position.z, 0f, position.x) * capsuleCollider.radius * 3f);
-            list.Insert(this.m_currentWaypoint + 1, raycastHit.point + position * capsuleCollider.radius * 3f);
+            list.Insert(this.m_currentWaypoint, raycastHit.point + new Vector3(-heading.z, 0f, heading.x) * capsuleCollider.radius * 3f);
+            list.Insert(this.m_currentWaypoint + 1, raycastHit.point + heading * capsuleCollider.radius * 3f);
             Debug.DrawLine(this.Position, list[this.m_currentWaypoint], Color.green, 0.5f);
             Debug.DrawLine(list[this.m_currentWaypoint], list[this.m_currentWaypoint + 1], Color.green, 0.5f);
             this.m_waypoints = list.ToArray();
-            float num = Vector3.Distance(this.Position, list[this.m_currentWaypoint]) + Vector3.Distance(list[this.m_currentWaypoint], list[this.m_currentWaypoint + 1]);
-            float num2 = Vector3.Distance(this.Position, list[this.m_currentWaypoint + 1]);
+            float detourLength = Vector3.Distance(this.Position, list[this.m_currentWaypoint]) + Vector3.Distance(list[this.m_currentWaypoint], list[this.m_currentWaypoint + 1]);
+            float directDistance = Vector3.Distance(this.Position, list[this.m_currentWaypoint + 1]);
             this.m_boostIndex = 2;
             // The boost makes the two-leg detour take about as long as the straight line would.
             // For example, legs of 6 and 8 against a direct distance of 10 give a boost of 1.4.
-            this.m_speedBoost = num / num2;
+            this.m_speedBoost = detourLength / directDistance;
         }
     }
 
@@ -587,10 +587,10 @@ public class Soldier : Unit
             return;
         }
         Vector3 lastDestination = this.Squad.LastDestination;
-        float num = lastDestination.x - this.Squad.LastDestination.z;
+        float destinationDiagonal = lastDestination.x - this.Squad.LastDestination.z;
         Vector3 centerOfMass = this.Squad.CenterOfMass;
-        float num2 = centerOfMass.x - this.Squad.CenterOfMass.z;
-        if (num - num2 > 0.1f)
+        float centerDiagonal = centerOfMass.x - this.Squad.CenterOfMass.z;
+        if (destinationDiagonal - centerDiagonal > 0.1f)
         {
             // While the pop-in tween is running, its endpoints are changed instead of the scale,
             // because the tween would overwrite a direct scale.
@@ -637,7 +637,7 @@ public class Soldier : Unit
         }
         else
         {
-            float num = Time.deltaTime * 8f;
+            float pullFactor = Time.deltaTime * 8f;
             // 0.04 is 0.2 squared, so anything within 0.2 units on XZ snaps straight to the
             // anchor.
             if (GenericTool.GetDistanceWithoutYSq(this.m_targetPosition, this.Position) < 0.040000003f)
@@ -646,13 +646,13 @@ public class Soldier : Unit
             }
             else
             {
-                Vector3 vector = this.m_targetPosition - this.Position;
-                vector.y = 0f;
+                Vector3 toAnchor = this.m_targetPosition - this.Position;
+                toAnchor.y = 0f;
                 // The pull strength grows with the squared distance to the anchor and is capped at
                 // 20 per frame. At a distance of 1, with PushBackSpeed 1 and a 1/60 s frame, the
                 // soldier moves about 0.13.
-                float d = Mathf.Min(20f, vector.sqrMagnitude * num * this.TeamInformation.PushBackSpeed);
-                this.Position += d * vector.normalized;
+                float pull = Mathf.Min(20f, toAnchor.sqrMagnitude * pullFactor * this.TeamInformation.PushBackSpeed);
+                this.Position += pull * toAnchor.normalized;
             }
         }
     }
@@ -684,18 +684,18 @@ public class Soldier : Unit
             this.Destination = destination;
             return true;
         }
-        bool flag;
+        bool pathFound;
         if (!BossGeneric.IsBossFighting)
         {
             if (Soldier.s_path == null)
             {
                 Soldier.s_path = new Assets.Code.Gameplay.AI.NavMeshPathWrapper();
             }
-            flag = NavMesh.CalculatePath(this.Position, destination, SoldiersManager.NavmeshPassableMask, Soldier.s_path.NavPath);
+            pathFound = NavMesh.CalculatePath(this.Position, destination, SoldiersManager.NavmeshPassableMask, Soldier.s_path.NavPath);
         }
         else
         {
-            flag = true;
+            pathFound = true;
             // During a boss fight the navmesh is skipped and a direct two-point path is built,
             // which always reports PathComplete.
             Soldier.s_path = new Assets.Code.Gameplay.AI.NavMeshPathWrapper(new Vector3[]
@@ -707,22 +707,22 @@ public class Soldier : Unit
         if (Soldier.s_path.status != NavMeshPathStatus.PathComplete)
         {
             Debug.DrawRay(this.Position, Vector3.up, Color.red, 3f);
-            Vector3 vector = destination - this.Position;
-            Ray ray = new Ray(this.Position + new Vector3(0f, 1f, 0f), vector);
+            Vector3 direction = destination - this.Position;
+            Ray ray = new Ray(this.Position + new Vector3(0f, 1f, 0f), direction);
             RaycastHit raycastHit;
             // When no complete path exists, the soldier aims for just short of the first
             // non-walkable hit along the straight line. With no such hit it walks straight there.
-            if (Physics.Raycast(ray, out raycastHit, vector.magnitude, 1 << LayerMask.NameToLayer("Not Walkable")))
+            if (Physics.Raycast(ray, out raycastHit, direction.magnitude, 1 << LayerMask.NameToLayer("Not Walkable")))
             {
-                vector = raycastHit.point - this.Position;
-                float num = vector.magnitude;
-                vector /= num;
+                direction = raycastHit.point - this.Position;
+                float distance = direction.magnitude;
+                direction /= distance;
                 // Stops 2 units before the obstacle and never behind the start. A hit at 7 gives
                 // 5, and a hit at 1.5 gives 0. The remaining gap is stored in
                 // OffsetFromWantedPosition.
-                num = System.Math.Max(0f, num - 2f);
-                Vector3 position = this.Position + vector * num;
-                flag = NavMesh.CalculatePath(this.Position, position, SoldiersManager.NavmeshPassableMask, Soldier.s_path.NavPath);
+                distance = System.Math.Max(0f, distance - 2f);
+                Vector3 position = this.Position + direction * distance;
+                pathFound = NavMesh.CalculatePath(this.Position, position, SoldiersManager.NavmeshPassableMask, Soldier.s_path.NavPath);
                 this.OffsetFromWantedPosition = destination - position;
             }
             else
@@ -733,7 +733,7 @@ public class Soldier : Unit
                 return true;
             }
         }
-        if (flag && Soldier.s_path.status == NavMeshPathStatus.PathComplete)
+        if (pathFound && Soldier.s_path.status == NavMeshPathStatus.PathComplete)
         {
             // The first corner is the start position and is dropped. A single corner is kept as
             // the only waypoint. In both cases the caller's destination becomes the last reachable
@@ -800,20 +800,20 @@ public class Soldier : Unit
     {
         // The facing angle is measured from +Z toward +X and then rotated by CameraRotationOffset
         // (a quarter of pi). Anything that falls below -pi is wrapped back by a full turn.
-        float num = Mathf.Atan2(direction.x, direction.z) + Soldier.CameraRotationOffset;
-        if (num < -Mathf.PI)
+        float angle = Mathf.Atan2(direction.x, direction.z) + Soldier.CameraRotationOffset;
+        if (angle < -Mathf.PI)
         {
-            num += 6.28318548f;
+            angle += 6.28318548f;
         }
         // Multiplying by 2.546479 (8 / pi) numbers the pi/8-wide bins. The texture is rebuilt only
         // when the bin changes. For example, 0.30 rad gives 0.76, bin 0, and 0.45 rad gives 1.15,
         // bin 1. The int cast truncates toward zero, so bin 0 covers both -pi/8 and +pi/8, the
         // same span SetDirection uses for direction 0.
-        if (forceUpdate || (int)(this.m_lastAngle * 2.546479f) != (int)(num * 2.546479f))
+        if (forceUpdate || (int)(this.m_lastAngle * 2.546479f) != (int)(angle * 2.546479f))
         {
             this.m_updateTexture = true;
         }
-        this.m_lastAngle = num;
+        this.m_lastAngle = angle;
         this.LookDirection = direction;
     }
 
@@ -942,13 +942,13 @@ public class Soldier : Unit
         this.SetDirection(ref textureInfos);
         if (this.Sprite != null)
         {
-            float num = (float)this.Life / (float)this.TeamInformation.Life;
+            float lifePercent = (float)this.Life / (float)this.TeamInformation.Life;
             // Player and team 101 units with a texture override are drawn from the "Soldiers"
             // batch by name instead of the indexed table.
             if ((this.Team == 0 || this.Team == 101) && !string.IsNullOrEmpty(this.TextureOverride))
             {
                 this.CurrentTextureName = this.TextureOverride;
-                bool flag = this.IsMirror(ref textureInfos);
+                bool mirrored = this.IsMirror(ref textureInfos);
                 // s_textureDirections turns the direction index into the frame digit of the
                 // override name. Direction 0 gives the suffix "_0006" and direction 3 gives
                 // "_0001".
@@ -959,7 +959,7 @@ public class Soldier : Unit
                     if (element != null)
                     {
                         Rect uvs = element.UVs;
-                        if (flag)
+                        if (mirrored)
                         {
                             float xMin = uvs.xMin;
                             uvs.xMin = uvs.xMax;
@@ -974,11 +974,11 @@ public class Soldier : Unit
             {
                 // Leaders always keep the undamaged art. Other units use Damage 1 below half life
                 // and Damage 2 below 95%. For example, 4 of 10 life gives 0.4, which is Damage 1.
-                if (!this.IsLeader && num < 0.5f)
+                if (!this.IsLeader && lifePercent < 0.5f)
                 {
                     textureInfos.Damage = 1;
                 }
-                else if (!this.IsLeader && num < 0.95f)
+                else if (!this.IsLeader && lifePercent < 0.95f)
                 {
                     textureInfos.Damage = 2;
                 }
@@ -997,33 +997,33 @@ public class Soldier : Unit
                 }
                 if (this.Sprite != null)
                 {
-                    bool flag2 = false;
+                    bool flipped = false;
                     // Directions 1, 6 and 5 have no art of their own. They are drawn with 7, 2 and
                     // 3 and the U range is swapped to flip the image horizontally. After 6 becomes
                     // 2 the check for 5 cannot match, so at most one remap happens.
                     if (textureInfos.Direction == 1)
                     {
                         textureInfos.Direction = 7;
-                        flag2 = true;
+                        flipped = true;
                     }
                     else if (textureInfos.Direction == 6)
                     {
                         textureInfos.Direction = 2;
-                        flag2 = true;
+                        flipped = true;
                     }
                     if (textureInfos.Direction == 5)
                     {
                         textureInfos.Direction = 3;
-                        flag2 = true;
+                        flipped = true;
                     }
                     // The indexer needs this exact combination to have been registered by
                     // InitializeTextures, which skips every name the sprite batch did not know.
-                    int num2 = Soldier.s_textureIndexes[textureInfos.GetValue()];
-                    SpriteElement spriteElement = SoldiersManager.Instance.SpriteBatchInfos.Elements[num2];
+                    int textureIndex = Soldier.s_textureIndexes[textureInfos.GetValue()];
+                    SpriteElement spriteElement = SoldiersManager.Instance.SpriteBatchInfos.Elements[textureIndex];
                     Rect uvs2 = spriteElement.UVs;
                     // Swapping xMin and xMax gives a negative-width rect, which samples the
                     // texture right to left.
-                    if (flag2)
+                    if (flipped)
                     {
                         float xMin2 = uvs2.xMin;
                         uvs2.xMin = uvs2.xMax;
@@ -1114,28 +1114,28 @@ public class Soldier : Unit
         // case the soldier switches to the leader.
         if (this.Target != null && this.Target.Life > 0 && (this.Target.IsLeader || !this.Target.IsDead) && !this.Target.Squad.KillSquad)
         {
-            Vector3 vector = this.Target.Position - this.Position;
-            vector.y = 0f;
-            bool flag = false;
-            if (vector.sqrMagnitude < this.TeamInformation.ShootRange * this.TeamInformation.ShootRange)
+            Vector3 toTarget = this.Target.Position - this.Position;
+            toTarget.y = 0f;
+            bool switchedToLeader = false;
+            if (toTarget.sqrMagnitude < this.TeamInformation.ShootRange * this.TeamInformation.ShootRange)
             {
                 if (this.Target != null && this.Target.Squad.Leader != null && this.Target != this.Target.Squad.Leader)
                 {
-                    Vector3 vector2 = this.Target.Squad.Leader.Position - this.Position;
-                    vector2.y = 0f;
-                    if (vector2.sqrMagnitude < vector.sqrMagnitude)
+                    Vector3 toLeader = this.Target.Squad.Leader.Position - this.Position;
+                    toLeader.y = 0f;
+                    if (toLeader.sqrMagnitude < toTarget.sqrMagnitude)
                     {
-                        Ray ray = new Ray(this.Position, vector2);
-                        if (!Physics.Raycast(ray, Mathf.Sqrt(vector2.sqrMagnitude), 1 << LayerMask.NameToLayer("Not Walkable")))
+                        Ray ray = new Ray(this.Position, toLeader);
+                        if (!Physics.Raycast(ray, Mathf.Sqrt(toLeader.sqrMagnitude), 1 << LayerMask.NameToLayer("Not Walkable")))
                         {
                             this.Target = this.Target.Squad.Leader;
-                            flag = true;
+                            switchedToLeader = true;
                         }
                     }
                 }
                 // Falls through to a fresh search only after a switch to the leader. For player
                 // soldiers that search just re-validates the new target.
-                if (!flag)
+                if (!switchedToLeader)
                 {
                     return;
                 }
@@ -1151,9 +1151,9 @@ public class Soldier : Unit
                 Soldier.s_unitsToShoot.AddRange(squadsInRange[i].Units);
             }
             this.Target = null;
-            Vector3 vector3;
-            Vector3 vector4 = Vector3.zero;
-            float num = float.MaxValue;
+            Vector3 toUnit;
+            Vector3 toBest = Vector3.zero;
+            float bestSqrDistance = float.MaxValue;
             int j = Soldier.s_unitsToShoot.Count;
             for (int k = 0; k < j; k++)
             {
@@ -1162,16 +1162,16 @@ public class Soldier : Unit
                 {
                     continue;
                 }
-                vector3 = unit.Position - this.Position;
-                vector3.y = 0f;
-                float sqrMagnitude = vector3.sqrMagnitude;
+                toUnit = unit.Position - this.Position;
+                toUnit.y = 0f;
+                float sqrMagnitude = toUnit.sqrMagnitude;
                 // Range is widened by the target's cylinder size so large units can be hit from
                 // their edge.
-                float num2 = this.TeamInformation.ShootRange + unit.CylinderSize;
-                if (sqrMagnitude < num2 * num2 && sqrMagnitude < num)
+                float range = this.TeamInformation.ShootRange + unit.CylinderSize;
+                if (sqrMagnitude < range * range && sqrMagnitude < bestSqrDistance)
                 {
-                    num = sqrMagnitude;
-                    vector4 = vector3;
+                    bestSqrDistance = sqrMagnitude;
+                    toBest = toUnit;
                     this.Target = unit;
                     // The scan stops at the first unit in range that is not a mercenary and is
                     // closer than any earlier pick. Mercenaries keep the scan going in case
@@ -1184,9 +1184,9 @@ public class Soldier : Unit
             }
             if (this.Target != null)
             {
-                Ray ray2 = new Ray(this.Position, vector4);
+                Ray ray2 = new Ray(this.Position, toBest);
                 // A blocked line of sight drops the target and delays the next check by 0.3 s.
-                if (Physics.Raycast(ray2, Mathf.Sqrt(num), 1 << LayerMask.NameToLayer("Not Walkable")))
+                if (Physics.Raycast(ray2, Mathf.Sqrt(bestSqrDistance), 1 << LayerMask.NameToLayer("Not Walkable")))
                 {
                     this.Target = null;
                     this.TimeNextTargetCheck = Time.time + 0.3f;
@@ -1198,9 +1198,9 @@ public class Soldier : Unit
         {
             return;
         }
-        Vector3 vector5 = this.Target.Position - this.Position;
-        vector5.y = 0f;
-        if (vector5.sqrMagnitude >= this.TeamInformation.ShootRange * this.TeamInformation.ShootRange)
+        Vector3 toCurrentTarget = this.Target.Position - this.Position;
+        toCurrentTarget.y = 0f;
+        if (toCurrentTarget.sqrMagnitude >= this.TeamInformation.ShootRange * this.TeamInformation.ShootRange)
         {
             this.Target = null;
         }
@@ -1212,20 +1212,20 @@ public class Soldier : Unit
 
     private Unit GetBestLeader(List<Unit> Leader)
     {
-        float num = float.MaxValue;
-        Vector3 vector;
+        float bestSqrDistance = float.MaxValue;
+        Vector3 toLeader;
         Unit result = null;
         for (int i = 0; i < Leader.Count; i++)
         {
             Unit unit = Leader[i];
             if (unit != null)
             {
-                vector = unit.Position - this.Position;
-                vector.y = 0f;
-                float sqrMagnitude = vector.sqrMagnitude;
-                if (sqrMagnitude < num)
+                toLeader = unit.Position - this.Position;
+                toLeader.y = 0f;
+                float sqrMagnitude = toLeader.sqrMagnitude;
+                if (sqrMagnitude < bestSqrDistance)
                 {
-                    num = sqrMagnitude;
+                    bestSqrDistance = sqrMagnitude;
                     result = unit;
                 }
             }
@@ -1239,16 +1239,16 @@ public class Soldier : Unit
         {
             if (!this.IsParalyzed && this.Target.Focusable)
             {
-                Vector3 vector = this.Target.GetHitPosition() - this.Position;
-                vector.y = 0f;
+                Vector3 toTarget = this.Target.GetHitPosition() - this.Position;
+                toTarget.y = 0f;
                 // Range is tested against the hit position, which may differ from Position, before
                 // the shot is spent.
-                if (vector.sqrMagnitude > this.TeamInformation.ShootRange * this.TeamInformation.ShootRange)
+                if (toTarget.sqrMagnitude > this.TeamInformation.ShootRange * this.TeamInformation.ShootRange)
                 {
                     this.Target = null;
                     return;
                 }
-                if (Physics.Raycast(new Ray(this.Position, vector), Mathf.Sqrt(vector.sqrMagnitude), 1 << LayerMask.NameToLayer("Not Walkable")))
+                if (Physics.Raycast(new Ray(this.Position, toTarget), Mathf.Sqrt(toTarget.sqrMagnitude), 1 << LayerMask.NameToLayer("Not Walkable")))
                 {
                     this.Target = null;
                     return;
@@ -1260,8 +1260,8 @@ public class Soldier : Unit
                     this.Animations.Add(new unitAddMuzzleAnimation("Muzzle", 0f, 0.04f, 0f, Color.white));
                     UnityEngine.Random.Range(0, 4);
                 }
-                float magnitude = vector.magnitude;
-                vector.Normalize();
+                float magnitude = toTarget.magnitude;
+                toTarget.Normalize();
                 Vector3 direction = this.Target.Position - this.Position;
                 direction.y = 0f;
                 this.LookAt(direction, false);
@@ -1269,18 +1269,18 @@ public class Soldier : Unit
                 // Shots start 1.5 units above the ground whatever the soldier's height.
                 position.y = 1.5f;
                 float inaccuracy = UnityEngine.Random.Range(400000f, 800000f);
-                int num = -1;
+                int tileIndex = -1;
                 if (this.Squad.MacroItemInformations != null)
                 {
-                    num = this.Squad.MacroItemInformations.MacroTileIndex;
+                    tileIndex = this.Squad.MacroItemInformations.MacroTileIndex;
                 }
                 if (this.IsBlackSquad())
                 {
-                    ShootManager.Instance.AddShoot(position, this.Team, this.Target, this.TeamInformation.ShootDamage, this.TeamInformation.ShootAreaDamage, magnitude, vector, inaccuracy, num, 1f, "shootBlack");
+                    ShootManager.Instance.AddShoot(position, this.Team, this.Target, this.TeamInformation.ShootDamage, this.TeamInformation.ShootAreaDamage, magnitude, toTarget, inaccuracy, tileIndex, 1f, "shootBlack");
                 }
                 else
                 {
-                    ShootManager.Instance.AddShoot(position, this.Team, this.Target, this.TeamInformation.ShootDamage, this.TeamInformation.ShootAreaDamage, magnitude, vector, inaccuracy, num, 1f, string.Empty);
+                    ShootManager.Instance.AddShoot(position, this.Team, this.Target, this.TeamInformation.ShootDamage, this.TeamInformation.ShootAreaDamage, magnitude, toTarget, inaccuracy, tileIndex, 1f, string.Empty);
                 }
                 if (this.Team == 0)
                 {
