@@ -99,8 +99,8 @@ public class CannonLaser : BossCannonMonoBehavior
 			{
 				// Beam j starts 5 + 2.5*j units below the cannon hole, so with LaserCount 2 the
 				// beams sit 5 and 7.5 units down and never overlap.
-				GameObject gameObject2 = Object.Instantiate(BeamPrefab, CannonHole.transform.position - new Vector3(0f, 5f + 2.5f * (float)j, 0f), Quaternion.identity) as GameObject;
-				BossLaserBeam component = gameObject2.GetComponent<BossLaserBeam>();
+				GameObject beam = Object.Instantiate(BeamPrefab, CannonHole.transform.position - new Vector3(0f, 5f + 2.5f * (float)j, 0f), Quaternion.identity) as GameObject;
+				BossLaserBeam component = beam.GetComponent<BossLaserBeam>();
 				component.DirectDamage = DirectDamage;
 				component.LaserMinRange = base.MinRange - 10f;
 				component.LaserMaxRange = base.Range * 2f;
@@ -120,14 +120,14 @@ public class CannonLaser : BossCannonMonoBehavior
 		m_timer += Time.deltaTime;
 		// Starts true so that one beam out of range ends the shot; an empty beam list never ends
 		// it early.
-		bool flag = true;
+		bool allInRange = true;
 		foreach (BossLaserBeam laser in m_lasers)
 		{
-			flag &= laser.IsInRange();
+			allInRange &= laser.IsInRange();
 		}
 		// Returning true reports the shot finished; the state goes back to Preparing so the next
 		// call spawns a fresh set of beams.
-		if (!flag || m_timer > TimeActive)
+		if (!allInRange || m_timer > TimeActive)
 		{
 			AudioController.Stop("Fight_Boss_Laser_Shoot_Lp");
 			foreach (BossLaserBeam laser2 in m_lasers)

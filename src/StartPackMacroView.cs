@@ -60,7 +60,7 @@ public class StartPackMacroView : MonoBehaviour
 	{
 		MacroPromoView macroPromoView = new MacroPromoView();
 		macroPromoView.ShopItemID = boost.ArticleID;
-		int num = 0;
+		int offerDays = 0;
 		BoosterMeta boosterMeta = null;
 		if (boost.metas != null)
 		{
@@ -68,7 +68,7 @@ public class StartPackMacroView : MonoBehaviour
 		}
 		if (boosterMeta != null && boosterMeta.metadata.Count > 0)
 		{
-			num = boosterMeta.metadata[0];
+			offerDays = boosterMeta.metadata[0];
 		}
 		TimeSpan timeSpan = GameTools.Player.ServerTime - GameTools.Player.CreateAccountTime;
 		// A fixed EndDate wins; otherwise the offer ends num days after account creation, e.g. num
@@ -83,8 +83,8 @@ public class StartPackMacroView : MonoBehaviour
 		else
 		{
 			macroPromoView.RemainingSeconds = timeSpan.Days * 3600 * 24 + timeSpan.Hours * 3600 + timeSpan.Minutes * 60;
-			macroPromoView.RemainingSeconds = num * 3600 * 24 - macroPromoView.RemainingSeconds;
-			macroPromoView.EndDate = GameTools.Player.CreateAccountTime + new TimeSpan(num, 0, 0, 0);
+			macroPromoView.RemainingSeconds = offerDays * 3600 * 24 - macroPromoView.RemainingSeconds;
+			macroPromoView.EndDate = GameTools.Player.CreateAccountTime + new TimeSpan(offerDays, 0, 0, 0);
 		}
 		ShopInfo.Instance.GetIlluLoader().LoadTexture("Macro", boost, macroPromoView.OnLoadTexture, "macro");
 		MacroViewItems.Add(macroPromoView);
@@ -130,12 +130,12 @@ public class StartPackMacroView : MonoBehaviour
 			TimeSpan t2 = new TimeSpan(0, 0, (int)(Time.realtimeSinceStartup - m_startTime));
 			t = t.Subtract(t2);
 			// Days fold into hours, so 1 day 2 h 5 min shows as 26:05:00.
-			int num = t.Days * 24 + t.Hours;
-			int num2 = t.Minutes;
-			int num3 = t.Seconds;
-			string text = num.ToString("00") + ":" + num2.ToString("00") + ":" + num3.ToString("00");
+			int hours = t.Days * 24 + t.Hours;
+			int minutes = t.Minutes;
+			int seconds = t.Seconds;
+			string countdown = hours.ToString("00") + ":" + minutes.ToString("00") + ":" + seconds.ToString("00");
 			MacroViewItems[m_itemIndex].RemainingSeconds = (float)t.TotalSeconds;
-			Decompte.text = text;
+			Decompte.text = countdown;
 			// An expired offer, or one gone from the shop, is removed and the banner jumps to the
 			// first remaining item.
 			if (MacroViewItems[m_itemIndex].RemainingSeconds < 0.0001f || ShopInfo.Instance.GetBoosterByArticleID(MacroViewItems[m_itemIndex].ShopItemID) == null)

@@ -91,38 +91,38 @@ public class TankTurret : MonoBehaviour
     private void DoDamage()
     {
         System.Collections.Generic.List<Squad> squads = SoldiersManager.Instance.GetSquads(0);
-        int num = 0;
-        int num2 = 0;
+        int killed = 0;
+        int units = 0;
         foreach (Squad item in squads)
         {
             foreach (Unit current in item.Units)
             {
-                num2++;
+                units++;
                 if (this.IsUnderTurret(current.Position))
                 {
                     // 1000 damage is a flat hit; units that survive it are not counted as lost.
                     current.Hit(1000);
                     if (current.IsDead)
                     {
-                        num++;
+                        killed++;
                     }
                 }
             }
         }
 
-        ClassicGameplay.Instance.SoldiersLostByTank += num;
+        ClassicGameplay.Instance.SoldiersLostByTank += killed;
 
         // The achievement needs every unit of side 0 killed; with no units at all, 0 == 0 also
         // sets it.
-        if (num2 == num)
+        if (units == killed)
         {
             SuccesManager.Instance.SetVarData("AA020", 1, false);
         }
     }
     private bool IsUnderTurret(Vector3 position)
     {
-        Vector3 vector = new Vector3(position.x - base.transform.position.x, 0f, position.z - base.transform.position.z);
+        Vector3 offset = new Vector3(position.x - base.transform.position.x, 0f, position.z - base.transform.position.z);
         // Compares squared distances: a radius of 3 units on the ground plane.
-        return vector.sqrMagnitude < 9f;
+        return offset.sqrMagnitude < 9f;
     }
 }
