@@ -200,7 +200,7 @@ public class StartPackMacroView : MonoBehaviour
 		OpenShopButton shopButton = gameObject.GetComponent<MenuDisableOtherTask>().ShopButton;
 		shopButton.PreviousEnable = true;
 		shopButton.PageToOpen = "PromoGrid";
-		bool flag = shopButton.TryOpenShop();
+		shopButton.TryOpenShop();
 		// PageToOpen is cleared after the attempt so later openings of the shop start at the
 		// default page.
 		shopButton.PageToOpen = string.Empty;
