@@ -295,22 +295,22 @@ public class CollectionBoard : MonoBehaviour
 
     private void SetTimerValue()
     {
-        int num = 0;
+        int remaining = 0;
         if (this.Item.ID == "100")
         {
-            num = GameTools.Player.BoostXPRemainingTime;
+            remaining = GameTools.Player.BoostXPRemainingTime;
         }
         else if (this.Item.ID == "101")
         {
-            num = GameTools.Player.BoostGoldRemainingTime;
+            remaining = GameTools.Player.BoostGoldRemainingTime;
         }
         else if (this.Item.ID == "102")
         {
-            num = GameTools.Player.BoostChanceRemainingTime;
+            remaining = GameTools.Player.BoostChanceRemainingTime;
         }
         // The button is hidden only on the transition from running to expired, so a boost that was
         // never running does not hide it on every tick.
-        if (num > 0)
+        if (remaining > 0)
         {
             this.m_timerWorking = true;
         }
@@ -322,11 +322,11 @@ public class CollectionBoard : MonoBehaviour
         }
         // Splits whole seconds into h:m:s; e.g. 3725 s gives 62 minutes, 1 hour, 2 minutes and 5
         // seconds, shown as "01:02:05".
-        int num2 = num / 60;
-        int num3 = num2 / 60;
-        int num4 = num2 - (num3 * 60);
-        int num5 = num - (num2 * 60);
-        this.LabelTimer.text = $"{num3:00}:{num4:00}:{num5:00}";
+        int totalMinutes = remaining / 60;
+        int hours = totalMinutes / 60;
+        int minutes = totalMinutes - (hours * 60);
+        int seconds = remaining - (totalMinutes * 60);
+        this.LabelTimer.text = $"{hours:00}:{minutes:00}:{seconds:00}";
     }
 
     private void ManipulateSprites(UISprite sprite, int i, int partsItemWidth, bool newCurrentPartLock)
