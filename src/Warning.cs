@@ -23,8 +23,8 @@ public class Warning : MonoBehaviour
     {
         // The marker exists only for a squad that is not empty, is off screen, and only when
         // stealth is off.
-        bool flag = this.IsOnScreen();
-        if (this.Squad.Count == 0 || flag || GlobalsVariables.Stealth)
+        bool onScreen = this.IsOnScreen();
+        if (this.Squad.Count == 0 || onScreen || GlobalsVariables.Stealth)
         {
             // Destroy is deferred, so UpdatePosition still runs once this frame.
             Destroy(this.gameObject);
@@ -37,8 +37,8 @@ public class Warning : MonoBehaviour
     /// </summary>
     private void Update()
     {
-        bool flag = this.IsOnScreen();
-        if (this.Squad.Count == 0 || flag)
+        bool onScreen = this.IsOnScreen();
+        if (this.Squad.Count == 0 || onScreen)
         {
             Destroy(this.gameObject);
         }
@@ -60,8 +60,7 @@ public class Warning : MonoBehaviour
         position.z = 0.0f;
         position.x = Mathf.Clamp(position.x, 0.05f, 0.95f);
         position.y = Mathf.Clamp(position.y, 0.1f, 0.9f);
-        Vector3 vector = UI.Instance.CameraUI.ViewportToWorldPoint(position);
-        this.transform.position = vector;
+        this.transform.position = UI.Instance.CameraUI.ViewportToWorldPoint(position);
         GenericTool.SetZLocal(this.transform, 0f);
     }
 
@@ -72,7 +71,7 @@ public class Warning : MonoBehaviour
     private bool IsOnScreen()
     {
         // Points behind the camera can project into 0..1 too and count as on screen.
-        Vector3 vector = Camera.main.WorldToViewportPoint(this.Squad.CenterOfMass);
-        return vector.x >= 0f && vector.x <= 1f && vector.y >= 0f && vector.y <= 1f;
+        Vector3 viewportPoint = Camera.main.WorldToViewportPoint(this.Squad.CenterOfMass);
+        return viewportPoint.x >= 0f && viewportPoint.x <= 1f && viewportPoint.y >= 0f && viewportPoint.y <= 1f;
     }
 }
