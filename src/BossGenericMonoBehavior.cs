@@ -199,50 +199,50 @@ public class BossGenericMonoBehavior: UnitMonoBehaviour {
         StartCoroutine(ChangeLegAnimationSpeed(leftPath));
     }
 
-    public void ChangeLeft(string leftPath, bool needUpgrade)
+    public void ChangeLeft(string leftPath, bool reversed)
     {
-        m_nextModuleChange = () => ApplyLeftChange(leftPath, needUpgrade);
+        m_nextModuleChange = () => ApplyLeftChange(leftPath, reversed);
     }
 
-    public void ApplyLeftChange(string leftPath, bool needUpgrade)
+    public void ApplyLeftChange(string leftPath, bool reversed)
     {
         if (m_pendingUpgrade == null)
             m_pendingUpgrade = new List<System.Action>();
         m_pendingUpgrade.Clear();
         StartCoroutine(ChangeLeftAnimationSpeed(leftPath));
         // Queued after the swap coroutine starts. Update will not run it until the swap clears
-        // m_upgrading, so the upgrade targets the new cannon. needUpgrade is passed as the
-        // reversed flag, so true plays the downgrade.
-        AddPendingAction(() => StartUpgradeLeft(needUpgrade));
+        // m_upgrading, so the upgrade targets the new cannon. reversed is passed on, so true
+        // plays the downgrade.
+        AddPendingAction(() => StartUpgradeLeft(reversed));
     }
 
-    public void ChangeRight(string rightPath, bool needUpgrade)
+    public void ChangeRight(string rightPath, bool reversed)
     {
-        m_nextModuleChange = () => ApplyRightChange(rightPath, needUpgrade);
+        m_nextModuleChange = () => ApplyRightChange(rightPath, reversed);
     }
 
-    public void ApplyRightChange(string rightPath, bool needUpgrade)
+    public void ApplyRightChange(string rightPath, bool reversed)
     {
         if (m_pendingUpgrade == null)
             m_pendingUpgrade = new List<System.Action>();
         m_pendingUpgrade.Clear();
         StartCoroutine(ChangeRightAnimationSpeed(rightPath));
-        AddPendingAction(() => StartUpgradeRight(needUpgrade));
+        AddPendingAction(() => StartUpgradeRight(reversed));
     }
 
-    public void ChangeTop(string topPath, bool needUpgrade)
+    public void ChangeTop(string topPath, bool reversed)
     {
-        m_nextModuleChange = () => ApplyTopChange(topPath, needUpgrade);
+        m_nextModuleChange = () => ApplyTopChange(topPath, reversed);
     }
 
-    public void ApplyTopChange(string topPath, bool needUpgrade)
+    public void ApplyTopChange(string topPath, bool reversed)
     {
         if (m_pendingUpgrade == null)
             m_pendingUpgrade = new List<System.Action>();
         m_pendingUpgrade.Clear();
         StartCoroutine(ChangeTopAnimationSpeed(topPath));
-        // As with the side cannons, needUpgrade is passed straight on as reversed.
-        AddPendingAction(() => StartUpgradeLong(needUpgrade));
+        // As with the side cannons, reversed is passed straight on.
+        AddPendingAction(() => StartUpgradeLong(reversed));
     }
 
     public void PlayUpgradeLong(bool reversed)
