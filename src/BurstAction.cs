@@ -131,11 +131,7 @@ public class BurstAction : BehaviorNode
         // The spawned burst carries the owner's macro tile so it stays tied to that map slot.
         if (behavior.GetComponent<MacroItemInformation>() != null)
         {
-            MacroItemInformation macroItem = go.GetComponent<MacroItemInformation>();
-            if (macroItem == null)
-            {
-                macroItem = go.AddComponent<MacroItemInformation>();
-            }
+            MacroItemInformation macroItem = go.GetOrAddComponent<MacroItemInformation>();
             macroItem.MacroTileIndex = behavior.GetComponent<MacroItemInformation>().MacroTileIndex;
             macroItem.LandItem = behavior.GetComponent<MacroItemInformation>().LandItem;
         }

@@ -475,11 +475,7 @@ public class CannonCircularShot : BossCannonMonoBehavior
 
         if (this.m_unit.Squad.MacroItemInformations != null)
         {
-            MacroItemInformation macroItemInformation = go.GetComponent<MacroItemInformation>();
-            if (macroItemInformation == null)
-            {
-                macroItemInformation = go.AddComponent<MacroItemInformation>();
-            }
+            MacroItemInformation macroItemInformation = go.GetOrAddComponent<MacroItemInformation>();
             macroItemInformation.MacroTileIndex = this.m_unit.Squad.MacroItemInformations.MacroTileIndex;
         }
 
@@ -605,11 +601,7 @@ public class CannonCircularShot : BossCannonMonoBehavior
 
         if (this.m_unit.Squad.MacroItemInformations != null)
         {
-            MacroItemInformation macroItemInformation = go.GetComponent<MacroItemInformation>();
-            if (macroItemInformation == null)
-            {
-                macroItemInformation = go.AddComponent<MacroItemInformation>();
-            }
+            MacroItemInformation macroItemInformation = go.GetOrAddComponent<MacroItemInformation>();
             macroItemInformation.MacroTileIndex = this.m_unit.Squad.MacroItemInformations.MacroTileIndex;
         }
 

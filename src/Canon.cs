@@ -409,11 +409,7 @@ public class Canon : Unit {
         bullet.GetComponent<CanonBullet>().ExplosionOffset = new Vector3(-0.5f, 0, -0.45f);
         bullet.GetComponent<CanonBullet>().Initialize();
         // A reused pooled bullet keeps its MacroItemInformation, which is only added once.
-        MacroItemInformation macroInfo = bullet.GetComponent<MacroItemInformation>();
-        if(macroInfo == null) {
-            macroInfo = bullet.AddComponent<MacroItemInformation>();
-        }
-        macroInfo.MacroTileIndex = this.Squad.MacroItemInformations.MacroTileIndex;
+        bullet.GetOrAddComponent<MacroItemInformation>().MacroTileIndex = this.Squad.MacroItemInformations.MacroTileIndex;
     }
 
     List<Unit> m_unitsToShoot = new List<Unit>();

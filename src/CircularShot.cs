@@ -299,11 +299,7 @@ public class CircularShot : IShoot
 
         if (this.m_unit.Squad.MacroItemInformations != null)
         {
-            var macroItemInformation = shell.GetComponent<MacroItemInformation>();
-            if (macroItemInformation == null)
-            {
-                macroItemInformation = shell.AddComponent<MacroItemInformation>();
-            }
+            var macroItemInformation = shell.GetOrAddComponent<MacroItemInformation>();
             macroItemInformation.MacroTileIndex = this.m_unit.Squad.MacroItemInformations.MacroTileIndex;
         }
 

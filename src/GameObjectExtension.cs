@@ -34,6 +34,20 @@ public static class GameObjectExtension
         return Object.Instantiate(GetPrefab(path), position, rotation) as GameObject;
     }
 
+    /// <summary>
+    /// The object's component of type T, added if it has none yet (a pooled object keeps what an
+    /// earlier use added).
+    /// </summary>
+    public static T GetOrAddComponent<T>(this GameObject go) where T : Component
+    {
+        T component = go.GetComponent<T>();
+        if (component == null)
+        {
+            component = go.AddComponent<T>();
+        }
+        return component;
+    }
+
     private static GameObject GetPrefab(string path)
     {
         GameObject prefab;

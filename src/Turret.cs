@@ -687,12 +687,7 @@ class Turret : Unit
         // 0.67 seconds.
         bullet.GetComponent<Shell>().LifeTime = distance/distancePerSecond;
         bullet.GetComponent<Shell>().Initialize();
-        MacroItemInformation macroInfo = bullet.GetComponent<MacroItemInformation>();
-        if (macroInfo == null)
-        {
-            macroInfo = bullet.AddComponent<MacroItemInformation>();
-        }
-        macroInfo.MacroTileIndex = Squad.MacroItemInformations.MacroTileIndex;
+        bullet.GetOrAddComponent<MacroItemInformation>().MacroTileIndex = Squad.MacroItemInformations.MacroTileIndex;
 
         // Clearing the target forces a new search, and the shoot timer restarts at the full rate.
         Target = null;
