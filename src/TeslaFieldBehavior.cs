@@ -311,13 +311,7 @@ public class TeslaFieldBehavior : MonoBehaviour , ITrapDestroyabe{
 
                 if (OnScreen)
                 {
-                    OnScreen = false;
-                    TeslaOnScreen--;
-                    if (TeslaOnScreen <= 0)
-                    {
-                        AudioController.Stop("Fol_Veh_Tesla_Static_Lp");
-                        TeslaOnScreen = 0;
-                    }
+                    LeaveScreen();
                     UnderGroup.ComputeOnScreen();
                 }
             }
@@ -351,15 +345,23 @@ public class TeslaFieldBehavior : MonoBehaviour , ITrapDestroyabe{
         yield return new WaitForSeconds(UpdateDelay);
         if (OnScreen)
         {
-            OnScreen = false;
-            TeslaOnScreen--;
-            if (TeslaOnScreen <= 0)
-            {
-                AudioController.Stop("Fol_Veh_Tesla_Static_Lp");
-                TeslaOnScreen = 0;
-            }
+            LeaveScreen();
         }
         Destroy(this.gameObject);
+    }
+
+    /// <summary>
+    /// The tower is no longer counted on screen; the static loop stops with the last one.
+    /// </summary>
+    private void LeaveScreen()
+    {
+        OnScreen = false;
+        TeslaOnScreen--;
+        if (TeslaOnScreen <= 0)
+        {
+            AudioController.Stop("Fol_Veh_Tesla_Static_Lp");
+            TeslaOnScreen = 0;
+        }
     }
 
     /// <summary>
