@@ -473,7 +473,7 @@ public class ColorWarTester : MonoBehaviour
 			this.Manager.m_tiles[j].m_color = this.ManagerSave.m_tiles[j].m_color;
 
 			if (tileSaveIndex >= 0)
-				this.colorDomination[GetTileColorIndex(this.ManagerSave.m_tiles[j])]++;
+				this.colorDomination[tileSaveIndex]++;
 		}
 
 		 RefreshManagers();

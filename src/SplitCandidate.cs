@@ -18,9 +18,6 @@ public class SplitCandidate : IComparable<SplitCandidate>
 
     public int CompareTo(SplitCandidate other)
     {
-        if (this.m_matchingFactor > other.m_matchingFactor)
-            return 1;
-        else
-            return this.m_matchingFactor.CompareTo(other.m_matchingFactor);
+        return this.m_matchingFactor.CompareTo(other.m_matchingFactor);
     }
 }
