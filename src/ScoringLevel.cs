@@ -193,13 +193,11 @@ public class ScoringLevel : MonoBehaviour
 
         m_rewardWon = true;
 
-        string text = "+100000";
-        if (m_medals < 10000f)
-            m_medals = 10000;
+        string text = "+100";
 
         StartCoroutine(SetGoldBoost(text, 1000)); 
         MedalToAdd += 100;
-        m_medals = (int)(m_medals + 100000f);
+        m_medals = (int)(m_medals + 100f);
         Debug.LogError(MedalToAdd);
         SetInfoToUI(this.m_medals);
 
