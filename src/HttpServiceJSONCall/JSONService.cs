@@ -533,14 +533,16 @@ public class JSONService
 
     /// <summary>
     /// A null certificate is rejected. Otherwise the certificate is checked by building a new chain
-    /// with default policy, and the chain BestHTTP passes in is ignored.
+    /// with default policy, and the chain BestHTTP passes in is ignored; it must also be issued for
+    /// the request's host.
     /// </summary>
     private bool CustomCertificationValidator(HTTPRequest request, X509Certificate certificate, X509Chain chain)
     {
         if (certificate == null)
             return false;
         X509Chain verifier = new X509Chain();
-        return verifier.Build(new X509Certificate2(certificate));
+        X509Certificate2 serverCertificate = new X509Certificate2(certificate);
+        return verifier.Build(serverCertificate) && serverCertificate.MatchesHostname(request.Uri.Host);
     }
 
     /// <summary>
