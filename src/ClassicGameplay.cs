@@ -105,8 +105,8 @@ public class ClassicGameplay : MonoBehaviour
         AudioController.UnpauseSound("Gui_CaptureCamp_Reverse_Lp", 0.0f);
         this.m_gameplayPaused = false;
         this.m_PlayerAskedPause = false;
-        // The time scale is reset on unpause, including when the delayed stop has not run yet. If
-        // that stop runs afterwards it still sets the scale to 0.
+        // The time scale is reset on unpause, including when the delayed stop has not run yet; that
+        // stop then leaves the scale alone.
         Time.timeScale = 1f;
       }
     }
@@ -129,7 +129,8 @@ public class ClassicGameplay : MonoBehaviour
   {
     this.TimeWhenPauseStarts = Time.realtimeSinceStartup + delay;
     yield return new WaitForSeconds(delay);
-    Time.timeScale = 0.0f;
+    if (this.m_gameplayPaused)
+      Time.timeScale = 0.0f;
   }
 
   public bool PlayerAskedPause
@@ -286,9 +287,8 @@ public class ClassicGameplay : MonoBehaviour
       Squad mercenarySquad = SoldiersManager.Instance.CreateASquadOf(mercenaryObject, 0, position + new Vector3(0.0f, 0.0f, -2f), FormationsManager.QuadFormation(1, 2f), 1, false, string.Empty, false, false, true, false);
       SoldiersManager.Instance.MergeSquads(mercenarySquad, playerSquad, true);
     }
-    // The score totals always add 9, whatever the squad size is.
-    ScoringLevel.LocalTotalSoldier = ScoringLevel.LocalTotalSoldier + 9;
-    ScoringLevel.LocalCurrentSolidier = ScoringLevel.LocalCurrentSolidier + 9;
+    ScoringLevel.LocalTotalSoldier = ScoringLevel.LocalTotalSoldier + soldierCount;
+    ScoringLevel.LocalCurrentSolidier = ScoringLevel.LocalCurrentSolidier + soldierCount;
     SoldiersManager.Instance.SelectSquad(playerSquad);
     SoldiersManager.Instance.MoveCurrentSquad(position);
     this.FirstMoveDone = false;
