@@ -49,9 +49,9 @@ public class SquadIsTargetInArea : BehaviorNode
 		{
 			foreach (Unit unit in s.Units)
 			{
-				// Success is returned for the first player unit strictly inside Distance of the
-				// defended point; later squads aren't checked.
-				if ((unit.Position - m_destination).sqrMagnitude < Distance * Distance)
+				// Success is returned for the first living player unit strictly inside Distance of
+				// the defended point; later squads aren't checked.
+				if (!unit.IsDead && (unit.Position - m_destination).sqrMagnitude < Distance * Distance)
 				{
 					squad.TargetSquad = s;
 					if (squad.FirstUnit is GenericUnit)

@@ -51,7 +51,7 @@ public class SquadIsTargetInDistanceRange : BehaviorNode, IOutableBehavior
             {
                 foreach (Unit unit in s.Units)
                 {
-                    if ((unit.Position - squad.FirstUnit.Position).sqrMagnitude < Distance * Distance)
+                    if (!unit.IsDead && (unit.Position - squad.FirstUnit.Position).sqrMagnitude < Distance * Distance)
                     {
                         squad.TargetSquad = s;
                         return NodeState.Success;
