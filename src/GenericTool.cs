@@ -53,20 +53,19 @@ public static class GenericTool {
     }
 
     /// <summary>
-    /// Vector3 is a struct passed by value here, so assigning to the parameter changes only the
-    /// local copy and the caller's vector keeps its value.
+    /// The caller's vector is changed in place (passed by reference); it keeps its own Y.
     /// </summary>
-    public static void SetXZ(this Vector3 vector, Vector3 other)
+    public static void SetXZ(this ref Vector3 vector, Vector3 other)
     {
-        vector = new Vector3(other.x, vector.y, vector.z);
+        vector = new Vector3(other.x, vector.y, other.z);
     }
 
-    public static void SetX(this Vector3 vector, float x)
+    public static void SetX(this ref Vector3 vector, float x)
     {
         vector = new Vector3(x, vector.y, vector.z);
     }
 
-    public static void SetY(this Vector3 vector, float y)
+    public static void SetY(this ref Vector3 vector, float y)
     {
         vector = new Vector3(vector.x, y, vector.z);
     }
