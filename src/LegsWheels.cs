@@ -145,11 +145,10 @@ public class LegsWheels : BossLegsMonoBehavior
             return false;
 
         Timer -= Time.deltaTime;
-        // After the initial 3 seconds, Timer stays negative and the sign of SpeedDirection flips
-        // on every frame.
+        // Every 3 seconds, starting with the initial 3, the sign of SpeedDirection flips.
         if (Timer < 0)
         {
-            Timer -= Time.deltaTime;
+            Timer = 3;
             SpeedDirection *= -1;
         }
 
