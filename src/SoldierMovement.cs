@@ -183,18 +183,14 @@ public class SoldierMovementEven : SoldierMovement
         DebugShow = true;
         int result = 0;
 
-        // Reset line points
-        float interUnitDistance = line.Length / Mathf.Max(1, group.Count - 1);
-
-        group.CurrentLine.Initialize(line, interUnitDistance);
-
+        // The line points that MoveGroup laid out last (even or packed) are the ones its OrderIds
+        // index.
         LineNormal currentLine = group.CurrentLine;
         if (currentLine.PointCount < 2) {
             return false;
         }
 
-        // The unit's OrderId picks its slot, so it needs to be a valid point index on the rebuilt
-        // line.
+        // The unit's OrderId picks its slot, so it needs to be a valid point index on that line.
         LineNormal.LinePointNormal linePoint = currentLine.GetPoint(unitToReset.OrderId);
 
         //Checking the soldier position
