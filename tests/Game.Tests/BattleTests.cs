@@ -8,7 +8,7 @@ public class BattleTests : EngineTest
     /// An enemy squad (team 1) of count soldiers built the way SoldiersManager builds its fallback
     /// soldiers, with the given team statistics.
     /// </summary>
-    private static Squad EnemySquad(TeamInformation stats, int count)
+    private static Squad EnemySquad(TeamInformation stats, int count, int team = 1)
     {
         if (SoldiersManager.Instance == null)
         {
@@ -17,7 +17,7 @@ public class BattleTests : EngineTest
             // The sprite indexes are cached statically per atlas; the new atlas starts empty.
             Soldier.s_textureIndexes = null;
         }
-        Squad squad = new Squad(1, count, true) { TeamInformation = stats };
+        Squad squad = new Squad(team, count, true) { TeamInformation = stats };
         for (int i = 0; i < count; i++)
         {
             Soldier soldier = new Soldier { GiveReserve = false };
@@ -100,6 +100,36 @@ public class BattleTests : EngineTest
         RunSquad(squad, 0.15f);
         Assert.Null(soldier.GetAnimation<UnitAnimationHit>());
         Assert.Equal(0f, soldier.Sprite.color.r);
+    }
+
+    [Fact]
+    public void PushedSoldierIsPulledBackAndSnapsOntoItsPlaceWithinAFifthOfAUnit()
+    {
+        Squad squad = EnemySquad(new TeamInformation(), 1);
+        Unit soldier = squad[0];
+        soldier.PushForce = new PushUnit { Direction = new Vector3(2f, 0f, 0f), Timer = 0.1f };
+
+        RunSquad(squad, 1f);
+        Assert.Equal(0f, soldier.Position.x);
+    }
+
+    [Fact]
+    public void AreaAndRangeChecksTargetLivingPlayerUnitsOnly()
+    {
+        Squad defenders = EnemySquad(new TeamInformation(), 1);
+        Squad intruders = EnemySquad(new TeamInformation { Life = 20 }, 1, BehaviorAreaFilter.EntityTeam.Player);
+        SoldiersManager.Instance.AddSquad(intruders);
+        defenders[0].AreaToDefend = "Area";
+        new GameObject("Area");
+        BehaviorNode.CurrentOwner = defenders;
+
+        Assert.Equal(NodeState.Success, new SquadIsTargetInArea { Distance = 5f }.Update());
+        Assert.Same(intruders, defenders.TargetSquad);
+        // A leader shot dead is only flagged dead, and stays in its squad.
+        intruders[0].IsLeader = true;
+        intruders[0].Hit(20);
+        Assert.Equal(NodeState.Fail, new SquadIsTargetInArea { Distance = 5f }.Update());
+        Assert.Equal(NodeState.Fail, new SquadIsTargetInDistanceRange { Distance = 5f }.Update());
     }
 
     /// <summary>
@@ -528,6 +558,20 @@ public class BattleTests : EngineTest
             TouchGround(first.transform.position);
             server.RunUntil(() => CapturePoint.CurrentPointIndex == 1);
             Assert.Equal(ClassicGameplay.GameState.Playing, ClassicGameplay.Instance.State);
+
+            // The pause button tapped, then resume at once: time goes on.
+            new GameObject("Grey").AddComponent<UISprite>();
+            GameObject pauseButton = new GameObject("PauseButton");
+            GameObject grid = new GameObject("GridResumeGiveUp");
+            pauseButton.AddComponent<PauseScript>().GridResumeGiveUp = grid;
+            GameObject resume = new GameObject("Resume");
+            resume.transform.parent = grid.transform;
+            resume.AddComponent<ResumeScript>().PauseButton = pauseButton;
+            pauseButton.SendMessage("OnClick");
+            EngineLoop.Step();
+            resume.GetComponent<ResumeScript>().OnResume();
+            EngineLoop.RunSeconds(0.5f);
+            Assert.Equal(1f, Time.timeScale);
 
             TouchGround(second.transform.position);
             server.RunUntil(() => CapturePoint.CurrentPointIndex == 2);
