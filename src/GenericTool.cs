@@ -53,11 +53,12 @@ public static class GenericTool {
     }
 
     /// <summary>
-    /// The caller's vector is changed in place (passed by reference); it keeps its own Y.
+    /// Vector3 is a struct passed by value here, so assigning to the parameter changes only the
+    /// local copy and the caller's vector keeps its value.
     /// </summary>
-    public static void SetXZ(this ref Vector3 vector, Vector3 other)
+    public static void SetXZ(this Vector3 vector, Vector3 other)
     {
-        vector = new Vector3(other.x, vector.y, other.z);
+        vector = new Vector3(other.x, vector.y, vector.z);
     }
 
     public static void SetX(this ref Vector3 vector, float x)

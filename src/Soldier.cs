@@ -642,7 +642,7 @@ public class Soldier : Unit
             // anchor.
             if (GenericTool.GetDistanceWithoutYSq(this.m_targetPosition, this.Position) < 0.040000003f)
             {
-                GenericTool.SetXZ(ref this.Position, this.m_targetPosition);
+                GenericTool.SetXZ(this.Position, this.m_targetPosition);
             }
             else
             {

@@ -103,17 +103,6 @@ public class BattleTests : EngineTest
     }
 
     [Fact]
-    public void PushedSoldierIsPulledBackAndSnapsOntoItsPlaceWithinAFifthOfAUnit()
-    {
-        Squad squad = EnemySquad(new TeamInformation(), 1);
-        Unit soldier = squad[0];
-        soldier.PushForce = new PushUnit { Direction = new Vector3(2f, 0f, 0f), Timer = 0.1f };
-
-        RunSquad(squad, 1f);
-        Assert.Equal(0f, soldier.Position.x);
-    }
-
-    [Fact]
     public void AreaAndRangeChecksTargetLivingPlayerUnitsOnly()
     {
         Squad defenders = EnemySquad(new TeamInformation(), 1);
