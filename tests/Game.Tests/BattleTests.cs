@@ -5,8 +5,8 @@ using Xunit;
 public class BattleTests : EngineTest
 {
     /// <summary>
-    /// An enemy squad (team 1) of count soldiers built the way SoldiersManager builds its fallback
-    /// soldiers, with the given team statistics.
+    /// A squad (an enemy one, team 1, unless another team is given) of count soldiers built the way
+    /// SoldiersManager builds its fallback soldiers, with the given team statistics.
     /// </summary>
     private static Squad EnemySquad(TeamInformation stats, int count, int team = 1)
     {
